@@ -1,0 +1,137 @@
+using UnityEngine;
+using System.Collections.Generic;
+using Zaltanix.Core.Game.Utils.ExtensionMethods;
+using Zaltanix.Frameworks.MVC;
+using Zaltanix.Zombies.Model.Skills.Actions;
+using Zaltanix.Zombies.Model.Skills.Values;
+using Zaltanix.Zombies.Utils;
+using Zaltanix.Zombies.Utils.Behaviours;
+using Zaltanix.Zombies.Utils.Localization;
+using Zaltanix.Zombies.Views.Characters;
+using Zaltanix.Zombies.Views.Obstacles.Static;
+using Zaltanix.Zombies.Views.Rooms;
+using Zaltanix.Zombies.Views.Rooms.Improvements;
+namespace Zaltanix.Zombies.Model.Skills {
+    public class MultiAttackSkill : Skill {
+        public MultiAttackSkill (SkillStaticModel template) : base (template) {
+            targets = new List<ITargeteable> ();
+            IsSkillWaitingForTarget = true;
+        }
+        public override void OnSightLogic () {
+            if (!IsSkillWaitingForTarget) {
+                return;
+            }
+            if (!OwnerView.Health.IsAlive) {
+                IsSkillWaitingForTarget = false;
+                return;
+            }
+            if (OwnerView.AiController.IsAttacking) {
+                return;
+            }
+            if (!OwnerView.AiController.IsAttacking &&
+                OwnerView.MovementController.Locomotion.State == ELocomotionState.Still) {
+                var gridTargetingX = OwnerView.AiController.Skill.GridTargetingX;
+                var gridTargetingY = OwnerView.AiController.Skill.GridTargetingY;
+                OwnerView.AiController.CharView.SquadController.MoveCharacterToPositionInGrid (
+                    OwnerView.AiController.CharView, gridTargetingX, gridTargetingY, true, false);
+                return;
+            }
+            // Movement Blocked!
+            if (OwnerView.transform.position.z >= OwnerView.CharacterController.ZAxisLimit) {
+                return;
+            }
+            var targeteables = OwnerView.SightLogic.GetNearestEnemies (1, Owner.Faction, ETargeteableType.Max);
+            if (targeteables.Count < 1) {
+                var targetRoomView = OwnerView.BaseCampController.View.GetRoomViewFromWorld (OwnerView.transform.position);
+                if (targetRoomView != null) {
+                    if (targetRoomView.Model.X == GridTargetingX && targetRoomView.Model.Y == GridTargetingY) {
+                        var aliveTargets = targetRoomView.GetAliveTargeteablesFromRoom (true);
+                        if (aliveTargets != null) {
+                            Debug.Log ("Multiattack: executing in the current room!");
+                            if (aliveTargets.Count > 0) {
+                                OwnerView.SightLogic.SortByDistance (aliveTargets);
+                                targets.Clear ();
+                                targets.Add (aliveTargets[0]);
+                                OwnerView.MovementController.FollowTarget (aliveTargets[0].Health.transform);
+                            }
+                            IsSkillWaitingForTarget = false;
+                        }
+                    }
+                }
+                return;
+            }
+            var forwardTarget = (IUpdatableView) targeteables[0];
+            // DOOR
+            var doorObstacle = forwardTarget.GameObject.GetComponent<DoorObstacleView> ();
+            if (doorObstacle != null) {
+                var doorTarget = OwnerView.MovementController.GetNextDoorInPath (-1);
+                if (doorTarget == null) {
+                    var targetRoomView = OwnerView.BaseCampController.View.GetRoomViewFromWorld (OwnerView.transform.position);
+                    if (targetRoomView != null) {
+                        if (targetRoomView.Model.X == GridTargetingX && targetRoomView.Model.Y == GridTargetingY) {
+                            Debug.LogWarning (Owner.Template.id + " has arrived to target room but no one is in there");
+                            IsSkillWaitingForTarget = false;
+                        }
+                    }
+                    return;
+                }
+                if (doorTarget.Model.Id != doorObstacle.Model.Id) {
+                    return;
+                }
+                if (!OwnerView.MovementController.IsOnMovement) {
+                    OwnerView.MovementController.ResumeAfterAttack ();
+                }
+                OwnerView.AiController.StartAttack (targeteables[0].AiController);
+                return;
+            }
+            // UNIT
+            if (!targeteables[0].IsVisible) {
+                return;
+            }
+            if (targeteables[0].RoomGridX != GridTargetingX || targeteables[0].RoomGridY != GridTargetingY) {
+                var health = forwardTarget.GameObject.GetComponent<Health> ();
+                if (health.IsAlive) {
+                    OwnerView.MovementController.FollowTarget (health.transform);
+                    OwnerView.AiController.StartAttack (targeteables[0].AiController);
+                }
+            } else {
+                Debug.Log ("Multiattack: executing!");
+                IsSkillWaitingForTarget = false;
+            }
+        }
+
+        protected override SkillActionsSequence CreateActions (System.Action<bool> onExecutionSuccess) {
+            if (!OwnerView.Health.IsAlive) {
+                return null;
+            }
+            var sequence = new SkillActionsSequence (Owner);
+            var roomView = OwnerView.BaseCampController.View.GetRoomViewFromGrid (GridTargetingX, GridTargetingY);
+            if (roomView == null) {
+                return null;
+            }
+            targets.Clear ();
+            for (int i = 0; i < roomView.Model.FightersCount; i++) {
+                var charView = OwnerView.CharacterController.FindView (roomView.Model.Fighters[i]);
+                if (charView != null && charView.Health.IsAlive) {
+                    targets.Add (charView);
+                }
+            }
+            for (int i = 0; i < roomView.RoomImprovementViews.Count; i++) {
+                var roomImprovement = roomView.RoomImprovementViews[i];
+                if (roomImprovement != null && roomImprovement.Health.IsAlive) {
+                    targets.Add (roomImprovement);
+                }
+            }
+            if (targets.Count < 1) {
+                return null;
+            }
+            OwnerView.SightLogic.SortByDistance (targets);
+            var damage = GetFinalValue (0);
+            var attacksCount = GetFinalValue (1);
+            Debug.Log (OwnerView.name + ": Executing skill " + this);
+            sequence.ToggleMovement (OwnerView, false).SetAsExecuted (onExecutionSuccess).MultiAttack (targets, (int)damage, OwnerView).Wait (attacksCount).ToggleMovement (OwnerView, true).MoveTo (GridTargetingX, GridTargetingY);
+            return sequence;
+        }
+    }
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CoreColliderLogic : MonoBehaviour
+{
+    public GameObject BaseViewObject;
+}

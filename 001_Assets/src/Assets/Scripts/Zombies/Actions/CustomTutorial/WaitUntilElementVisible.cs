@@ -1,0 +1,29 @@
+using DoozyUI;
+using HutongGames.PlayMaker;
+
+namespace Zaltanix.Zombies.Actions {
+    [ActionCategory("Tutorial")]
+    public class WaitUntilElementVisible: FsmStateAction {
+        public FsmString elementName;
+        public FsmBool shouldBeVisible;
+        private UIElement _element;
+
+        public override void Reset() {
+            _element = null;
+        }
+
+        public override void OnEnter() {
+            _element = UIManager.GetUiElements(elementName.Value)[0];
+        }
+
+        public override void OnUpdate() {
+			if (_element != null && _element.isVisible == shouldBeVisible.Value) {
+                Finish();
+            }
+        }
+
+        public override void OnExit() {
+            _element = null;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using Zaltanix.Frameworks.MVC;
+
+namespace Zaltanix.Zombies.Controllers.Ranking {
+	public class RankingViewController : PooledByTypeController {
+	}
+}

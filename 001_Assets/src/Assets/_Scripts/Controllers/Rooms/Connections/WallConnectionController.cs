@@ -1,0 +1,10 @@
+using Zaltanix.Frameworks.MVC;
+using Zaltanix.Zombies.Model.Rooms.Connections;
+using Zaltanix.Zombies.Views.Rooms.Connections;
+using UnityEngine;
+using Zenject;
+
+namespace Zaltanix.Zombies.Controllers.Rooms.Connections {
+	public class WallConnectionController : PooledController<WallConnection, WallConnectionView> {
+	}
+}

@@ -1,0 +1,8 @@
+using Zaltanix.Frameworks.MVC;
+using Zaltanix.Zombies.Model.Rooms.Improvements;
+using Zaltanix.Zombies.Views.Rooms.Improvements;
+
+namespace Zaltanix.Zombies.Controllers.Rooms.Improvements {
+	public class RoomImprovementViewController : PooledController<RoomImprovement, RoomImprovementWidgetView> {
+	}
+}

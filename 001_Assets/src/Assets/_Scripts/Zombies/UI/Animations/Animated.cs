@@ -1,0 +1,10 @@
+using DG.Tweening;
+using UnityEngine;
+
+namespace Zaltanix.Zombies.UI.Animations
+{
+    public abstract class Animated : MonoBehaviour, IAnimated
+    {
+        public abstract Sequence Animation();
+    } 
+}

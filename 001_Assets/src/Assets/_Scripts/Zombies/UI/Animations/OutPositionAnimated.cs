@@ -1,0 +1,10 @@
+using DG.Tweening;
+using UnityEngine;
+
+namespace Zaltanix.Zombies.UI.Animations
+{
+    public class OutPositionAnimated : PositionAnimated, IOutAnimated
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+using Zaltanix.Frameworks.MVC;
+
+namespace Zaltanix.Test.MVC
+{
+    public class AnimalsController : PooledController<Animal, AnimalView> {}
+}

@@ -1,0 +1,10 @@
+namespace Zaltanix.Test.MVC
+{
+    public class PurrController
+    {
+        public string GeneratePurr()
+        {
+            return "Purr";
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Zaltanix.Zombies.Model.Gameplay.Irregular;
+using Zaltanix.Zombies.Model.Rooms;
+using UnityEngine;
+using Zenject;
+
+namespace Zaltanix.Zombies.Views.Rooms {
+    public class MachineGunRoomView : RoomView {
+        protected override void Show(RoomModel model) {
+            if(!(model is MachineGunRoom)) {
+                return;
+            }
+            
+            base.Show(model);
+        }
+    }
+}

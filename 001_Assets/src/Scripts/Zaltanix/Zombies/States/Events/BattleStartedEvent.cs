@@ -1,0 +1,9 @@
+using Zaltanix.Messaging;
+using UnityEngine.Events;
+
+namespace Zaltanix.Zombies.States.Events
+{
+    public class BattleStartedEvent : IMessageBusEvent
+    {
+    }
+}

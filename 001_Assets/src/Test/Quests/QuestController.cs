@@ -1,0 +1,9 @@
+using Zaltanix.Core.Game.Base.Model.Quests;
+using Zaltanix.Frameworks.MVC;
+
+namespace Zaltanix.Tests.Quests
+{
+    public class QuestController : PooledController<Quest, QuestView>
+    {
+    }
+}

@@ -1,0 +1,46 @@
+using Zaltanix.Zombies.Model.Animations;
+using Zaltanix.Zombies.Model.Rooms.Improvements;
+using Zaltanix.Zombies.Parameters.Custom;
+using System;
+using UnityEngine;
+
+namespace Zaltanix.Zombies.Model.Rooms
+{
+    [Serializable]
+    public class RoomStaticModel
+    {
+        public string id;
+
+        public string building_static_id;
+
+
+        public string type;
+
+        public string main_improvement;
+
+        public string[] initial_improvements;
+        public string[] improvements;
+        public int[] improvements_level_requirement;
+        
+        public int[] worker_slots;
+        public int[] fighter_slots;
+        public int[] doors_health;
+
+        public RoomStaticModel()
+        {
+        }
+
+        public RoomStaticModel(RoomStaticModel rsm){
+            id = rsm.id;
+            building_static_id = rsm.building_static_id;
+            improvements = rsm.improvements;
+            improvements_level_requirement = rsm.improvements_level_requirement;
+            worker_slots = rsm.worker_slots;
+            fighter_slots = rsm.fighter_slots;
+            improvements = rsm.improvements;
+            doors_health = rsm.doors_health;
+        }
+
+     
+    }
+}

@@ -1,0 +1,11 @@
+using Zaltanix.Frameworks.MVC;
+using Zaltanix.Zombies.Model.Characters;
+using Zaltanix.Zombies.Views.Characters;
+
+namespace Zaltanix.Zombies.Controllers.Characters
+{
+    public class CharacterWidgetViewController
+        : PooledController<Character, CharacterWidgetView>
+    {
+    }
+}

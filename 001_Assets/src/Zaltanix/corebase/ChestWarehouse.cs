@@ -1,0 +1,9 @@
+namespace zaltanix.corebase
+{
+    public class ChestWarehouse : DataWarehouse<ChestModel>
+    {
+
+
+    }
+
+}

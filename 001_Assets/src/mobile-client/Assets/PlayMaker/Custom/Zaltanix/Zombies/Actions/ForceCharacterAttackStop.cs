@@ -1,0 +1,17 @@
+using Zaltanix.Zombies.Controllers.Tutorial;
+using HutongGames.PlayMaker;
+
+namespace Zaltanix.Zombies.Actions
+{
+    [ActionCategory("CustomTutorial")]
+    public class ForceCharacterAttackStop : FsmStateAction
+    {
+        public override void OnEnter()
+        {
+            var controller = Owner.GetComponent<TutorialController>();
+            controller.baseCampController.View.UnlockNavigation();          
+            
+            Finish();
+        }
+    }
+}
