@@ -83,7 +83,7 @@ namespace Zaltanix.Zombies.UI.Menus
 
 		private Vector2 _paintablesSizeDelta;
 		[Inject]
-		private Kernel _kernel;
+		private zaltanix.kernel.Kernel _kernel;
 		[Inject]
 		private BaseCampController _baseCampController;
 		[Inject]

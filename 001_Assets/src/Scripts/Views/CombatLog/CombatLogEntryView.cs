@@ -35,7 +35,7 @@ namespace Zaltanix.Zombies.Views.CombatLog
         [Inject(Id = "localplayer")]
         private GameDynamicModel _dynamicModel;
         [Inject]
-        private Kernel _kernel;
+        private zaltanix.kernel.Kernel _kernel;
         [Inject]
         private UserController _userController;
         [Inject]

@@ -47,7 +47,7 @@ namespace Zaltanix.Zombies.Controllers.Events
     {
         [SerializeField] private HordeEventEnvironment _environment;
         
-        [Inject] private Kernel _kernel;
+        [Inject] private zaltanix.kernel.Kernel _kernel;
         [Inject] private IMessageBus _messageBus;
         [Inject] private ServerTimeController _timeController;
         [Inject] private HordeEventSystem _hordeEventSystem;

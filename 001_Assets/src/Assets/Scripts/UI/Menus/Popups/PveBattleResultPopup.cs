@@ -51,7 +51,7 @@ namespace Zaltanix.Zombies.UI.Menus {
         #endregion Public Fields
 
         #region Private Serialized Fields
-        [Inject] private Kernel _kernel;
+        [Inject] private zaltanix.kernel.Kernel _kernel;
         [Inject] private BaseCampController _baseCampController;
         [Inject(Id = "localplayer")] private GameDynamicModel _gameDynamicModel;
         [Inject] private GameStaticModel _gameStaticModel;

@@ -52,7 +52,7 @@ namespace Zaltanix.Zombies.UI.Widgets
         
         [HideInInspector] public ChapterView chapterView;
 
-        [Inject] Kernel _kernel;
+        [Inject] zaltanix.kernel.Kernel _kernel;
         [Inject(Id = "localplayer")] private UserModel _userModel;
         
         

@@ -37,7 +37,7 @@ namespace Zaltanix.Zombies.UI.Menus
         private ChaptersController _chaptersController;
 
         [Inject]
-        private Kernel _kernel;
+        private zaltanix.kernel.Kernel _kernel;
 
         [Inject]
         private ResourcesController _resourceController;

@@ -21,7 +21,7 @@ namespace Zaltanix.Zombies.States.MainScene
 {
 	public class HordeEventState : State
 	{
-		[Inject] private Kernel _kernel;
+		[Inject] private zaltanix.kernel.Kernel _kernel;
 		[Inject] private AudioSystem _audioSystem;
 		
 		public HordeEventState() : base()

@@ -45,7 +45,7 @@ namespace Zaltanix.Zombies.UI.Menus.HordeEvent
         [Inject] private IconManager _iconManager;
         [Inject] private HordeEventController _hordeEventController;
         [Inject] private HordeEventSystem _hordeEventSystem;
-        [Inject] private Kernel _kernel;
+        [Inject] private zaltanix.kernel.Kernel _kernel;
 
         private HordeEventModel _hordeEventModel;
 

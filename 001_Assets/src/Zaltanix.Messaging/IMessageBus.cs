@@ -1,0 +1,13 @@
+using System;
+
+namespace Zaltanix.Messaging
+{
+    public interface IMessageBus
+    {
+        void Subscribe<T>(Action<IMessageBusEvent> callback) where T : IMessageBusEvent;
+
+        void UnSubscribe<T>(Action<IMessageBusEvent> callback) where T : IMessageBusEvent;
+
+        void Notify<T>(T busEvent) where T : IMessageBusEvent;
+    }
+}

@@ -1,0 +1,8 @@
+using Zaltanix.Messaging;
+
+namespace zaltanix.game.remotepush
+{
+    public class EventRequestToken : IMessageBusEvent
+    {
+    }
+}

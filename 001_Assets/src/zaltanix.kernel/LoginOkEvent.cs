@@ -1,0 +1,8 @@
+using Zaltanix.Messaging;
+
+namespace zaltanix.kernel
+{
+    public class LoginOkEvent : IMessageBusEvent
+    {
+    }
+}

@@ -1,0 +1,111 @@
+using System;
+using System.Linq;
+using System.Text;
+using zaltanix.kernel;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Zaltanix.Zombies.Host
+{
+    // Does what Unity does for the game: loads the boot scene, drives the frame loop, and stands in for the touch screen.
+    public static class GameHost
+    {
+        public const float FrameTime = 1f / 60f;
+
+        public static zaltanix.kernel.Kernel Kernel
+        {
+            get { return UnityEngine.Object.FindObjectOfType<zaltanix.kernel.Kernel>(); }
+        }
+
+        public static void Start()
+        {
+            EngineLoop.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(0);
+            EngineLoop.Step(FrameTime);
+        }
+
+        public static void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                EngineLoop.Step(FrameTime);
+            }
+        }
+
+        public static bool RunUntilIdle(int maxFrames)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                EngineLoop.Step(FrameTime);
+                zaltanix.kernel.Kernel kernel = Kernel;
+                if (kernel != null && kernel.IsIdle)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public static string Tree()
+        {
+            StringBuilder tree = new StringBuilder();
+            foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects().Concat(DontDestroyOnLoadRoots()))
+            {
+                Print(tree, root.transform, 0);
+            }
+            return tree.ToString();
+        }
+
+        private static GameObject[] DontDestroyOnLoadRoots()
+        {
+            string active = SceneManager.GetActiveScene().name;
+            return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.scene.name != active).Select(t => t.gameObject).ToArray();
+        }
+
+        private static void Print(StringBuilder tree, Transform transform, int depth)
+        {
+            if (!transform.gameObject.activeInHierarchy)
+            {
+                return;
+            }
+            string components = string.Join(", ", transform.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name));
+            tree.Append(new string(' ', depth * 2)).Append(transform.name);
+            if (components.Length > 0)
+            {
+                tree.Append(" [").Append(components).Append("]");
+            }
+            tree.AppendLine();
+            foreach (Transform child in transform)
+            {
+                Print(tree, child, depth + 1);
+            }
+        }
+
+        public static bool Click(string name)
+        {
+            GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(go => go.name == name && go.activeInHierarchy && (go.GetComponent<Button>() != null || go.GetComponent<IPointerClickHandler>() != null));
+            if (target == null)
+            {
+                return false;
+            }
+            bool handled = PointerInput.Click(target);
+            EngineLoop.Step(FrameTime);
+            return handled;
+        }
+
+        public static void Tap(float x, float y)
+        {
+            PointerInput.Exit();
+            Vector3 position = new Vector3(x, y, 0f);
+            Input.currentTouches.Add(new Touch {fingerId = 0, position = position, phase = TouchPhase.Began, tapCount = 1});
+            Input.PressMouse(0, position);
+            EngineLoop.Step(FrameTime);
+            Input.currentTouches.Add(new Touch {fingerId = 0, position = position, phase = TouchPhase.Ended, tapCount = 1});
+            Input.ReleaseMouse(0, position);
+            EngineLoop.Step(FrameTime);
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+namespace Zaltanix.Zombies.Host
+{
+    public static class Program
+    {
+        private const int MaxFrames = 60 * 60 * 10;
+
+        public static int Main(string[] args)
+        {
+            GameHost.Start();
+            if (!GameHost.RunUntilIdle(MaxFrames))
+            {
+                Console.WriteLine("The kernel still waits on " + GameHost.Kernel?.CurrentTask?.GetType().Name);
+                return 1;
+            }
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                string[] words = line.Trim().Split(new[] {' '}, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0)
+                {
+                    continue;
+                }
+                switch (words[0])
+                {
+                    case "frames":
+                        GameHost.Frames(words.Length > 1 ? int.Parse(words[1]) : 1);
+                        break;
+                    case "tree":
+                        Console.Write(GameHost.Tree());
+                        break;
+                    case "click":
+                        if (words.Length < 2 || !GameHost.Click(line.Trim().Substring(6)))
+                        {
+                            Console.WriteLine("Nothing to click named '" + (words.Length > 1 ? line.Trim().Substring(6) : string.Empty) + "'");
+                        }
+                        break;
+                    case "tap":
+                        GameHost.Tap(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+                        break;
+                    case "quit":
+                        return 0;
+                    default:
+                        Console.WriteLine("Commands: frames N, tree, click NAME, tap X Y, quit");
+                        break;
+                }
+            }
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,121 @@
+// Stand-in for UnityEngine.Events (the Unity engine is not available outside Unity): events whose listeners are really called.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [NonSerialized] private readonly List<Delegate> _listeners = new List<Delegate>();
+
+        protected void AddDelegate(Delegate call)
+        {
+            _listeners.Add(call);
+        }
+
+        protected void RemoveDelegate(Delegate call)
+        {
+            int index = _listeners.LastIndexOf(call);
+            if (index >= 0)
+            {
+                _listeners.RemoveAt(index);
+            }
+        }
+
+        protected IEnumerable<Delegate> Listeners()
+        {
+            return _listeners.ToList();
+        }
+
+        public void RemoveAllListeners()
+        {
+            _listeners.Clear();
+        }
+
+        public int GetPersistentEventCount()
+        {
+            return 0;
+        }
+
+        public int listenerCount
+        {
+            get { return _listeners.Count; }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call)
+        {
+            AddDelegate(call);
+        }
+
+        public void RemoveListener(UnityAction call)
+        {
+            RemoveDelegate(call);
+        }
+
+        public void Invoke()
+        {
+            foreach (Delegate listener in Listeners())
+            {
+                ((UnityAction) listener)();
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call)
+        {
+            AddDelegate(call);
+        }
+
+        public void RemoveListener(UnityAction<T0> call)
+        {
+            RemoveDelegate(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (Delegate listener in Listeners())
+            {
+                ((UnityAction<T0>) listener)(arg0);
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call)
+        {
+            AddDelegate(call);
+        }
+
+        public void RemoveListener(UnityAction<T0, T1> call)
+        {
+            RemoveDelegate(call);
+        }
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (Delegate listener in Listeners())
+            {
+                ((UnityAction<T0, T1>) listener)(arg0, arg1);
+            }
+        }
+    }
+}

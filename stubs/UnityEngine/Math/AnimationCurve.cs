@@ -1,0 +1,141 @@
+// Stand-in for UnityEngine's AnimationCurve (the Unity engine is not available outside Unity).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class AnimationCurve
+    {
+        private readonly List<Keyframe> _keys = new List<Keyframe>();
+
+        public AnimationCurve(params Keyframe[] keys)
+        {
+            this.keys = keys;
+        }
+
+        public AnimationCurve()
+        {
+        }
+
+        public Keyframe[] keys
+        {
+            get => _keys.ToArray();
+            set
+            {
+                _keys.Clear();
+                if (value != null)
+                {
+                    _keys.AddRange(value);
+                    _keys.Sort((a, b) => a.time.CompareTo(b.time));
+                }
+            }
+        }
+
+        public int length => _keys.Count;
+
+        public Keyframe this[int index] => _keys[index];
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd)
+            {
+                return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            }
+            var tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
+        }
+
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd)
+            {
+                return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            }
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+        }
+
+        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
+        {
+            return Linear(timeStart, value, timeEnd, value);
+        }
+
+        public int AddKey(float time, float value)
+        {
+            var index = AddKey(new Keyframe(time, value));
+            if (index < 0 || _keys.Count < 2)
+            {
+                return index;
+            }
+            float slope;
+            if (index == 0)
+            {
+                slope = Slope(_keys[0], _keys[1]);
+            }
+            else if (index == _keys.Count - 1)
+            {
+                slope = Slope(_keys[index - 1], _keys[index]);
+            }
+            else
+            {
+                slope = (Slope(_keys[index - 1], _keys[index]) + Slope(_keys[index], _keys[index + 1])) * 0.5f;
+            }
+            _keys[index] = new Keyframe(time, value, slope, slope);
+            return index;
+        }
+
+        public int AddKey(Keyframe key)
+        {
+            var index = 0;
+            while (index < _keys.Count && _keys[index].time < key.time)
+            {
+                index++;
+            }
+            if (index < _keys.Count && _keys[index].time == key.time)
+            {
+                return -1;
+            }
+            _keys.Insert(index, key);
+            return index;
+        }
+
+        public float Evaluate(float time)
+        {
+            if (_keys.Count == 0)
+            {
+                return 0f;
+            }
+            if (time <= _keys[0].time)
+            {
+                return _keys[0].value;
+            }
+            var last = _keys[_keys.Count - 1];
+            if (time >= last.time)
+            {
+                return last.value;
+            }
+            var next = 1;
+            while (_keys[next].time < time)
+            {
+                next++;
+            }
+            var from = _keys[next - 1];
+            var to = _keys[next];
+            var span = to.time - from.time;
+            var outSlope = from.outTangent * span;
+            var inSlope = to.inTangent * span;
+            if (float.IsInfinity(outSlope) || float.IsInfinity(inSlope))
+            {
+                return from.value;
+            }
+            var t = (time - from.time) / span;
+            var t2 = t * t;
+            var t3 = t2 * t;
+            return (2f * t3 - 3f * t2 + 1f) * from.value + (t3 - 2f * t2 + t) * outSlope + (-2f * t3 + 3f * t2) * to.value + (t3 - t2) * inSlope;
+        }
+
+        private static float Slope(Keyframe a, Keyframe b)
+        {
+            return (b.value - a.value) / (b.time - a.time);
+        }
+    }
+}
