@@ -50,6 +50,11 @@ namespace Zaltanix.Zombies.Host
             return component;
         }
 
+        public void Bind(Component component)
+        {
+            Add<ZenjectBinding>(component.gameObject).Components = new[] {component};
+        }
+
         public Component Add(GameObject target, string typeName)
         {
             Type type = FindType(typeName);

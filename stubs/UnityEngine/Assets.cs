@@ -14,6 +14,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject instance = (ScriptableObject) Activator.CreateInstance(type, true);
+            ObjectCloner.InitializeSerializedFields(instance, 0);
             instance.name = type.Name;
             return instance;
         }

@@ -158,6 +158,7 @@ namespace UnityEngine
         private Component AttachComponent(Type type)
         {
             Component component = (Component) Activator.CreateInstance(type, true);
+            ObjectCloner.InitializeSerializedFields(component, 0);
             component.Attach(this);
             _components.Add(component);
             return component;

@@ -296,6 +296,39 @@ namespace UnityEngine
             }
         }
 
+        public static void InitializeSerializedFields(object target, int depth)
+        {
+            for (Type type = target.GetType(); type != null && type != typeof(Object) && type != typeof(object); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!IsSerialized(field) || field.GetValue(target) != null)
+                    {
+                        continue;
+                    }
+                    Type fieldType = field.FieldType;
+                    if (fieldType == typeof(string))
+                    {
+                        field.SetValue(target, string.Empty);
+                    }
+                    else if (fieldType.IsArray && fieldType.GetArrayRank() == 1)
+                    {
+                        field.SetValue(target, Array.CreateInstance(fieldType.GetElementType(), 0));
+                    }
+                    else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        field.SetValue(target, Activator.CreateInstance(fieldType));
+                    }
+                    else if (depth < 7 && fieldType.IsClass && !typeof(Object).IsAssignableFrom(fieldType) && !typeof(Delegate).IsAssignableFrom(fieldType) && fieldType.IsDefined(typeof(SerializableAttribute), false) && !fieldType.IsAbstract && !fieldType.IsGenericTypeDefinition && fieldType.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        object value = Activator.CreateInstance(fieldType);
+                        InitializeSerializedFields(value, depth + 1);
+                        field.SetValue(target, value);
+                    }
+                }
+            }
+        }
+
         private static bool IsSerialized(FieldInfo field)
         {
             if (field.IsStatic || field.IsInitOnly || field.IsNotSerialized || field.DeclaringType == typeof(Component) || field.DeclaringType == typeof(Behaviour) || field.DeclaringType == typeof(MonoBehaviour))

@@ -52,6 +52,10 @@ namespace Zenject
                 installer.SetContainer(container);
                 installer.InstallBindings();
             }
+            foreach (ZenjectBinding binding in roots.SelectMany(root => root.GetComponentsInChildren<ZenjectBinding>(true)).ToList())
+            {
+                binding.Bind(container);
+            }
             foreach (GameObject root in roots.ToList())
             {
                 container.InjectGameObject(root);

@@ -333,7 +333,7 @@ namespace Zaltanix.Zombies.UI.Menus.Offer
 
         protected override void ShowMenu()
         {
-            AudioPlayer.Play("offer_sound", AudioSystem.ECategory.SFX, 1f, AudioSystem.EPlayMode.Sequence, AudioSystem.EPriority.Highest);
+            un.Play("offer_sound", AudioSystem.ECategory.SFX, 1f, AudioSystem.EPlayMode.Sequence, AudioSystem.EPriority.Highest);
 
             _limitedStockArea.SetActive(false);
 

@@ -1,4 +1,8 @@
+using Zaltanix.Core.Analytics;
+using Zaltanix.Core.Game.AssetsProviders;
+using Zaltanix.Frameworks.Assertion.Systems;
 using Zaltanix.Messaging;
+using zaltanix.json;
 using Zenject;
 
 namespace zaltanix.kernel
@@ -11,6 +15,10 @@ namespace zaltanix.kernel
         {
             Container.BindAllInterfacesAndSelf<MessageBus>().To<MessageBus>().AsSingle();
             Container.Bind<Kernel>().FromInstance(kernel);
+            Container.BindAllInterfacesAndSelf<JsonSystem>().To<JsonSystem>().AsSingle();
+            Container.BindAllInterfacesAndSelf<AssertionSystem>().To<AssertionSystem>().AsSingle();
+            Container.BindAllInterfacesAndSelf<GameAnalyticsProvider>().To<GameAnalyticsProvider>().AsSingle();
+            Container.BindAllInterfacesAndSelf<AssetProvider>().To<AssetProvider>().AsSingle();
         }
     }
 }

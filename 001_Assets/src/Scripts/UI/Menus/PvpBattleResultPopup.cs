@@ -34,6 +34,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
+using Zaltanix.Zombies.Utils;
 namespace Zaltanix.Zombies.UI.Menus
 {
 	public class PvpBattleResultPopup : Menu

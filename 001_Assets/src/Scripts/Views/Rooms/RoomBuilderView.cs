@@ -133,7 +133,7 @@ namespace Zaltanix.Zombies.Views.Rooms
                 baseCampController.CheckLayoutConnectivity(baseCampController.View.Model);
                 baseCampController.UpdatePath();
 
-                _roomBuilderController.FreeView(this);
+                _roomBuilderController.FreeView();
 
                 return true; 
             }

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using Zaltanix.Zombies.Utils;
 
 namespace Zaltanix.Zombies.UI.Widgets
 {

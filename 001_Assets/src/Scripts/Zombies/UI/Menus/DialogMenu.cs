@@ -45,7 +45,7 @@ namespace Zaltanix.Zombies.UI.Menus
 				Show(false);
 			}
 
-			gameSoundsSystem.Play("UI-DialogWidget", AudioSystem.ECategory.UI);
+			un.Play("UI-DialogWidget", AudioSystem.ECategory.UI);
 		}
 
 		public void Stop()

@@ -1,4 +1,5 @@
 using Zaltanix.Core.Game.Utils;
+using Zaltanix.Core.Game.Utils.ExtensionMethods;
 using Zaltanix.Zombies.Controllers.Resources;
 using Zaltanix.Zombies.Systems;
 using Zaltanix.Zombies.UI.Widgets;

@@ -2,6 +2,7 @@ using Zaltanix.Assets.Zaltanix.Zombies.Utils.Behaviours.Images;
 using Zaltanix.Core.Game;
 using Zaltanix.Core.Game.AssetsProviders;
 using Zaltanix.Core.Game.Audio;
+using Zaltanix.Core.Game.Utils;
 using Zaltanix.Core.Game.Base.Entities;
 using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Game;

@@ -149,7 +149,7 @@ namespace Zaltanix.Zombies.UI.Menus.HordeEvent
         {
             if (_model == null || _spin == null)
                 RefreshEventModel();
-            AudioSystem.Play("offer_sound", AudioSystem.ECategory.SFX, 1f, AudioSystem.EPlayMode.Normal, AudioSystem.EPriority.Normal);
+            un.Play("offer_sound", AudioSystem.ECategory.SFX, 1f, AudioSystem.EPlayMode.Normal, AudioSystem.EPriority.Normal);
             ResetMenuAnimation();
             AnimateMenu();
             Refresh();

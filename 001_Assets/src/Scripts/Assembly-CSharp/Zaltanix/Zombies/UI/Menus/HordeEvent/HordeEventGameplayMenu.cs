@@ -258,7 +258,7 @@ namespace Zaltanix.Zombies.UI.Menus.HordeEvent {
                 return;
             }
             
-            SoundTrackController.Play("sfx_coin_double1");
+            un.Play("sfx_coin_double1");
 
             if(_scoreTween != null) {
                 _scoreTween.Complete();
@@ -285,7 +285,7 @@ namespace Zaltanix.Zombies.UI.Menus.HordeEvent {
             }
 
             _messageBus.Subscribe<zaltanix.coreserver.controllers.ServerTimeController.SecondElapsedEvent>(OnSecondElapsedEvent);
-            SoundTrackController.Play("event_combat_music", AudioSystem.ECategory.MUSIC, 1f, AudioSystem.EPlayMode.ONCE, AudioSystem.EPriority.BACKGROUND_MUSIC);
+            un.Play("event_combat_music", AudioSystem.ECategory.MUSIC, 1f, AudioSystem.EPlayMode.ONCE, AudioSystem.EPriority.BACKGROUND_MUSIC);
             RefreshLabels(evt.EventModel);
         }
 
@@ -337,8 +337,8 @@ namespace Zaltanix.Zombies.UI.Menus.HordeEvent {
             UIController.BindModelToState(_eventModel, UIController.EState.HordeEventEndMenu);
             UIController.TransitionTo(UIController.EState.HordeEventEndMenu);
 
-            SoundTrackController.Stop(AudioSystem.ECategory.MUSIC);
-            SoundTrackController.Play("event_finish_music", AudioSystem.ECategory.MUSIC, 1f, AudioSystem.EPlayMode.ONCE, AudioSystem.EPriority.BACKGROUND_MUSIC);
+            un.Stop(AudioSystem.ECategory.MUSIC);
+            un.Play("event_finish_music", AudioSystem.ECategory.MUSIC, 1f, AudioSystem.EPlayMode.ONCE, AudioSystem.EPriority.BACKGROUND_MUSIC);
         }
 
         void OnWaveStarted(IMessageBusEvent eventData) {
@@ -362,8 +362,8 @@ namespace Zaltanix.Zombies.UI.Menus.HordeEvent {
                 _bossHealthBar.Initialize();
                 _bossHealthBar.BindTo(bossView.Model);
 
-                SoundTrackController.Stop(AudioSystem.ECategory.MUSIC);  
-                SoundTrackController.Play("event_boss_combat_music", AudioSystem.ECategory.MUSIC, 1f, AudioSystem.EPlayMode.ONCE, AudioSystem.EPriority.BACKGROUND_MUSIC); 
+                un.Stop(AudioSystem.ECategory.MUSIC);  
+                un.Play("event_boss_combat_music", AudioSystem.ECategory.MUSIC, 1f, AudioSystem.EPlayMode.ONCE, AudioSystem.EPriority.BACKGROUND_MUSIC); 
             } else {
                 _bossHealthBar.gameObject.SetActive(false);
             }

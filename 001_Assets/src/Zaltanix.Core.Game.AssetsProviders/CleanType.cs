@@ -1,0 +1,8 @@
+namespace Zaltanix.Core.Game.AssetsProviders
+{
+    public enum CleanType
+    {
+        None,
+        NEVER
+    }
+}

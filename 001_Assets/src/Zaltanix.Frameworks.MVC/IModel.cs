@@ -1,0 +1,7 @@
+namespace Zaltanix.Frameworks.MVC
+{
+    public interface IModel
+    {
+        string Id { get; }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace zaltanix.json
+{
+    public class JsonSystem : IJsonSystem
+    {
+        public string SerializeObject(object value)
+        {
+            return JsonConvert.SerializeObject(value);
+        }
+
+        public T DeserializeObject<T>(string json)
+        {
+            return JsonConvert.DeserializeObject<T>(json);
+        }
+
+        public void PopulateObject(string json, object target)
+        {
+            JsonConvert.PopulateObject(json, target);
+        }
+
+        public void PopulateDictionary<TKey, TValue>(IDictionary<TKey, TValue> target, IDictionary<TKey, TValue> source)
+        {
+            if (source == null || ReferenceEquals(source, target))
+            {
+                return;
+            }
+            foreach (KeyValuePair<TKey, TValue> pair in source)
+            {
+                target[pair.Key] = pair.Value;
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace zaltanix.ui
+{
+    [Serializable]
+    public class MenuModel
+    {
+        public string menuName;
+    }
+}

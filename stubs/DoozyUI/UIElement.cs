@@ -1,0 +1,77 @@
+// Stand-in for DoozyUI's UIElement (the DoozyUI asset is not available outside Unity): showing activates the element's GameObject, hiding deactivates it at the end of the frame.
+using UnityEngine;
+
+namespace DoozyUI
+{
+    public class UIElement : MonoBehaviour
+    {
+        public string elementName = "";
+        public bool isVisible;
+
+        private InitialData _initialData;
+
+        public RectTransform GetRectTransform
+        {
+            get { return GetComponent<RectTransform>(); }
+        }
+
+        public InitialData GetInitialData
+        {
+            get
+            {
+                if (_initialData == null)
+                {
+                    _initialData = new InitialData(GetRectTransform);
+                }
+                return _initialData;
+            }
+        }
+
+        private void Awake()
+        {
+            isVisible = true;
+            if (_initialData == null)
+            {
+                _initialData = new InitialData(GetRectTransform);
+            }
+        }
+
+        public void Show(bool instant = false)
+        {
+            UIManager.CancelHide(this);
+            isVisible = true;
+            if (!gameObject.activeSelf)
+            {
+                gameObject.SetActive(true);
+            }
+        }
+
+        public void Hide(bool instant = false, bool shouldDisable = true)
+        {
+            isVisible = false;
+            if (shouldDisable)
+            {
+                UIManager.ScheduleHide(this);
+            }
+        }
+    }
+
+    public class InitialData
+    {
+        public readonly Vector3 startAnchoredPosition;
+        public readonly Vector3 startRotation;
+        public readonly Vector3 startScale;
+
+        internal InitialData(RectTransform rectTransform)
+        {
+            if (rectTransform == null)
+            {
+                startScale = Vector3.one;
+                return;
+            }
+            startAnchoredPosition = rectTransform.anchoredPosition3D;
+            startRotation = rectTransform.localEulerAngles;
+            startScale = rectTransform.localScale;
+        }
+    }
+}
