@@ -13,6 +13,9 @@ namespace Zaltanix.Zombies.Host
     public static class GameHost
     {
         public const float FrameTime = 1f / 60f;
+        public const string ServerUrl = "http://localhost:8080/";
+
+        public static GameServer.Server Server { get; private set; }
 
         public static zaltanix.kernel.Kernel Kernel
         {
@@ -22,6 +25,11 @@ namespace Zaltanix.Zombies.Host
         public static void Start()
         {
             EngineLoop.Reset();
+            Server?.Stop();
+            Server = new GameServer.Server(ServerUrl, System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Data"));
+            int startTime = (int) DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            Server.Clock = () => startTime + (int) Time.time;
+            Server.Start();
             Scenes.Register();
             SceneManager.LoadScene(0);
             EngineLoop.Step(FrameTime);

@@ -1,5 +1,7 @@
+using System.Linq;
 using TMPro;
 using zaltanix.game.ui;
+using zaltanix.coreserver;
 using zaltanix.kernel;
 using zaltanix.ui;
 using Zaltanix.Frameworks.MVC;
@@ -19,6 +21,9 @@ namespace Zaltanix.Zombies.Host
             "TaskSetupGraphics", "TaskShowLoginErrorAlert", "TaskShowForceUpdateMenu", "TaskShowBanMenu", "TaskLoadBundles", "TaskLogin",
             "TaskAuthenticate", "TaskRefreshSplashScreen", "TaskDemandToken", "TaskInitRegionChat", "TaskInitControllers", "TaskInitializePools"
         };
+
+        // Boot tasks that need the game's data bindings (GameDataInstaller), which wait for the game's model classes to build.
+        private static readonly string[] WaitingForGameData = {"TaskLoadBundles", "TaskLogin", "TaskRefreshSplashScreen", "TaskShowForceUpdateMenu", "ForceUpdateMenu"};
 
         public static readonly string[] CityInstallers = {"DIIconManagerInstaller", "DISnapshotCameraInstaller", "DIAREngineInstaller"};
 
@@ -87,12 +92,15 @@ namespace Zaltanix.Zombies.Host
             GameObject kernelObject = scene.Root("Kernel");
             zaltanix.kernel.Kernel kernel = scene.Add<zaltanix.kernel.Kernel>(kernelObject);
             kernel.settings = Settings();
-            scene.AddChildren(kernelObject, BootTasks);
+            scene.AddChildren(kernelObject, BootTasks.Except(WaitingForGameData));
 
             GameObject projectContext = ProjectContext.Instance.gameObject;
             KernelInstaller kernelInstaller = projectContext.AddComponent<KernelInstaller>();
             kernelInstaller.kernel = kernel;
             ProjectContext.Instance.Installers.Add(kernelInstaller);
+            CoreServerInstaller serverInstaller = projectContext.AddComponent<CoreServerInstaller>();
+            serverInstaller.settings.serverUrl = GameHost.ServerUrl;
+            ProjectContext.Instance.Installers.Add(serverInstaller);
             DIAudioSystemInstaller audioInstaller = projectContext.AddComponent<DIAudioSystemInstaller>();
             audioInstaller.audioSystem = new GameObject("AudioSystem").AddComponent<AudioSystem>();
             audioInstaller.audioSystem.transform.SetParent(projectContext.transform, false);
@@ -103,7 +111,7 @@ namespace Zaltanix.Zombies.Host
             GameObject splash = scene.Child(canvas, "SplashScreen");
             scene.Add<SplashScreen>(splash);
             scene.Add<TextMeshProUGUI>(scene.Child(splash, "DownloadingText"));
-            foreach (string menu in new[] {"BanMenu", "ForceUpdateMenu"})
+            foreach (string menu in new[] {"BanMenu", "ForceUpdateMenu"}.Except(WaitingForGameData))
             {
                 GameObject menuObject = scene.Child(canvas, menu);
                 menuObject.SetActive(false);

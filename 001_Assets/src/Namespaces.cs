@@ -742,10 +742,6 @@ namespace Zaltanix.Zombies.Coop.Interfaces
 {
 }
 
-namespace Zaltanix.Zombies.Core
-{
-}
-
 namespace Zaltanix.Zombies.Data.Backend.Source.Rooms
 {
 }

@@ -1,9 +1,11 @@
-// Stand-in for UniRx's ReactiveProperty (the UniRx asset is not available outside Unity): tells each subscriber the current value, then every change.
+// Stand-in for UniRx's ReactiveProperty (the UniRx asset is not available outside Unity): tells each subscriber the current value, then every change; reads and writes as its plain value in JSON.
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace UniRx
 {
+    [JsonConverter(typeof(ReactivePropertyJsonConverter))]
     public class ReactiveProperty<T> : IObservable<T>
     {
         private readonly List<IObserver<T>> _observers = new List<IObserver<T>>();
@@ -47,6 +49,27 @@ namespace UniRx
                 _dispose?.Invoke();
                 _dispose = null;
             }
+        }
+    }
+
+    public sealed class ReactivePropertyJsonConverter : JsonConverter
+    {
+        public override bool CanConvert(Type objectType)
+        {
+            return objectType.IsGenericType && objectType.GetGenericTypeDefinition() == typeof(ReactiveProperty<>);
+        }
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            object property = existingValue ?? Activator.CreateInstance(objectType);
+            object value = serializer.Deserialize(reader, objectType.GetGenericArguments()[0]);
+            objectType.GetProperty("Value").SetValue(property, value);
+            return property;
+        }
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            serializer.Serialize(writer, value.GetType().GetProperty("Value").GetValue(value));
         }
     }
 

@@ -64,7 +64,12 @@ namespace Zenject
 
         public BindingBuilder<TContract> Rebind<TContract>()
         {
-            foreach (Binding binding in _bindings.Where(b => b.Id == null).ToList())
+            return Rebind<TContract>(null);
+        }
+
+        public BindingBuilder<TContract> Rebind<TContract>(object id)
+        {
+            foreach (Binding binding in _bindings.Where(b => Equals(b.Id, id)).ToList())
             {
                 binding.Contracts.Remove(typeof(TContract));
                 if (binding.Contracts.Count == 0)
@@ -72,7 +77,8 @@ namespace Zenject
                     _bindings.Remove(binding);
                 }
             }
-            return Bind<TContract>();
+            BindingBuilder<TContract> builder = Bind<TContract>();
+            return id == null ? builder : builder.WithId(id);
         }
 
         public BindingBuilder<TContract> BindInstance<TContract>(TContract instance)
@@ -131,6 +137,11 @@ namespace Zenject
         public object Resolve(Type contractType)
         {
             return ResolveId(contractType, null);
+        }
+
+        public TContract Resolve<TContract>(object id)
+        {
+            return ResolveId<TContract>(id);
         }
 
         public TContract ResolveId<TContract>(object id)

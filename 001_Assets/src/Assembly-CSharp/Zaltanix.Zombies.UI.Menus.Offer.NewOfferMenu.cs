@@ -17,6 +17,7 @@ using Zaltanix.Zombies.Controllers.Resources;
 using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Model.Combat;
 using Zaltanix.Zombies.Model.Sales;
+using Sale = Zaltanix.Zombies.Model.Sales.Sale;
 using Zaltanix.Zombies.Systems.Gacha;
 using Zaltanix.Zombies.UI.Menus.Gacha;
 using Zaltanix.Zombies.UI.Widgets;

@@ -4,6 +4,7 @@ using Zaltanix.Kernel;
 using Zaltanix.Messaging;
 using Zaltanix.Zombies.Utils.Behaviours;
 using Zenject;
+using IInitializable = Zenject.IInitializable;
 
 namespace Zaltanix.Zombies.Model.HordeEvent.Events
 {

@@ -9,5 +9,7 @@ namespace Zaltanix.Messaging
         void UnSubscribe<T>(Action<IMessageBusEvent> callback) where T : IMessageBusEvent;
 
         void Notify<T>(T busEvent) where T : IMessageBusEvent;
+
+        void Notify<T>() where T : IMessageBusEvent, new();
     }
 }

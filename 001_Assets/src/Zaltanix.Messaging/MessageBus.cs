@@ -33,6 +33,11 @@ namespace Zaltanix.Messaging
             UnSubscribe<T>(callback);
         }
 
+        public void Notify<T>() where T : IMessageBusEvent, new()
+        {
+            Notify(new T());
+        }
+
         public void Notify<T>(T busEvent) where T : IMessageBusEvent
         {
             foreach (KeyValuePair<Type, Action<IMessageBusEvent>> subscriber in _subscribers.ToList())

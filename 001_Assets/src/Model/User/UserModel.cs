@@ -56,7 +56,7 @@ namespace Zaltanix.Zombies.Model.User
         }
 
         // Helpers
-        [Inject] private Assets.Zaltanix.Zombies.Calls.Sales.CallUserConvertResourceWithoutLimit.Factory _callConvertFactory;
+        [Inject] private global::Zaltanix.Assets.Zaltanix.Zombies.Calls.Sales.CallUserConvertResourceWithoutLimit.Factory _callConvertFactory;
         [Inject] protected BuildingSystem _buildingSystem;
         [Inject] protected IMessageBusGlobalSubscriber dispatcher;
         public bool freeBuilderClaimed;

@@ -5,6 +5,7 @@ using Zaltanix.Zombies.Model.Config;
 using zaltanix.corebase;
 using UnityEngine;
 using Zenject;
+using ConfigurationStaticModel = Zaltanix.Zombies.Model.Config.ConfigurationStaticModel;
 
 namespace Zaltanix.Zombies.Systems
 {

@@ -33,6 +33,7 @@ using zaltanix.coreserver.calls;
 using zaltanix.coreserver.calls.quests;
 using zaltanix.coreserver.controllers;
 using zaltanix.video;
+using GachaSpinStaticModel = Zaltanix.Zombies.Model.Gachas.GachaSpinStaticModel;
 
 namespace Zaltanix.Zombies.Views.QuestsGroup
 {

@@ -16,6 +16,7 @@ using zaltanix.corebase;
 using Zenject;
 using Item = Zaltanix.Zombies.Model.Items.Item;
 using ItemStaticModel = Zaltanix.Zombies.Model.Items.ItemStaticModel;
+using ConfigurationStaticModel = Zaltanix.Zombies.Model.Config.ConfigurationStaticModel;
 
 namespace Zaltanix.Zombies.Systems
 {

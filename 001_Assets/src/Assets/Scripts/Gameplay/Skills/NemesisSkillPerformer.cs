@@ -11,6 +11,7 @@ using Zaltanix.Zombies.Views.Rooms.Improvements;
 using UnityEngine;
 using DG.Tweening;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 
 namespace Zaltanix.Zombies.Gameplay.Skills
 {

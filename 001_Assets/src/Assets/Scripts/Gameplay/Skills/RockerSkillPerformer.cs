@@ -2,6 +2,7 @@ using Zaltanix.Zombies.Utils.Behaviours;
 using Zaltanix.Zombies.Views.Characters;
 using UnityEngine;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 
 namespace Zaltanix.Zombies.Gameplay.Skills
 {

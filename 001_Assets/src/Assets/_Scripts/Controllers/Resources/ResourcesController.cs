@@ -20,6 +20,7 @@ using Zaltanix.Zombies.Utils.Localization;
 using Zenject;
 using Zaltanix.Zombies.Utils.Richtext;
 using UnityEngine;
+using UserModel = Zaltanix.Zombies.Model.User.UserModel;
 
 namespace Zaltanix.Zombies.Controllers.Resources {
 public class ResourcesController : MonoBehaviour {
@@ -119,7 +120,7 @@ public class ResourcesController : MonoBehaviour {
 		RoomModel bestOption = null;
 		var shortestTime = int.MaxValue;
 		foreach (var building in buildings) {
-			var time = this._buildingsController.CalculateBuildRemainingTime(building.Id, building.Level + 1);
+			var time = this._buildingsController.CalculateBuildRemainingTime(building.Building.Id, building.Level + 1);
 			if (time < shortestTime) {
 				shortestTime = time;
 				bestOption = building;

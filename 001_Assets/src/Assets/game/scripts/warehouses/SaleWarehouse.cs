@@ -5,6 +5,7 @@ using Zaltanix.Core.Game.Base.Model.Sales;
 using Zaltanix.Game.Scripts.Warehouses;
 using Zaltanix.Zombies.Model.Gachas;
 using Zaltanix.Zombies.Model.Sales;
+using Sale = Zaltanix.Zombies.Model.Sales.Sale;
 using UnityEngine;
 
 #endregion

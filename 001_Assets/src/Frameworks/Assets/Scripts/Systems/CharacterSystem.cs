@@ -18,6 +18,9 @@ using Zenject;
 using GameStaticModel = Zaltanix.Game.GameStaticModel;
 using Zaltanix.Core.Game.Base.Warehouses;
 using zaltanix.corebase;
+using Item = Zaltanix.Zombies.Model.Items.Item;
+using ItemStaticModel = Zaltanix.Zombies.Model.Items.ItemStaticModel;
+using ConfigurationStaticModel = Zaltanix.Zombies.Model.Config.ConfigurationStaticModel;
 
 
 namespace Zaltanix.Zombies.Systems

@@ -3,6 +3,7 @@ using Zaltanix.Zombies.Calls.Items;
 using Zaltanix.Zombies.Model.Items;
 using Zaltanix.Zombies.Systems;
 using Zenject;
+using ItemSystem = Zaltanix.Zombies.Systems.ItemSystem;
 
 namespace Zaltanix.Zombies.Installers
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 using Zaltanix.Core.Game.Audio;
 using Zaltanix.Zombies.Model.Skills;
 using Zaltanix.Zombies.Utils.Data;

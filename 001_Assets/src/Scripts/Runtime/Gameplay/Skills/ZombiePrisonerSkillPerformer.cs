@@ -1,6 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 using Zaltanix.Core.Game.Audio;
 using Zaltanix.Messaging;
 using Zaltanix.Zombies.Model.Skills;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Model.Profile;
 using Zaltanix.Zombies.Model.Items;

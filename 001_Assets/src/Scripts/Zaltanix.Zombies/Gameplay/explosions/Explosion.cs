@@ -5,6 +5,7 @@ using Zaltanix.Zombies.Model.Skills.Actions;
 using Zaltanix.Zombies.Utils.Behaviours;
 using UnityEngine;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 
 namespace Zaltanix.Zombies.Gameplay.Explosions
 {

@@ -40,6 +40,7 @@ using Zaltanix.Zombies.Warehouses;
 using UnityEngine;
 using UniRx;
 using Zenject;
+using IInitializable = Zenject.IInitializable;
 
 namespace Zaltanix.Zombies.Controllers.Events
 {

@@ -8,6 +8,7 @@ namespace Zaltanix.Zombies.UI.Menus
 	using Zaltanix.Zombies.Controllers.BaseCamps;
 	using Zaltanix.Zombies.Model.Rooms;
 	using Zaltanix.Zombies.Model.Sales;
+	using Sale = Zaltanix.Zombies.Model.Sales.Sale;
   using Zaltanix.Zombies.Systems.Rooms;
   using Zaltanix.Zombies.Systems.Tutorial;
 	using Zaltanix.Zombies.UI.Menus.Build;

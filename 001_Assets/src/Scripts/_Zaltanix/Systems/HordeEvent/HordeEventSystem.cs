@@ -16,6 +16,7 @@ using zaltanix.coreserver.controllers;
 using Zenject;
 using zaltanix.corebase;
 using Zaltanix.Core.Utility.Serialized;
+using UserModel = Zaltanix.Zombies.Model.User.UserModel;
 
 namespace Zaltanix.Zombies.Systems.HordeEvent
 {

@@ -7,6 +7,7 @@ using Zaltanix.Zombies.Model.Levelings;
 using Zaltanix.Zombies.Model.Rooms;
 using Zaltanix.Zombies.Model.Skills;
 using Zenject;
+using Item = zaltanix.corebase.Item;
 
 namespace Zaltanix.Zombies.Warehouses
 {

@@ -16,6 +16,7 @@ using UnityEngine;
 using Zenject;
 using Zaltanix.Zombies.Model.User;
 using Zaltanix.Frameworks.Assertion.Systems;
+using UserModel = Zaltanix.Zombies.Model.User.UserModel;
 
 namespace Zaltanix.Zombies.LocalPush
 {

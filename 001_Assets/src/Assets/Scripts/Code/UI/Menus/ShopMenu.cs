@@ -9,7 +9,6 @@ using Zaltanix.Core.Game.Base.Model.Quests;
 using Zaltanix.Core.Game.Base.Model.Sales;
 using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Game;
-using Zaltanix.Zombies.Core;
 using Zaltanix.Zombies.UI.Widgets.Buttons;
 using Zaltanix.Zombies.Utils;
 using Zaltanix.Zombies.Views.Gachas;

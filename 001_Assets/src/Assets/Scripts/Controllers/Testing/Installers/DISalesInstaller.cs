@@ -2,6 +2,7 @@ using Zaltanix.Core.Game.Base.Model.IncrementalSales;
 using Zaltanix.Core.Game.Base.Model.Sales;
 using Zaltanix.Game.Scripts.Warehouses;
 using Zaltanix.Zombies.Model.Sales;
+using Sale = Zaltanix.Zombies.Model.Sales.Sale;
 using Zaltanix.Zombies.Warehouses;
 using zaltanix.inapp;
 using Zenject;

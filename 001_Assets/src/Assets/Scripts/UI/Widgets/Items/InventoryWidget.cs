@@ -7,6 +7,7 @@ using Zaltanix.Zombies.Systems;
 using DG.Tweening;
 using UnityEngine;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 using Zaltanix.Zombies.Utils.Behaviours;
 using Zaltanix.Zombies.Components.Buttons;
 

@@ -11,6 +11,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 
 namespace Zaltanix.Zombies.UI.Widgets.Items
 {

@@ -13,6 +13,7 @@ using Zaltanix.Zombies.Views.Rooms.Improvements;
 using DG.Tweening;
 using UnityEngine;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 
 namespace Zaltanix.Zombies.Gameplay.Skills
 {

@@ -10,6 +10,7 @@ using zaltanix.core.model.character;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
+using Character = Zaltanix.Zombies.Model.Characters.Character;
 
 namespace Zaltanix.Zombies.Views.Arenas
 {

@@ -92,7 +92,7 @@ namespace Zaltanix.Zombies.Views.Characters
         {
             if (model != null)
             {
-                SetStaticModel(model.Template);
+                SetStaticModel((CharacterStaticModel) model.Template);
             }
             else
             {

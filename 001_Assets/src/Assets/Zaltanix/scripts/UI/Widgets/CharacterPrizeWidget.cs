@@ -22,6 +22,8 @@ using System.Linq;
 using Zaltanix.Core.Game.Utils.ExtensionMethods;
 using Zaltanix.Zombies.UI.Menus;
 using Character = Zaltanix.Zombies.Model.Characters.Character;
+using CharacterStaticModel = Zaltanix.Zombies.Model.Characters.CharacterStaticModel;
+using CharacterDynamicModel = Zaltanix.Zombies.Model.Characters.CharacterDynamicModel;
 
 namespace Zaltanix.Zombies.UI.Widgets
 {

@@ -8,6 +8,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
+using ItemStaticModel = Zaltanix.Zombies.Model.Items.ItemStaticModel;
 
 namespace Zaltanix.Zombies.UI.Menus.HordeEvent
 {

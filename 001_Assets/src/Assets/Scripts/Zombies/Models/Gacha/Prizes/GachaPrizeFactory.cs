@@ -4,6 +4,7 @@ using zaltanix.coreserver.calls.gachas;
 using zaltanix.coreserver.gachas;
 using Zaltanix.Zombies.Model.Items;
 using Zenject;
+using ItemStaticModel = Zaltanix.Zombies.Model.Items.ItemStaticModel;
 
 namespace Zaltanix.Zombies.Model.Gachas.Prizes
 {

@@ -3,6 +3,7 @@ using zaltanix.corebase;
 using Zaltanix.Zombies.Model.Items;
 using Zaltanix.Zombies.Utils.Behaviours;
 using Zenject;
+using ItemStaticModel = Zaltanix.Zombies.Model.Items.ItemStaticModel;
 
 namespace Zaltanix.Zombies.Model.Gachas.Prizes
 {

@@ -1,6 +1,5 @@
 using zaltanix.corebase;
 using Zaltanix.Core.Game.Base.Warehouses;
-using Zaltanix.Zombies.Core;
 using Zaltanix.Zombies.Systems;
 using zaltanix.core.model.character;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using Zaltanix.Core.Game.Base.Model.Sales;
 using Zaltanix.Core.Game.Base.Warehouses;
-using Zaltanix.Zombies.Core;
 using Zaltanix.Zombies.Model.Server;
 using Zaltanix.Zombies.Systems.Tutorial;
 using zaltanix.coreserver.controllers;

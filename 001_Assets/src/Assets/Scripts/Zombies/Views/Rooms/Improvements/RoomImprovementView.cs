@@ -24,6 +24,7 @@ using Zaltanix.Zombies.Utils.Behaviours.Rooms;
 
 using UnityEngine;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 using Zaltanix.Assets.Zaltanix.Zombies.Utils.Behaviours;
 using Zaltanix.Zombies.Controllers.States;
 using DG.Tweening;

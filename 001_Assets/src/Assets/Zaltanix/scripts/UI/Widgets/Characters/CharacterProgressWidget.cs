@@ -11,6 +11,7 @@ using DoozyUI;
 using System;
 using UnityEngine;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 
 namespace Zaltanix.Zombies.UI.Widgets.Characters
 {

@@ -26,6 +26,7 @@ using Zaltanix.Zombies.Controllers.BaseCamps;
 using Zaltanix.Zombies.Controllers.Rooms;
 using Zaltanix.Zombies.Controllers.Rooms.Improvements;
 using Character = Zaltanix.Zombies.Model.Characters.Character;
+using ConfigurationStaticModel = Zaltanix.Zombies.Model.Config.ConfigurationStaticModel;
 
 namespace Zaltanix.Zombies.Systems.Rooms
 {

@@ -6,6 +6,7 @@ using Zenject;
 using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Core.Game.Base.Model.Sales;
 using zaltanix.corebase;
+using GachaSpinStaticModel = Zaltanix.Zombies.Model.Gachas.GachaSpinStaticModel;
 
 namespace Zaltanix.Zombies.Model.Sales
 {

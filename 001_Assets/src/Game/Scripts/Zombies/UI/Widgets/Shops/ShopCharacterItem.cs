@@ -35,6 +35,8 @@ using Character = Zaltanix.Zombies.Model.Characters.Character;
 using CharacterDynamicModel = Zaltanix.Zombies.Model.Characters.CharacterDynamicModel;
 using CharacterStaticModel = Zaltanix.Zombies.Model.Characters.CharacterStaticModel;
 using LoadingPopup = Zaltanix.Zombies.UI.Menus.LoadingPopup;
+using UserModel = Zaltanix.Zombies.Model.User.UserModel;
+using ItemStaticModel = Zaltanix.Zombies.Model.Items.ItemStaticModel;
 
 namespace Zaltanix.Zombies.UI.Widgets
 {

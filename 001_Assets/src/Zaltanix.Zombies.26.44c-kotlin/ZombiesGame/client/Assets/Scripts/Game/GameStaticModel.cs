@@ -17,6 +17,8 @@ using Zaltanix.Zombies.Model.Skills;
 using zaltanix.resources;
 using Zaltanix.Core.Game.Base.Model.Quests;
 using Newtonsoft.Json;
+using ConfigurationStaticModel = Zaltanix.Zombies.Model.Config.ConfigurationStaticModel;
+using GachaSpinStaticModel = Zaltanix.Zombies.Model.Gachas.GachaSpinStaticModel;
 
 namespace Zaltanix.Game
 {

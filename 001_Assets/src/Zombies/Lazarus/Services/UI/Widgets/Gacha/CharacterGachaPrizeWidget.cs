@@ -14,6 +14,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using Character = Zaltanix.Zombies.Model.Characters.Character;
+using CharacterStaticModel = Zaltanix.Zombies.Model.Characters.CharacterStaticModel;
 
 namespace Zaltanix.Zombies.UI.Widgets.Gacha
 {

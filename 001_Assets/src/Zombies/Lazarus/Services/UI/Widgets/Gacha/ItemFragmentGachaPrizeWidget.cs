@@ -13,6 +13,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using Item = Zaltanix.Zombies.Model.Items.Item;
+using ItemStaticModel = Zaltanix.Zombies.Model.Items.ItemStaticModel;
+using ItemSystem = Zaltanix.Zombies.Systems.ItemSystem;
 
 namespace Zaltanix.Zombies.UI.Widgets.Gacha
 {

@@ -7,6 +7,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
+using ItemStaticModel = Zaltanix.Zombies.Model.Items.ItemStaticModel;
 
 namespace Zaltanix.Zombies.UI.Widgets.Gacha
 {

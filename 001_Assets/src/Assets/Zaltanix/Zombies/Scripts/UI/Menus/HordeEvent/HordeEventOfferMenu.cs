@@ -30,6 +30,7 @@ using UnityEngine.UI;
 using Zenject;
 using DG.Tweening;
 using Object = UnityEngine.Object;
+using GachaSpinStaticModel = Zaltanix.Zombies.Model.Gachas.GachaSpinStaticModel;
 
 namespace Zaltanix.Zombies.UI.Menus.HordeEvent
 {

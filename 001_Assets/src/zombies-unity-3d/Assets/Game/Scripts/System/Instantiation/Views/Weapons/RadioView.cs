@@ -3,6 +3,7 @@ using Zaltanix.Zombies.Gameplay.AreaOfEffect;
 using Zaltanix.Zombies.Utils.Behaviours;
 using UnityEngine;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 
 namespace Zaltanix.Zombies.Views.Weapons
 {

@@ -13,6 +13,7 @@ using Zaltanix.Zombies.Utils.Behaviours.Rooms;
 using Zaltanix.Zombies.Utils.Input;
 using UnityEngine;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 
 namespace Zaltanix.Zombies.Views.Rooms.Improvements
 {

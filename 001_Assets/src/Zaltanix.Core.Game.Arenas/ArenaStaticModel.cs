@@ -1,0 +1,7 @@
+namespace Zaltanix.Core.Game.Arenas
+{
+    public class ArenaStaticModel
+    {
+        public string id;
+    }
+}

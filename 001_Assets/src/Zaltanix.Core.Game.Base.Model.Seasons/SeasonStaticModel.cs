@@ -1,0 +1,9 @@
+namespace Zaltanix.Core.Game.Base.Model.Seasons
+{
+    public class SeasonStaticModel
+    {
+        public string id;
+        public int restart_base_elo;
+        public string[] rewards;
+    }
+}

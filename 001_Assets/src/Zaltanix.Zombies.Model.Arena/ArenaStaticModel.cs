@@ -1,0 +1,9 @@
+namespace Zaltanix.Zombies.Model.Arena
+{
+    public class ArenaStaticModel : Zaltanix.Core.Game.Arenas.ArenaStaticModel
+    {
+        public int min_elo;
+        public int max_elo;
+        public string pin;
+    }
+}

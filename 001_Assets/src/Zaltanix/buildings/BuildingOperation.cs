@@ -1,0 +1,12 @@
+namespace zaltanix.buildings
+{
+    public class BuildingOperation
+    {
+        public int errorCode;
+
+        public BuildingOperation(int errorCode)
+        {
+            this.errorCode = errorCode;
+        }
+    }
+}

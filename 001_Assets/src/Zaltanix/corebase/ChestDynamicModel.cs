@@ -1,0 +1,8 @@
+namespace zaltanix.corebase
+{
+    public class ChestDynamicModel
+    {
+        public string id;
+        public string templateId;
+    }
+}

@@ -1,0 +1,7 @@
+namespace zaltanix.corebase
+{
+    public class ItemStaticModel
+    {
+        public string id;
+    }
+}

@@ -1,0 +1,8 @@
+using Zaltanix.Messaging;
+
+namespace zaltanix.corebase
+{
+    public struct SyncErrorEvent : IMessageBusEvent
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Zaltanix.Messaging;
+
+namespace zaltanix.coreserver.calls
+{
+    public class OnCallAnotherDeviceError : IMessageBusEvent
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace zaltanix.coreserver.friends
+{
+    public class SuggestedFriendsModel
+    {
+    }
+}
