@@ -22,8 +22,8 @@ namespace Zaltanix.Zombies.Host
             "TaskAuthenticate", "TaskRefreshSplashScreen", "TaskDemandToken", "TaskInitRegionChat", "TaskInitControllers", "TaskInitializePools"
         };
 
-        // Boot tasks that need the game's data bindings (GameDataInstaller), which wait for the game's model classes to build.
-        private static readonly string[] WaitingForGameData = {"TaskLoadBundles", "TaskLogin", "TaskRefreshSplashScreen", "TaskShowForceUpdateMenu", "ForceUpdateMenu"};
+        // Boot objects whose bindings (game data, user, chat, sign-in) wait for the game's model classes to build.
+        private static readonly string[] WaitingForGameData = {"TaskLoadBundles", "TaskLogin", "TaskAuthenticate", "TaskRefreshSplashScreen", "TaskInitRegionChat", "TaskShowForceUpdateMenu", "ForceUpdateMenu"};
 
         public static readonly string[] CityInstallers = {"DIIconManagerInstaller", "DISnapshotCameraInstaller", "DIAREngineInstaller"};
 

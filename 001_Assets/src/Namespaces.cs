@@ -526,10 +526,6 @@ namespace Zaltanix.Scenes
 {
 }
 
-namespace Zaltanix.Tools.Timer
-{
-}
-
 namespace Zaltanix.Util
 {
 }
@@ -955,10 +951,6 @@ namespace Zaltanix.Zombies.Model.Factories.Rooms
 }
 
 namespace Zaltanix.Zombies.Model.Gacha
-{
-}
-
-namespace Zaltanix.Zombies.Model.Gameplay.Irregular
 {
 }
 
@@ -1715,5 +1707,89 @@ namespace zaltanix.video
 }
 
 namespace zaltanix.zombies.protocol
+{
+}
+
+namespace DigitalRubyShared
+{
+}
+
+namespace Shapes
+{
+}
+
+namespace Zaltanix.Core.Game.Base.Sectors
+{
+}
+
+namespace Zaltanix.Core.Game.Formatters
+{
+}
+
+namespace Zaltanix.Zombies.Controllers.Config
+{
+}
+
+namespace Zaltanix.Zombies.Controllers.Taxes
+{
+}
+
+namespace Zaltanix.Zombies.Controllers.Hordes
+{
+}
+
+namespace Zaltanix.Zombies.Controllers.News
+{
+}
+
+namespace Zaltanix.Zombies.Gameplay.Logs
+{
+}
+
+namespace Game.Model.System
+{
+}
+
+namespace Zaltanix.Zombies.Views.DataBinders
+{
+}
+
+namespace DarkTonic.MasterAudio
+{
+}
+
+namespace Zaltanix.Zombies.Controller.General.Character
+{
+}
+
+namespace HighlightingSystem
+{
+}
+
+namespace Coffee.UIExtensions
+{
+}
+
+namespace Zaltanix.Core.Game.Providers
+{
+}
+
+namespace Zaltanix.Core.Game.Systems
+{
+}
+
+namespace UnityEngine.PlayerLoop
+{
+}
+
+namespace Zaltanix.Zombies.States.Squads
+{
+}
+
+namespace Zaltanix.Utils
+{
+}
+
+namespace UnityEngine.XR.iOS
 {
 }

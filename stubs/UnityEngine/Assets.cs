@@ -325,6 +325,11 @@ namespace UnityEngine
     public sealed class AnimationClip : Object
     {
         public float length { get; set; }
+
+        public float averageDuration
+        {
+            get { return length; }
+        }
     }
 
     public class RuntimeAnimatorController : Object

@@ -190,14 +190,44 @@ namespace UnityEngine
         {
             public Color color { get; set; }
 
+            public Gradient gradient { get; set; }
+
             public MinMaxGradient(Color color)
             {
                 this.color = color;
+                gradient = null;
+            }
+
+            public MinMaxGradient(Gradient gradient)
+            {
+                color = gradient.Evaluate(0f);
+                this.gradient = gradient;
             }
 
             public static implicit operator MinMaxGradient(Color color)
             {
                 return new MinMaxGradient(color);
+            }
+
+            public static implicit operator MinMaxGradient(Gradient gradient)
+            {
+                return new MinMaxGradient(gradient);
+            }
+        }
+
+        public struct ColorOverLifetimeModule
+        {
+            private readonly ParticleSystem _system;
+
+            internal ColorOverLifetimeModule(ParticleSystem system)
+            {
+                _system = system;
+            }
+
+            public MinMaxGradient color
+            {
+                get { return _system._colorOverLifetime; }
+                set { _system._colorOverLifetime = value; }
             }
         }
 
@@ -297,6 +327,7 @@ namespace UnityEngine
         [SerializeField] private bool _emissionEnabled = true;
         [SerializeField] private MinMaxCurve _rateOverTime = new MinMaxCurve(10f);
         [SerializeField] private float _simulationSpeed = 1f;
+        [SerializeField] private MinMaxGradient _colorOverLifetime = new MinMaxGradient(new Gradient());
         private float _playStarted = -1f;
 
         public float duration { get; set; } = 1f;
@@ -318,6 +349,11 @@ namespace UnityEngine
         public MainModule main
         {
             get { return new MainModule(this); }
+        }
+
+        public ColorOverLifetimeModule colorOverLifetime
+        {
+            get { return new ColorOverLifetimeModule(this); }
         }
 
         public EmissionModule emission

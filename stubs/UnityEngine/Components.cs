@@ -357,6 +357,10 @@ namespace UnityEngine
 
         public float height { get; set; } = 2f;
 
+        public Vector3 center { get; set; }
+
+        public float skinWidth { get; set; } = 0.08f;
+
         public CollisionFlags Move(Vector3 motion)
         {
             transform.position += motion;

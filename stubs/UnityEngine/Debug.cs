@@ -12,6 +12,14 @@ namespace UnityEngine
         Exception
     }
 
+    public static class StackTraceUtility
+    {
+        public static string ExtractStackTrace()
+        {
+            return Environment.StackTrace;
+        }
+    }
+
     public static class Debug
     {
         public static bool isDebugBuild

@@ -6,6 +6,8 @@ namespace Zaltanix.Core.Game.Base.Model.Seasons
     {
         string Id { get; }
         int RestartBaseElo { get; }
+        int StartTime { get; }
+        int EndTime { get; }
 
         void AssociateWith(SeasonStaticModel data);
     }

@@ -21,6 +21,16 @@ namespace Zaltanix.Core.Game.Base.Model.Seasons
             get { return _data.restart_base_elo; }
         }
 
+        public int StartTime
+        {
+            get { return _data.start_date; }
+        }
+
+        public int EndTime
+        {
+            get { return _data.end_date; }
+        }
+
         public void AssociateWith(SeasonStaticModel data)
         {
             _data = data;

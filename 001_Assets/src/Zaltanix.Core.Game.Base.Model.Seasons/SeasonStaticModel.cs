@@ -4,6 +4,8 @@ namespace Zaltanix.Core.Game.Base.Model.Seasons
     {
         public string id;
         public int restart_base_elo;
+        public int start_date;
+        public int end_date;
         public string[] rewards;
     }
 }

@@ -21,6 +21,10 @@ namespace Zaltanix.Core.Game.Base.Warehouses
 
         void ResolveAllReferences();
 
+        void ResolveReferences(T model);
+
+        void ResolveReferences(string id);
+
         void Clear();
     }
 }

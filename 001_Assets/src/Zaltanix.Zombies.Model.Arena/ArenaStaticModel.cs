@@ -5,5 +5,8 @@ namespace Zaltanix.Zombies.Model.Arena
         public int min_elo;
         public int max_elo;
         public string pin;
+        public string featured_image;
+        public string[] rewards;
+        public int max_progress;
     }
 }

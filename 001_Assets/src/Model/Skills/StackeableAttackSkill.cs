@@ -37,7 +37,7 @@ namespace Zaltanix.Zombies.Model.Skills
                 return;
             }
             // If character is not moving, set target position
-            if (!OwnerView.AiController.IsAttacking && OwnerView.MovementController.Locomotion.State == ELocomotionState.Idle)
+            if (!OwnerView.AiController.IsAttacking && OwnerView.MovementController.Locomotion.State == AdvancedLocomotion.EState.Idle)
             {
                 var gridX = OwnerView.AiController.Skill.GridTargetingX;
                 var gridY = OwnerView.AiController.Skill.GridTargetingY;

@@ -16,12 +16,12 @@ namespace Zaltanix.Zombies.UI.Menus
         [Inject] private IconManager _iconManager = null;
 
         // References
-        [SerializeField] private UIElement _uiElement = null;
+        [SerializeField] private DoozyUI.UIElement _uiElement = null;
         [SerializeField] private TextMeshProUGUI _descriptionLabel = null;
         [SerializeField] private TextMeshProUGUI _acceptButtonLabel = null;
         [SerializeField] private GameObject _cancelButton = null;
         [SerializeField] private TextMeshProUGUI _cancelButtonLabel = null;
-        [SerializeField] private UIElement _darkBackground = null;
+        [SerializeField] private DoozyUI.UIElement _darkBackground = null;
 
         public GameObject ResourcesInfoObj = null;
         public Image ResourceIcon = null;

@@ -101,7 +101,7 @@ namespace Zaltanix.Zombies.UI.Widgets
             IsSubscribed = false;
         }
 
-        public void Show(RoomModel room, bool instant)
+        public void Show(RoomModel room, bool instant = false)
         {
     	    RoomModel = room;
     	    _isTicking = false;
@@ -230,7 +230,7 @@ namespace Zaltanix.Zombies.UI.Widgets
             RoomWarningMessage.Localize(formattedData);
         }
         
-        public void Hide(bool instant)
+        public void Hide(bool instant = false)
         {
     	    IsShown = false;
     	    _isTicking = false;

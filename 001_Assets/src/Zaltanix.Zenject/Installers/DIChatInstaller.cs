@@ -1,6 +1,7 @@
 using Zaltanix.Zombies.Model.Chat;
 using zaltanix.core.game.chat;
 using Zenject;
+using ChatMessage = Zaltanix.Zombies.Model.Chat.ChatMessage;
 
 namespace Zaltanix.Zombies.Installers
 {

@@ -5,6 +5,7 @@ namespace zaltanix.buildings
         public const string NO_WORKER = "none";
 
         public string id;
+        public string name;
         public int width;
         public int height;
         public string worker_required;

@@ -67,6 +67,27 @@ namespace zaltanix.corebase
             }
         }
 
+        void IWarehouse<T>.ResolveReferences(T model)
+        {
+            string id = _models.FirstOrDefault(pair => ReferenceEquals(pair.Value, model)).Key;
+            if (id != null)
+            {
+                Resolve(id);
+            }
+            else
+            {
+                ResolveReferences(model);
+            }
+        }
+
+        void IWarehouse<T>.ResolveReferences(string id)
+        {
+            if (id != null && _models.ContainsKey(id))
+            {
+                Resolve(id);
+            }
+        }
+
         public void Clear()
         {
             _models.Clear();

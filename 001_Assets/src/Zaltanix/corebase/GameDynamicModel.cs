@@ -311,6 +311,11 @@ namespace zaltanix.corebase
             return _inbox;
         }
 
+        public TSale GetSale(string id)
+        {
+            return Find(_sales, id);
+        }
+
         public TIncrementalSale GetIncrementalSale(string id)
         {
             return Find(_incrementalSales, id);
@@ -402,6 +407,11 @@ namespace zaltanix.corebase
         InBoxModel IGameDynamicModel.GetInbox()
         {
             return GetInbox();
+        }
+
+        SaleDynamicModel IGameDynamicModel.GetSale(string id)
+        {
+            return GetSale(id);
         }
 
         IncrementalSaleDynamicModel IGameDynamicModel.GetIncrementalSale(string id)

@@ -4,6 +4,7 @@ using zaltanix.core.model.character;
 using Zaltanix.Core.Game.Base.Model.Inbox;
 using Zaltanix.Core.Game.Base.Model.IncrementalSales;
 using Zaltanix.Core.Game.Base.Model.Quests;
+using Zaltanix.Core.Game.Base.Model.Sales;
 
 namespace zaltanix.corebase
 {
@@ -48,6 +49,8 @@ namespace zaltanix.corebase
         QuestGroupDynamicModel GetQuestGroup(string id);
 
         InBoxModel GetInbox();
+
+        SaleDynamicModel GetSale(string id);
 
         IncrementalSaleDynamicModel GetIncrementalSale(string id);
 

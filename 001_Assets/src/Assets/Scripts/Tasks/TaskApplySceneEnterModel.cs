@@ -45,7 +45,7 @@ namespace Zaltanix.Zombies.Tasks
             
             _statesController.TransitionTo(sceneEnterModel.state);
 
-            if (sceneEnterModel.state == "Management" && sceneEnterModel.mainMenuState != MainMenuController.EState.None)
+            if (sceneEnterModel.state == "Management" && sceneEnterModel.mainMenuState != UIController.EState.Management)
             {
                 _uiController.TransitionTo(sceneEnterModel.mainMenuState);
             }

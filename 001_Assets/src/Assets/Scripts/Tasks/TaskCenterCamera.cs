@@ -29,7 +29,7 @@ namespace Zaltanix.Zombies.Tasks
 
             var zoom = _baseCampController.CalculateDefaultCameraZoom(_baseCampController.View.Model);
 
-            _camera.FocusOnPoint(boardCenterWorldCoord, zoom, 0f, isCutSceneMovement: false);
+            _camera.FocusOnPoint(boardCenterWorldCoord, zoom, 0f, savePosition: true);
 
             Complete();
         }

@@ -27,6 +27,7 @@ using Zaltanix.Zombies.Model.Chat;
 using Zaltanix.Zombies.Utils;
 using Zaltanix.Core.Analytics;
 using Zenject;
+using ChatMessage = Zaltanix.Zombies.Model.Chat.ChatMessage;
 
 namespace Zaltanix.Zombies.UI.Menus
 {

@@ -7,7 +7,7 @@ using Zaltanix.Zombies.Controllers.States;
 using Zaltanix.Zombies.Model.Combat;
 using Zaltanix.Zombies.Model.Skills.Actions;
 using Zaltanix.Zombies.Systems;
-using Zaltanix.Zombies.Utils.Behaviours.Health;
+using static Zaltanix.Zombies.Utils.Behaviours.Health;
 using Zaltanix.Zombies.Views.Rooms.Improvements;
 using zaltanix.coreserver.controllers;
 using UnityEngine;
@@ -82,7 +82,7 @@ public class SightLogic : MonoBehaviour {
         DoorsOnRange = new List<ITargeteable>();
     }
 	
-	public void Initialize(float rangeOfSight, float backRangeOfSight, int layersToCheck, Func<bool> onBattleSight, Func<bool> onManagementSight)
+	public void Initialize(float rangeOfSight, float backRangeOfSight, int layersToCheck, Func<bool> onBattleSight, Func<bool> onManagementSight = null)
 	{
 		Owner = GetComponentInParent<ITargeteable>();
 		

@@ -342,7 +342,7 @@ namespace Zaltanix.Zombies.Views.QuestsGroup
                 confirmPopup.SetDescription(LocalizationSystem.Localize("UI_VIDEO_ERROR", LocalizationSystem.ECategory.UI));
                 confirmPopup.SetAcceptText(LocalizationSystem.Localize("UI_ACCEPT", LocalizationSystem.ECategory.UI));
                 confirmPopup.DisableCancelButton();
-                confirmPopup.Show(silent: false);
+                confirmPopup.Show(instant: false);
             }
 
         }
@@ -361,7 +361,7 @@ namespace Zaltanix.Zombies.Views.QuestsGroup
             loadingPopup.SetLocalPosition(Vector3.zero);
             loadingPopup.SetDescription(LocalizationSystem.Localize("UI_WAITING_SERVER", LocalizationSystem.ECategory.UI));
             loadingPopup.Initialize();
-            loadingPopup.Show(silent: false);
+            loadingPopup.Show(instant: false);
 
             CallQuestsClaim call = _callQuestsClaimFactory.Create();
             call.QuestGroup = Model.Id;
@@ -380,14 +380,14 @@ namespace Zaltanix.Zombies.Views.QuestsGroup
                         gachaOpeningMenu.Box = "pvp_box";
                         gachaOpeningMenu.Prizes = _gachaSystem.ConvertFromLegacy(call.questGachaReward.gacha.ToArray());
                         gachaOpeningMenu.Initialize();
-                        gachaOpeningMenu.Show(silent: false);
+                        gachaOpeningMenu.Show(instant: false);
                     }
 
                     QuestGroupDynamicModel questGroupDynamicModel = call.dynamicData.GetQuestGroup(Model.Id);
                     if (questGroupDynamicModel == null)
                     {
                         Disable();
-                        loadingPopup.Hide(silent: false);
+                        loadingPopup.Hide(instant: false);
                         return;
                     }
                     var questGroupStaticModel = _gameStaticModel.GetQuestGroup(Model.Id);
@@ -407,11 +407,11 @@ namespace Zaltanix.Zombies.Views.QuestsGroup
                     UpdateView(questGroup);
                     RefreshQuest();
 
-                    loadingPopup.Hide(silent: false);
+                    loadingPopup.Hide(instant: false);
                 },
                 (CallBase reply) =>
                 {
-                    loadingPopup.Hide(silent: false);
+                    loadingPopup.Hide(instant: false);
                 }
             );
         }

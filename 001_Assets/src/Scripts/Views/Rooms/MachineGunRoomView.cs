@@ -1,4 +1,3 @@
-using Zaltanix.Zombies.Model.Gameplay.Irregular;
 using Zaltanix.Zombies.Model.Rooms;
 using UnityEngine;
 using Zenject;

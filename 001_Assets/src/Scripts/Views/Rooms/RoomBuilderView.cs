@@ -223,7 +223,7 @@ namespace Zaltanix.Zombies.Views.Rooms
             int intermediateXPosition = 0;
             int intermediateYPosition = Mathf.FloorToInt(height / 2f);
 
-            MouseToGrid.EPivotType pivotType = (height) % 2 == 0 ? MouseToGrid.EPivotType.BottomLeft : MouseToGrid.EPivotType.Left;
+            MouseToGrid.EPivotType pivotType = (height) % 2 == 0 ? MouseToGrid.EPivotType.BottomLeft : MouseToGrid.EPivotType.MiddleLeft;
             Vector3 position = _mouseToGrid.ConvertToWorldPosition(x + intermediateXPosition, y + intermediateYPosition, pivotType);
 
             return position;
@@ -234,7 +234,7 @@ namespace Zaltanix.Zombies.Views.Rooms
             int intermediateXPosition = width - 1;
             int intermediateYPosition = Mathf.FloorToInt(height / 2f);
 
-            MouseToGrid.EPivotType pivotType = (height) % 2 == 0 ? MouseToGrid.EPivotType.BottomRight : MouseToGrid.EPivotType.Right;
+            MouseToGrid.EPivotType pivotType = (height) % 2 == 0 ? MouseToGrid.EPivotType.BottomRight : MouseToGrid.EPivotType.MiddleRight;
 
             Vector3 position = _mouseToGrid.ConvertToWorldPosition(x + intermediateXPosition, y + intermediateYPosition, pivotType);
 
@@ -246,7 +246,7 @@ namespace Zaltanix.Zombies.Views.Rooms
             int intermediateXPosition = Mathf.FloorToInt(width / 2f);
             int intermediateYPosition = 0;
 
-            MouseToGrid.EPivotType pivotType = (width) % 2 == 0 ? MouseToGrid.EPivotType.BottomLeft : MouseToGrid.EPivotType.Bottom;
+            MouseToGrid.EPivotType pivotType = (width) % 2 == 0 ? MouseToGrid.EPivotType.BottomLeft : MouseToGrid.EPivotType.BottomMiddle;
 
             Vector3 position = _mouseToGrid.ConvertToWorldPosition(x + intermediateXPosition, y + intermediateYPosition, pivotType);
 
@@ -258,7 +258,7 @@ namespace Zaltanix.Zombies.Views.Rooms
             int intermediateXPosition = Mathf.FloorToInt(width / 2f);
             int intermediateYPosition = height - 1;
 
-            MouseToGrid.EPivotType pivotType = (width) % 2 == 0 ? MouseToGrid.EPivotType.TopLeft : MouseToGrid.EPivotType.Top;
+            MouseToGrid.EPivotType pivotType = (width) % 2 == 0 ? MouseToGrid.EPivotType.TopLeft : MouseToGrid.EPivotType.TopMiddle;
 
             Vector3 position = _mouseToGrid.ConvertToWorldPosition(x + intermediateXPosition, y + intermediateYPosition, pivotType);
 

@@ -12,7 +12,7 @@ namespace Zaltanix.Zombies.Utils
 
         void Update()
         {
-            if (Input.GetKeyDown(KeyCode.Escape))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.Escape))
                 _messageBus.Notify<AndroidBackButtonEvent>(new AndroidBackButtonEvent());
         }
     }

@@ -3,7 +3,7 @@ using Zaltanix.Zombies.Behaviours.Entities.Characters.Attack;
 using Zaltanix.Zombies.Components.Tiles;
 using Zaltanix.Zombies.Controllers.BaseCamps;
 using Zaltanix.Zombies.Controllers.Characters;
-using Zaltanix.Zombies.Controllers.Characters.Squad;
+using Zaltanix.Zombies.Controllers.Squads;
 using Zaltanix.Zombies.Controllers.Obstacles;
 using Zaltanix.Zombies.Controllers.Player;
 using Zaltanix.Zombies.Controllers.Projectiles;
@@ -47,6 +47,8 @@ using Zaltanix.Zombies.Services.Repositories;
 using Zaltanix.Zombies.Services.Singleton;
 using Zaltanix.Zombies.Packages.Platform.Singleton;
 using Zaltanix.Zombies.Components.Buttons.Controllable.Improvements;
+using Action = System.Action;
+using Weapon = Zaltanix.Zombies.Gameplay.Items.Weapons.Weapon;
 
 namespace Zaltanix.Zombies.Behaviours
 {

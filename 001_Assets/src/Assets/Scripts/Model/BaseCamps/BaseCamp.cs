@@ -48,11 +48,11 @@ namespace Zaltanix.Zombies.Model.BaseCamps
             Template = template;
             Data = data;
 
-            _rooms = new GridWithBorder<RoomModel>(Width, Height, 1, 1);
+            _rooms = new GridWithBorder<RoomModel>(Width, Height, 1, 1, 1, 1);
             _roomsList = new List<RoomModel>(Width * Height);
             _limboRooms = new Dictionary<string, Vector2>();
-            _isReachable = new GridWithBorder<bool>(Width, Height, 1, 1);
-            Sectors = new GridWithBorder<Sector>(Width, Height, 1, 1);
+            _isReachable = new GridWithBorder<bool>(Width, Height, 1, 1, 1, 1);
+            Sectors = new GridWithBorder<Sector>(Width, Height, 1, 1, 1, 1);
 
             Characters = new List<Character>();
 

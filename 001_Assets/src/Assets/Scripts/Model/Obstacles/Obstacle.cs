@@ -6,7 +6,7 @@ using Zaltanix.Zombies.Model.Combat;
 
 namespace Zaltanix.Zombies.Model.Obstacles
 {
-    public class Obstacle : Frameworks.MVC.IModel, Utils.Behaviours.IEntity, Zaltanix.Zombies.Model.Combat.IFactionRelated
+    public class Obstacle : Frameworks.MVC.IModel, Zaltanix.Zombies.Utils.Behaviours.IEntity, Zaltanix.Zombies.Model.Combat.IFactionRelated
     {
         public Obstacle()
         {

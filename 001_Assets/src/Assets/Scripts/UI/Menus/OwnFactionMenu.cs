@@ -143,7 +143,7 @@ namespace Zaltanix.Zombies.UI.Menus
 			foreach (IClanMember member in members)
 			{
 				MemberFactionView memberView = _memberPool.Provide().GetComponent<MemberFactionView>();
-				memberView.UpdateView(member);
+				memberView.UpdateView((ClanMember) member);
 				memberView.OnMemberClicked = OnMemberClick;
 				Transform memberTransform = memberView.transform;
 				memberTransform.SetParent(_scrollContent);

@@ -25,7 +25,7 @@ namespace Zaltanix.Zombies.Utils.Localization
             HordeEvents
         }
 
-        public static string Localize(string key, ECategory category)
+        public static string Localize(string key, ECategory category = ECategory.UI)
         {
             return Language.Get(key, category.ToString());
         }

@@ -681,7 +681,7 @@ namespace Zaltanix.Zombies.Views.BaseCamps
             StatesController.TransitionTo("EditRoomImprovements");
         }
 
-        public void EnterRoomImprovementsBuildMode(RoomModel roomToShow, string targetGadget, bool shouldBuildInstantly)
+        public void EnterRoomImprovementsBuildMode(RoomModel roomToShow, string targetGadget, bool shouldBuildInstantly = false)
         {
             BuildImprovementsState buildImprovementsState = StatesController.Find("BuildRoomImprovements") as BuildImprovementsState;
             buildImprovementsState.RoomToEdit = roomToShow;

@@ -5,7 +5,7 @@ namespace Zaltanix.Zombies.UI.Menus
 {
     public class BanMenu : MonoBehaviour
     {
-        public UIElement uiElement;
+        public DoozyUI.UIElement uiElement;
 
         public void Show(bool instant = false)
         {

@@ -344,7 +344,7 @@ namespace Zaltanix.Zombies.Utils
 
             if (borderScroll && !_isMoving)
             {
-                Vector3 position = Input.mousePosition;
+                Vector3 position = UnityEngine.Input.mousePosition;
 
                 if (position.x < horizontalScrollAreaFactor * Screen.width)
                 {

@@ -4,6 +4,7 @@ using Zaltanix.Frameworks.CombatLog.Systems;
 using Zaltanix.Zombies.Model.CombatLog;
 using Zaltanix.Zombies.Warehouses;
 using Zenject;
+using CombatLogEntry = Zaltanix.Zombies.Model.CombatLog.CombatLogEntry;
 
 namespace Zaltanix.Zombies.Installers
 {

@@ -11,7 +11,7 @@ using Zaltanix.Zombies.Model.Rooms.Defenses;
 using Zaltanix.Zombies.Behaviours;
 using Zaltanix.Zombies.Systems;
 using Zaltanix.Zombies.Utils.Behaviours;
-using Zaltanix.Zombies.Utils.Behaviours.Health;
+using static Zaltanix.Zombies.Utils.Behaviours.Health;
 using Zaltanix.Zombies.Views.Characters;
 using System.Collections.Generic;
 using Zaltanix.Zombies.Gameplay.AreaOfEffect;

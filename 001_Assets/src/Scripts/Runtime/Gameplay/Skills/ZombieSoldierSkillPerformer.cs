@@ -9,7 +9,7 @@ using Zaltanix.Zombies.Model.Rooms;
 using Zaltanix.Zombies.Model.Rooms.Defenses;
 using Zaltanix.Zombies.Utils.Data;
 using Zaltanix.Zombies.Utils.Behaviours;
-using Zaltanix.Zombies.Utils.Behaviours.Health;
+using static Zaltanix.Zombies.Utils.Behaviours.Health;
 using Zaltanix.Zombies.Systems;
 using DG.Tweening;
 using Zaltanix.Zombies.Behaviours;

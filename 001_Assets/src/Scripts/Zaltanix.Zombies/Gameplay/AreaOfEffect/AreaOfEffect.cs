@@ -6,6 +6,7 @@ using Zaltanix.Zombies.Model.Combat;
 using Zaltanix.Zombies.Model.Skills.Actions;
 using UnityEngine;
 using Zenject;
+using Action = System.Action;
 
 namespace Zaltanix.Zombies.Gameplay.AreaOfEffect
 {

@@ -1,6 +1,6 @@
 using Zaltanix.Zombies.Model.Skills.Actions;
 using Zaltanix.Zombies.Utils.Behaviours;
-using Zaltanix.Zombies.Utils.Behaviours.StatusEffectLogic;
+using static Zaltanix.Zombies.Utils.Behaviours.StatusEffectLogic;
 using UnityEngine;
 
 namespace Zaltanix.Zombies.Gameplay.Effects

@@ -8,7 +8,7 @@ using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Model.Combat;
 using Zaltanix.Zombies.Model.HordeEvent;
 using Zaltanix.Zombies.Systems;
-using Zaltanix.Zombies.Utils.Behaviours.Health;
+using static Zaltanix.Zombies.Utils.Behaviours.Health;
 using Zaltanix.Zombies.Views.Characters;
 using DG.Tweening;
 using UnityEngine;

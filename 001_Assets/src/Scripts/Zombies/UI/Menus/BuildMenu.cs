@@ -29,7 +29,7 @@ namespace Zaltanix.Zombies.UI.Menus
 		}
 
 		[Header("References")]
-		public UIElement _categoriesSelectorMenu;
+		public DoozyUI.UIElement _categoriesSelectorMenu;
 		public BuildMenuCategory[] categories;
 		public CategoryInspectorNode[] categoriesNotifications;
 
@@ -77,7 +77,7 @@ namespace Zaltanix.Zombies.UI.Menus
 			for (int i = 0; i < categories.Length; i++)
 			{
 				categories[i].Initialize();
-				UIElement categoryElement = categories[i].GetComponent<UIElement>();
+				DoozyUI.UIElement categoryElement = categories[i].GetComponent<DoozyUI.UIElement>();
 				categoryElement.Hide(true);
 				categoryElement.gameObject.SetActive(false);
 			}
@@ -96,7 +96,7 @@ namespace Zaltanix.Zombies.UI.Menus
 			// Default state
 			for (int i = 0; i < categories.Length; i++)
 			{
-				UIElement categoryElement = categories[i].GetComponent<UIElement>();
+				DoozyUI.UIElement categoryElement = categories[i].GetComponent<DoozyUI.UIElement>();
 				categoryElement.Hide(true);
 				categoryElement.gameObject.SetActive(false);
 			}
@@ -120,7 +120,7 @@ namespace Zaltanix.Zombies.UI.Menus
 				RoomStaticModel room = _gameStaticModel.GetRoom(id);
 				if (room.type != "Production" && room.type != "Access" && room.type != "Defense") continue;
 
-				if (!_roomSystem.CanBuild(room))
+				if (!_roomSystem.CanBuild(room, 0))
 					continue;
 
 				switch (room.type)

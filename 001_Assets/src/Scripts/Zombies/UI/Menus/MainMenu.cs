@@ -172,7 +172,7 @@ namespace Zaltanix.Zombies.UI.Menus
         
         public void EnableWelcomSaleButton(ISale sale)
         {
-            _welcomeSaleButton.UpdateView(sale);
+            _welcomeSaleButton.UpdateView((Zaltanix.Zombies.Model.Sales.Sale)sale);
             _welcomeSaleButton.gameObject.SetActive(true);
         }
 

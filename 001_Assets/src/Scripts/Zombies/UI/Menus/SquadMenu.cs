@@ -37,7 +37,7 @@ namespace Zaltanix.Zombies.UI.Menus
 		[SerializeField] private TabButton                   _workersTabButton           = null;
 		[SerializeField] private TabButton                   _fightersTabButton          = null;
 		[SerializeField] private CharacterInfoWidget         _characterInfoWidget        = null;
-		[SerializeField] private UIElement                   _squadWidgetElement         = null;
+		[SerializeField] private DoozyUI.UIElement                   _squadWidgetElement         = null;
 		[SerializeField] private RectTransform               _squadSlotsTransform        = null;
 		[SerializeField] private RectTransform               _characterInfoTransform     = null;
 		[SerializeField] private RectTransform               _closeButtonTransform       = null;
@@ -135,7 +135,7 @@ namespace Zaltanix.Zombies.UI.Menus
 			_selectedCharacterWidget.Hide();
 			_selectCharacterWidgetView = null;
 			_scrollRect.horizontalNormalizedPosition = 0f;
-			_scrollRect.GetComponent<UIElement>().Show(true);
+			_scrollRect.GetComponent<DoozyUI.UIElement>().Show(true);
 			_useCharacterBackgroundObject.SetActive(false);
 			_snapshotCamera.TakeSnapshot();
 			_mainCamera.DisableRendering();
@@ -378,7 +378,7 @@ namespace Zaltanix.Zombies.UI.Menus
 		{
 			_characterInfoWidget.Hide();
 			Hide(false);
-			uiController.TransitionTo(UIController.EState.Shop);
+			uo.TransitionTo(UIController.EState.Shop);
 		}
 
 		public void OnCharacterUpgraded()
@@ -448,7 +448,7 @@ namespace Zaltanix.Zombies.UI.Menus
 		{
 			_selectedCharacterWidget.SetCloseCallback(null);
 			_selectedCharacterWidget.Hide();
-			_scrollRect.GetComponent<UIElement>().Hide(false);
+			_scrollRect.GetComponent<DoozyUI.UIElement>().Hide(false);
 
 			_usedCharacterWidgetView = _characterWidgetViewController.Show(_selectCharacterWidgetView.Model, _usedCharacterTransform);
 			_usedCharacterWidgetView.DisableStatus();
@@ -495,7 +495,7 @@ namespace Zaltanix.Zombies.UI.Menus
 			_useCharacterBackgroundObject.SetActive(false);
 			_characterWidgetViewController.FreeView(_usedCharacterWidgetView);
 			_usedCharacterWidgetView = null;
-			_scrollRect.GetComponent<UIElement>().Show(false);
+			_scrollRect.GetComponent<DoozyUI.UIElement>().Show(false);
 
 			for (int i = 0; i < _squadCharacterSlots.Length; i++)
 			{

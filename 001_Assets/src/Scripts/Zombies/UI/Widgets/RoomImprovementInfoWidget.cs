@@ -199,7 +199,7 @@ namespace Zaltanix.Zombies.UI.Widgets
                     _upgradeButton.Initialize();
                     _upgradeButton.ShowResourceCost(amount, resource, "UI_CREATE", () =>
                     {
-                        _resourcesController.CheckResource(resource, amount, onResourcesProvided: () =>
+                        _resourcesController.CheckResource(resource, amount, successCallback: () =>
                         {
                             Create();
                             _onBuiltAction?.Invoke();
@@ -228,7 +228,7 @@ namespace Zaltanix.Zombies.UI.Widgets
                     _upgradeButton.Initialize();
                     _upgradeButton.ShowResourceCost(amount, resource, "UI_IMPROVE", () =>
                     {
-                        _resourcesController.CheckResource(resource, amount, onResourcesProvided: () =>
+                        _resourcesController.CheckResource(resource, amount, successCallback: () =>
                         {
                             Upgrade();
                             _onBuiltAction?.Invoke();
@@ -466,10 +466,10 @@ namespace Zaltanix.Zombies.UI.Widgets
                 // Create the improvement
                 bool created = _roomSystem.CreateImprovement(
                     roomId: _room.Id,
-                    improvementPlaceholderId: placeholder.Id,
-                    improvementIndex: improvementIndex,
-                    fromGridX: -1,
-                    fromGridY: -1,
+                    improvementId: placeholder.Id,
+                    index: improvementIndex,
+                    x: -1,
+                    y: -1,
                     orientation: RoomImprovement.EOrientation.None);
             }
             else

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Zaltanix.Zombies.Model.Character.Skins;
+using Zaltanix.Zombies.Models.CharacterSkins;
 using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Model.Skills.Actions;
 using Zaltanix.Zombies.Utils.Behaviours;

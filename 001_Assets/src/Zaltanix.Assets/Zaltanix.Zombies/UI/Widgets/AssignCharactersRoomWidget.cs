@@ -107,7 +107,7 @@ namespace Zaltanix.Zombies.UI.Widgets
 
         public void RefreshCharacters()
         {
-            CharacterStaticModel.ERole role = room.WorkerSlotsCount > 0 ? CharacterStaticModel.ERole.SUPPORT : CharacterStaticModel.ERole.ATTACKER;
+            CharacterStaticModel.ERole role = room.WorkerSlotsCount > 0 ? CharacterStaticModel.ERole.Worker : CharacterStaticModel.ERole.Fighter;
 
             bool isInteractable = IsLeaderMode || room.CharactersCount < room.CharactersSlotsCount;
             _wasInteractable = isInteractable;

@@ -22,6 +22,7 @@ using Zaltanix.Zombies.Model.Rooms;
 using Zaltanix.Zombies.Model.Rooms.Connections;
 using Zaltanix.Zombies.Model.Rooms.Sectors;
 using Zaltanix.Zombies.Model.Squads;
+using Zaltanix.Zombies.Model.BaseCamps;
 using Zaltanix.Zombies.Schemas;
 using Zaltanix.Zombies.Schemas.Defenses.Components;
 using Zaltanix.Zombies.Scripts.Commons;

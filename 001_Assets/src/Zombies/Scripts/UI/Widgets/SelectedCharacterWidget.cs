@@ -104,13 +104,13 @@ namespace Zaltanix.Zombies.UI.Widgets {
         }
 
         public void Show() {
-            GetComponent<UIElement>().Show(false);
+            GetComponent<DoozyUI.UIElement>().Show(false);
 
             OnInAnimationStart();
         }
 
         public void Hide() {
-            GetComponent<UIElement>().Hide(false);
+            GetComponent<DoozyUI.UIElement>().Hide(false);
             
             if (_closeCallback != null) {
                 _closeCallback();

@@ -23,7 +23,7 @@ namespace Zaltanix.Zombies.UI.Menus
 		#region Serialized Props
 
 		[SerializeField] private ScrollRect _scrollRect;
-		[SerializeField] private UIElement _darkBackground;
+		[SerializeField] private DoozyUI.UIElement _darkBackground;
 
 		[SerializeField] private Image _rankingIcon;
 

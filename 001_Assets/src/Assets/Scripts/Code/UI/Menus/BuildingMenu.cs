@@ -41,7 +41,7 @@ namespace Zaltanix.Zombies.UI.Menus
         public void OnSaveChangesButtonClicked()
         {
             bool isNewRoom = _roomBuilderController.View.EditedRoomView.Model.MainImprovement != null && !_roomBuilderController.View.EditedRoomView.Model.MainImprovement.TemplateId.Equals("fakeCrate") && !_roomBuilderController.View.EditedRoomView.Model.MainImprovement.TemplateId.Equals("materialCrate");
-            bool success = _roomBuilderController.View.SaveChanges(withImprovements: isNewRoom);
+            bool success = _roomBuilderController.View.SaveChanges(goingToImprovement: isNewRoom);
             RoomBuilderView roomBuilder = _roomBuilderController.View;
             if (!success)
             {

@@ -22,7 +22,7 @@ namespace Zaltanix.Zombies.UI.Menus
     {
         // References -----------------------------------------------------------------------------
         [SerializeField]
-        private UIElement _darkBackground;
+        private DoozyUI.UIElement _darkBackground;
 
         [SerializeField]
         private TextMeshProUGUI _descriptionLabel;
@@ -66,13 +66,13 @@ namespace Zaltanix.Zombies.UI.Menus
         }
         protected override void ShowMenu()
         {
-            _darkBackground.Show(animated: false);
+            _darkBackground.Show(instant: true);
         }
         protected override void HideMenu()
         {
             _cancelCallback = null;
 
-            _darkBackground.Hide(animated: false);
+            _darkBackground.Hide(instant: true);
         }
 
         public void OnBuyButtonClick()
@@ -81,7 +81,7 @@ namespace Zaltanix.Zombies.UI.Menus
             
             ResourcesController.OnResourceProvided cancelCallback = _cancelCallback;
 
-            Hide(animated: false);
+            Hide(instant: true);
 
             if (cancelCallback != null)
             {
@@ -93,7 +93,7 @@ namespace Zaltanix.Zombies.UI.Menus
         {
                 ResourcesController.OnResourceProvided cancelCallback = _cancelCallback;
 
-            Hide(animated: false);
+            Hide(instant: true);
 
             if (cancelCallback != null)
             {

@@ -27,6 +27,7 @@ using Zaltanix.Zombies.Logic.CharacterSystems;
 using Zaltanix.Core.Game.Base.Model;
 using zaltanix.collecting;
 using Zaltanix.Zombies.Controllers.Characters;
+using Zaltanix.Zombies.Controllers.BaseCamps;
 using zaltanix.generic;
 using zaltanix.coreserver.calls.servers;
 using zaltanix.coreserver.controllers;
@@ -207,7 +208,7 @@ namespace Zaltanix.Zombies.UI.Menus
 				popup.SetDescription(Language.Get("UI_NO_OFFERWALL_AVAILABLE", "UI"));
                 popup.SetAcceptText(Language.Get("UI_ACCEPT", "UI"));
 				popup.DisableCancelButton();
-				popup.Show(animated:false);
+				popup.Show(instant:true);
 			}
 		}
 
@@ -572,7 +573,7 @@ namespace Zaltanix.Zombies.UI.Menus
 				}
 				_materialGroup.AddGameObject(widget.transform);
 
-				Assets.Zaltanix.Zombies.UI.Menus.BuildMenu.ShopInGameFillStorageWidget fillStorageWidget = widget as Assets.Zaltanix.Zombies.UI.Menus.BuildMenu.ShopInGameFillStorageWidget;
+				Zaltanix.Assets.Zaltanix.Zombies.UI.Menus.BuildMenu.ShopInGameFillStorageWidget fillStorageWidget = widget as Zaltanix.Assets.Zaltanix.Zombies.UI.Menus.BuildMenu.ShopInGameFillStorageWidget;
 				if(fillStorageWidget != null)
 				{
 					fillStorageWidget.SetPurchaseCallback(OnFillStoragePurchaseSuccess);

@@ -39,7 +39,7 @@ namespace Zaltanix.Zombies.UI.Menus {
     public class PveBattleResultPopup : Menu {
 
         #region Public Fields
-        public UIElement darkBackground;
+        public DoozyUI.UIElement darkBackground;
         public TextMeshProUGUI resultLabel;
         public GameObject widgetContainer;
 

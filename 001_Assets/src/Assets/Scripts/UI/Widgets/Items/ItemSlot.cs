@@ -110,7 +110,7 @@ namespace Zaltanix.Zombies.UI.Widgets.Items
                 .AppendInterval(0.5f)
                 .AppendCallback(() =>
                 {
-                    _fragmentProgress.SetCurrent(0f, smooth: true);
+                    _fragmentProgress.SetCurrent(0f, animated: true);
                 })
                 .AppendInterval(1.5f)
                 .AppendCallback(() =>

@@ -7,7 +7,7 @@ using Zaltanix.Zombies.Systems;
 using Zaltanix.Zombies.Utils.Behaviours;
 using Zaltanix.Zombies.Utils.Input;
 using Zaltanix.Zombies.Views.Characters;
-using Zaltanix.Zombies.Model.Combat.Damage;
+using static Zaltanix.Zombies.Model.Combat.Damage;
 using Zaltanix.Zombies.Views.Rooms.Improvements;
 using DG.Tweening;
 using UnityEngine;

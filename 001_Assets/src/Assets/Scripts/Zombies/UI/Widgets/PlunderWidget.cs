@@ -10,7 +10,7 @@ namespace Zaltanix.Zombies.UI.Widgets
 {
     public class PlunderWidget : MonoBehaviour
     {
-        public UIElement uiElement;
+        public DoozyUI.UIElement uiElement;
         public Image foreground;
         
         protected ObjectPool _pool;

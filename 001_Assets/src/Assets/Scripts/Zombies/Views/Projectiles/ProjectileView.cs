@@ -132,7 +132,7 @@ namespace Zaltanix.Zombies.Views.Projectiles
             if (health != null && health.gameObject.activeInHierarchy)
             {
                 health.ApplyDamage(Model.sourceLogic, Model.damage);
-                if (Model.Status != EStatus.none)
+                if (Model.Status != StatusEffectLogic.EState.None)
                 {
                     Model.target.StatusEffect.Apply(
                         Model.Status,
@@ -160,7 +160,7 @@ namespace Zaltanix.Zombies.Views.Projectiles
                     if (targeteable.Health != null && targeteable.Health.gameObject.activeInHierarchy)
                     {
                         targeteable.Health.ApplyDamage(Model.sourceLogic, Model.damage);
-                        if (Model.Status != EStatus.none)
+                        if (Model.Status != StatusEffectLogic.EState.None)
                         {
                             targeteable.StatusEffect.Apply(
                                 Model.Status,

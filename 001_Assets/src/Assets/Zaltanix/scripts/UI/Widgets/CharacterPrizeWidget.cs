@@ -48,8 +48,8 @@ namespace Zaltanix.Zombies.UI.Widgets
         public TextMeshProUGUI currentFragmentsLabel;
         public TextMeshProUGUI maxFragmentsLabel;
         public Image backgroundImage;
-        public UIElement levelUpMessage;
-        public UIElement unlockedMessage;
+        public DoozyUI.UIElement levelUpMessage;
+        public DoozyUI.UIElement unlockedMessage;
 
         [Inject] private GameStaticModel _gameStaticModel;
         [Inject(Id = "localplayer")] private GameDynamicModel _gameDynamicModel;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Zaltanix.Zombies.Utils.Input
 {
-    public static class Events
+    namespace Events
     {
         public class ClickOnPlaneEvent : IMessageBusEvent
         {

@@ -34,7 +34,7 @@ namespace Zaltanix.Zombies.UI.Widgets
 		private PriceButton _premiumUpgradeButton;
 
 		[SerializeField]
-		private UIElement _uiElement;
+		private DoozyUI.UIElement _uiElement;
 
 		[SerializeField]
 		private RectTransform _widgetRectTransform;

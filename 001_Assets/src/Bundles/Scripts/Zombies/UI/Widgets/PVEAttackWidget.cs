@@ -29,7 +29,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using Character = Zaltanix.Zombies.Model.Characters.Character;
-using Warehouse = Zaltanix.Zombies.Model.Warehouses.Warehouse;
+using Warehouse = Zaltanix.Zombies.Model.Rooms.Warehouse;
 
 namespace Zaltanix.Zombies.UI.Widgets
 {
@@ -48,7 +48,7 @@ namespace Zaltanix.Zombies.UI.Widgets
         public Color AttackButtonEnableColor;
         public GameObject ArrowObject;
         public float ArrowObjectXPos = 125f;
-        [SerializeField] private UIElement _uiElement;
+        [SerializeField] private DoozyUI.UIElement _uiElement;
         
         [HideInInspector] public ChapterView chapterView;
 

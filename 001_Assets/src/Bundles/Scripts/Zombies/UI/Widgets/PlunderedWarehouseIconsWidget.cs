@@ -4,7 +4,7 @@ using Zaltanix.Zombies.Model.Rooms;
 using Zaltanix.Zombies.UI.Widgets.App.Arena;
 using UnityEngine;
 using UnityEngine.UI;
-using Warehouse = Zaltanix.Zombies.Model.Warehouses.Warehouse;
+using Warehouse = Zaltanix.Zombies.Model.Rooms.Warehouse;
 
 namespace Zaltanix.Zombies.UI.Widgets
 {

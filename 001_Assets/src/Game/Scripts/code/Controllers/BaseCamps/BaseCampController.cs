@@ -576,13 +576,13 @@ namespace Zaltanix.Zombies.Controllers.BaseCamps
         private bool AddRoom(BaseCamp baseCamp, RoomModel room)
         {
             return baseCamp.AddRoom(room, room.X, room.Y, 
-                replaceRooms: false);
+                replace: false);
         }
 
         private bool AddRoom(BaseCamp baseCamp, RoomModel room, int x, int y)
         {
             return baseCamp.AddRoom(room, x, y, 
-                replaceRooms: false);
+                replace: false);
         }
 
         /// <summary>

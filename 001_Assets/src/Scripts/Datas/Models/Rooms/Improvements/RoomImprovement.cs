@@ -21,7 +21,8 @@ namespace Zaltanix.Zombies.Model.Rooms.Improvements
       Defense,
 			Production,
 			Walls,
-			Upgrade
+			Upgrade,
+			Built
     }
 
     public enum ETemplateId

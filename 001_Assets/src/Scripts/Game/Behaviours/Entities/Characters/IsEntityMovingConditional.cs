@@ -32,7 +32,7 @@ namespace Zaltanix.Zombies.Behaviours.Entities.Characters
 
         public override TaskStatus OnUpdate()
         {
-            if (_movementController.Locomotion.State == PathLocomotion.EState.IDLE)
+            if (_movementController.Locomotion.State == Utils.Behaviours.AdvancedLocomotion.EState.Idle)
             {
                 return TaskStatus.Success;
             }

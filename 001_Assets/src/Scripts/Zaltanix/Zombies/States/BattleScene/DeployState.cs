@@ -17,7 +17,6 @@ namespace Zaltanix.Zombies.States.BattleScene
     using Controllers.Characters;
     using Controllers.Rooms;
     using Core.Game.Base.Warehouses;
-    using Core.Game.Message.Components;
     using Core.Game.UI.Menu;
     using Core.Game.Utils.Pools;
     using DG.Tweening;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Zaltanix.Frameworks.MVC;
 using Zaltanix.Messaging;
-using Zaltanix.Tools.Timer;
 using Zaltanix.Zombies.Controllers.BaseCamps;
 using Zaltanix.Zombies.Controllers.Rooms.Improvements;
 using Zaltanix.Zombies.Model.BaseCamps;

@@ -309,7 +309,7 @@ namespace Zaltanix.Zombies.Views.Rooms
 		{
 			int gridX = 0;
 			int gridY = Mathf.FloorToInt(height / 2f);
-			MouseToGrid.EPivotType pivot = (height % 2 == 0) ? MouseToGrid.EPivotType.TOP_RIGHT : MouseToGrid.EPivotType.RIGHT;
+			MouseToGrid.EPivotType pivot = (height % 2 == 0) ? MouseToGrid.EPivotType.BottomLeft : MouseToGrid.EPivotType.MiddleLeft;
 
 			Vector3 worldPosition = _mouseToGrid.ConvertToWorldPosition(x + gridX, y + gridY, pivot);
 
@@ -321,7 +321,7 @@ namespace Zaltanix.Zombies.Views.Rooms
 			int gridX = width - 1;
 			int gridY = Mathf.FloorToInt(height / 2f);
 
-			MouseToGrid.EPivotType pivot = (height % 2 == 0) ? MouseToGrid.EPivotType.ALMOST_CENTER_LEFT : MouseToGrid.EPivotType.CENTER_LEFT;
+			MouseToGrid.EPivotType pivot = (height % 2 == 0) ? MouseToGrid.EPivotType.BottomRight : MouseToGrid.EPivotType.MiddleRight;
 			Vector3 worldPosition = _mouseToGrid.ConvertToWorldPosition(x + gridX, y + gridY, pivot);
 
 			return worldPosition;
@@ -331,7 +331,7 @@ namespace Zaltanix.Zombies.Views.Rooms
 		{
 			int gridX = Mathf.FloorToInt(width / 2f);
 			int gridY = 0;
-			MouseToGrid.EPivotType pivot = (width % 2 == 0) ? MouseToGrid.EPivotType.TOP_RIGHT : MouseToGrid.EPivotType.TOP_LEFT;
+			MouseToGrid.EPivotType pivot = (width % 2 == 0) ? MouseToGrid.EPivotType.BottomLeft : MouseToGrid.EPivotType.BottomMiddle;
 
 			Vector3 worldPosition = _mouseToGrid.ConvertToWorldPosition(x + gridX, y + gridY, pivot);
 
@@ -342,7 +342,7 @@ namespace Zaltanix.Zombies.Views.Rooms
 		{
 			int gridX = Mathf.FloorToInt(width / 2f);
 			int gridY = height - 1;
-			MouseToGrid.EPivotType pivot = (width % 2 == 0) ? MouseToGrid.EPivotType.BOTTOM_LEFT : MouseToGrid.EPivotType.BOTTOM_RIGHT;
+			MouseToGrid.EPivotType pivot = (width % 2 == 0) ? MouseToGrid.EPivotType.TopLeft : MouseToGrid.EPivotType.TopMiddle;
 
 			Vector3 worldPosition = _mouseToGrid.ConvertToWorldPosition(x + gridX, y + gridY, pivot);
 

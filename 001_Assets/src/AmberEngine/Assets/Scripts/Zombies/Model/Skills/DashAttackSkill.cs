@@ -29,7 +29,7 @@ namespace Zaltanix.Zombies.Model.Skills {
                 return;
             }
             if (!OwnerView.AiController.IsAttacking &&
-                OwnerView.MovementController.Locomotion.State == ELocomotionState.Still) {
+                OwnerView.MovementController.Locomotion.State == AdvancedLocomotion.EState.Idle) {
                 var gridTargetingX = OwnerView.AiController.Skill.GridTargetingX;
                 var gridTargetingY = OwnerView.AiController.Skill.GridTargetingY;
                 OwnerView.AiController.CharView.SquadController.MoveCharacterToPositionInGrid (

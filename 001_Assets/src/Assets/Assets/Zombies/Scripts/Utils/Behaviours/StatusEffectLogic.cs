@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Zaltanix.Zombies.Gameplay.StatusEffects;
-using Zaltanix.Zombies.Model.Combat.Damage;
+using static Zaltanix.Zombies.Model.Combat.Damage;
 using Zaltanix.Zombies.Model.Skills.Actions;
 using Zaltanix.Zombies.Systems;
 using UnityEngine;

@@ -16,7 +16,7 @@ namespace Zaltanix.Zombies.UI.Menus
     {
         #region vars
 
-        public UIElement uiElement;
+        public DoozyUI.UIElement uiElement;
 
         [SerializeField]
         private TextMeshProUGUI _timeLeftLabel;

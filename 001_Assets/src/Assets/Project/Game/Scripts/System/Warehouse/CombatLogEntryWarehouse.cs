@@ -4,6 +4,7 @@ using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Model.CombatLog;
 using zaltanix.corebase;
 using Zenject;
+using CombatLogEntry = Zaltanix.Zombies.Model.CombatLog.CombatLogEntry;
 
 namespace Zaltanix.Zombies.Warehouses
 {

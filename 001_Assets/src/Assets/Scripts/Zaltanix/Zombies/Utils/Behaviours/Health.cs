@@ -6,7 +6,7 @@ using Zaltanix.Zombies.Controllers.Battle;
 using Zaltanix.Zombies.Gameplay.Items;
 using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Model.Combat;
-using Zaltanix.Zombies.Model.Combat.Damage;
+using static Zaltanix.Zombies.Model.Combat.Damage;
 using Zaltanix.Zombies.Model.Entities;
 using Zaltanix.Zombies.Model.Rooms.Improvements;
 using Zaltanix.Zombies.Model.Skills.Actions;

@@ -18,7 +18,7 @@ using zaltanix.corebase;
 using UnityEngine.SceneManagement;
 using Zenject;
 
-namespace Zaltanix.Zombies.UI.Menus.Squad
+namespace Zaltanix.Zombies.UI.Menus
 {
     public class CharacterAugmentedRealityMenu : Menu
     {

@@ -13,7 +13,7 @@ using Zaltanix.Zombies.Gameplay;
 using Zaltanix.Zombies.Gameplay.Items.Weapons;
 using Zaltanix.Zombies.Gameplay.Stats;
 using Zaltanix.Zombies.Model.Combat;
-using Zaltanix.Zombies.Model.Combat.Damage;
+using static Zaltanix.Zombies.Model.Combat.Damage;
 using Zaltanix.Zombies.Model.Rooms;
 using Zaltanix.Zombies.Model.Rooms.Improvements;
 using Zaltanix.Zombies.Model.Skills.Actions;

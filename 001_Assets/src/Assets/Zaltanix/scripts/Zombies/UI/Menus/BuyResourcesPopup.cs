@@ -17,7 +17,7 @@ namespace Zaltanix.Zombies.UI.Menus
 {
     public class BuyResourcesPopup : PopupMenu
     {
-        [SerializeField] private UIElement _darkBackground;
+        [SerializeField] private DoozyUI.UIElement _darkBackground;
         [SerializeField] private TextMeshProUGUI _descriptionLabel;
         [SerializeField] private Image _resourceIcon;
         [SerializeField] private TextMeshProUGUI _resourceLabel;

@@ -39,7 +39,7 @@ public class CharacterInfoWidget : MonoBehaviour
     [SerializeField] private string _musicOnLevelUp;
     
     [Header("References")]
-    [SerializeField] private UIElement _uiElement;
+    [SerializeField] private DoozyUI.UIElement _uiElement;
     [SerializeField] private ColorableImage[] colorableFrames;
     [SerializeField] private TextMeshProUGUI _characterNameLabel;
     [SerializeField] private TextMeshProUGUI _rarityLabel;

@@ -37,7 +37,7 @@ namespace Zaltanix.Zombies.UI.Widgets
         private Button _button;
         
         [SerializeField]
-        private UIElement _uiElement;
+        private DoozyUI.UIElement _uiElement;
 
         [Inject]
         private CharacterWidgetViewController _characterWidgetViewController;

@@ -76,7 +76,7 @@ namespace Zaltanix.Zombies.Behaviours.Entities.Characters.Attack
             }
             
             // Hack: para evitar que pierda el follow target en el preattack
-            if (_movementController != null && _movementController.Locomotion.State == PathLocomotion.EState.IDLE && _movementController.WaitingForSeeker == false)
+            if (_movementController != null && _movementController.Locomotion.State == Utils.Behaviours.AdvancedLocomotion.EState.Idle && _movementController.WaitingForSeeker == false)
             {
                 if (DebugEnabled.Value)
                 {

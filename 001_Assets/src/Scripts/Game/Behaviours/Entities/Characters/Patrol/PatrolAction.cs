@@ -47,7 +47,7 @@ namespace Zaltanix.Zombies.Behaviours.Entities.Characters.Patrol
             {
                 return TaskStatus.Running;
             }
-            if (_characterView.MovementController.Locomotion.State == PathLocomotion.EState.IDLE)
+            if (_characterView.MovementController.Locomotion.State == Utils.Behaviours.AdvancedLocomotion.EState.Idle)
             {
                 return TaskStatus.Success;
             }

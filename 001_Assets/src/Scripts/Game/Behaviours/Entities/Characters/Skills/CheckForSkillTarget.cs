@@ -58,7 +58,7 @@ namespace Zaltanix.Zombies.Behaviours.Entities.Characters.Skills.Actions
                     else
                     {
                         // Hack: si no esta en preattack y se encuentra ocioso es posible que esta forzado a seguir un objetivo por lo que no se mueve directamente a la posicion del skill
-                        if (!_ownerView.AiController.IsAttacking && _ownerView.MovementController.Locomotion.State == PathLocomotion.EState.IDLE && _ownerView.MovementController.WaitingForSeeker == false)
+                        if (!_ownerView.AiController.IsAttacking && _ownerView.MovementController.Locomotion.State == Utils.Behaviours.AdvancedLocomotion.EState.Idle && _ownerView.MovementController.WaitingForSeeker == false)
                         {
                             Debug.Log(_ownerView.AiController.name + "Forcing movement to target room to trigger skill");
                             int gridX = _ownerView.AiController.Skill.GridTargetingX;

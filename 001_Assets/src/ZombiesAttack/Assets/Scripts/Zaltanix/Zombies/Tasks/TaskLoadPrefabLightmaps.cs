@@ -20,7 +20,7 @@ namespace Zaltanix.Zombies.Tasks {
 				MovableStatic movable = prefab.GetComponent<MovableStatic>();
 
 				if (movable != null) {
-					if (movable.State == MovableStatic.MovableState.NONE) {
+					if (movable.State == MovableStatic.EState.Movable) {
 						prefab.Apply();
 					} else {
 						movable.MakeMovable();

@@ -30,7 +30,6 @@ using Zaltanix.Zombies.Views.Obstacles.Static;
 using Zaltanix.Zombies.Views.Rooms;
 using Zaltanix.Zombies.Behaviours;
 using Zaltanix.Zombies.Utils.Localization;
-using Debug = UnityEngine.Debug;
 using Zaltanix.Zombies.Gameplay;
 using Zaltanix.Zombies.Controllers.States;
 using Zaltanix.Zombies.Systems;

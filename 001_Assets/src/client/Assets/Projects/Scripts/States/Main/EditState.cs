@@ -15,7 +15,6 @@ using Zaltanix.Zombies.Views.Rooms;
 
 using Zaltanix.Frameworks.Assertion.Systems;
 
-using Range = Zaltanix.Zombies.Utils.Range;
 using Zaltanix.Zombies.Utils.Behaviours.States;
 using Zaltanix.Zombies.Utils.Behaviours.Rooms;
 

@@ -14,7 +14,7 @@ using Zaltanix.Zombies.Views.Characters;
 using Zaltanix.Zombies.Controllers.Scenes;
 using Zaltanix.Zombies.Model.Attributes;
 using Zaltanix.Zombies.Utils.Behaviours.States;
-using Zaltanix.Zombies.Views.Squads.Squad;
+using Zaltanix.Zombies.Views.Squads;
 using Zaltanix.Core.Game.Audio;
 
 namespace Zaltanix.Zombies.States.MainScene

@@ -8,7 +8,6 @@ using Zaltanix.Zombies.Views.Rooms;
 
 using zaltanix.ui;
 
-using Range = Zaltanix.Zombies.Utils.Range;
 using Zaltanix.Zombies.States.Main;
 using Zaltanix.Zombies.Controllers.Rooms.Improvements;
 using Zaltanix.Zombies.Model.BaseCamps;

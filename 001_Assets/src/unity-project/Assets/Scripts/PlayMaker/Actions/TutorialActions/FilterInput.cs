@@ -3,9 +3,9 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 using zaltanix.input;
 using Zaltanix.Zombies.Controllers.Tutorial;
-using Zaltanix.Zombies.System.CharacterTransfer;
 using Zaltanix.Zombies.Controllers.CharacterTransfer;
 using Zaltanix.Zombies.Controllers.UI;
+using TooltipAttribute = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace Zaltanix.Zombies.Actions
 {

@@ -2,6 +2,7 @@ using Zaltanix.Zombies.UI.Menus;
 using Zaltanix.Zombies.Utils.Localization;
 using HutongGames.PlayMaker;
 using UnityEngine;
+using TooltipAttribute = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace Zaltanix.Zombies.Actions
 {

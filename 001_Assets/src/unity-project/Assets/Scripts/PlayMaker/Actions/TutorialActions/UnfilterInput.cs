@@ -1,5 +1,6 @@
 using HutongGames.PlayMaker;
 using UnityEngine;
+using TooltipAttribute = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace Zaltanix.Zombies.Actions
 {

@@ -24,7 +24,7 @@ namespace Zaltanix.Zombies.Model.Skills.Actions
 
                 while (view.AiController.isSkillWaitingForProjectile)
                 {
-                    if (view.MovementController.Locomotion.State == UtilityAi.UtilityAI_Movement.EState.Idle)
+                    if (view.MovementController.Locomotion.State == Zaltanix.Zombies.Utils.Behaviours.AdvancedLocomotion.EState.Idle)
                     {
                         view.MovementController.FollowTarget(Target.Health.transform);
                     }

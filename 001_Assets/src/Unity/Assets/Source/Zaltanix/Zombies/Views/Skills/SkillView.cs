@@ -22,7 +22,7 @@ using Zaltanix.Zombies.Systems;
 using Zaltanix.Zombies.UI;
 using Zaltanix.Zombies.UI.Widgets;
 using Zaltanix.Zombies.Utils.Behaviours;
-using Zaltanix.Zombies.Utils.Behaviours.Health;
+using static Zaltanix.Zombies.Utils.Behaviours.Health;
 using Zaltanix.Zombies.Utils.Behaviours.Rooms;
 using Zaltanix.Zombies.Utils.Data;
 using Zaltanix.Zombies.Utils.Entities.Skill;

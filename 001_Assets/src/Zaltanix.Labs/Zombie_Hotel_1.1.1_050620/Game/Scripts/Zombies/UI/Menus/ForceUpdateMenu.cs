@@ -9,7 +9,7 @@ namespace Zaltanix.Zombies.UI.Menus
 {
 	public class ForceUpdateMenu : MonoBehaviour
 	{
-		public UIElement uiElement;
+		public DoozyUI.UIElement uiElement;
 
 		[Inject(Id = "localplayer")]
 		private UserModel _user;

@@ -107,7 +107,7 @@ namespace Zaltanix.Zombies.Controllers.Squads {
             }
         }
 
-        public void MoveCharacterToPositionInGrid(CharacterView charView, int coordsInGridX, int coordsInGridY, bool roomTargeting, bool isForSkill=false) {
+        public void MoveCharacterToPositionInGrid(CharacterView charView, int coordsInGridX, int coordsInGridY, bool roomTargeting = false, bool forceMovement = false) {
             if (!charView.Health.IsAlive) {
                 return;
             }
@@ -121,7 +121,7 @@ namespace Zaltanix.Zombies.Controllers.Squads {
                 targetPosition = _pathfinderController.GetNodePositionByCoordAndDirection(coords, offset8Towards);
             }
             
-            MoveCharacterToPosition(charView, targetPosition, isForSkill);
+            MoveCharacterToPosition(charView, targetPosition, forceMovement);
         }
 
         public void MoveCharacterToRoomPosition(CharacterView charView, Vector3 position) {

@@ -36,7 +36,7 @@ using Zaltanix.Zombies.UI;
 using Zaltanix.Zombies.UI.Menus;
 using Zaltanix.Zombies.UI.Widgets;
 using Zaltanix.Zombies.Utils;
-using Zaltanix.Zombies.Views.BaseCamp;
+using Zaltanix.Zombies.Views.BaseCamps;
 using Zaltanix.Zombies.Systems.Tutorial;
 using Zaltanix.Messaging;
 using Zaltanix.Zombies.Utils.Characters;

@@ -42,7 +42,7 @@ namespace Zaltanix.Zombies.UI.Widgets
         public TextMeshProUGUI _quantityLabel;
         public PriceButton _priceButton;
         public Button _infoButton;
-        public UIElement _extraInfoWidget;
+        public DoozyUI.UIElement _extraInfoWidget;
         public LocalizedLabel _extraInfoLabel;
 
         [Header("Resources")]

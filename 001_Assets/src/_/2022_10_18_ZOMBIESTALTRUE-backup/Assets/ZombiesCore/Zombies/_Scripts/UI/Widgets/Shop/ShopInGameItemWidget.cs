@@ -35,7 +35,7 @@ namespace Zaltanix.Zombies.UI.Widgets
         public TextMeshProUGUI _quantityLabel;
         public PriceButton _priceButton;
         public Button _infoButton;
-        public UIElement _extraInfoWidget;
+        public DoozyUI.UIElement _extraInfoWidget;
         public LocalizedLabel _extraInfoLabel;
         public Color _suppliesBackgroundColor;
         public Color _materialsBackgroundColor;

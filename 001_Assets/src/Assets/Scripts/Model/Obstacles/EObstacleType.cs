@@ -1,0 +1,7 @@
+namespace Zaltanix.Zombies.Model.Obstacles
+{
+    public enum EObstacleType
+    {
+        Door
+    }
+}

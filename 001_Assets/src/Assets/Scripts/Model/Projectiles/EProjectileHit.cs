@@ -1,0 +1,8 @@
+namespace Zaltanix.Zombies.Model.Projectiles
+{
+    public enum EProjectileHit
+    {
+        POINT,
+        AREA
+    }
+}

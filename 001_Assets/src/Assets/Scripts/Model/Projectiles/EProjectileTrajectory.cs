@@ -1,0 +1,8 @@
+namespace Zaltanix.Zombies.Model.Projectiles
+{
+    public enum EProjectileTrajectory
+    {
+        LINEAR,
+        PARABOLIC
+    }
+}

@@ -1,0 +1,12 @@
+namespace Zaltanix.Zombies.Utils.Behaviours
+{
+    public enum ERarity
+    {
+        Common,
+        Rare,
+        Epic,
+        Legendary,
+        Undead,
+        Premium
+    }
+}

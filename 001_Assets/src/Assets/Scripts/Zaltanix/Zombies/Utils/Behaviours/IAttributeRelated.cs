@@ -1,0 +1,7 @@
+namespace Zaltanix.Zombies.Utils.Behaviours
+{
+    public interface IAttributeRelated
+    {
+        float GetAttribute(string name);
+    }
+}

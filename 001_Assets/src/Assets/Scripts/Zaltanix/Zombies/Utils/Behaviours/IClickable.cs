@@ -1,0 +1,7 @@
+namespace Zaltanix.Zombies.Utils.Behaviours
+{
+    public interface IClickable
+    {
+        void OnClick();
+    }
+}

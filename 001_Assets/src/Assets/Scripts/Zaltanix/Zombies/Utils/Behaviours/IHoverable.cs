@@ -1,0 +1,8 @@
+namespace Zaltanix.Zombies.Utils.Behaviours
+{
+    public interface IHoverable
+    {
+        void OnHoverStart();
+        void OnHoverEnds();
+    }
+}

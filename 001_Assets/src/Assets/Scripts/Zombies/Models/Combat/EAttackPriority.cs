@@ -1,0 +1,8 @@
+namespace Zaltanix.Zombies.Model.Combat
+{
+    public enum EAttackPriority
+    {
+        ATTACK,
+        MOVE
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zaltanix.Zombies.UI.Widgets.Notifications
+{
+    public interface ICounter
+    {
+        int CalculateCount();
+    }
+}

@@ -1,0 +1,9 @@
+using DG.Tweening;
+
+namespace Zaltanix.Zombies.UI.Animations
+{
+    public interface IAnimated
+    {
+        Sequence Animation();
+    }
+}

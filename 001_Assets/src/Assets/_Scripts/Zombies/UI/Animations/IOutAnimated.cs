@@ -1,0 +1,6 @@
+namespace Zaltanix.Zombies.UI.Animations
+{
+    public interface IOutAnimated : IAnimated
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Zaltanix.Zombies.Model.Skills.Actions
+{
+    public enum ETargeteableType
+    {
+        Character,
+        RoomImprovement,
+        Obstacle,
+        Max
+    }
+}

@@ -1,0 +1,6 @@
+namespace Zaltanix.Zombies.Gameplay.Stats
+{
+    public interface IStats<TStat>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Zaltanix.Zombies.Gameplay.StatusEffects
+{
+    public enum EStatusEffect
+    {
+        ReducedMovement,
+        Stunned
+    }
+}

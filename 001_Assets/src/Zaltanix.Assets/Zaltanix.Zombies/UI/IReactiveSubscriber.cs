@@ -1,0 +1,9 @@
+namespace Zaltanix.Zombies.UI
+{
+    public interface IReactiveSubscriber
+    {
+        bool IsSubscribed { get; }
+        void Subscribe();
+        void Unsubscribe();
+    }
+}

@@ -1,0 +1,8 @@
+using Zaltanix.Messaging;
+
+namespace Zaltanix.Core.Game.Base.Model.Inbox
+{
+    public class Event : IMessageBusEvent
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Zaltanix.Core.Game.Funnel
+{
+    public interface IFunnelSystem
+    {
+        bool HasFunnel { get; }
+
+        string FunnelId { get; }
+    }
+}

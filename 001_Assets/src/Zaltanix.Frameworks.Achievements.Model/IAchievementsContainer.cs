@@ -1,0 +1,7 @@
+namespace Zaltanix.Frameworks.Achievements.Model
+{
+    public interface IAchievementsContainer
+    {
+        string GetAchivementNativeId(string name);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zaltanix.Frameworks.Achievements.Systems
+{
+    public interface IAchievementSystem
+    {
+        void Unlock(string name);
+    }
+}

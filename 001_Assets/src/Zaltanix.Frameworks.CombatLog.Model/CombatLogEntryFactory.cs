@@ -1,0 +1,8 @@
+using Zenject;
+
+namespace Zaltanix.Frameworks.CombatLog.Model
+{
+    public class CombatLogEntryFactory : Factory<ICombatLogEntry>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Zaltanix.Frameworks.CombatLog
+{
+    public static class CombatLog
+    {
+    }
+}

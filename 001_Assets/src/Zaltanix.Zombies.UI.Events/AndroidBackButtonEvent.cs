@@ -1,0 +1,8 @@
+using Zaltanix.Messaging;
+
+namespace Zaltanix.Zombies.UI.Events
+{
+    public class AndroidBackButtonEvent : IMessageBusEvent
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zaltanix.Zombies.Controllers.Tutorial
+{
+    public interface ITutorialCondition
+    {
+        bool CanEnableTutorial();
+    }
+}

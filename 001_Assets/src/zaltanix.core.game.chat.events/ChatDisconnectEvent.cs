@@ -1,0 +1,8 @@
+using Zaltanix.Messaging;
+
+namespace zaltanix.core.game.chat.events
+{
+    public class ChatDisconnectEvent : IMessageBusEvent
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Zenject;
+
+namespace zaltanix.core.game.chat
+{
+    public class ChatMessageFactory : Factory<IChatMessage>
+    {
+    }
+}

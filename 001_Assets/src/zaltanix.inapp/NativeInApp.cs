@@ -1,0 +1,10 @@
+namespace zaltanix.inapp
+{
+    public class NativeInApp
+    {
+        public string sku;
+        public string price;
+        public float priceValue;
+        public string currencySymbol;
+    }
+}

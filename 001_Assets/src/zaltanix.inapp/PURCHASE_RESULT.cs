@@ -1,0 +1,9 @@
+namespace zaltanix.inapp
+{
+    public enum PURCHASE_RESULT
+    {
+        SUCCESS,
+        CANCELED,
+        FAIL
+    }
+}

@@ -1,0 +1,7 @@
+namespace zaltanix.kernel
+{
+    public enum SceneId
+    {
+        CITY_SCENE = 1
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace zaltanix.localpushnotification
+{
+    public abstract class LocalPushNotificationGenerator : MonoBehaviour
+    {
+        public abstract PendingNotification[] GenerateNotifications();
+    }
+}

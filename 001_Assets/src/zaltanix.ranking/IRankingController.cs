@@ -1,0 +1,6 @@
+namespace zaltanix.ranking
+{
+    public interface IRankingController
+    {
+    }
+}

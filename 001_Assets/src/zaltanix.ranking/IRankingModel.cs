@@ -1,0 +1,8 @@
+namespace zaltanix.ranking
+{
+    public interface IRankingModel
+    {
+        int GetRankingCount();
+        RankingItemModel GetRankingItem(int index);
+    }
+}

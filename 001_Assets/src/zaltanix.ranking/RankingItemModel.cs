@@ -1,0 +1,8 @@
+namespace zaltanix.ranking
+{
+    public class RankingItemModel
+    {
+        public string nick;
+        public int ranking_score;
+    }
+}

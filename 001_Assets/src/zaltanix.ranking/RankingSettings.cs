@@ -1,0 +1,10 @@
+using System;
+
+namespace zaltanix.ranking
+{
+    [Serializable]
+    public class RankingSettings
+    {
+        public float expirationSeconds = 300f;
+    }
+}

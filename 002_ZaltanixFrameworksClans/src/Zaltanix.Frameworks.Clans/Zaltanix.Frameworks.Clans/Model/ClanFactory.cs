@@ -1,0 +1,8 @@
+using Zenject;
+
+namespace Zaltanix.Frameworks.Clans.Model
+{
+    public class ClanFactory : Factory<IClan>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Zaltanix.Frameworks.Clans.Model
+{
+    public interface IClansContainer
+    {
+        IEnumerable<string> Clans { get; }
+
+        ClanDynamicModel GetClan(string id);
+    }
+}

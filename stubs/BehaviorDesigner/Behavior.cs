@@ -1,0 +1,198 @@
+// Stand-in for Behavior Designer's BehaviorTree (the Behavior Designer asset is not available outside Unity): the tree runs its tasks as one sequence, a step each frame.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using BehaviorDesigner.Runtime.Tasks;
+using UnityEngine;
+
+namespace BehaviorDesigner.Runtime
+{
+    public class BehaviorSource
+    {
+        public readonly List<Task> Tasks = new List<Task>();
+        public readonly Dictionary<string, SharedVariable> Variables = new Dictionary<string, SharedVariable>();
+    }
+
+    public abstract class ExternalBehavior : ScriptableObject
+    {
+    }
+
+    public class ExternalBehaviorTree : ExternalBehavior
+    {
+    }
+
+    public abstract class Behavior : MonoBehaviour
+    {
+        private readonly BehaviorSource _source = new BehaviorSource();
+        private bool _running;
+        private int _current;
+        private bool _currentStarted;
+
+        public bool StartWhenEnabled = true;
+        public bool RestartWhenComplete;
+
+        public bool IsRunning
+        {
+            get { return _running; }
+        }
+
+        public List<Task> Tasks
+        {
+            get { return _source.Tasks; }
+        }
+
+        public void AddTask(Task task)
+        {
+            task.Owner = this;
+            _source.Tasks.Add(task);
+            foreach (FieldInfo field in SharedFields(task))
+            {
+                SharedVariable own = (SharedVariable) field.GetValue(task);
+                string name = own != null && !string.IsNullOrEmpty(own.Name) ? own.Name : field.Name;
+                SharedVariable shared;
+                if (!_source.Variables.TryGetValue(name, out shared))
+                {
+                    shared = own ?? (SharedVariable) Activator.CreateInstance(field.FieldType);
+                    shared.Name = name;
+                    _source.Variables[name] = shared;
+                }
+                if (field.FieldType.IsInstanceOfType(shared))
+                {
+                    field.SetValue(task, shared);
+                }
+            }
+            task.OnAwake();
+        }
+
+        public SharedVariable GetVariable(string name)
+        {
+            SharedVariable variable;
+            return _source.Variables.TryGetValue(name, out variable) ? variable : null;
+        }
+
+        public void SetVariable(string name, SharedVariable item)
+        {
+            if (item == null)
+            {
+                return;
+            }
+            item.Name = name;
+            _source.Variables[name] = item;
+            foreach (Task task in _source.Tasks)
+            {
+                foreach (FieldInfo field in SharedFields(task))
+                {
+                    SharedVariable own = (SharedVariable) field.GetValue(task);
+                    string fieldVariable = own != null && !string.IsNullOrEmpty(own.Name) ? own.Name : field.Name;
+                    if (fieldVariable == name && field.FieldType.IsInstanceOfType(item))
+                    {
+                        field.SetValue(task, item);
+                    }
+                }
+            }
+        }
+
+        public void SetVariableValue(string name, object value)
+        {
+            SharedVariable variable = GetVariable(name);
+            if (variable != null)
+            {
+                variable.SetValue(value);
+            }
+        }
+
+        public List<Task> FindTasksWithName(string taskName)
+        {
+            return _source.Tasks.FindAll(t => t.FriendlyName == taskName);
+        }
+
+        public void EnableBehavior()
+        {
+            if (_running)
+            {
+                return;
+            }
+            _running = true;
+            _current = 0;
+            _currentStarted = false;
+        }
+
+        public void DisableBehavior()
+        {
+            if (_running && _currentStarted && _current < _source.Tasks.Count)
+            {
+                _source.Tasks[_current].OnEnd();
+            }
+            _running = false;
+        }
+
+        protected virtual void Start()
+        {
+            if (StartWhenEnabled)
+            {
+                EnableBehavior();
+            }
+        }
+
+        protected virtual void OnDisable()
+        {
+            DisableBehavior();
+        }
+
+        protected virtual void Update()
+        {
+            if (!_running)
+            {
+                return;
+            }
+            if (_source.Tasks.Count == 0)
+            {
+                Complete();
+                return;
+            }
+            Task task = _source.Tasks[_current];
+            if (!_currentStarted)
+            {
+                task.OnStart();
+                _currentStarted = true;
+            }
+            TaskStatus status = task.OnUpdate();
+            if (status == TaskStatus.Running)
+            {
+                return;
+            }
+            task.OnEnd();
+            _currentStarted = false;
+            _current++;
+            if (status == TaskStatus.Failure || _current >= _source.Tasks.Count)
+            {
+                Complete();
+            }
+        }
+
+        private void Complete()
+        {
+            _current = 0;
+            _currentStarted = false;
+            if (!RestartWhenComplete)
+            {
+                _running = false;
+            }
+        }
+
+        private static IEnumerable<FieldInfo> SharedFields(Task task)
+        {
+            foreach (FieldInfo field in task.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (typeof(SharedVariable).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract)
+                {
+                    yield return field;
+                }
+            }
+        }
+    }
+
+    public class BehaviorTree : Behavior
+    {
+    }
+}

@@ -1,0 +1,72 @@
+// Stand-in for Behavior Designer's shared variables (the Behavior Designer asset is not available outside Unity).
+using UnityEngine;
+
+namespace BehaviorDesigner.Runtime
+{
+    public abstract class SharedVariable
+    {
+        public string Name { get; set; }
+
+        public abstract object GetValue();
+
+        public abstract void SetValue(object value);
+    }
+
+    public abstract class SharedVariable<T> : SharedVariable
+    {
+        protected T mValue;
+
+        public T Value
+        {
+            get { return mValue; }
+            set { mValue = value; }
+        }
+
+        public override object GetValue()
+        {
+            return mValue;
+        }
+
+        public override void SetValue(object value)
+        {
+            mValue = value == null ? default(T) : (T) value;
+        }
+
+        public override string ToString()
+        {
+            return mValue == null ? "(null)" : mValue.ToString();
+        }
+    }
+
+    public class SharedFloat : SharedVariable<float>
+    {
+        public static implicit operator SharedFloat(float value)
+        {
+            return new SharedFloat { Value = value };
+        }
+    }
+
+    public class SharedBool : SharedVariable<bool>
+    {
+        public static implicit operator SharedBool(bool value)
+        {
+            return new SharedBool { Value = value };
+        }
+    }
+
+    public class SharedString : SharedVariable<string>
+    {
+        public static implicit operator SharedString(string value)
+        {
+            return new SharedString { Value = value };
+        }
+    }
+
+    public class SharedGameObject : SharedVariable<GameObject>
+    {
+        public static implicit operator SharedGameObject(GameObject value)
+        {
+            return new SharedGameObject { Value = value };
+        }
+    }
+}

@@ -1,0 +1,99 @@
+// Stand-in for Behavior Designer's tasks (the Behavior Designer asset is not available outside Unity).
+using System;
+using System.Text;
+using UnityEngine;
+
+namespace BehaviorDesigner.Runtime.Tasks
+{
+    public enum TaskStatus
+    {
+        Inactive,
+        Failure,
+        Success,
+        Running
+    }
+
+    public abstract class Task
+    {
+        private string _friendlyName;
+
+        public Behavior Owner { get; internal set; }
+
+        public GameObject gameObject
+        {
+            get { return Owner == null ? null : Owner.gameObject; }
+        }
+
+        public Transform transform
+        {
+            get { return Owner == null ? null : Owner.transform; }
+        }
+
+        public string FriendlyName
+        {
+            get { return _friendlyName ?? (_friendlyName = SplitCamelCase(GetType().Name)); }
+            set { _friendlyName = value; }
+        }
+
+        public virtual void OnAwake()
+        {
+        }
+
+        public virtual void OnStart()
+        {
+        }
+
+        public virtual TaskStatus OnUpdate()
+        {
+            return TaskStatus.Success;
+        }
+
+        public virtual void OnEnd()
+        {
+        }
+
+        private static string SplitCamelCase(string name)
+        {
+            StringBuilder sb = new StringBuilder();
+            for (int i = 0; i < name.Length; i++)
+            {
+                if (i > 0 && char.IsUpper(name[i]) && !char.IsUpper(name[i - 1]))
+                {
+                    sb.Append(' ');
+                }
+                sb.Append(name[i]);
+            }
+            return sb.ToString();
+        }
+    }
+
+    public abstract class Action : Task
+    {
+    }
+
+    public abstract class Conditional : Task
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    public class TaskCategoryAttribute : Attribute
+    {
+        public TaskCategoryAttribute(string category)
+        {
+            Category = category;
+        }
+
+        public string Category { get; private set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class RequiredComponentAttribute : Attribute
+    {
+        public RequiredComponentAttribute(Type componentType)
+        {
+            ComponentType = componentType;
+        }
+
+        public Type ComponentType { get; private set; }
+    }
+}
