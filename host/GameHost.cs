@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using zaltanix.kernel;
@@ -43,18 +44,40 @@ namespace Zaltanix.Zombies.Host
             }
         }
 
+        // Runs until the kernel has no task left, or until its task has waited WaitForPlayerFrames frames for the player
+        // (a popup the first screen shows that only a touch closes); false if the kernel is still busy at maxFrames.
         public static bool RunUntilIdle(int maxFrames)
         {
+            zaltanix.taskmanager.Task waiting = null;
+            int waitedFrames = 0;
             for (int i = 0; i < maxFrames; i++)
             {
                 EngineLoop.Step(FrameTime);
                 zaltanix.kernel.Kernel kernel = Kernel;
-                if (kernel != null && kernel.IsIdle)
+                if (kernel == null)
                 {
+                    continue;
+                }
+                if (kernel.IsIdle)
+                {
+                    return true;
+                }
+                waitedFrames = kernel.CurrentTask != null && kernel.CurrentTask == waiting ? waitedFrames + 1 : 0;
+                waiting = kernel.CurrentTask;
+                if (waitedFrames >= WaitForPlayerFrames && VisibleMenus().Any())
+                {
+                    Debug.Log("Kernel: " + waiting.GetType().Name + " waits for the player on " + string.Join(", ", VisibleMenus()));
                     return true;
                 }
             }
             return false;
+        }
+
+        public const int WaitForPlayerFrames = 300;
+
+        public static IEnumerable<string> VisibleMenus()
+        {
+            return UnityEngine.Object.FindObjectsOfType<DoozyUI.UIElement>().Where(element => element.isVisible && element.name.StartsWith("UI_")).Select(element => element.name);
         }
 
         public static string Tree()

@@ -6,7 +6,7 @@ namespace Zaltanix.Zombies.Host
 {
     public static class Program
     {
-        private const int MaxFrames = 60 * 60 * 10;
+        private const int MaxFrames = 60 * 60 * 2;
 
         public static int Main(string[] args)
         {

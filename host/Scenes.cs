@@ -1,12 +1,13 @@
+using System;
 using System.Linq;
 using TMPro;
-using zaltanix.game.ui;
 using zaltanix.coreserver;
+using zaltanix.game.ui;
 using zaltanix.kernel;
 using zaltanix.ui;
+using Zaltanix.Game;
+using Zaltanix.Zombies.Controllers.Tutorial;
 using Zaltanix.Frameworks.MVC;
-using Zaltanix.Core.Game.Audio;
-using Zaltanix.Zombies.Installers;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Zenject;
@@ -16,16 +17,44 @@ namespace Zaltanix.Zombies.Host
     // The scenes of the game's build settings, built in code as their scene files would hold them.
     public static class Scenes
     {
+        public static readonly string[] SceneNames = {"Boot", "City", "Battle", "HordeEvent"};
+
         public static readonly string[] BootTasks =
         {
             "TaskSetupGraphics", "TaskShowLoginErrorAlert", "TaskShowForceUpdateMenu", "TaskShowBanMenu", "TaskLoadBundles", "TaskLogin",
             "TaskAuthenticate", "TaskRefreshSplashScreen", "TaskDemandToken", "TaskInitRegionChat", "TaskInitControllers", "TaskInitializePools"
         };
 
-        // Boot objects whose bindings (game data, user, chat, sign-in) wait for the game's model classes to build.
-        private static readonly string[] WaitingForGameData = {"TaskLoadBundles", "TaskLogin", "TaskAuthenticate", "TaskRefreshSplashScreen", "TaskInitRegionChat", "TaskShowForceUpdateMenu", "ForceUpdateMenu"};
+        public static readonly string[] CityTasks =
+        {
+            "TaskClearSceneEnterModel", "TaskSetupFactions", "Zaltanix.Zombies.Tasks.TaskInitWarehouses", "TaskInitializeCombatLogWarehouse",
+            "TaskLoadPvELevelsData", "TaskInitializeControllers", "TaskInitializeUIController", "TaskSetupStates", "TaskSetupPathfinding", "TaskBuildCamp", "TaskCheckTutorialProgress",
+            "TaskInitTutorial", "TaskSetupCamera", "TaskCenterCamera", "TaskSetupLightmapping", "TaskSetupSkybox", "TaskLoadPrefabLightmaps",
+            "TaskOptimizeBaseCamp", "TaskRefreshInbox", "TaskApplySceneEnterModel", "TaskShowInitialMenus", "TaskShowClaimEventRewardsPopup",
+            "TaskShowClaimSeasonRewardsPopup", "TaskShowOfferMenu", "TaskPlaySound"
+        };
 
-        public static readonly string[] CityInstallers = {"DIIconManagerInstaller", "DISnapshotCameraInstaller", "DIAREngineInstaller"};
+        // The game's model layer: it lives in the ProjectContext and outlives the scenes.
+        public static readonly string[] ProjectInstallers =
+        {
+            "KernelInstaller", "CoreServerInstaller", "DIAudioSystemInstaller", "GameDataInstaller", "GameSystemsInstaller", "DIUserInstaller", "DIWarehousesInstaller",
+            "DiCustomFactoriesInstaller", "DiHordeEventInstaller",
+            "DISalesInstaller", "DiCombatLogInstaller", "DIRoomServiceInstaller", "DISquadServiceInstaller", "DIBattleServiceInstaller",
+            "DICharacterServiceInstaller", "DITutorialSystemInstaller", "DISystemsInstaller", "DiAuthenticationInstaller",
+            "DiAchievementSystemInstallerExampe", "DIGameSettingsInstaller", "DIRankingInstaller", "DIFactionsSystemInstaller", "DIChatInstaller",
+            "DiClanSystemInstaller", "DiDebugInstaller"
+        };
+
+        // The views, controllers and menus of a scene with a base camp: the city, the battle and the horde event.
+        public static readonly string[] SceneInstallers =
+        {
+            "DIUIControllerInstaller", "DIUIWidgetInstaller", "DIRoomsControllersInstaller", "DIRoomImprovementsInstaller",
+            "DIResourcesControllersInstaller", "DIQuestControllersInstaller", "DIFxInstaller", "DIIconManagerInstaller",
+            "DISnapshotCameraInstaller", "DIProjectilesControllersInstaller", "DICharactersControllersInstaller", "DiMovementSystemInstaller",
+            "DiNumberDisplayerInstaller", "DiStatesControllerInstaller", "DiRoomSystemInstaller", "DiSkillSystemInstaller", "DiWeaponsInstaller",
+            "DIFactionsControllerInstaller", "DITutorialControllersInstaller", "DiCombatLogUiInstaller", "DIArenasInstaller", "DIPathfindingInstaller",
+            "DIARInstaller", "DIARStudioInstaller", "DiGachaPrizesInstaller", "DiEnemyProviderInstaller", "DIBattleControllersInstaller", "DiItemInstaller", "DiCharacterInstaller", "DiHordeEventGameplayInstaller"
+        };
 
         public static readonly string[] Menus =
         {
@@ -47,12 +76,12 @@ namespace Zaltanix.Zombies.Host
 
         public static void Register()
         {
-            Resources.root = System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources");
+            Resources.root = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
             RegisterMenus();
-            SceneManager.RegisterScene(0, "Boot", BuildBoot);
-            SceneManager.RegisterScene(1, "City", BuildCity);
-            SceneManager.RegisterScene(2, "Battle", BuildEmpty);
-            SceneManager.RegisterScene(3, "HordeEvent", BuildEmpty);
+            SceneManager.RegisterScene(0, SceneNames[0], BuildBoot);
+            SceneManager.RegisterScene(1, SceneNames[1], BuildCity);
+            SceneManager.RegisterScene(2, SceneNames[2], BuildEmpty);
+            SceneManager.RegisterScene(3, SceneNames[3], BuildEmpty);
         }
 
         private static void RegisterMenus()
@@ -60,17 +89,15 @@ namespace Zaltanix.Zombies.Host
             foreach (string entry in Menus)
             {
                 string[] parts = entry.Split(':');
-                System.Type type = SceneBuilder.FindType(parts[1]);
+                Type type = SceneBuilder.FindType(parts[1]);
                 if (type == null)
                 {
                     continue;
                 }
-                GameObject prefab = new GameObject(parts[0], typeof(RectTransform));
-                prefab.SetActive(false);
-                UnityEngine.Object.DontDestroyOnLoad(prefab);
-                prefab.AddComponent(type);
+                GameObject prefab = SceneBuilder.Prefab(parts[0], type);
                 DoozyUI.UIElement element = prefab.GetComponent<DoozyUI.UIElement>() ?? prefab.AddComponent<DoozyUI.UIElement>();
                 element.elementName = parts[0];
+                element.startHidden = true;
                 Resources.Register(parts[0], prefab);
             }
         }
@@ -78,72 +105,94 @@ namespace Zaltanix.Zombies.Host
         private static KernelSettings Settings()
         {
             KernelSettings settings = ScriptableObject.CreateInstance<KernelSettings>();
-            string[] names = {"Boot", "City", "Battle", "HordeEvent"};
-            for (int i = 0; i < names.Length; i++)
+            for (int i = 0; i < SceneNames.Length; i++)
             {
-                settings.scenes.Add(new SceneModel {id = i, name = names[i]});
+                settings.scenes.Add(new SceneModel {id = i, name = SceneNames[i]});
             }
             return settings;
+        }
+
+        private static void BuildProjectContext(SceneBuilder scene, zaltanix.kernel.Kernel kernel)
+        {
+            ProjectContext project = ProjectContext.Instance;
+            scene.AddInstallers(project, ProjectInstallers);
+            project.GetComponentInChildren<KernelInstaller>().kernel = kernel;
+            project.GetComponentInChildren<CoreServerInstaller>().settings.serverUrl = GameHost.ServerUrl;
+            UISettings uiSettings = ScriptableObject.CreateInstance<UISettings>();
+            uiSettings.menus.AddRange(Menus.Select(menu => new MenuModel {menuName = menu.Split(':')[0]}));
+            project.GetComponentInChildren<GameSystemsInstaller>().uiSettings = uiSettings;
         }
 
         private static void BuildBoot()
         {
             SceneBuilder scene = new SceneBuilder();
-            GameObject kernelObject = scene.Root("Kernel");
-            zaltanix.kernel.Kernel kernel = scene.Add<zaltanix.kernel.Kernel>(kernelObject);
+            zaltanix.kernel.Kernel kernel = scene.Object<zaltanix.kernel.Kernel>("Kernel");
             kernel.settings = Settings();
-            scene.AddChildren(kernelObject, BootTasks.Except(WaitingForGameData));
-
-            GameObject projectContext = ProjectContext.Instance.gameObject;
-            KernelInstaller kernelInstaller = projectContext.AddComponent<KernelInstaller>();
-            kernelInstaller.kernel = kernel;
-            ProjectContext.Instance.Installers.Add(kernelInstaller);
-            CoreServerInstaller serverInstaller = projectContext.AddComponent<CoreServerInstaller>();
-            serverInstaller.settings.serverUrl = GameHost.ServerUrl;
-            ProjectContext.Instance.Installers.Add(serverInstaller);
-            DIAudioSystemInstaller audioInstaller = projectContext.AddComponent<DIAudioSystemInstaller>();
-            audioInstaller.audioSystem = new GameObject("AudioSystem").AddComponent<AudioSystem>();
-            audioInstaller.audioSystem.transform.SetParent(projectContext.transform, false);
-            ProjectContext.Instance.Installers.Add(audioInstaller);
+            scene.AddChildren(kernel.gameObject, BootTasks);
+            BuildProjectContext(scene, kernel);
 
             GameObject canvas = scene.Root("Canvas");
             scene.Add<Canvas>(canvas);
-            GameObject splash = scene.Child(canvas, "SplashScreen");
-            scene.Add<SplashScreen>(splash);
-            scene.Add<TextMeshProUGUI>(scene.Child(splash, "DownloadingText"));
-            foreach (string menu in new[] {"BanMenu", "ForceUpdateMenu"}.Except(WaitingForGameData))
+            scene.Add<TextMeshProUGUI>(scene.Child(scene.Add<SplashScreen>(scene.Child(canvas, "SplashScreen")).gameObject, "DownloadingText"));
+            foreach (string menu in new[] {"BanMenu", "ForceUpdateMenu"})
             {
                 GameObject menuObject = scene.Child(canvas, menu);
                 menuObject.SetActive(false);
-                if (scene.Add(menuObject, menu) != null)
-                {
-                    scene.Add<DoozyUI.UIElement>(menuObject).elementName = menu;
-                }
+                scene.Add<DoozyUI.UIElement>(menuObject).elementName = menu;
+                scene.Add(menuObject, menu);
             }
-            scene.Bind(scene.Add<PooledByTypeController>(scene.Root("Controllers")));
+            scene.Bind(scene.Object<PooledByTypeController>("Controllers"));
 
-            SceneContext context = scene.Add<SceneContext>(scene.Root("SceneContext"));
-            scene.Finish(context);
+            scene.Finish(scene.Object<SceneContext>("SceneContext"));
         }
 
         private static void BuildCity()
         {
             SceneBuilder scene = new SceneBuilder();
-            SceneContext sceneContext = scene.Add<SceneContext>(scene.Root("SceneContext"));
+            scene.AddChildren(scene.Root("Tasks"), CityTasks);
+            SceneContext context = scene.Object<SceneContext>("SceneContext");
+            scene.Add<Canvas>(context.gameObject);
+            scene.Object<Zaltanix.Zombies.Utils.Injection.InjectionSystem>("InjectionSystem").sceneContext = context;
+            scene.AddCameraRig();
+            scene.Object<AstarPath>("A*").graphs = new Pathfinding.NavGraph[] {new Pathfinding.PointGraph()};
+            AddTutorial(scene, "Tutorial", "MAIN");
+            AddTutorial(scene, "TutorialPVP", "PVP").gameObject.AddComponent<PVPTutorialCondition>();
             GameObject canvas = scene.Root("Canvas");
             scene.Add<Canvas>(canvas);
             scene.Bind(scene.Add<MenuProvider>(canvas));
-            scene.Add(scene.Root("IconManager"), "IconManager");
-            scene.Add(scene.Root("SnapshotCamera"), "Zaltanix.Zombies.Utils.SnapshotCamera");
-            scene.AddInstallers(sceneContext, CityInstallers);
-            scene.Finish(sceneContext);
+            scene.AddInstallers(context, SceneInstallers);
+            scene.Finish(context, () => ConfigureBaseScene(scene, CityStates));
+        }
+
+        // The values a scene with a base camp sets in its scene file: the size of a sector and of the input plane over the base.
+        private static readonly string[] CityStates = {"Management", "Building", "Edit", "RoomInfo", "EditRoomImprovements", "BuildRoomImprovements", "HordeEvent"};
+
+        private static void ConfigureBaseScene(SceneBuilder scene, string[] states)
+        {
+            scene.Get<Zaltanix.Zombies.Tasks.TaskSetupStates>().states = states;
+            Vector2 sector = new Vector2(4f, 3f);
+            scene.Get<Zaltanix.Zombies.Controllers.Rooms.RoomController>().SectorDimensions = sector;
+            ScenePools.Fill(scene);
+            foreach (Zaltanix.Zombies.Utils.Input.InputPlane plane in scene.GetAll<Zaltanix.Zombies.Utils.Input.InputPlane>())
+            {
+                SceneBuilder.Set(plane, "_width", 16 * sector.x);
+                SceneBuilder.Set(plane, "_height", 6 * sector.y);
+            }
+        }
+
+        private static TutorialController AddTutorial(SceneBuilder scene, string name, string tutorialId)
+        {
+            TutorialController tutorial = scene.Object<TutorialController>(name);
+            tutorial.tutorialId = tutorialId;
+            tutorial.fsm = scene.Add<PlayMakerFSM>(tutorial.gameObject);
+            tutorial.fsm.enabled = false;
+            return tutorial;
         }
 
         private static void BuildEmpty()
         {
             SceneBuilder scene = new SceneBuilder();
-            SceneContext context = scene.Add<SceneContext>(scene.Root("SceneContext"));
-            scene.Finish(context);
+            scene.Finish(scene.Object<SceneContext>("SceneContext"));
         }
     }
 }

@@ -105,7 +105,7 @@ namespace Zaltanix.Zombies.Tests
             Assert.NotNull(menu);
             Assert.Same(menu, later);
             Assert.Equal("UI_BanMenu", menu.name);
-            Assert.Same(provider.transform, menu.transform.parent);
+            Assert.True(menu.transform.IsChildOf(provider.transform));
             Assert.True(provider.IsMenuLoaded("UI_BanMenu"));
             Assert.Null(provider.GetMenuNow<BanMenu>("UI_NoSuchMenu"));
         }

@@ -26,13 +26,13 @@ namespace Zaltanix.Zombies.Tests
 
                 Assert.True(GameHost.RunUntilIdle(600));
 
-                List<string> ran = log.Where(line => line.StartsWith("Kernel: Task")).Select(line => line.Substring("Kernel: ".Length)).ToList();
-                Assert.Equal(Scenes.BootTasks.Where(ran.Contains), ran);
-                Assert.Contains("TaskSetupGraphics", ran);
+                int bootReady = log.IndexOf("Kernel: scene 0 Boot ready");
+                List<string> ran = log.Take(bootReady).Where(line => line.StartsWith("Kernel: Task")).Select(line => line.Substring("Kernel: ".Length)).ToList();
+                Assert.Equal(Scenes.BootTasks, ran);
+                Assert.Contains(log, line => line.StartsWith("Login ok: id user"));
                 Assert.Equal(60, Application.targetFrameRate);
                 Assert.Single(tokenRequests);
                 Assert.Equal(1, GameHost.Kernel.CurrentScene.id);
-                Assert.Contains("Kernel: scene 1 City ready", log);
             }
             finally
             {

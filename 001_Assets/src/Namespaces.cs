@@ -554,10 +554,6 @@ namespace Zaltanix.Zombies.Actions.TutorialSpecific
 {
 }
 
-namespace Zaltanix.Zombies.Actions.UI
-{
-}
-
 namespace Zaltanix.Zombies.Army
 {
 }

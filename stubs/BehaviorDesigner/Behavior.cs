@@ -19,11 +19,15 @@ namespace BehaviorDesigner.Runtime
 
     public class ExternalBehaviorTree : ExternalBehavior
     {
+        public readonly List<Type> TaskTypes = new List<Type>();
+        public readonly Dictionary<string, Type> VariableTypes = new Dictionary<string, Type>();
     }
 
     public abstract class Behavior : MonoBehaviour
     {
-        private readonly BehaviorSource _source = new BehaviorSource();
+        private BehaviorSource _source = new BehaviorSource();
+        [SerializeField] private ExternalBehavior _externalBehavior;
+        private bool _loaded;
         private bool _running;
         private int _current;
         private bool _currentStarted;
@@ -36,9 +40,43 @@ namespace BehaviorDesigner.Runtime
             get { return _running; }
         }
 
+        public ExternalBehavior ExternalBehavior
+        {
+            get { return _externalBehavior; }
+            set
+            {
+                _externalBehavior = value;
+                _loaded = false;
+                Load();
+            }
+        }
+
         public List<Task> Tasks
         {
-            get { return _source.Tasks; }
+            get
+            {
+                Load();
+                return _source.Tasks;
+            }
+        }
+
+        private void Load()
+        {
+            ExternalBehaviorTree tree = _externalBehavior as ExternalBehaviorTree;
+            if (_loaded || tree == null)
+            {
+                return;
+            }
+            _loaded = true;
+            _source = new BehaviorSource();
+            foreach (KeyValuePair<string, Type> variable in tree.VariableTypes)
+            {
+                SetVariable(variable.Key, (SharedVariable) Activator.CreateInstance(variable.Value));
+            }
+            foreach (Type taskType in tree.TaskTypes)
+            {
+                AddTask((Task) Activator.CreateInstance(taskType));
+            }
         }
 
         public void AddTask(Task task)
@@ -66,6 +104,7 @@ namespace BehaviorDesigner.Runtime
 
         public SharedVariable GetVariable(string name)
         {
+            Load();
             SharedVariable variable;
             return _source.Variables.TryGetValue(name, out variable) ? variable : null;
         }
@@ -76,6 +115,7 @@ namespace BehaviorDesigner.Runtime
             {
                 return;
             }
+            Load();
             item.Name = name;
             _source.Variables[name] = item;
             foreach (Task task in _source.Tasks)
@@ -108,6 +148,7 @@ namespace BehaviorDesigner.Runtime
 
         public void EnableBehavior()
         {
+            Load();
             if (_running)
             {
                 return;
@@ -141,6 +182,7 @@ namespace BehaviorDesigner.Runtime
 
         protected virtual void Update()
         {
+            Load();
             if (!_running)
             {
                 return;

@@ -1,4 +1,4 @@
-// Stand-in for the app-store billing service (Google Play Billing / App Store purchases need a device and a store account): it lists the products asked for and answers every purchase unpaid, unless a test's own call to Pay(sku) has paid for that purchase first.
+// Stand-in for the app-store billing service (Google Play Billing / App Store purchases need a device and a store account): it lists the products asked for and answers every purchase unpaid, unless a test's own call to Pay(sku) has paid for that purchase first; Verify tells the game server whether it issued a receipt as paid for a product.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,6 +24,7 @@ namespace Billing
     public static class Store
     {
         private static readonly Dictionary<string, int> _paidPurchases = new Dictionary<string, int>();
+        private static readonly Dictionary<string, string> _receipts = new Dictionary<string, string>();
         private static int _orders;
 
         public static void QueryProducts(IDictionary<string, float> referencePrices, Action<List<StoreProduct>> onDone)
@@ -59,8 +60,15 @@ namespace Billing
                 _paidPurchases[sku] = count - 1;
                 purchase.Paid = true;
                 purchase.Receipt = "ORDER-" + (++_orders).ToString(CultureInfo.InvariantCulture) + ":" + sku;
+                _receipts[purchase.Receipt] = sku;
             }
             onDone?.Invoke(purchase);
+        }
+
+        public static bool Verify(string sku, string receipt)
+        {
+            string paidSku;
+            return receipt != null && _receipts.TryGetValue(receipt, out paidSku) && paidSku == sku;
         }
     }
 }

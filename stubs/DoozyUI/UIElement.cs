@@ -6,6 +6,7 @@ namespace DoozyUI
     public class UIElement : MonoBehaviour
     {
         public string elementName = "";
+        public bool startHidden;
         public bool isVisible;
 
         private InitialData _initialData;
@@ -29,7 +30,11 @@ namespace DoozyUI
 
         private void Awake()
         {
-            isVisible = true;
+            isVisible = !startHidden;
+            if (startHidden)
+            {
+                UIManager.ScheduleHide(this);
+            }
             if (_initialData == null)
             {
                 _initialData = new InitialData(GetRectTransform);

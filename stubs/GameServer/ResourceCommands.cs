@@ -121,7 +121,7 @@ namespace GameServer
             {
                 return amount;
             }
-            return (int) Math.Ceiling(amount * ((double?) template["premium_conversion"] ?? 0d));
+            return (int) Math.Ceiling(amount * (double) (float) ((double?) template["premium_conversion"] ?? 0d));
         }
 
         public static string PremiumId(Server server)

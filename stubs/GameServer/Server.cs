@@ -26,6 +26,13 @@ namespace GameServer
             DataPath = dataPath;
             UserCommands.Install(this);
             ResourceCommands.Install(this);
+            RoomCommands.Install(this);
+            ImprovementCommands.Install(this);
+            LiveOpsCommands.Install(this);
+            SocialCommands.Install(this);
+            CombatCommands.Install(this);
+            CharacterCommands.Install(this);
+            ItemCommands.Install(this);
         }
 
         public string Url { get; }
@@ -35,6 +42,8 @@ namespace GameServer
         public string MinClientVersion { get; set; } = "1.0.0";
 
         public Func<int> Clock { get; set; } = () => (int) DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+        public Random Random { get; set; } = new Random();
 
         public IEnumerable<Player> Players
         {
@@ -71,7 +80,11 @@ namespace GameServer
             JObject data;
             if (!_data.TryGetValue(name, out data))
             {
-                data = JObject.Parse(File.ReadAllText(Path.Combine(DataPath, name + ".json")));
+                data = new JObject();
+                foreach (string file in Directory.GetFiles(Path.Combine(DataPath, name), "*.json").OrderBy(f => f))
+                {
+                    data.Merge(JObject.Parse(File.ReadAllText(file)));
+                }
                 _data[name] = data;
             }
             return data;
@@ -81,15 +94,7 @@ namespace GameServer
         {
             get
             {
-                if (_staticData == null)
-                {
-                    _staticData = new JObject();
-                    foreach (string file in Directory.GetFiles(DataPath, "*.json").Where(f => Path.GetFileName(f) != "player.json").OrderBy(f => f))
-                    {
-                        _staticData.Merge(JObject.Parse(File.ReadAllText(file)));
-                    }
-                }
-                return _staticData;
+                return _staticData ?? (_staticData = Data("Static"));
             }
         }
 
@@ -109,7 +114,7 @@ namespace GameServer
             }
             catch (CommandException e)
             {
-                reply = new JObject {["errorCode"] = e.ErrorCode, ["result"] = e.Message};
+                reply = new JObject {["errorCode"] = e.ErrorCode, ["message"] = e.Message};
             }
             reply["serverTime"] = Clock();
             return reply.ToString(Formatting.None);
@@ -159,11 +164,12 @@ namespace GameServer
 
         internal Player CreatePlayer(string device)
         {
-            JObject state = Data("player");
-            Player player = new Player((JObject) state["user"].DeepClone(), (JObject) state["dynamicData"].DeepClone()) {Device = device};
             string idUser = (++_lastId).ToString();
+            JObject state = JObject.Parse(Data("Player").ToString(Formatting.None).Replace("{id_user}", idUser));
+            Player player = new Player((JObject) state["user"], (JObject) state["dynamicData"]) {Device = device};
             player.User["id_user"] = idUser;
             player.User["nick"] = player.Nick + "#" + idUser;
+            BaseRules.SeedNewPlayer(this, player);
             _players.Add(player);
             return player;
         }

@@ -515,7 +515,7 @@ namespace UnityEngine
         private readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
         private int _state;
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
 
         public float speed { get; set; } = 1f;
 

@@ -303,6 +303,12 @@ namespace UnityEngine
             obj.isDestroyed = true;
         }
 
+        public static void MakeAsset(GameObject prefab)
+        {
+            prefab.isAsset = true;
+            prefab.dontDestroyOnLoad = true;
+        }
+
         public static void DestroyAll(Func<GameObject, bool> predicate)
         {
             foreach (GameObject go in GameObject.AllObjects().Where(g => g.transform.parent == null && predicate(g)).ToList())

@@ -15,6 +15,7 @@ namespace UnityEngine
         private Transform _transform;
 
         internal bool dontDestroyOnLoad;
+        internal bool isAsset;
 
         public GameObject() : this("New Game Object")
         {
@@ -76,7 +77,7 @@ namespace UnityEngine
         {
             get
             {
-                return _activeSelf && !isDestroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+                return _activeSelf && !isDestroyed && !isAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
             }
         }
 

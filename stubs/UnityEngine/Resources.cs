@@ -50,7 +50,16 @@ namespace UnityEngine
 
         public static T[] LoadAll<T>(string path) where T : Object
         {
-            return _assets.Where(pair => pair.Key.StartsWith(path)).Select(pair => pair.Value).OfType<T>().ToArray();
+            List<T> found = _assets.Where(pair => pair.Key.StartsWith(path)).Select(pair => pair.Value).OfType<T>().ToList();
+            string folder = root == null ? null : Path.Combine(root, path);
+            if (typeof(T) == typeof(TextAsset) && folder != null && Directory.Exists(folder))
+            {
+                foreach (string file in Directory.GetFiles(folder).OrderBy(f => f))
+                {
+                    found.Add((T) (Object) new TextAsset(File.ReadAllText(file)) {name = Path.GetFileNameWithoutExtension(file)});
+                }
+            }
+            return found.ToArray();
         }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object

@@ -99,6 +99,13 @@ namespace UnityEngine.SceneManagement
             return LoadSceneAsync(IndexOf(sceneName));
         }
 
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
+        {
+            AsyncOperation operation = new AsyncOperation();
+            operation.Finish();
+            return operation;
+        }
+
         private static int IndexOf(string sceneName)
         {
             foreach (KeyValuePair<int, KeyValuePair<string, Action>> pair in _builders)

@@ -113,7 +113,7 @@ namespace Zenject
                 return marked;
             }
             ConstructorInfo[] pool = all.Any(c => c.IsPublic) ? all.Where(c => c.IsPublic).ToArray() : all;
-            return pool.OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
+            return pool.OrderBy(c => c.GetParameters().Length).FirstOrDefault();
         }
     }
 }

@@ -38,6 +38,12 @@ namespace Zaltanix.Core.Game.Base.System
             return season != null && _timeController.Time >= season.StartTime;
         }
 
+        public bool HasFinished(string seasonId)
+        {
+            ISeason season = _seasonsWarehouse.Find(seasonId);
+            return season == null || _timeController.Time >= season.EndTime;
+        }
+
         public bool IsPreSeason(string seasonId)
         {
             ISeason season = _seasonsWarehouse.Find(seasonId);

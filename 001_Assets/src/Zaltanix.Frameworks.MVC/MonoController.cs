@@ -16,6 +16,10 @@ namespace Zaltanix.Frameworks.MVC
 
         public virtual void Initialize()
         {
+            if (View == null)
+            {
+                View = ProvideView();
+            }
         }
 
         public virtual TView Show(TModel model)

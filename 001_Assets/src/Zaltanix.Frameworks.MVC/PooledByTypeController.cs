@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zaltanix.Core.Game.Utils.Pools;
 
 namespace Zaltanix.Frameworks.MVC
 {
@@ -41,6 +42,22 @@ namespace Zaltanix.Frameworks.MVC
                 {
                     node.Pool.FreeView(view);
                     return;
+                }
+            }
+        }
+
+        public void FreeView(IModel model)
+        {
+            foreach (PoolByTypeNode node in Pools)
+            {
+                foreach (PooledElement element in node.Pool.Pool.pooledElements.ToArray())
+                {
+                    IUpdatableView view = element.IsUsed && element.SceneObject != null ? element.SceneObject.GetComponent<IUpdatableView>() : null;
+                    if (view != null && ReferenceEquals(view.BaseModel, model))
+                    {
+                        node.Pool.FreeView(view);
+                        return;
+                    }
                 }
             }
         }

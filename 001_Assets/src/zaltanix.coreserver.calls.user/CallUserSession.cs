@@ -13,7 +13,7 @@ namespace zaltanix.coreserver.calls.user
 
         [JsonProperty] public string session { get; private set; }
 
-        [JsonProperty] public string result { get; private set; }
+        [JsonProperty] public string message { get; private set; }
 
         [JsonIgnore]
         public string device

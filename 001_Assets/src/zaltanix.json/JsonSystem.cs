@@ -28,7 +28,15 @@ namespace zaltanix.json
             }
             foreach (KeyValuePair<TKey, TValue> pair in source)
             {
-                target[pair.Key] = pair.Value;
+                TValue existing;
+                if (target.TryGetValue(pair.Key, out existing) && existing != null && pair.Value != null && !(existing is string) && !typeof(TValue).IsValueType)
+                {
+                    JsonConvert.PopulateObject(JsonConvert.SerializeObject(pair.Value), existing, new JsonSerializerSettings {ObjectCreationHandling = ObjectCreationHandling.Replace});
+                }
+                else
+                {
+                    target[pair.Key] = pair.Value;
+                }
             }
         }
     }

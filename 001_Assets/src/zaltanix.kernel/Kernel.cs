@@ -11,7 +11,7 @@ namespace zaltanix.kernel
     {
         public KernelSettings settings;
 
-        private readonly HashSet<string> _finishedTasks = new HashSet<string>();
+        private readonly HashSet<Task> _finishedTasks = new HashSet<Task>();
         private List<Task> _tasks = new List<Task>();
         private int _taskIndex;
         private bool _waiting;
@@ -94,11 +94,6 @@ namespace zaltanix.kernel
             Advance();
         }
 
-        private string Key(Task task)
-        {
-            return CurrentScene.id + ":" + task.GetType().FullName;
-        }
-
         private void Advance()
         {
             if (_advancing)
@@ -115,7 +110,7 @@ namespace zaltanix.kernel
                     break;
                 }
                 Task task = _tasks[_taskIndex];
-                if (_finishedTasks.Contains(Key(task)))
+                if (_finishedTasks.Contains(task))
                 {
                     continue;
                 }
@@ -139,7 +134,7 @@ namespace zaltanix.kernel
             task.Completed -= OnTaskCompleted;
             if (task.DontRunAgain)
             {
-                _finishedTasks.Add(Key(task));
+                _finishedTasks.Add(task);
             }
             if (!_waiting || _tasks[_taskIndex] != task)
             {

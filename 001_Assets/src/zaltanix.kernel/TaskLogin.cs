@@ -56,7 +56,7 @@ namespace zaltanix.kernel
 
         private void OnLoginError(CallBase call)
         {
-            string result = ((CallUserSession) call).result ?? "no reply from " + call.command;
+            string result = ((CallUserSession) call).message ?? "no reply from " + call.command;
             global::Debug.LogWarning("Login error " + call.errorCode + ": " + result);
             _messageBus.Notify(new LoginErrorEvent(call.errorCode, result));
         }

@@ -112,6 +112,7 @@ namespace Zaltanix.Game
             _clans.TryGetValue(id, out clan);
             return clan;
         }
+        [JsonProperty]
         public Dictionary<string, CombatLogEntryDynamicModel> combatLogEntries
         {
             get { return _combatLogEntries; }

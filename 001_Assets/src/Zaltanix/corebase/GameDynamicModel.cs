@@ -13,6 +13,7 @@ using CharacterDynamicModel = zaltanix.core.model.character.CharacterDynamicMode
 
 namespace zaltanix.corebase
 {
+    [JsonObject(MemberSerialization.OptIn)]
     public abstract class GameDynamicModel<TPlayer, TCharacter, TItem, TBuilding, TInventory, TProgress, TQuest, TQuestGroup, TStatistics, TInbox, TSale, TIncrementalSale, TFriend, TSuggestedFriends> : IGameDynamicModel
         where TPlayer : PlayerDynamicModel
         where TCharacter : CharacterDynamicModel
@@ -46,8 +47,8 @@ namespace zaltanix.corebase
         protected readonly Dictionary<string, ChestDynamicModel> _freeChests = new Dictionary<string, ChestDynamicModel>();
         protected TInbox _inbox = new TInbox();
 
-        public TCharacter main_player;
-        public string main_player_id;
+        [JsonProperty] public TCharacter main_player;
+        [JsonProperty] public string main_player_id;
         public TSuggestedFriends suggestedFriends;
 
         #region JSON

@@ -20,7 +20,7 @@ namespace Zaltanix.Zombies.Actions {
                 }
             }
             foreach (var room in baseCampView.Model) {
-                for (var i = room.CharactersCount, j = 0; j < i; ++j) {
+                for (int i = room.CharactersCount, j = 0; j < i; ++j) {
                     room.UnassignFighter(j);
                 }
                 room.Faction = tutorialController.playerFaction;

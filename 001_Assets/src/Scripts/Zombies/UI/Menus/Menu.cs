@@ -20,6 +20,11 @@ namespace Zaltanix.Zombies.UI.Menus
         [Inject] private TutorialSystem _tutorialSystem;
         [Inject] private IAssertionSystem _assertion;
 
+        protected AudioSystem Audio => un;
+        protected AudioSystem _audioSystem => un;
+        protected UIController MenuNavigator => uo;
+        protected UIController _uiController => uo;
+
         [SerializeField] private bool _needToBeStacked;
         
         protected abstract void ShowMenu();

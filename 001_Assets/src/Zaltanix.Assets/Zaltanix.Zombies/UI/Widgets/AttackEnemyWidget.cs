@@ -157,7 +157,7 @@ namespace Zaltanix.Zombies.UI.Widgets
                 _gameStaticModel.GetConfiguration() as ConfigurationStaticModel;
 
             int minLevel = configurationStaticModel.pvp_min_level;
-            int userLevel = _gameDynamicModel.GetCharacter("MAIN_PLAYER").level;
+            int userLevel = _gameDynamicModel.GetMainCharacter().level;
             
             SendPvPAttackAnalytic();
             
@@ -194,7 +194,7 @@ namespace Zaltanix.Zombies.UI.Widgets
             Dictionary<string, string> analyticsParameters = new Dictionary<string, string>();
             List<string> tags = new List<string>();
 
-            int userLevel = _gameDynamicModel.GetCharacter("MAIN_PLAYER").level;
+            int userLevel = _gameDynamicModel.GetMainCharacter().level;
                 
             analyticsParameters.Add("user_level", userLevel.ToString());
                 
@@ -210,7 +210,7 @@ namespace Zaltanix.Zombies.UI.Widgets
             Dictionary<string, string> analyticsParameters = new Dictionary<string, string>();
             List<string> tags = new List<string>();
 
-            int userLevel = _gameDynamicModel.GetCharacter("MAIN_PLAYER").level;
+            int userLevel = _gameDynamicModel.GetMainCharacter().level;
                 
             analyticsParameters.Add("user_level", userLevel.ToString());
                 

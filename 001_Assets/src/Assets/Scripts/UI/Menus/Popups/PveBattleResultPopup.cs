@@ -56,7 +56,7 @@ namespace Zaltanix.Zombies.UI.Menus {
         [Inject(Id = "localplayer")] private GameDynamicModel _gameDynamicModel;
         [Inject] private GameStaticModel _gameStaticModel;
         [Inject] private IWarehouse<Chapter> _chapterWarehouse;
-        [Inject] private IWarehouse<Character> _characterWarehouse;
+        [Inject] private IWarehouse<zaltanix.core.model.character.Character> _characterWarehouse;
         [Inject] private IWarehouse<Item> _itemWarehouse;
         [Inject] private IWarehouse<Inventory> _inventoriesWarehouse;
         [Inject] private BattleController _battleController;

@@ -13,7 +13,8 @@ namespace Zaltanix.Zombies.Model.Characters
 			Fighter = 0,
 			Worker,
 			Zombie,
-			Max
+			Max,
+			Guard = Fighter
 		}
 
 		public enum EMainTarget

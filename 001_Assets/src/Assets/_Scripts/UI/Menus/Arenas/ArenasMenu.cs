@@ -96,7 +96,7 @@ namespace Zaltanix.Zombies.UI.Menus.Arenas
 
             var requiredLevel = configuration.pvp_min_level;
 
-            var playerLevel = _dynamicModel.GetCharacter("MAIN_PLAYER").level;
+            var playerLevel = _dynamicModel.GetMainCharacter().level;
 
             return playerLevel >= requiredLevel;
         }

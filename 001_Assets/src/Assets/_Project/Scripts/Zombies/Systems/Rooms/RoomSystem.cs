@@ -31,7 +31,7 @@ using ConfigurationStaticModel = Zaltanix.Zombies.Model.Config.ConfigurationStat
 namespace Zaltanix.Zombies.Systems.Rooms
 {
     
-    public class RoomSystem
+    public class RoomSystem : Zenject.IInitializable
     {
         [Inject] private GameStaticModel _gameStaticModel;
         [Inject (Id = "localplayer")] private GameDynamicModel _gameDynamicModel;

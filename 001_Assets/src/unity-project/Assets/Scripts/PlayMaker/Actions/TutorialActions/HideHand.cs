@@ -10,7 +10,7 @@ namespace Zaltanix.Zombies.Actions
 		{
 			Controllers.Tutorial.TutorialController controller = Owner.GetComponent<Controllers.Tutorial.TutorialController>();
 			UI.Widgets.HandWidget handWidget = controller.TutorialHandWidget;
-			handWidget.Hide(immediately: false);
+			handWidget.Hide(instant: false);
 			Finish();
 		}
 	}

@@ -10,7 +10,7 @@ namespace Zaltanix.Zombies.Actions
 		{
 			Controllers.Tutorial.TutorialController controller = Owner.GetComponent<Controllers.Tutorial.TutorialController>();
 			UI.Menus.TutorialTipMenu tutorialTipMenu = controller.TutorialTipMenu;
-			tutorialTipMenu.Hide(immediately: false);
+			tutorialTipMenu.Hide(instant: false);
 			Finish();
 		}
 	}

@@ -334,8 +334,8 @@ namespace Zaltanix.Zombies.UI.Menus.HordeEvent {
 
             _eventModel.Levels[level].Score = _hordeEventController.CalculateFinalScore();
 
-            UIController.BindModelToState(_eventModel, UIController.EState.HordeEventEndMenu);
-            UIController.TransitionTo(UIController.EState.HordeEventEndMenu);
+            uo.BindModelToState(_eventModel, UIController.EState.HordeEventEndMenu);
+            uo.TransitionTo(UIController.EState.HordeEventEndMenu);
 
             un.Stop(AudioSystem.ECategory.MUSIC);
             un.Play("event_finish_music", AudioSystem.ECategory.MUSIC, 1f, AudioSystem.EPlayMode.ONCE, AudioSystem.EPriority.BACKGROUND_MUSIC);

@@ -34,6 +34,7 @@ namespace Zaltanix.Zombies.Tasks {
             }
 			
             _combatLogEntryWarehouse.ResolveAllReferences();
+            Complete();
         }
 
         #endregion

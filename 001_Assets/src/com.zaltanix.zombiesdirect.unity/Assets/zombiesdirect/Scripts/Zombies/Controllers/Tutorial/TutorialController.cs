@@ -16,7 +16,6 @@ using Zaltanix.Zombies.Actions.Encounter;
 using Zaltanix.Zombies.Actions.Guide;
 using Zaltanix.Zombies.Actions.Skills;
 using Zaltanix.Zombies.Actions.TutorialSpecific;
-using Zaltanix.Zombies.Actions.UI;
 using Zaltanix.Zombies.Controllers.BaseCamps;
 using Zaltanix.Zombies.Controllers.Characters;
 using Zaltanix.Zombies.Controllers.Governments;

@@ -13,7 +13,7 @@ namespace Zaltanix.Zombies.Actions
 			foreach(var objectId in controller.gameDynamicModel.Characters)
 			{
 				var character = controller.characterWarehouse.Find(objectId) as Character;
-				if(character != null && character.Role == CharacterRole.Master)
+				if(character != null && character.Role == CharacterStaticModel.ERole.Fighter)
 				{
 					var characterView = controller.charactersController.FindView(character);
 					characterView.SightLogic.SetRangeOfSight(characterView.Model.RangeOfSight, 0.5f);
