@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using zaltanix.coreserver;
@@ -15,7 +16,8 @@ using Zenject;
 namespace Zaltanix.Zombies.Host
 {
     // The scenes of the game's build settings, built in code as their scene files would hold them.
-    public static class Scenes
+    // Each area of the game adds its menus, its scene wiring and its scenes in its own part (Scenes.<Area>.cs).
+    public static partial class Scenes
     {
         public static readonly string[] SceneNames = {"Boot", "City", "Battle", "HordeEvent"};
 
@@ -80,13 +82,13 @@ namespace Zaltanix.Zombies.Host
             RegisterMenus();
             SceneManager.RegisterScene(0, SceneNames[0], BuildBoot);
             SceneManager.RegisterScene(1, SceneNames[1], BuildCity);
-            SceneManager.RegisterScene(2, SceneNames[2], BuildEmpty);
-            SceneManager.RegisterScene(3, SceneNames[3], BuildEmpty);
+            SceneManager.RegisterScene(2, SceneNames[2], BuildBattle);
+            SceneManager.RegisterScene(3, SceneNames[3], BuildHordeEvent);
         }
 
         private static void RegisterMenus()
         {
-            foreach (string entry in Menus)
+            foreach (string entry in AllMenus())
             {
                 string[] parts = entry.Split(':');
                 Type type = SceneBuilder.FindType(parts[1]);
@@ -100,6 +102,11 @@ namespace Zaltanix.Zombies.Host
                 element.startHidden = true;
                 Resources.Register(parts[0], prefab);
             }
+        }
+
+        public static IEnumerable<string> AllMenus()
+        {
+            return Menus.Concat(BaseMenus).Concat(CombatMenus).Concat(LiveOpsMenus).Concat(SocialMenus);
         }
 
         private static KernelSettings Settings()
@@ -119,7 +126,7 @@ namespace Zaltanix.Zombies.Host
             project.GetComponentInChildren<KernelInstaller>().kernel = kernel;
             project.GetComponentInChildren<CoreServerInstaller>().settings.serverUrl = GameHost.ServerUrl;
             UISettings uiSettings = ScriptableObject.CreateInstance<UISettings>();
-            uiSettings.menus.AddRange(Menus.Select(menu => new MenuModel {menuName = menu.Split(':')[0]}));
+            uiSettings.menus.AddRange(AllMenus().Select(menu => new MenuModel {menuName = menu.Split(':')[0]}));
             project.GetComponentInChildren<GameSystemsInstaller>().uiSettings = uiSettings;
         }
 
@@ -148,8 +155,20 @@ namespace Zaltanix.Zombies.Host
 
         private static void BuildCity()
         {
+            BuildBaseCampScene(CityTasks, CityStates, scene =>
+            {
+                ConfigureBase(scene);
+                ConfigureCombat(scene);
+                ConfigureLiveOps(scene);
+                ConfigureSocial(scene);
+            });
+        }
+
+        // A scene around a base camp (the city, the battle, the horde event): its tasks, the scene's installers and the states it registers.
+        private static void BuildBaseCampScene(string[] tasks, string[] states, Action<SceneBuilder> configure)
+        {
             SceneBuilder scene = new SceneBuilder();
-            scene.AddChildren(scene.Root("Tasks"), CityTasks);
+            scene.AddChildren(scene.Root("Tasks"), tasks);
             SceneContext context = scene.Object<SceneContext>("SceneContext");
             scene.Add<Canvas>(context.gameObject);
             scene.Object<Zaltanix.Zombies.Utils.Injection.InjectionSystem>("InjectionSystem").sceneContext = context;
@@ -161,7 +180,11 @@ namespace Zaltanix.Zombies.Host
             scene.Add<Canvas>(canvas);
             scene.Bind(scene.Add<MenuProvider>(canvas));
             scene.AddInstallers(context, SceneInstallers);
-            scene.Finish(context, () => ConfigureBaseScene(scene, CityStates));
+            scene.Finish(context, () =>
+            {
+                ConfigureBaseScene(scene, states);
+                configure(scene);
+            });
         }
 
         // The values a scene with a base camp sets in its scene file: the size of a sector and of the input plane over the base.
@@ -189,10 +212,12 @@ namespace Zaltanix.Zombies.Host
             return tutorial;
         }
 
-        private static void BuildEmpty()
-        {
-            SceneBuilder scene = new SceneBuilder();
-            scene.Finish(scene.Object<SceneContext>("SceneContext"));
-        }
+        static partial void ConfigureBase(SceneBuilder scene);
+
+        static partial void ConfigureCombat(SceneBuilder scene);
+
+        static partial void ConfigureLiveOps(SceneBuilder scene);
+
+        static partial void ConfigureSocial(SceneBuilder scene);
     }
 }

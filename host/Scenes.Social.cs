@@ -1,0 +1,8 @@
+namespace Zaltanix.Zombies.Host
+{
+    // The clans, chat, tutorial and the other social menus.
+    public static partial class Scenes
+    {
+        private static readonly string[] SocialMenus = { };
+    }
+}
