@@ -115,9 +115,18 @@ namespace Zaltanix.Zombies.Host
             }
         }
 
+        // NAME, or "ancestor/.../NAME" (each an ancestor of the next), with "#n" for the n-th such object in the tree's order.
         public static bool Click(string name)
         {
-            GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(go => go.name == name && go.activeInHierarchy && (go.GetComponent<Button>() != null || go.GetComponent<IPointerClickHandler>() != null));
+            string[] path = name.Split('/');
+            int hash = path[path.Length - 1].LastIndexOf('#');
+            int index = 1;
+            if (hash > 0 && int.TryParse(path[path.Length - 1].Substring(hash + 1), out index))
+            {
+                path[path.Length - 1] = path[path.Length - 1].Substring(0, hash);
+            }
+            GameObject target = SceneManager.GetActiveScene().GetRootGameObjects().Concat(DontDestroyOnLoadRoots()).SelectMany(root => root.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
+                .Where(go => go.name == path[path.Length - 1] && go.activeInHierarchy && (go.GetComponent<Button>() != null || go.GetComponent<IPointerClickHandler>() != null) && HasAncestors(go.transform.parent, path, path.Length - 2)).Skip(index - 1).FirstOrDefault();
             if (target == null)
             {
                 return false;
@@ -125,6 +134,18 @@ namespace Zaltanix.Zombies.Host
             bool handled = PointerInput.Click(target);
             EngineLoop.Step(FrameTime);
             return handled;
+        }
+
+        private static bool HasAncestors(Transform transform, string[] path, int last)
+        {
+            for (; last >= 0 && transform != null; transform = transform.parent)
+            {
+                if (transform.name == path[last])
+                {
+                    last--;
+                }
+            }
+            return last < 0;
         }
 
         public static void Tap(float x, float y)

@@ -77,7 +77,9 @@ namespace Zaltanix.Zombies.Host
             {"RoomView", new[] {"MovableStatic", "ResourcesProduction", "RoomFramesLogic", "SnappedDragOverGrid"}},
             {"RoomImprovementView", new[] {"ImprovementStats", "SnappedDragOverGrid", "AIEntityController", "child:Health", "child:StatusEffectLogic"}},
             {"Defense", new[] {"child:SightLogic+BoxCollider"}},
-            {"ObstacleView", new[] {"Health", "AIEntityController", "child:StatusEffectLogic"}}
+            {"ObstacleView", new[] {"Health", "AIEntityController", "child:StatusEffectLogic"}},
+            {"CharacterWidgetView", new[] {"UI.Button"}},
+            {"SquadMenu", Enumerable.Repeat("child:SquadCharacterSlotWidget+UI.Button", 6).ToArray()}
         };
 
         private void AddParts(GameObject prefab, Type type)
@@ -118,6 +120,7 @@ namespace Zaltanix.Zombies.Host
             EngineLoop.MakeAsset(prefab);
             builder._roots.Add(prefab);
             builder.Add(prefab, type);
+            builder.AddParts(prefab, type);
             builder.WireAll();
             return prefab;
         }
@@ -256,6 +259,7 @@ namespace Zaltanix.Zombies.Host
                 List<Component> pending = _built.Concat(_roots.SelectMany(root => root.GetComponentsInChildren<Component>(true))).Where(c => !wired.Contains(c)).Distinct().ToList();
                 if (pending.Count == 0)
                 {
+                    Clicks.Join(_roots);
                     return;
                 }
                 foreach (Component component in pending)
@@ -282,7 +286,7 @@ namespace Zaltanix.Zombies.Host
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)) || field.IsDefined(typeof(InjectAttribute), true) || field.IsDefined(typeof(NonSerializedAttribute), true) || field.IsInitOnly)
+                    if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)) || field.IsDefined(typeof(InjectAttribute), true) || field.IsDefined(typeof(NonSerializedAttribute), true) || field.IsDefined(typeof(HideInInspector), true) || field.IsInitOnly)
                     {
                         continue;
                     }
@@ -334,9 +338,10 @@ namespace Zaltanix.Zombies.Host
             {
                 return;
             }
-            if (element == typeof(Transform) && !isArray)
+            if ((element == typeof(Transform) || element == typeof(RectTransform)) && !isArray)
             {
-                field.SetValue(owner, Child(owner.gameObject, field.Name.TrimStart('_')).transform);
+                GameObject transformChild = Child(owner.gameObject, field.Name.TrimStart('_'));
+                field.SetValue(owner, element == typeof(RectTransform) ? transformChild.AddComponent<RectTransform>() : transformChild.transform);
                 return;
             }
             if (isArray)
@@ -351,7 +356,7 @@ namespace Zaltanix.Zombies.Host
                 field.SetValue(owner, array);
                 return;
             }
-            Component[] candidates = Find(owner, element, element.Assembly == Game);
+            Component[] candidates = Find(owner, element, element.Assembly == Game, true);
             if (element == typeof(Camera) && MainCamera != null && !System.Text.RegularExpressions.Regex.IsMatch(field.Name, "ui|gacha|snapshot|character", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
             {
                 candidates = new Component[] {MainCamera};
@@ -369,6 +374,19 @@ namespace Zaltanix.Zombies.Host
                 }
                 field.SetValue(owner, Add(child, element));
             }
+        }
+
+        // Whether another field of the owner already holds that component of its own (each field has its own button, image, label...).
+        private static bool Held(Component owner, Component candidate)
+        {
+            for (Type type = owner.GetType(); type != null && type.Assembly == Game; type = type.BaseType)
+            {
+                if (type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Any(f => ReferenceEquals(f.GetValue(owner), candidate)))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public Zaltanix.Core.Game.Utils.Pools.ObjectPool Pool(GameObject parent, Type viewType, string variant = null)
@@ -391,9 +409,9 @@ namespace Zaltanix.Zombies.Host
             return null;
         }
 
-        private Component[] Find(Component owner, Type type, bool sceneWide)
+        private Component[] Find(Component owner, Type type, bool sceneWide, bool distinct = false)
         {
-            Component[] own = owner.GetComponentsInChildren(type, true).Where(c => c != owner).ToArray();
+            Component[] own = owner.GetComponentsInChildren(type, true).Where(c => c != owner && !(distinct && Held(owner, c))).ToArray();
             if (own.Length > 0 || !sceneWide || _prefab)
             {
                 return own;

@@ -8,6 +8,11 @@ namespace Zaltanix.Zombies.Host
     {
         private static readonly string[] CombatMenus = { };
 
+        static partial void ConfigureCombat(SceneBuilder scene)
+        {
+            ConfigureSquad(scene);
+        }
+
         private static void BuildBattle()
         {
             SceneBuilder scene = new SceneBuilder();
