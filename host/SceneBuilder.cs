@@ -13,7 +13,7 @@ namespace Zaltanix.Zombies.Host
     // blank assets for art and settings), then the SceneContext installs and injects, then the roots wake.
     public class SceneBuilder
     {
-        private const int MaxDepth = 4;
+        private const int MaxDepth = 5;
 
         private static readonly Assembly Game = typeof(zaltanix.kernel.Kernel).Assembly;
 

@@ -22,6 +22,14 @@ namespace Zaltanix.Zombies.Host
                     part.gameObject.AddComponent<DoozyUI.UIElement>();
                 }
             }
+            if (squad.transform.Find("squadWidgetElement") == null)
+            {
+                GameObject squadWidget = new GameObject("squadWidgetElement", typeof(RectTransform));
+                squadWidget.transform.SetParent(squad.transform, false);
+                SceneBuilder.Set(squad, "_squadWidgetElement", squadWidget.AddComponent<DoozyUI.UIElement>());
+            }
+            Zaltanix.Zombies.UI.Widgets.CharacterInfoWidget info = squad.GetComponentInChildren<Zaltanix.Zombies.UI.Widgets.CharacterInfoWidget>(true);
+            SceneBuilder.Set(info, "_uiElement", info.GetComponent<DoozyUI.UIElement>() ?? info.gameObject.AddComponent<DoozyUI.UIElement>());
             foreach (Zaltanix.Zombies.UI.Widgets.SquadCharacterSlotWidget slot in squad.GetComponentsInChildren<Zaltanix.Zombies.UI.Widgets.SquadCharacterSlotWidget>(true))
             {
                 Transform requirement = slot.transform.Find("levelRequirementWidget") ?? new GameObject("levelRequirementWidget", typeof(RectTransform)).transform;

@@ -3,7 +3,10 @@ using System.Linq;
 using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Kernel;
 using Zaltanix.Messaging;
+using Player = GameServer.Player;
+using Zaltanix.Game;
 using Zaltanix.Zombies.Host;
+using Zaltanix.Zombies.Model.User;
 using ConfigurationStaticModel = Zaltanix.Zombies.Model.Config.ConfigurationStaticModel;
 using Zaltanix.Zombies.Model.Squads;
 using Zaltanix.Zombies.Systems;
@@ -68,6 +71,49 @@ namespace Zaltanix.Zombies.Tests
                 game.Project<SquadSystem>().UpdateSquad("1", new[] {"Farmer-1"});
                 Assert.True(game.RunUntil(() => syncErrors.Count == 3));
                 Assert.Equal(new[] {"Sheriff-1", "Biker-1", "Hunter-1"}, ServerSquadIds());
+            }
+        }
+
+        [Fact]
+        public void LevellingUpACharacterSpendsItsFragmentsAndCurrency()
+        {
+            using (TestGame game = new TestGame())
+            {
+                OpenSquadMenu(game);
+                Assert.True(GameHost.Click("SquadCharacterSlotWidget"));
+                Assert.True(GameHost.Click("upgradeButton"));
+                Assert.True(GameHost.Click("progressWidget/priceButton"));
+                Assert.True(GameHost.Click("progressWidget/confirmButton"));
+
+                Assert.Equal(1, game.Project<IWarehouse<zaltanix.core.model.character.Character>>().Find("Sheriff-1").Level);
+                Assert.Equal(2, game.Project<GameDynamicModel>("localplayer").GetItemQuantity("FRAGMENT_SHERIFF"));
+                Player player = GameHost.Server.Players.Single();
+                Assert.True(game.RunUntil(() => game.Project<UserModel>("localplayer").resources["characters_currency"].Value == 80));
+                Assert.Equal(1, (int) player.DynamicData["characters"]["Sheriff-1"]["level"]);
+                Assert.Equal(2, (int) player.DynamicData["items"]["FRAGMENT_SHERIFF-1"]["quantity"]);
+                Assert.Equal(80, player.GetResource("characters_currency"));
+            }
+        }
+
+        [Fact]
+        public void ACharacterWithoutEnoughFragmentsDoesNotLevelUp()
+        {
+            using (TestGame game = new TestGame())
+            {
+                CharacterSystem characters = game.Scene<CharacterSystem>();
+                Assert.False(characters.LevelUp("Biker-1"));
+
+                ((ConfigurationStaticModel) game.Project<IGameStaticModel>().GetConfiguration()).restart_on_sync_error = true;
+                List<IMessageBusEvent> syncErrors = new List<IMessageBusEvent>();
+                game.Project<IMessageBusGlobalSubscriber>().Subscribe<SyncErrorEvent>(syncErrors.Add);
+                game.Project<GameDynamicModel>("localplayer").GetItem("FRAGMENT_BIKER-1").quantity = 10;
+                bool? answer = null;
+                Assert.True(characters.LevelUp("Biker-1", ok => answer = ok));
+                Assert.True(game.RunUntil(() => answer.HasValue));
+                Assert.False(answer.Value);
+                Assert.Single(syncErrors);
+                Assert.Equal(0, (int) GameHost.Server.Players.Single().DynamicData["characters"]["Biker-1"]["level"]);
+                Assert.Contains(game.Log, line => line.Contains("with error NoFragments"));
             }
         }
     }
