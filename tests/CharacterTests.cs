@@ -1,17 +1,18 @@
 using System.Collections.Generic;
 using System.Linq;
 using Zaltanix.Core.Game.Base.Warehouses;
+using Zaltanix.Game;
 using Zaltanix.Kernel;
 using Zaltanix.Messaging;
-using Player = GameServer.Player;
-using Zaltanix.Game;
 using Zaltanix.Zombies.Host;
-using Zaltanix.Zombies.Model.User;
-using ConfigurationStaticModel = Zaltanix.Zombies.Model.Config.ConfigurationStaticModel;
 using Zaltanix.Zombies.Model.Squads;
+using Zaltanix.Zombies.Model.User;
 using Zaltanix.Zombies.Systems;
 using zaltanix.corebase;
 using Xunit;
+using ConfigurationStaticModel = Zaltanix.Zombies.Model.Config.ConfigurationStaticModel;
+using ItemSystem = Zaltanix.Zombies.Systems.ItemSystem;
+using Player = GameServer.Player;
 
 namespace Zaltanix.Zombies.Tests
 {
@@ -23,11 +24,20 @@ namespace Zaltanix.Zombies.Tests
             return GameHost.Server.Players.Single().DynamicData["squads"]["1"]["characterIds"].Select(id => (string) id);
         }
 
-        private static void OpenSquadMenu(TestGame game)
+        private static void OpenSquadMenu()
         {
             Assert.True(GameHost.Click("closeButton"));
             Assert.True(GameHost.Click("squadButton"));
             Assert.Contains("UI_SquadMenu", GameHost.VisibleMenus());
+        }
+
+        // The sync errors the game raises when the server refuses what it predicted (with the restart on sync error the configuration can ask for).
+        private static List<IMessageBusEvent> SyncErrors(TestGame game)
+        {
+            ((ConfigurationStaticModel) game.Project<IGameStaticModel>().GetConfiguration()).restart_on_sync_error = true;
+            List<IMessageBusEvent> syncErrors = new List<IMessageBusEvent>();
+            game.Project<IMessageBusGlobalSubscriber>().Subscribe<SyncErrorEvent>(syncErrors.Add);
+            return syncErrors;
         }
 
         [Fact]
@@ -35,7 +45,7 @@ namespace Zaltanix.Zombies.Tests
         {
             using (TestGame game = new TestGame())
             {
-                OpenSquadMenu(game);
+                OpenSquadMenu();
                 Squad squad = game.Scene<IWarehouse<Squad>>().Find("1");
                 Assert.Equal(new[] {"Sheriff-1", "Biker-1", "Hunter-1"}, squad.Data.characterIds.Take(3));
 
@@ -55,16 +65,14 @@ namespace Zaltanix.Zombies.Tests
         {
             using (TestGame game = new TestGame())
             {
-                OpenSquadMenu(game);
+                OpenSquadMenu();
                 Squad squad = game.Scene<IWarehouse<Squad>>().Find("1");
                 GameHost.Click("availableCharactersLayout/CharacterWidgetView(Clone)");
                 GameHost.Click("useButton");
                 GameHost.Click("SquadCharacterSlotWidget#4");
                 Assert.Equal(3, squad.CharactersCount);
 
-                ((ConfigurationStaticModel) game.Project<IGameStaticModel>().GetConfiguration()).restart_on_sync_error = true;
-                List<IMessageBusEvent> syncErrors = new List<IMessageBusEvent>();
-                game.Project<IMessageBusGlobalSubscriber>().Subscribe<SyncErrorEvent>(syncErrors.Add);
+                List<IMessageBusEvent> syncErrors = SyncErrors(game);
                 game.Project<SquadSystem>().UpdateSquad("1", new[] {"Sheriff-1", "Biker-1", "Hunter-1", "MAIN_PLAYER-1"});
                 Assert.True(game.RunUntil(() => syncErrors.Count == 1));
                 game.Project<SquadSystem>().UpdateSquad("1", new[] {"Sheriff-1", "Sheriff-1"});
@@ -79,7 +87,7 @@ namespace Zaltanix.Zombies.Tests
         {
             using (TestGame game = new TestGame())
             {
-                OpenSquadMenu(game);
+                OpenSquadMenu();
                 Assert.True(GameHost.Click("SquadCharacterSlotWidget"));
                 Assert.True(GameHost.Click("upgradeButton"));
                 Assert.True(GameHost.Click("progressWidget/priceButton"));
@@ -103,9 +111,7 @@ namespace Zaltanix.Zombies.Tests
                 CharacterSystem characters = game.Scene<CharacterSystem>();
                 Assert.False(characters.LevelUp("Biker-1"));
 
-                ((ConfigurationStaticModel) game.Project<IGameStaticModel>().GetConfiguration()).restart_on_sync_error = true;
-                List<IMessageBusEvent> syncErrors = new List<IMessageBusEvent>();
-                game.Project<IMessageBusGlobalSubscriber>().Subscribe<SyncErrorEvent>(syncErrors.Add);
+                List<IMessageBusEvent> syncErrors = SyncErrors(game);
                 game.Project<GameDynamicModel>("localplayer").GetItem("FRAGMENT_BIKER-1").quantity = 10;
                 bool? answer = null;
                 Assert.True(characters.LevelUp("Biker-1", ok => answer = ok));
@@ -114,6 +120,51 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Single(syncErrors);
                 Assert.Equal(0, (int) GameHost.Server.Players.Single().DynamicData["characters"]["Biker-1"]["level"]);
                 Assert.Contains(game.Log, line => line.Contains("with error NoFragments"));
+            }
+        }
+
+        [Fact]
+        public void UpgradingAnItemSpendsItsFragmentsAndMaterials()
+        {
+            using (TestGame game = new TestGame())
+            {
+                OpenSquadMenu();
+                Assert.True(GameHost.Click("SquadCharacterSlotWidget"));
+                Assert.True(GameHost.Click("upgradeButton"));
+                Assert.True(GameHost.Click("inventoryWidget/priceButton"));
+                Assert.True(GameHost.Click("inventoryWidget/confirmButton"));
+
+                Assert.Equal(1, game.Scene<ItemSystem>().FindItem("ITEM_REVOLVER-1").Level);
+                Assert.Equal(1, game.Project<GameDynamicModel>("localplayer").GetItemQuantity("FRAGMENT_ITEM_REVOLVER"));
+                Assert.Equal(900, game.Project<UserModel>("localplayer").resources["materials"].Value);
+                Player player = GameHost.Server.Players.Single();
+                Assert.True(game.RunUntil(() => (int) player.DynamicData["items"]["ITEM_REVOLVER-1"]["level"] == 1));
+                Assert.Equal(1, (int) player.DynamicData["items"]["FRAGMENT_ITEM_REVOLVER-1"]["quantity"]);
+                Assert.Equal(900, player.GetResource("materials"));
+            }
+        }
+
+        [Fact]
+        public void AnItemDoesNotLevelUpWithoutFragmentsOrPastItsMaxLevel()
+        {
+            using (TestGame game = new TestGame())
+            {
+                ItemSystem items = game.Scene<ItemSystem>();
+                Assert.False(items.LevelUp(items.FindItem("ITEM_BAT-1")));
+                Zaltanix.Zombies.Model.Items.Item revolver = items.FindItem("ITEM_REVOLVER-1");
+                revolver.Level = revolver.MaxLevel;
+                Assert.False(items.LevelUp(revolver));
+                revolver.Level = 0;
+
+                List<IMessageBusEvent> syncErrors = SyncErrors(game);
+                List<bool> answers = new List<bool>();
+                Assert.True(items.LevelUp(revolver, answers.Add));
+                game.Project<GameDynamicModel>("localplayer").GetItem("FRAGMENT_ITEM_REVOLVER-1").quantity = 10;
+                Assert.True(items.LevelUp(revolver, answers.Add));
+                Assert.True(game.RunUntil(() => answers.Count == 2));
+                Assert.Equal(new[] {true, false}, answers);
+                Assert.Single(syncErrors);
+                Assert.Equal(1, (int) GameHost.Server.Players.Single().DynamicData["items"]["ITEM_REVOLVER-1"]["level"]);
             }
         }
     }
