@@ -134,6 +134,7 @@ namespace Zaltanix.Zombies.Host
             Input.currentTouches.Add(new Touch {fingerId = 0, position = position, phase = TouchPhase.Began, tapCount = 1});
             Input.PressMouse(0, position);
             EngineLoop.Step(FrameTime);
+            Input.currentTouches.Clear();
             Input.currentTouches.Add(new Touch {fingerId = 0, position = position, phase = TouchPhase.Ended, tapCount = 1});
             Input.ReleaseMouse(0, position);
             EngineLoop.Step(FrameTime);

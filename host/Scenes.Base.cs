@@ -1,12 +1,16 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Game;
 using Zaltanix.Zombies.Controllers.BaseCamps;
+using Zaltanix.Zombies.Controllers.Rooms;
 using Zaltanix.Zombies.Model.BaseCamps;
 using Zaltanix.Zombies.Model.Rooms;
 using Zaltanix.Zombies.Model.Rooms.Improvements;
+using Zaltanix.Zombies.UI;
 using UnityEngine;
+using UnityEngine.UI;
 using Zenject;
 
 namespace Zaltanix.Zombies.Host
@@ -18,8 +22,36 @@ namespace Zaltanix.Zombies.Host
 
         static partial void ConfigureBase(SceneBuilder scene)
         {
+            foreach (string menu in new[] {"UI_NewOfferMenu", "UI_BuildMenu"})
+            {
+                NoSceneMainMenu(menu);
+            }
+            StackedMenu("UI_NewOfferMenu", UIController.EState.NewOfferMenu);
+            StackedMenu("UI_BuildMenu", UIController.EState.Build);
+            JoinButton<Zaltanix.Zombies.UI.Menus.Offer.NewOfferMenu>("UI_NewOfferMenu", "closeButton", "OnCloseButtonClick");
+            ChildPart<Zaltanix.Zombies.UI.Menus.MainMenu>("UI_MainMenu", "leftArea");
+            ChildPart<Zaltanix.Zombies.UI.Menus.MainMenu>("UI_MainMenu", "rightArea");
+            ChildPart<Zaltanix.Zombies.UI.Menus.BuildMenu>("UI_BuildMenu", "_categoriesSelectorMenu");
+            JoinButton<Zaltanix.Zombies.UI.Menus.MainMenu>("UI_MainMenu", "buildButton", "OnBuildButtonClicked");
+            BuildMenuPrefab(scene);
+            OneShotEffects(scene);
+            JoinButton<Zaltanix.Zombies.UI.Menus.BuildingMenu>("UI_BuildingMenu", "SaveButton", "OnSaveChangesButtonClicked");
+            JoinButton<Zaltanix.Zombies.UI.Menus.BuildingMenu>("UI_BuildingMenu", "cancelButton", "OnCancelChangesButtonClicked");
             scene.Get<Zaltanix.Zombies.Tasks.TaskInitWarehouses>().Completed += task => PrintWarehouses();
             scene.Get<Zaltanix.Zombies.Tasks.TaskBuildCamp>().Completed += task => PrintBaseCamp(scene);
+            Zaltanix.Kernel.IMessageBusGlobalSubscriber bus = ProjectContext.Instance.Container.Resolve<Zaltanix.Kernel.IMessageBusGlobalSubscriber>();
+            if (_printedBus != bus)
+            {
+                _printedBus = bus;
+                bus.Subscribe<Zaltanix.Zombies.Systems.Rooms.Events.RoomEvent>(PrintRoomEvent);
+            }
+            foreach (var plane in scene.Get<BaseCampController>().ViewPrefab.GetComponentsInChildren<Zaltanix.Zombies.Utils.Input.InputPlane>(true))
+            {
+                SceneBuilder.Set(plane, "_camera", null);
+                SceneBuilder.Set(plane, "_longClickDuration", 0.5f);
+                SceneBuilder.Set(plane, "_width", 16 * scene.Get<RoomController>().SectorDimensions.x);
+                SceneBuilder.Set(plane, "_height", 6 * scene.Get<RoomController>().SectorDimensions.y);
+            }
             RoomFramesController frames = scene.Get<RoomFramesController>();
             MeshFilter frame = scene.Add<MeshFilter>(scene.Child(frames.gameObject, "Frame"));
             frames.RoomFramesByTypeList = ProjectContext.Instance.Container.Resolve<GameStaticModel>().Rooms.Select(id => new RoomFramesController.RoomFramesByType
@@ -33,9 +65,156 @@ namespace Zaltanix.Zombies.Host
         {
             BaseCamp camp = scene.Get<BaseCampController>().View.Model;
             UndergroundFloorController underground = scene.Get<UndergroundFloorController>();
-            Debug.Log("Base camp: " + camp.Width + "x" + camp.Height + " sectors; rooms " + string.Join(", ", camp.Select(room => room.Id + " level " + room.Level + " at " + room.X + "," + room.Y))
+            Debug.Log("Base camp: " + camp.Width + "x" + camp.Height + " sectors; rooms " + string.Join(", ", camp.Select(room => room.Id + " level " + room.Level + " at " + room.X + "," + room.Y + " (tap " + TapOn(room) + ")"))
                       + "; " + UnityEngine.Object.FindObjectsOfType<Zaltanix.Zombies.Views.Rooms.ExteriorWallView>().Length + " exterior walls; " + scene.Get<Zaltanix.Zombies.Controllers.Obstacles.DoorObstaclesController>().Count() + " doors; "
                       + underground.UndergroundTilePool.pooledElements.Count(element => element.IsUsed && element.SceneObject.activeSelf) + " underground tiles");
+        }
+
+        // The screen point of a room's centre, for the typed input's tap.
+        public static string TapOn(RoomModel room)
+        {
+            var grid = UnityEngine.Object.FindObjectOfType<BaseCampController>().View.mouseToGrid;
+            Vector3 centre = grid.ConvertToWorldPosition(room.X + room.Width / 2f, room.Y + room.Height / 2f, Zaltanix.Zombies.Utils.Input.MouseToGrid.EPivotType.BottomLeft);
+            Vector2 screen = grid.GetComponent<Zaltanix.Zombies.Utils.Input.InputPlane>().ConvertToScreenPosition(centre);
+            return Mathf.RoundToInt(screen.x) + " " + Mathf.RoundToInt(screen.y);
+        }
+
+        // The build menu as its prefab holds it: a category (with its selector button and notification) per kind of room, each showing a widget per room
+        // from its own pool; a widget's button, named after its building as the game names it in the tutorial, starts the room's building mode.
+        private static void BuildMenuPrefab(SceneBuilder scene)
+        {
+            Zaltanix.Zombies.Installers.DIUIControllerInstaller ui = scene.Get<Zaltanix.Zombies.Installers.DIUIControllerInstaller>();
+            ui.buildMenuWidgetsPool = scene.Pool(ui.gameObject, typeof(Zaltanix.Zombies.UI.Widgets.BuildRoomWidget));
+            GameObject widget = ui.buildMenuWidgetsPool.pooledObject;
+            if (widget.GetComponent<BuildWidgetName>() == null)
+            {
+                Zaltanix.Zombies.UI.Widgets.BuildRoomWidget room = widget.AddComponent<BuildWidgetName>().widget = widget.GetComponent<Zaltanix.Zombies.UI.Widgets.BuildRoomWidget>();
+                UnityEngine.Object.DestroyImmediate(widget.GetComponentsInChildren<Button>(true).First().gameObject);
+                SceneBuilder.Set(room, "_button", room.button.gameObject.AddComponent<Button>());
+                room.button.gameObject.AddComponent<ButtonCall>().Join(room, "OnClick");
+                ChildPart(room, "alertArea");
+            }
+            Zaltanix.Zombies.UI.Menus.BuildMenu menu = Resources.Load<GameObject>("UI_BuildMenu").GetComponent<Zaltanix.Zombies.UI.Menus.BuildMenu>();
+            if (menu.categories.Length > 0)
+            {
+                return;
+            }
+            string[] kinds = {"Production", "Defense", "Access"};
+            menu.categories = kinds.Select(kind =>
+            {
+                Zaltanix.Zombies.UI.Menus.Build.BuildMenuCategory category = UnityEngine.Object.Instantiate(SceneBuilder.Prefab(typeof(Zaltanix.Zombies.UI.Menus.Build.BuildMenuCategory)), menu.transform).GetComponent<Zaltanix.Zombies.UI.Menus.Build.BuildMenuCategory>();
+                category.name = kind.ToLowerInvariant() + "Category";
+                category.category = (RoomModel.EType) System.Enum.Parse(typeof(RoomModel.EType), kind);
+                category.GetComponent<DoozyUI.UIElement>().elementName = "UI_BuildMenu_" + kind;
+                JoinButton<Zaltanix.Zombies.UI.Menus.BuildMenu>("UI_BuildMenu", "categoriesSelectorMenu/" + kind.ToLowerInvariant() + "Button", "Show", category);
+                JoinButton<Zaltanix.Zombies.UI.Menus.BuildMenu>("UI_BuildMenu", "categoriesSelectorMenu/" + kind.ToLowerInvariant() + "Button", "OnInAnimationStart", category);
+                return category;
+            }).ToArray();
+            menu.categoriesNotifications = kinds.Select(kind =>
+            {
+                GameObject container = new GameObject(kind.ToLowerInvariant() + "Notification", typeof(RectTransform));
+                container.transform.SetParent(menu.transform, false);
+                return new Zaltanix.Zombies.UI.Menus.BuildMenu.CategoryInspectorNode {container = container.transform, amountLabel = container.AddComponent<TMPro.TextMeshProUGUI>()};
+            }).ToArray();
+            JoinButton<Zaltanix.Zombies.UI.Menus.BuildMenu>("UI_BuildMenu", "closeBuildButton", "OnCloseButtonClick");
+        }
+
+        // A part of a menu or widget that its prefab holds on a child of its own (the builder found the owner's own component).
+        private static void ChildPart<T>(string menu, string field) where T : Component
+        {
+            ChildPart(Resources.Load<GameObject>(menu).GetComponent<T>(), field);
+        }
+
+        private static void ChildPart(Component owner, string field)
+        {
+            FieldInfo info = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (((Component) info.GetValue(owner)).gameObject == owner.gameObject)
+            {
+                GameObject part = new GameObject(field.TrimStart('_'), typeof(RectTransform));
+                part.transform.SetParent(owner.transform, false);
+                info.SetValue(owner, part.GetComponent(info.FieldType) ?? part.AddComponent(info.FieldType));
+            }
+        }
+
+        // The main menu a menu shows with is the scene's, set by the UIController: the prefab holds none.
+        private static void NoSceneMainMenu(string menu)
+        {
+            GameObject prefab = Resources.Load<GameObject>(menu);
+            Transform placeholder = prefab.transform.Find("mainMenu");
+            if (placeholder != null)
+            {
+                UnityEngine.Object.DestroyImmediate(placeholder.gameObject);
+            }
+        }
+
+        // The one-shot effects the game plays by name (OneShotFXSystem.Play): a pool of blank particle effects per name.
+        private static readonly string[] OneShotNames =
+        {
+            "FX_BuildRoom", "FX_BonusNegative", "FX_BonusPositive", "FX_ExplosionStar", "FX_LevelUpBar", "FX_FlyingStar", "FX_BuffMusic", "FX_TouchDeploySquad", "FX_AutomaticShoot",
+            "FX_BerettaShoot", "FX_RevolverShoot", "FX_ShotGunShoot", "FX_SniperShoot", "FX_SyringeShoot", "grenade_explosion", "FX_AutomaticMachineGunShoot",
+            "FX_CanonMachineShoot", "FX_DestroyWarehouseMaterials", "FX_GrenadeLauncherShoot", "FX_SurpriseBox"
+        };
+
+        private static void OneShotEffects(SceneBuilder scene)
+        {
+            Zaltanix.Zombies.Systems.OneShotFXSystem fx = scene.Get<Zaltanix.Zombies.Systems.OneShotFXSystem>();
+            GameObject effect = new GameObject("Effect");
+            effect.AddComponent<ParticleSystem>();
+            effect.AddComponent<Zaltanix.Zombies.Utils.Behaviours.OneShotFx>();
+            EngineLoop.MakeAsset(effect);
+            fx.pool = scene.Add<Zaltanix.Zombies.Utils.Data.PoolByType>(scene.Child(fx.gameObject, "pool"));
+            fx.pool.pools = OneShotNames.Select(name =>
+            {
+                var pool = scene.Add<Zaltanix.Core.Game.Utils.Pools.ObjectPool>(scene.Child(fx.pool.gameObject, "Pool " + name));
+                pool.pooledObject = effect;
+                return new Zaltanix.Zombies.Utils.Data.PoolByTypeNode {Type = name, Pool = pool};
+            }).ToArray();
+        }
+
+        // A menu that the UIController stacks over the main menu, with the state its prefab names.
+        private static void StackedMenu(string menu, UIController.EState state)
+        {
+            Zaltanix.Zombies.UI.Menus.Menu prefab = Resources.Load<GameObject>(menu).GetComponent<Zaltanix.Zombies.UI.Menus.Menu>();
+            prefab.State = state;
+            SceneBuilder.Set(prefab, "_needToBeStacked", true);
+        }
+
+        // A button of a menu prefab and the menu method its onClick calls, as the prefab asset holds them (the button is made if the prefab lacks it).
+        public static void JoinButton<T>(string menu, string path, string method, Component target = null) where T : Component
+        {
+            GameObject prefab = Resources.Load<GameObject>(menu);
+            Transform button = prefab.transform.Find(path);
+            if (button == null)
+            {
+                button = new GameObject(path.Substring(path.LastIndexOf('/') + 1), typeof(RectTransform)).transform;
+                button.SetParent(path.Contains("/") ? prefab.transform.Find(path.Substring(0, path.LastIndexOf('/'))) : prefab.transform, false);
+            }
+            if (button.GetComponents<ButtonCall>().All(call => call.method != method))
+            {
+                button.gameObject.AddComponent<ButtonCall>().Join(target ?? prefab.GetComponent<T>(), method);
+                if (button.GetComponent<Button>() == null && button.GetComponent<DoozyUI.UIButton>() == null)
+                {
+                    button.gameObject.AddComponent<Button>();
+                }
+            }
+        }
+
+        private static object _printedBus;
+
+        // A room event of the game (not the production ticks), with the room as the client and the server stand-in hold it.
+        private static void PrintRoomEvent(Zaltanix.Messaging.IMessageBusEvent message)
+        {
+            if (message is Zaltanix.Zombies.Systems.Rooms.Events.RoomResourcesProducedEvent)
+            {
+                return;
+            }
+            RoomModel room = ((Zaltanix.Zombies.Systems.Rooms.Events.RoomEvent) message).Room;
+            GameServer.Player player = GameHost.Server.FindPlayer(ProjectContext.Instance.Container.Resolve<GameStaticModel>().LocalUserId);
+            Newtonsoft.Json.Linq.JToken building = player?.DynamicData["buildings"]?[room.Building?.Id ?? string.Empty];
+            string failure = message is Zaltanix.Zombies.Systems.Rooms.Events.RoomOperationFailedEvent failed ? " " + failed.Operation + " error " + failed.ErrorCode : string.Empty;
+            Debug.Log(message.GetType().Name + failure + ": " + room.Id + " (" + room.Template.id + ") level " + room.Level + (room.Building != null && room.Building.IsBuilding ? " building" : string.Empty)
+                      + "; server: " + (building == null ? "no building" : "level " + building["level"] + (((int?) building["bIsBuilding"] ?? 0) != 0 ? " building until " + building["buildEndTime"] : string.Empty))
+                      + ", resources " + player?.Resources.ToString(Newtonsoft.Json.Formatting.None));
         }
 
         // What TaskInitWarehouses filled the warehouses with, from the shipped data and the player's state.
@@ -55,6 +234,48 @@ namespace Zaltanix.Zombies.Host
         {
             IEnumerable<T> models = container.Resolve<IWarehouse<T>>();
             return models.Count() + " " + name;
+        }
+    }
+
+    // A button's persistent onClick call (target component and method name), joined to the button of the clone when it wakes.
+    public class ButtonCall : MonoBehaviour
+    {
+        public Component target;
+        public string method;
+
+        public void Join(Component component, string name)
+        {
+            target = component;
+            method = name;
+        }
+
+        private void Awake()
+        {
+            MethodInfo info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            UnityEngine.Events.UnityAction call = () => info.Invoke(target, info.GetParameters().Select(parameter => parameter.DefaultValue).ToArray());
+            Button button = GetComponent<Button>();
+            if (button != null)
+            {
+                button.onClick.AddListener(call);
+            }
+            else
+            {
+                GetComponent<DoozyUI.UIButton>().OnClick.AddListener(call);
+            }
+        }
+    }
+
+    // A build menu widget's button, named after its room's building as the game names it while the tutorial runs, so typed input can pick it.
+    public class BuildWidgetName : MonoBehaviour
+    {
+        public Zaltanix.Zombies.UI.Widgets.BuildRoomWidget widget;
+
+        private void Update()
+        {
+            if (widget.RoomTemplate != null)
+            {
+                widget.button.name = widget.RoomTemplate.building_static_id + "Button";
+            }
         }
     }
 }

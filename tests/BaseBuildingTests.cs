@@ -1,4 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
+using zaltanix.corebase.user;
+using Zaltanix.Kernel;
+using Zaltanix.Zombies.Systems.Rooms;
+using Zaltanix.Zombies.Systems.Rooms.Events;
 using Newtonsoft.Json.Linq;
 using Zaltanix.Game;
 using Zaltanix.Zombies.Controllers.BaseCamps;
@@ -18,6 +23,19 @@ namespace Zaltanix.Zombies.Tests
             return GameHost.Server.FindPlayer(game.Project<GameStaticModel>().LocalUserId);
         }
 
+        private static BaseCamp Camp(TestGame game)
+        {
+            return game.Scene<BaseCampController>().View.Model;
+        }
+
+        // The player taps a room (the main menu shows with its contextual widget), then opens the build menu.
+        private static void OpenBuildMenu(TestGame game)
+        {
+            string[] tap = Scenes.TapOn(Camp(game).GetRoom(7, 3)).Split(' ');
+            GameHost.Tap(float.Parse(tap[0]), float.Parse(tap[1]));
+            Assert.True(GameHost.Click("buildButton"));
+        }
+
         [Fact]
         public void TheBaseLoadsAndShowsThePlayersRooms()
         {
@@ -33,6 +51,54 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(StatesController.STATE_MANAGEMENT, game.Scene<StatesController>().CurrentStateId);
                 Assert.Contains(game.Log, line => line.StartsWith("Base camp: 16x6 sectors") && line.EndsWith("9 exterior walls; 4 doors; 48 underground tiles"));
                 Assert.DoesNotContain(game.Log, line => line.Contains("frames controller"));
+            }
+        }
+
+        [Fact]
+        public void ANewRoomIsBuiltFromTheBuildMenu()
+        {
+            using (TestGame game = new TestGame())
+            {
+                List<RoomBuildStartedEvent> started = new List<RoomBuildStartedEvent>();
+                game.Project<IMessageBusGlobalSubscriber>().Subscribe<RoomBuildStartedEvent>(e => started.Add((RoomBuildStartedEvent) e));
+                OpenBuildMenu(game);
+                Assert.True(GameHost.Click("accessButton"));
+                Assert.True(GameHost.Click("stairsButton"));
+                Assert.Equal(StatesController.STATE_BUILDING, game.Scene<StatesController>().CurrentStateId);
+                Assert.True(GameHost.Click("SaveButton"));
+                Assert.True(game.RunUntil(() => started.Count == 1));
+
+                RoomModel stairs = Camp(game).Single(room => room.Template.id == "stairs");
+                Assert.Same(stairs, started[0].Room);
+                Assert.Equal(StatesController.STATE_MANAGEMENT, game.Scene<StatesController>().CurrentStateId);
+                JToken serverRoom = Player(game).DynamicData["rooms"][stairs.Id];
+                Assert.Equal(stairs.X, (int) serverRoom["x"]);
+                Assert.Equal(stairs.Y, (int) serverRoom["y"]);
+                Assert.Equal(900, Player(game).GetResource("materials"));
+                Assert.Equal(900, game.Project<UserController>().GetResourceAmount("materials"));
+            }
+        }
+
+        [Fact]
+        public void PlacementRulesAndBuildLimitsRefuseABadRoom()
+        {
+            using (TestGame game = new TestGame())
+            {
+                BaseCampController controller = game.Scene<BaseCampController>();
+                GameStaticModel data = game.Project<GameStaticModel>();
+                Assert.False(controller.CanBeBuilt(Camp(game), data.GetRoom("orchard"), 2, 1));
+                Assert.Equal(BaseCampController.ELayoutError.CantBuildUnderground, controller.PreviousLayoutCheckError);
+                Assert.False(controller.CanBeBuilt(Camp(game), data.GetRoom("junkyard"), 8, 3));
+                Assert.Equal(BaseCampController.ELayoutError.PositionAlreadyOccupied, controller.PreviousLayoutCheckError);
+                Assert.False(controller.CheckRoomFoundations(Camp(game), data.GetBuilding("junkyard"), 1, 4));
+                Assert.Equal(BaseCampController.ELayoutError.NoFundations, controller.PreviousLayoutCheckError);
+
+                Assert.False(game.Scene<RoomSystem>().CanBuild(data.GetRoom("warehouse"), 0));
+                OpenBuildMenu(game);
+                Assert.True(GameHost.Click("productionButton"));
+                GameHost.Click("warehouseButton");
+                Assert.Equal(StatesController.STATE_MANAGEMENT, game.Scene<StatesController>().CurrentStateId);
+                Assert.Single(Camp(game), room => room.Template.id == "warehouse");
             }
         }
     }

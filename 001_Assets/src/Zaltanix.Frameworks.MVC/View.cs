@@ -31,7 +31,6 @@ namespace Zaltanix.Frameworks.MVC
 
         public virtual void Clean()
         {
-            Model = default(TModel);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Zaltanix.Zombies.UI.Menus
             {
                 DoozyUI.UIManager.ShowNotification("Notification-Zombies", 3.5f, false, "Invalid position", roomBuilder.Model.room.Template.id + " " + _baseCampController.PreviousLayoutCheckError);
 
-                RoomView roomView = _roomController.FindView(roomBuilder.Model.room);
+                RoomView roomView = roomBuilder.EditedRoomView;
                 Vector3 centerPoint = roomView.CalculateCenterPoint();
                 _camera.FocusOnPoint(centerPoint, roomView.Model.Width * 4.75f, 0.5f, true);
             }
@@ -62,7 +62,7 @@ namespace Zaltanix.Zombies.UI.Menus
                 }
                 else
                 {
-                    RoomView roomView = _roomController.FindView(roomBuilder.Model.room);
+                    RoomView roomView = roomBuilder.EditedRoomView;
                     Vector3 centerPoint = roomView.CalculateCenterPoint();
 
                     _audioSystem.Play("UI-BuildRoom");
