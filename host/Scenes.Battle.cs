@@ -1,4 +1,9 @@
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using Zaltanix.Zombies.UI.Menus;
+using Zaltanix.Zombies.Views.Arenas;
 using Zenject;
 
 namespace Zaltanix.Zombies.Host
@@ -8,10 +13,75 @@ namespace Zaltanix.Zombies.Host
     {
         private static readonly string[] CombatMenus = { };
 
+        public static readonly string[] BattleTasks =
+        {
+            "TaskSetupFactions", "TaskAttackEnemy", "Zaltanix.Zombies.Tasks.TaskInitWarehouses", "TaskInitializeControllers", "TaskInitializeUIController",
+            "TaskSetupStates", "TaskSetupPathfinding", "TaskBuildCamp", "TaskCheckTutorialProgress", "TaskSetupCamera", "TaskCenterCamera",
+            "TaskOptimizeBaseCamp", "TaskStartBattle"
+        };
+
+        private static readonly string[] BattleStates = {"Deploy", "Battle"};
+
         private static void BuildBattle()
         {
-            SceneBuilder scene = new SceneBuilder();
-            scene.Finish(scene.Object<SceneContext>("SceneContext"));
+            BuildBaseCampScene(BattleTasks, BattleStates, scene =>
+            {
+                SceneBuilder.Set(scene.Get<Zaltanix.Zombies.Tasks.TaskInitWarehouses>(), "_shouldUseOpponentData", true);
+                SceneBuilder.Set(scene.Get<Zaltanix.Zombies.Tasks.TaskBuildCamp>(), "_shouldUseOpponentData", true);
+                ConfigureCombat(scene);
+            });
+        }
+
+        // The combat prefabs' own parts and the methods their buttons call, as the prefab files hold them.
+        static partial void ConfigureCombat(SceneBuilder scene)
+        {
+            ArenaUIView arena = SceneBuilder.Prefab(typeof(ArenaUIView)).GetComponent<ArenaUIView>();
+            OnClick(arena.battleButton.OnClick, arena, "OnBattleButtonClicked");
+            GameplayMenu gameplay = Menu<GameplayMenu>("UI_GameplayMenu");
+            Child(gameplay, "squadParent");
+            Child(gameplay, "skillsParent");
+            Child(gameplay, "goalAnimatedElement");
+            Button(gameplay, "closeButton", "OnCloseButtonClick");
+            ConfirmationPopup confirmation = Menu<ConfirmationPopup>("UI_ConfirmationPopup");
+            OnClick(confirmation.AcceptButton.onClick, confirmation, "OnAcceptButtonClick");
+            PvpBattleResultPopup pvpResult = Menu<PvpBattleResultPopup>("UI_PvpBattleResultPopup");
+            OnClick(pvpResult.ContinueButton.onClick, pvpResult, "OnAcceptButtonClick");
+        }
+
+        private static T Menu<T>(string name) where T : Component
+        {
+            return Resources.Load<GameObject>(name).GetComponent<T>();
+        }
+
+        // A field the prefab fills with a child of its own (the builder's first candidate was the prefab's root or a blank asset).
+        private static GameObject Child(Component owner, string name)
+        {
+            FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            Object value = (Object) field.GetValue(owner);
+            GameObject current = value as GameObject ?? (value as Component)?.gameObject;
+            if (current != null && current.transform.parent == owner.transform)
+            {
+                return current;
+            }
+            GameObject child = new GameObject(name, typeof(RectTransform));
+            child.transform.SetParent(owner.transform, false);
+            field.SetValue(owner, field.FieldType == typeof(GameObject) ? child : (object) (child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType)));
+            return child;
+        }
+
+        private static void Button(Component owner, string name, string method)
+        {
+            GameObject child = Child(owner, name);
+            OnClick((child.GetComponent<Button>() ?? child.AddComponent<Button>()).onClick, owner, method);
+        }
+
+        // The listener a prefab's button holds: the method of the view or menu it belongs to (once per prefab).
+        private static void OnClick(UnityEvent onClick, Component owner, string method)
+        {
+            if (onClick.GetPersistentEventCount() == 0)
+            {
+                onClick.AddPersistentListener(owner, method);
+            }
         }
     }
 }

@@ -32,7 +32,7 @@ namespace DoozyUI
         public static List<UIElement> GetUiElements(string elementName)
         {
             List<UIElement> found = new List<UIElement>();
-            foreach (GameObject go in GameObject.AllObjects().ToList())
+            foreach (GameObject go in GameObject.AllObjects().Where(g => !g.transform.root.gameObject.isAsset).ToList())
             {
                 foreach (UIElement element in go.GetComponents<UIElement>())
                 {

@@ -26,6 +26,9 @@ namespace Zaltanix.Game
             Container.Bind<IGameStaticModel>().To<GameStaticModel>().AsSingle();
             Container.Bind<GameDynamicModel>().WithId("localplayer").AsSingle();
             Container.Bind<IGameDynamicModel>().WithId("localplayer").To<GameDynamicModel>().AsSingle();
+            Container.Bind<GameDynamicModel>().AsTransient();
+            Container.Bind<GameDynamicModel>().WithId("rival").AsTransient();
+            Container.Bind<UserModel>().WithId("rival").To<Zaltanix.Zombies.Model.User.UserModel>().AsTransient();
             Container.Bind<IInitializable>().FromInstance(this);
             Container.Bind<zaltanix.buildings.Building>().AsTransient();
             Container.Bind<zaltanix.corebase.Player>().AsTransient();

@@ -18,6 +18,22 @@ namespace UnityEngine.Events
     {
         [NonSerialized] private readonly List<Delegate> _listeners = new List<Delegate>();
 
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        // A listener a scene or prefab file holds (target object and method name): it follows the target into clones.
+        public void AddPersistentListener(Object target, string methodName)
+        {
+            m_PersistentCalls.Add(new PersistentCall {target = target, methodName = methodName});
+        }
+
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToList())
+            {
+                call.target.GetType().GetMethod(call.methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(call.target, args);
+            }
+        }
+
         protected void AddDelegate(Delegate call)
         {
             _listeners.Add(call);
@@ -44,7 +60,7 @@ namespace UnityEngine.Events
 
         public int GetPersistentEventCount()
         {
-            return 0;
+            return m_PersistentCalls.Count;
         }
 
         public int listenerCount
@@ -68,6 +84,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (Delegate listener in Listeners())
             {
                 ((UnityAction) listener)();
@@ -117,5 +134,12 @@ namespace UnityEngine.Events
                 ((UnityAction<T0, T1>) listener)(arg0, arg1);
             }
         }
+    }
+
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
     }
 }

@@ -1,0 +1,51 @@
+using System.Linq;
+using Zaltanix.Core.Game.Base.Warehouses;
+using Zaltanix.Zombies.Controllers.Rooms;
+using Zaltanix.Zombies.Controllers.States;
+using Zaltanix.Zombies.Host;
+using Zaltanix.Zombies.Model.Combat;
+using Zaltanix.Zombies.Model.Rooms;
+using Zaltanix.Zombies.Model.User;
+using Zaltanix.Zombies.UI.Menus;
+using Xunit;
+
+namespace Zaltanix.Zombies.Tests
+{
+    public class BattleTests
+    {
+        // Arena → enemy provider → scene 2 with the opponent's base from /Matchmaking/AttackEnemy, in the deploy state.
+        private static Battle EnterPvpBattle(TestGame game)
+        {
+            Assert.True(GameHost.Click("battleButton"));
+            Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 2 && GameHost.Kernel.IsIdle, 1200));
+            return game.Project<Battle>();
+        }
+
+        [Fact]
+        public void ArenaBattleEntersTheOpponentsBaseAndSurrenderingGoesBackToTheCity()
+        {
+            using (TestGame game = new TestGame())
+            {
+                GameServer.Player player = GameHost.Server.FindPlayer(game.Project<UserModel>("localplayer").id_user);
+                Battle battle = EnterPvpBattle(game);
+
+                GameServer.Player rival = GameHost.Server.FindPlayer(battle.opponentId);
+                string headquarters = "headquarters-" + rival.IdUser;
+                Assert.Contains(headquarters, battle.opponent.Rooms);
+                Assert.Equal(rival.Nick, battle.opponentUser.nick.Value);
+                Assert.Equal(new[] {"warehouse-" + rival.IdUser}, battle.plunderables.Keys.ToArray());
+                Assert.NotNull(game.Scene<RoomController>().FindView(game.Project<IWarehouse<RoomModel>>().Find(headquarters)));
+                Assert.Equal("Deploy", game.Scene<StatesController>().CurrentStateId);
+                Assert.Equal(999, player.GetResource("supplies"));
+                Assert.Equal((string) player.User["lastBattleToken"], game.Project<UserModel>("localplayer").lastBattleToken);
+
+                Assert.True(GameHost.Click("closeButton"));
+                Assert.True(GameHost.Click("AcceptButton"));
+                Assert.True(game.RunUntil(() => game.Find<PvpBattleResultPopup>()?.ContinueButton.gameObject.activeInHierarchy == true));
+                GameHost.Click("ContinueButton");
+                Assert.True(game.RunUntil(() => game.Log.Count(line => line == "Kernel: TaskShowOfferMenu") == 2, 1200));
+                Assert.Equal(1, GameHost.Kernel.CurrentScene.id);
+            }
+        }
+    }
+}
