@@ -29,7 +29,7 @@ namespace Zaltanix.Zombies.Host
                 for (Type type = owner.GetType(); type != null && type.Assembly == owner.GetType().Assembly; type = type.BaseType)
                 {
                     string[] calls;
-                    if (Calls.TryGetValue(type.Name, out calls))
+                    if (Calls.TryGetValue(type.Name, out calls) && !(type.Name == "Menu" && InMenu(owner.transform.parent)))
                     {
                         foreach (string[] call in calls.Select(c => c.Split(':')))
                         {
@@ -38,6 +38,12 @@ namespace Zaltanix.Zombies.Host
                     }
                 }
             }
+        }
+
+        // A menu inside another (a part of its screen) closes with it: its own close button is the outer menu's.
+        private static bool InMenu(Transform transform)
+        {
+            return transform != null && (transform.GetComponent<Zaltanix.Zombies.UI.Menus.Menu>() != null || InMenu(transform.parent));
         }
 
         private static GameObject Button(MonoBehaviour owner, string name)
@@ -71,30 +77,20 @@ namespace Zaltanix.Zombies.Host
 
         private static void Join(MonoBehaviour owner, GameObject button, string method)
         {
-            if (button.GetComponents<OnClickCall>().Any(call => call.target == owner && call.method == method))
-            {
-                return;
-            }
-            if (button.GetComponent<Button>() == null)
-            {
-                button.AddComponent<Button>();
-            }
-            OnClickCall persistent = button.AddComponent<OnClickCall>();
-            persistent.target = owner;
-            persistent.method = method;
+            Join((button.GetComponent<Button>() ?? button.AddComponent<Button>()).onClick, owner, method);
         }
-    }
 
-    // A persistent onClick listener as a prefab holds it: cloned with its prefab, it calls its target's method when the button is clicked.
-    public class OnClickCall : MonoBehaviour
-    {
-        public Component target;
-        public string method;
-
-        private void Awake()
+        // A persistent onClick listener as a prefab holds it (once): cloned with its prefab, it calls its target's method when the button is clicked.
+        public static void Join(UnityEngine.Events.UnityEvent onClick, Component target, string method)
         {
-            MethodInfo call = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            GetComponent<Button>().onClick.AddListener((UnityEngine.Events.UnityAction) Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, call));
+            for (int i = 0; i < onClick.GetPersistentEventCount(); i++)
+            {
+                if (onClick.GetPersistentTarget(i) == target && onClick.GetPersistentMethodName(i) == method)
+                {
+                    return;
+                }
+            }
+            onClick.AddPersistentListener(target, method);
         }
     }
 }

@@ -91,7 +91,7 @@ namespace Zaltanix.Zombies.Host
                 Zaltanix.Zombies.UI.Widgets.BuildRoomWidget room = widget.AddComponent<BuildWidgetName>().widget = widget.GetComponent<Zaltanix.Zombies.UI.Widgets.BuildRoomWidget>();
                 UnityEngine.Object.DestroyImmediate(widget.GetComponentsInChildren<Button>(true).First().gameObject);
                 SceneBuilder.Set(room, "_button", room.button.gameObject.AddComponent<Button>());
-                room.button.gameObject.AddComponent<ButtonCall>().Join(room, "OnClick");
+                Clicks.Join(room.button.OnClick, room, "OnClick");
                 ChildPart(room, "alertArea");
             }
             Zaltanix.Zombies.UI.Menus.BuildMenu menu = Resources.Load<GameObject>("UI_BuildMenu").GetComponent<Zaltanix.Zombies.UI.Menus.BuildMenu>();
@@ -189,14 +189,8 @@ namespace Zaltanix.Zombies.Host
                 button = new GameObject(path.Substring(path.LastIndexOf('/') + 1), typeof(RectTransform)).transform;
                 button.SetParent(path.Contains("/") ? prefab.transform.Find(path.Substring(0, path.LastIndexOf('/'))) : prefab.transform, false);
             }
-            if (button.GetComponents<ButtonCall>().All(call => call.method != method))
-            {
-                button.gameObject.AddComponent<ButtonCall>().Join(target ?? prefab.GetComponent<T>(), method);
-                if (button.GetComponent<Button>() == null && button.GetComponent<DoozyUI.UIButton>() == null)
-                {
-                    button.gameObject.AddComponent<Button>();
-                }
-            }
+            Component owner = target ?? prefab.GetComponent<T>();
+            Clicks.Join(button.GetComponent<DoozyUI.UIButton>()?.OnClick ?? (button.GetComponent<Button>() ?? button.gameObject.AddComponent<Button>()).onClick, owner, method);
         }
 
         private static object _printedBus;
@@ -234,34 +228,6 @@ namespace Zaltanix.Zombies.Host
         {
             IEnumerable<T> models = container.Resolve<IWarehouse<T>>();
             return models.Count() + " " + name;
-        }
-    }
-
-    // A button's persistent onClick call (target component and method name), joined to the button of the clone when it wakes.
-    public class ButtonCall : MonoBehaviour
-    {
-        public Component target;
-        public string method;
-
-        public void Join(Component component, string name)
-        {
-            target = component;
-            method = name;
-        }
-
-        private void Awake()
-        {
-            MethodInfo info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            UnityEngine.Events.UnityAction call = () => info.Invoke(target, info.GetParameters().Select(parameter => parameter.DefaultValue).ToArray());
-            Button button = GetComponent<Button>();
-            if (button != null)
-            {
-                button.onClick.AddListener(call);
-            }
-            else
-            {
-                GetComponent<DoozyUI.UIButton>().OnClick.AddListener(call);
-            }
         }
     }
 

@@ -155,16 +155,10 @@ namespace Zaltanix.Zombies.Host
 
         private static void BuildCity()
         {
-            BuildBaseCampScene(CityTasks, CityStates, scene =>
-            {
-                ConfigureBase(scene);
-                ConfigureCombat(scene);
-                ConfigureLiveOps(scene);
-                ConfigureSocial(scene);
-            });
+            BuildBaseCampScene(CityTasks, CityStates, scene => { });
         }
 
-        // A scene around a base camp (the city, the battle, the horde event): its tasks, the scene's installers and the states it registers.
+        // A scene around a base camp (the city, the battle, the horde event): its tasks, the scene's installers, the states it registers and the prefabs and menus every such scene holds.
         private static void BuildBaseCampScene(string[] tasks, string[] states, Action<SceneBuilder> configure)
         {
             SceneBuilder scene = new SceneBuilder();
@@ -183,6 +177,10 @@ namespace Zaltanix.Zombies.Host
             scene.Finish(context, () =>
             {
                 ConfigureBaseScene(scene, states);
+                ConfigureBase(scene);
+                ConfigureCombat(scene);
+                ConfigureLiveOps(scene);
+                ConfigureSocial(scene);
                 configure(scene);
             });
         }

@@ -18,6 +18,35 @@ namespace UnityEngine.Events
     {
         [NonSerialized] private readonly List<Delegate> _listeners = new List<Delegate>();
 
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        // A listener a scene or prefab file holds (target object and method name): it follows the target into clones.
+        public void AddPersistentListener(Object target, string methodName)
+        {
+            m_PersistentCalls.Add(new PersistentCall {target = target, methodName = methodName});
+        }
+
+        public Object GetPersistentTarget(int index)
+        {
+            return m_PersistentCalls[index].target;
+        }
+
+        public string GetPersistentMethodName(int index)
+        {
+            return m_PersistentCalls[index].methodName;
+        }
+
+        // Each held call runs its target's method with the event's arguments (a parameter left over takes its default).
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToList())
+            {
+                System.Reflection.MethodInfo method = call.target.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                    .First(m => m.Name == call.methodName && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
+                method.Invoke(call.target, args.Concat(method.GetParameters().Skip(args.Length).Select(p => p.DefaultValue)).ToArray());
+            }
+        }
+
         protected void AddDelegate(Delegate call)
         {
             _listeners.Add(call);
@@ -44,7 +73,7 @@ namespace UnityEngine.Events
 
         public int GetPersistentEventCount()
         {
-            return 0;
+            return m_PersistentCalls.Count;
         }
 
         public int listenerCount
@@ -68,6 +97,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (Delegate listener in Listeners())
             {
                 ((UnityAction) listener)();
@@ -117,5 +147,12 @@ namespace UnityEngine.Events
                 ((UnityAction<T0, T1>) listener)(arg0, arg1);
             }
         }
+    }
+
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
     }
 }
