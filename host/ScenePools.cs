@@ -13,7 +13,7 @@ namespace Zaltanix.Zombies.Host
     {
         private static JObject _data;
 
-        private static JObject Data
+        internal static JObject Data
         {
             get
             {

@@ -13,5 +13,10 @@ namespace Zaltanix.Zombies.Host
             SceneBuilder scene = new SceneBuilder();
             scene.Finish(scene.Object<SceneContext>("SceneContext"));
         }
+
+        static partial void ConfigureLiveOps(SceneBuilder scene)
+        {
+            ConfigureShop(scene);
+        }
     }
 }
