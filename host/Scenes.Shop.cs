@@ -8,6 +8,10 @@ using Zaltanix.Zombies.Systems;
 using Zaltanix.Zombies.UI;
 using Zaltanix.Zombies.UI.Menus;
 using Zaltanix.Zombies.UI.Menus.Gacha;
+using Zaltanix.Zombies.UI.Widgets;
+using Zaltanix.Zombies.Views.QuestsGroup;
+using Zaltanix.Zombies.Installers;
+using Zaltanix.Assets.Zaltanix.Zombies.UI.Menus.BuildMenu;
 using Zaltanix.Zombies.UI.Widgets.Gacha;
 using Zaltanix.Zombies.Views.Gacha;
 using Zaltanix.Zombies.Utils.Behaviours;
@@ -25,10 +29,83 @@ namespace Zaltanix.Zombies.Host
         private static void ConfigureShop(SceneBuilder scene)
         {
             MenuState("UI_NewOfferMenu", UIController.EState.NewOfferMenu);
-            OnClick("UI_NewOfferMenu", "payButton", "OnBuyCallback");
-            OnClick("UI_NewOfferMenu", "closeButton", "OnCloseButtonClick");
+            OwnParts(Menu("UI_NewOfferMenu").GetComponent<Menu>());
+            MenuState("UI_ShopMenu", UIController.EState.Shop);
+            OnClick(Menu("UI_NewOfferMenu"), "payButton", "OnBuyCallback");
+            OnClick(Menu("UI_NewOfferMenu"), "closeButton", "OnCloseButtonClick");
+            OnClick(Menu("UI_MainMenu"), "shopButton", "OnShopMenuButtonClicked");
+            OnClick(Menu("UI_MainMenu"), "welcomeSaleButton", "OnClicked");
+            OnClick(Menu("UI_ConfirmationPopup"), "AcceptButton", "OnAcceptButtonClick");
+            OnClick(Menu("UI_ConfirmationPopup"), "cancelButton", "OnCancelButtonClick");
             AddEffects(scene, scene.Get<OneShotFXSystem>().pool, ResourceEffects);
-            GachaOpening(Resources.Load<GameObject>("UI_GachaOpeningMenu"));
+            GachaOpening(Menu("UI_GachaOpeningMenu"));
+            Shop(scene, Menu("UI_ShopMenu"));
+        }
+
+        // The animated parts of a menu (its RectTransform fields) as children of their own, not the menu's own transform.
+        private static void OwnParts(Component menu)
+        {
+            foreach (FieldInfo field in menu.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(RectTransform)))
+            {
+                if ((RectTransform) field.GetValue(menu) == menu.transform)
+                {
+                    RectTransform part = new GameObject(field.Name.TrimStart('_'), typeof(RectTransform)).GetComponent<RectTransform>();
+                    part.SetParent(menu.transform, false);
+                    field.SetValue(menu, part);
+                }
+            }
+        }
+
+        private static GameObject Menu(string name)
+        {
+            return Resources.Load<GameObject>(name);
+        }
+
+        // The shop's prefab and the pools of its widgets, each widget's price button calling it as the prefabs do.
+        private static void Shop(SceneBuilder scene, GameObject prefab)
+        {
+            DIUIControllerInstaller installer = scene.Get<DIUIControllerInstaller>();
+            installer.shopGroupPool = scene.Pool(installer.gameObject, typeof(ShopGroup));
+            installer.shopInAppItemWidgetsPool = scene.Pool(installer.gameObject, typeof(ShopInAppItemWidget));
+            installer.shopInGameItemWidgetsPool = scene.Pool(installer.gameObject, typeof(ShopInGameItemWidget));
+            installer.gachaShopItemWidgetsPool = scene.Pool(installer.gameObject, typeof(StoreGachaItemWidget));
+            installer.characterShopItemWidgetsPool = scene.Pool(installer.gameObject, typeof(ShopCharacterItem));
+            ShopMenu menu = prefab.GetComponent<ShopMenu>();
+            if (menu.cachedWidgets.Length > 0 && menu.cachedWidgets[0] is ShopInGameFillStorageWidget)
+            {
+                return;
+            }
+            ShopInGameFillStorageWidget fill = Part<ShopInGameFillStorageWidget>(prefab, "fillMaterials");
+            fill.resource = "materials";
+            fill.fillMode = ShopInGameFillStorageWidget.EFillMode.Full;
+            fill.fillAmount = 1f;
+            menu.cachedWidgets = new Widget[] {fill};
+            Object.DestroyImmediate(menu.widgetsParent.gameObject, true);
+            menu.widgetsParent = new GameObject("widgetsParent", typeof(RectTransform)).transform;
+            menu.widgetsParent.SetParent(prefab.transform, false);
+            SceneBuilder.Set(menu, "_freeGachaItem", Part<ShopVideoQuestItem>(prefab, "freeGachaItem"));
+            OnClick(prefab, "fillMaterials", "OnClicked");
+            OnClick(prefab, "smallGachaItem/buyBoxButton", "OnPriceButtonClicked");
+            OnClick(prefab, "smallInAppItem/priceButton/button", "OnPriceButtonClick", "buyGemsButton");
+            OnClick(prefab, "freeGemsItem/videoButton", "OnVideoButtonClick", "freeGemsVideoButton");
+            OnClick(prefab, "freeGachaItem/videoButton", "OnVideoButtonClick", "freeGachaVideoButton");
+            OnClick(SceneBuilder.Prefab(typeof(ShopInAppItemWidget)), "priceButton/button", "OnPriceButtonClick", "buyGemsButton");
+            OnClick(SceneBuilder.Prefab(typeof(ShopInGameItemWidget)), "priceButton/button", "OnPriceButtonClick", "buyItemButton");
+            OnClick(SceneBuilder.Prefab(typeof(ShopCharacterItem)), "priceButton/button", "OnPriceButtonClick", "buyFragmentsButton");
+            OnClick(SceneBuilder.Prefab(typeof(StoreGachaItemWidget)), "buyBoxButton", "OnPriceButtonClicked");
+        }
+
+        // A part of a prefab made as its own wired prefab of that component, copied under it.
+        private static T Part<T>(GameObject prefab, string name) where T : Component
+        {
+            T part = Object.Instantiate(SceneBuilder.Prefab(typeof(T)).GetComponent<T>(), prefab.transform);
+            part.name = name;
+            return part;
+        }
+
+        private static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
 
         // The gacha opening menu's prefab: a prize widget pool per prize type, the prize slots, a box per spin texture, the rarity effects.
@@ -102,15 +179,18 @@ namespace Zaltanix.Zombies.Host
         }
 
         // A button of a prefab (found by its path, else made under the prefab's root) whose onClick calls a method of
-        // the first component of the prefab that has it, as the prefab's persistent listener does; a serialized field
-        // of that component named after the button is set to it.
-        private static GameObject OnClick(string prefabName, string path, string method)
+        // the button's own component that has it, else of the prefab's first, as the prefab's persistent listener does;
+        // a serialized field of that component named after the button is set to it.
+        private static GameObject OnClick(GameObject prefab, string path, string method, string name = null)
         {
-            GameObject prefab = Resources.Load<GameObject>(prefabName);
-            Transform found = prefab.transform.Find(path);
+            string renamed = name == null ? path : path.Substring(0, path.LastIndexOf('/') + 1) + name;
+            Transform found = prefab.transform.Find(path) ?? prefab.transform.Find(renamed);
             GameObject button = found != null ? found.gameObject : new GameObject(path, typeof(RectTransform));
-            button.transform.SetParent(prefab.transform, false);
-            Component target = prefab.GetComponentsInChildren<MonoBehaviour>(true).First(c => c.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance, null, new System.Type[0], null) != null);
+            if (found == null)
+            {
+                button.transform.SetParent(prefab.transform, false);
+            }
+            Component target = button.GetComponents<MonoBehaviour>().Concat(prefab.GetComponentsInChildren<MonoBehaviour>(true)).First(c => c.GetType().GetMethod(method, new System.Type[0]) != null);
             FieldInfo field = target.GetType().GetField("_" + path, BindingFlags.Instance | BindingFlags.NonPublic);
             if (field != null && typeof(Component).IsAssignableFrom(field.FieldType))
             {
@@ -120,6 +200,7 @@ namespace Zaltanix.Zombies.Host
             {
                 field.SetValue(target, button);
             }
+            button.name = renamed.Split('/').Last();
             ButtonCall call = button.GetComponent<ButtonCall>() ?? button.AddComponent<ButtonCall>();
             call.target = target;
             call.method = method;

@@ -3,6 +3,7 @@ using zaltanix.corebase.user;
 using zaltanix.inapp;
 using Zaltanix.Zombies.Host;
 using Zaltanix.Zombies.UI.Menus.Gacha;
+using Zaltanix.Zombies.UI.Widgets;
 using Xunit;
 
 namespace Zaltanix.Zombies.Tests
@@ -55,6 +56,61 @@ namespace Zaltanix.Zombies.Tests
                 Assert.True(game.RunUntil(() => result != null));
                 Assert.Equal("refused", result);
                 Assert.Equal(gems + 300, Player.GetResource("gems"));
+            }
+        }
+
+        private static void OpenShop(TestGame game)
+        {
+            Assert.True(GameHost.Click("closeButton"));
+            Assert.True(GameHost.Click("shopButton"));
+            Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_ShopMenu")));
+        }
+
+        [Fact]
+        public void GemsBoughtWithRealMoneyAreCreditedOnlyOncePaid()
+        {
+            using (TestGame game = new TestGame())
+            {
+                OpenShop(game);
+                UserController user = game.Project<UserController>();
+                int gems = Player.GetResource("gems");
+                Assert.True(GameHost.Click("buyGemsButton"));
+                GameHost.Frames(30);
+                Assert.Equal(gems, Player.GetResource("gems"));
+
+                ShopInAppItemWidget widget = UnityEngine.Object.FindObjectsOfType<UnityEngine.Transform>().First(t => t.name == "buyGemsButton" && t.gameObject.activeInHierarchy).GetComponentInParent<ShopInAppItemWidget>();
+                Billing.Store.Pay(widget.InAppModel.sku);
+                Assert.True(GameHost.Click("buyGemsButton"));
+                Assert.True(game.RunUntil(() => Player.GetResource("gems") > gems));
+                Assert.Equal(gems + widget.InAppModel.amount1, Player.GetResource("gems"));
+                Assert.Equal(gems + widget.InAppModel.amount1, user.GetResourceAmount("gems"));
+                Assert.Contains(game.Log, line => line.Contains("InApp:Shop:Purchased:" + widget.InAppModel.id));
+            }
+        }
+
+        [Fact]
+        public void AStorageFillAnItemAndCharacterFragmentsAreBoughtWithInGameCurrency()
+        {
+            using (TestGame game = new TestGame())
+            {
+                OpenShop(game);
+                UserController user = game.Project<UserController>();
+                Assert.True(GameHost.Click("fillMaterials"));
+                Assert.True(GameHost.Click("AcceptButton"));
+                Assert.True(game.RunUntil(() => Player.GetResource("gems") < 100));
+                Assert.Equal(user.GetResourceAmount("materials"), Player.GetResource("materials"));
+                Assert.True(Player.GetResource("materials") > 1000);
+
+                int gems = Player.GetResource("gems");
+                Assert.True(GameHost.Click("buyItemButton"));
+                Assert.True(GameHost.Click("AcceptButton"));
+                Assert.True(game.RunUntil(() => Player.GetResource("gems") < gems));
+                Assert.Equal(user.GetResourceAmount("gems"), Player.GetResource("gems"));
+
+                Assert.True(GameHost.Click("buyFragmentsButton"));
+                Assert.True(game.RunUntil(() => (int) Player.DynamicData["incrementalSales"]["HERO_FRAGMENTS"]["times_purchased"] == 1));
+                Assert.Equal(90, Player.GetResource("characters_currency"));
+                Assert.Equal(90, user.GetResourceAmount("characters_currency"));
             }
         }
     }

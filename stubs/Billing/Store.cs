@@ -62,6 +62,7 @@ namespace Billing
                 purchase.Receipt = "ORDER-" + (++_orders).ToString(CultureInfo.InvariantCulture) + ":" + sku;
                 _receipts[purchase.Receipt] = sku;
             }
+            UnityEngine.Debug.Log("Store: purchase of " + sku + (purchase.Paid ? " paid, receipt " + purchase.Receipt : " not paid"));
             onDone?.Invoke(purchase);
         }
 

@@ -44,6 +44,7 @@ namespace Zaltanix.Zombies.Model.Gachas.Prizes
 				case GachaType.NONE:
 					return EType.None;
 				case GachaType.ITEM:
+				case GachaType.FRAGMENTS:
 					return EType.Item;
 				case GachaType.NORMAL:
 					return EType.Resource;
