@@ -12,8 +12,8 @@ namespace Zaltanix.Zombies.Host
         private static void ConfigureSquad(SceneBuilder scene)
         {
             UnityEngine.Networking.InProcessHosts.Register(GameHost.ServerUrl, EchoSquadCalls);
-            SquadStackedMenu("UI_NewOfferMenu", UIController.EState.NewOfferMenu);
-            SquadStackedMenu("UI_SquadMenu", UIController.EState.Squad);
+            StackedMenu("UI_NewOfferMenu", UIController.EState.NewOfferMenu);
+            StackedMenu("UI_SquadMenu", UIController.EState.Squad);
             SquadMenu squad = Resources.Load<GameObject>("UI_SquadMenu").GetComponent<SquadMenu>();
             foreach (Component part in new Component[] {squad.GetComponentInChildren<Zaltanix.Zombies.UI.Widgets.SelectedCharacterWidget>(true), squad.GetComponentInChildren<UnityEngine.UI.ScrollRect>(true)})
             {
@@ -50,12 +50,5 @@ namespace Zaltanix.Zombies.Host
         }
 
         private static readonly string[] SquadCommands = {"User/UpdateSquad", "CharacterService/LevelUp", "Item/LevelUp"};
-
-        private static void SquadStackedMenu(string name, UIController.EState state)
-        {
-            Menu menu = Resources.Load<GameObject>(name).GetComponent<Menu>();
-            menu.State = state;
-            SceneBuilder.Set(menu, "_needToBeStacked", true);
-        }
     }
 }

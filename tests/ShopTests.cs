@@ -1,0 +1,117 @@
+using System.Linq;
+using zaltanix.corebase.user;
+using zaltanix.inapp;
+using Zaltanix.Zombies.Host;
+using Zaltanix.Zombies.UI.Menus.Gacha;
+using Zaltanix.Zombies.UI.Widgets;
+using Xunit;
+
+namespace Zaltanix.Zombies.Tests
+{
+    public class ShopTests
+    {
+        private static GameServer.Player Player
+        {
+            get { return GameHost.Server.Players.Single(); }
+        }
+
+        [Fact]
+        public void ThePaidWelcomeOfferCreditsItsPackAndOpensItsBox()
+        {
+            using (TestGame game = new TestGame())
+            {
+                UserController user = game.Project<UserController>();
+                int gems = user.GetResourceAmount("gems");
+                Billing.Store.Pay("com.zaltanix.zombies.welcome_pack");
+
+                Assert.True(GameHost.Click("payButton"));
+
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+                Assert.Equal(gems + 300, user.GetResourceAmount("gems"));
+                Assert.Equal(gems + 300, Player.GetResource("gems"));
+                Assert.NotEmpty(game.Find<GachaOpeningMenu>().Prizes);
+                Assert.DoesNotContain("UI_NewOfferMenu", GameHost.VisibleMenus());
+            }
+        }
+
+        [Fact]
+        public void AnUnpaidOrSoldOutOfferCreditsNothing()
+        {
+            using (TestGame game = new TestGame())
+            {
+                int gems = Player.GetResource("gems");
+                Assert.True(GameHost.Click("payButton"));
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_ConfirmationPopup")));
+                Assert.Equal(gems, Player.GetResource("gems"));
+
+                ISalesSystem sales = game.Project<ISalesSystem>();
+                string result = null;
+                Billing.Store.Pay("com.zaltanix.zombies.welcome_pack");
+                sales.Purchase("WELCOME", reply => result = "bought", () => result = "refused");
+                Assert.True(game.RunUntil(() => result != null));
+                Assert.Equal("bought", result);
+                result = null;
+                Billing.Store.Pay("com.zaltanix.zombies.welcome_pack");
+                sales.Purchase("WELCOME", reply => result = "bought", () => result = "refused");
+                Assert.True(game.RunUntil(() => result != null));
+                Assert.Equal("refused", result);
+                Assert.Equal(gems + 300, Player.GetResource("gems"));
+            }
+        }
+
+        private static void OpenShop(TestGame game)
+        {
+            Assert.True(GameHost.Click("closeButton"));
+            Assert.True(GameHost.Click("shopButton"));
+            Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_ShopMenu")));
+        }
+
+        [Fact]
+        public void GemsBoughtWithRealMoneyAreCreditedOnlyOncePaid()
+        {
+            using (TestGame game = new TestGame())
+            {
+                OpenShop(game);
+                UserController user = game.Project<UserController>();
+                int gems = Player.GetResource("gems");
+                Assert.True(GameHost.Click("buyGemsButton"));
+                GameHost.Frames(30);
+                Assert.Equal(gems, Player.GetResource("gems"));
+
+                ShopInAppItemWidget widget = UnityEngine.Object.FindObjectsOfType<UnityEngine.Transform>().First(t => t.name == "buyGemsButton" && t.gameObject.activeInHierarchy).GetComponentInParent<ShopInAppItemWidget>();
+                Billing.Store.Pay(widget.InAppModel.sku);
+                Assert.True(GameHost.Click("buyGemsButton"));
+                Assert.True(game.RunUntil(() => Player.GetResource("gems") > gems));
+                Assert.Equal(gems + widget.InAppModel.amount1, Player.GetResource("gems"));
+                Assert.Equal(gems + widget.InAppModel.amount1, user.GetResourceAmount("gems"));
+                Assert.Contains(game.Log, line => line.Contains("InApp:Shop:Purchased:" + widget.InAppModel.id));
+            }
+        }
+
+        [Fact]
+        public void AStorageFillAnItemAndCharacterFragmentsAreBoughtWithInGameCurrency()
+        {
+            using (TestGame game = new TestGame())
+            {
+                OpenShop(game);
+                UserController user = game.Project<UserController>();
+                Assert.True(GameHost.Click("fillMaterials"));
+                Assert.True(GameHost.Click("AcceptButton"));
+                Assert.True(game.RunUntil(() => Player.GetResource("gems") < 100));
+                Assert.Equal(user.GetResourceAmount("materials"), Player.GetResource("materials"));
+                Assert.True(Player.GetResource("materials") > 1000);
+
+                int gems = Player.GetResource("gems");
+                Assert.True(GameHost.Click("buyItemButton#3"));
+                Assert.True(GameHost.Click("AcceptButton"));
+                Assert.True(game.RunUntil(() => Player.GetResource("gems") < gems));
+                Assert.Equal(user.GetResourceAmount("gems"), Player.GetResource("gems"));
+
+                Assert.True(GameHost.Click("buyFragmentsButton"));
+                Assert.True(game.RunUntil(() => (int) Player.DynamicData["incrementalSales"]["HERO_FRAGMENTS"]["times_purchased"] == 1));
+                Assert.Equal(90, Player.GetResource("characters_currency"));
+                Assert.Equal(90, user.GetResourceAmount("characters_currency"));
+            }
+        }
+    }
+}
