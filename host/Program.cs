@@ -41,6 +41,15 @@ namespace Zaltanix.Zombies.Host
                     case "tap":
                         GameHost.Tap(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
                         break;
+                    case "type":
+                        UnityEngine.UI.InputField field = words.Length < 2 ? null : System.Linq.Enumerable.FirstOrDefault(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.InputField>(), f => f.name == words[1]);
+                        if (field == null)
+                        {
+                            Console.WriteLine("No input field named '" + (words.Length > 1 ? words[1] : string.Empty) + "'");
+                            break;
+                        }
+                        field.text = string.Join(" ", words, 2, words.Length - 2);
+                        break;
                     case "quit":
                         return 0;
                     default:

@@ -168,7 +168,6 @@ namespace GameServer
             JObject state = JObject.Parse(Data("Player").ToString(Formatting.None).Replace("{id_user}", idUser));
             Player player = new Player((JObject) state["user"], (JObject) state["dynamicData"]) {Device = device};
             player.User["id_user"] = idUser;
-            player.User["nick"] = player.Nick + "#" + idUser;
             BaseRules.SeedNewPlayer(this, player);
             _players.Add(player);
             return player;
