@@ -136,6 +136,17 @@ namespace Zaltanix.Zombies.Host
             return handled;
         }
 
+        // The player types TEXT into the active input field named NAME.
+        public static bool Type(string name, string text)
+        {
+            InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().FirstOrDefault(f => f.name == name);
+            if (field != null)
+            {
+                field.text = text;
+            }
+            return field != null;
+        }
+
         private static bool HasAncestors(Transform transform, string[] path, int last)
         {
             for (; last >= 0 && transform != null; transform = transform.parent)

@@ -41,10 +41,16 @@ namespace Zaltanix.Zombies.Host
                     case "tap":
                         GameHost.Tap(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
                         break;
+                    case "type":
+                        if (words.Length < 2 || !GameHost.Type(words[1], string.Join(" ", words, 2, words.Length - 2)))
+                        {
+                            Console.WriteLine("No input field named '" + (words.Length > 1 ? words[1] : string.Empty) + "'");
+                        }
+                        break;
                     case "quit":
                         return 0;
                     default:
-                        Console.WriteLine("Commands: frames N, tree, click NAME, tap X Y, quit");
+                        Console.WriteLine("Commands: frames N, tree, click NAME, tap X Y, type FIELD TEXT, quit");
                         break;
                 }
             }

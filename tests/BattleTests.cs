@@ -13,10 +13,12 @@ namespace Zaltanix.Zombies.Tests
 {
     public class BattleTests
     {
-        // Arena → enemy provider → scene 2 with the opponent's base from /Matchmaking/AttackEnemy, in the deploy state.
+        // Arena → the nickname a guest sets first → enemy provider → scene 2 with the opponent's base from /Matchmaking/AttackEnemy, in the deploy state.
         private static Battle EnterPvpBattle(TestGame game)
         {
             Assert.True(GameHost.Click("battleButton"));
+            Assert.True(GameHost.Type("inputField", "Rider"));
+            Assert.True(GameHost.Click("acceptButton"));
             Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 2 && GameHost.Kernel.IsIdle, 1200));
             return game.Project<Battle>();
         }
