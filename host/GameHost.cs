@@ -122,14 +122,27 @@ namespace Zaltanix.Zombies.Host
             {
                 return false;
             }
+            if (!InputModuleTakes(target))
+            {
+                EngineLoop.Step(FrameTime);
+                return true;
+            }
             bool handled = PointerInput.Click(target);
             EngineLoop.Step(FrameTime);
             return handled;
         }
 
+        // The event system's input module sees each touch first: the tutorial's FilteredInputModule lets through only what it names.
+        private static bool InputModuleTakes(GameObject target)
+        {
+            zaltanix.input.FilteredInputModule module = UnityEngine.Object.FindObjectOfType<zaltanix.input.FilteredInputModule>();
+            return module == null || module.Filter(target);
+        }
+
         public static void Tap(float x, float y)
         {
             PointerInput.Exit();
+            InputModuleTakes(null);
             Vector3 position = new Vector3(x, y, 0f);
             Input.currentTouches.Add(new Touch {fingerId = 0, position = position, phase = TouchPhase.Began, tapCount = 1});
             Input.PressMouse(0, position);

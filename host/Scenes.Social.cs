@@ -4,5 +4,10 @@ namespace Zaltanix.Zombies.Host
     public static partial class Scenes
     {
         private static readonly string[] SocialMenus = { };
+
+        static partial void ConfigureSocial(SceneBuilder scene)
+        {
+            ConfigureTutorial(scene);
+        }
     }
 }

@@ -1,0 +1,74 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Zaltanix.Zombies.Controllers.Tutorial;
+using Zaltanix.Zombies.Host;
+using Zaltanix.Zombies.Model.Characters;
+using Zaltanix.Zombies.UI;
+using Xunit;
+
+namespace Zaltanix.Zombies.Tests
+{
+    public class TutorialAndPlatformTests
+    {
+        private static int ServerProgress(string id)
+        {
+            return (int?) GameHost.Server.Players.First().DynamicData["progress"]?[id]?["currentLevel"] ?? -1;
+        }
+
+        [Fact]
+        public void ANewPlayerPlaysTheMainTutorialFromTheBattleToItsCompletionOnTheServer()
+        {
+            using (TestGame game = new TestGame())
+            {
+                TutorialController tutorial = game.Scene<TutorialController>("tutorial_MAIN");
+                Assert.Equal("Intro", tutorial.fsm.ActiveStateName);
+                Assert.True(game.Project<Model.User.UserModel>("localplayer").isTutorialRunning);
+
+                GameHost.Tap(0f, 0f);
+                Assert.Equal("Battle", tutorial.fsm.ActiveStateName);
+                Assert.Contains(tutorial.baseCampController.View.Model.Characters, c => c.Role == CharacterStaticModel.ERole.Zombie);
+                GameHost.Tap(0f, 0f);
+                Assert.DoesNotContain(tutorial.baseCampController.View.Model.Characters, c => c.Role == CharacterStaticModel.ERole.Zombie);
+                Assert.True(game.RunUntil(() => ServerProgress("tutorial_MAIN") == 1));
+
+                GameHost.Tap(0f, 0f);
+                Assert.Equal("Build", tutorial.fsm.ActiveStateName);
+                GameHost.Click("buildButton");
+                GameHost.Tap(0f, 0f);
+                GameHost.Tap(0f, 0f);
+                Assert.True(game.RunUntil(() => (int) GameHost.Server.Players.First().User["tutorialFinishTime"] > 0));
+                Assert.Equal(TutorialController.COMPLETED_PROGRESS_LEVEL, ServerProgress("tutorial_MAIN"));
+                Assert.False(tutorial.IsRunning);
+                Assert.Contains("[GameAnalytics] design Tutorial:Completed:MAIN 0", game.Log);
+            }
+        }
+
+        [Fact]
+        public void TheTutorialFiltersTouchesAndResumesAtTheFirstStepNotDone()
+        {
+            using (TestGame game = new TestGame())
+            {
+                TutorialController tutorial = game.Scene<TutorialController>("tutorial_MAIN");
+                GameHost.Tap(0f, 0f);
+                GameHost.Tap(0f, 0f);
+                GameHost.Tap(0f, 0f);
+                GameHost.Click("welcomeSaleButton");
+                GameHost.Tap(0f, 0f);
+                Assert.Equal("Build", tutorial.fsm.ActiveStateName);
+                Assert.True(game.RunUntil(() => ServerProgress("tutorial_MAIN") == 1));
+
+                tutorial.Disable();
+                Assert.True(tutorial.CanBeEnabled());
+                tutorial.Enable();
+                Assert.Equal("Build", tutorial.fsm.ActiveStateName);
+                Assert.Single(game.Log, line => line == "[GameAnalytics] design Tutorial:MAIN:1 0");
+
+                TutorialController pvp = game.Scene<TutorialController>("tutorial_PVP");
+                game.Scene<UIController>().TransitionTo(UIController.EState.Management);
+                GameHost.Frames(5);
+                Assert.False(pvp.IsRunning);
+                Assert.Equal(-1, ServerProgress("tutorial_PVP"));
+            }
+        }
+    }
+}
