@@ -18,6 +18,7 @@ namespace Zaltanix.Zombies.Host
             MenuButton("UI_MainMenu", "_clanButton", "OnFactionsMenuButtonClicked");
             MenuButton("UI_Nickname_Popup", "acceptButton", "OnAcceptButtonClicked");
             MenuButton("UI_Nickname_Popup", "cancelButton", "OnCancelButtonClicked");
+            ConfigureTutorial(scene);
         }
 
         private static void Part<T>(string menu) where T : Component

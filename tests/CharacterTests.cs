@@ -54,9 +54,9 @@ namespace Zaltanix.Zombies.Tests
                 Assert.True(GameHost.Click("SquadCharacterSlotWidget"));
                 Assert.True(GameHost.Click("closeButton"));
 
-                Assert.Equal("MAIN_PLAYER-1", squad.GetCharacter(0).Id);
-                Assert.True(game.RunUntil(() => ServerSquadIds().First() == "MAIN_PLAYER-1"));
-                Assert.Equal(new[] {"MAIN_PLAYER-1", "Biker-1", "Hunter-1"}, ServerSquadIds());
+                Assert.Equal("Hockey-1", squad.GetCharacter(0).Id);
+                Assert.True(game.RunUntil(() => ServerSquadIds().First() == "Hockey-1"));
+                Assert.Equal(new[] {"Hockey-1", "Biker-1", "Hunter-1"}, ServerSquadIds());
             }
         }
 
@@ -73,7 +73,7 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(3, squad.CharactersCount);
 
                 List<IMessageBusEvent> syncErrors = SyncErrors(game);
-                game.Project<SquadSystem>().UpdateSquad("1", new[] {"Sheriff-1", "Biker-1", "Hunter-1", "MAIN_PLAYER-1"});
+                game.Project<SquadSystem>().UpdateSquad("1", new[] {"Sheriff-1", "Biker-1", "Hunter-1", "Hockey-1"});
                 Assert.True(game.RunUntil(() => syncErrors.Count == 1));
                 game.Project<SquadSystem>().UpdateSquad("1", new[] {"Sheriff-1", "Sheriff-1"});
                 game.Project<SquadSystem>().UpdateSquad("1", new[] {"Farmer-1"});

@@ -35,6 +35,12 @@ namespace zaltanix.kernel
 
         private void Awake()
         {
+            // The kernel kept from the first boot runs the boot scene again: the scene's own copy goes.
+            if (FindObjectsOfType<Kernel>().Any(kernel => kernel != this))
+            {
+                DestroyImmediate(gameObject);
+                return;
+            }
             DontDestroyOnLoad(gameObject);
             SceneManager.sceneLoaded += OnSceneLoaded;
         }
