@@ -1,5 +1,9 @@
 using System.Linq;
 using Zaltanix.Core.Game.Base.Warehouses;
+using Zaltanix.Zombies.Controllers.BaseCamps;
+using Zaltanix.Zombies.Controllers.Characters;
+using Zaltanix.Zombies.Model.Characters;
+using Zaltanix.Zombies.Views.Characters;
 using Zaltanix.Zombies.Controllers.Rooms;
 using Zaltanix.Zombies.Controllers.States;
 using Zaltanix.Zombies.Host;
@@ -21,6 +25,40 @@ namespace Zaltanix.Zombies.Tests
             Assert.True(GameHost.Click("acceptButton"));
             Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 2 && GameHost.Kernel.IsIdle, 1200));
             return game.Project<Battle>();
+        }
+
+        // The deploy state's tap: the log names where the deploy areas are on screen once the camera has come to them.
+        private static void Deploy(TestGame game, int area = 0)
+        {
+            Assert.True(game.RunUntil(() => game.Log.Any(line => line.StartsWith("Deploy areas")), 600));
+            string[] taps = game.Log.Last(line => line.StartsWith("Deploy areas")).Replace(",", "").Split(' ');
+            GameHost.Tap(float.Parse(taps[4 + 3 * area]), float.Parse(taps[5 + 3 * area]));
+        }
+
+        [Fact]
+        public void TappingTheDeployAreaSpawnsTheSquadThereAndStartsTheBattle()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Battle battle = EnterPvpBattle(game);
+                Assert.True(game.RunUntil(() => game.Log.Any(line => line.StartsWith("Deploy areas")), 600));
+                GameHost.Tap(1280, 287);
+                GameHost.Frames(120);
+                Assert.Equal("Deploy", game.Scene<StatesController>().CurrentStateId);
+
+                Deploy(game);
+                Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
+                Assert.False(battle.Paused);
+                Assert.Contains("UI_GameplayMenu", GameHost.VisibleMenus());
+                float left = game.Scene<BaseCampController>().View.leftDeployArea.position.x;
+                foreach (Character character in battle.localPlayerSquad.Characters.Where(character => character != null))
+                {
+                    CharacterView view = game.Scene<CharactersController>().FindView(character);
+                    Assert.True(view.gameObject.activeInHierarchy);
+                    Assert.InRange(view.transform.position.x, left - 5f, left + 5f);
+                    Assert.Same(game.Scene<Faction>("player"), character.Faction);
+                }
+            }
         }
 
         [Fact]
