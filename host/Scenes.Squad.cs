@@ -49,6 +49,6 @@ namespace Zaltanix.Zombies.Host
             return reply;
         }
 
-        private static readonly string[] SquadCommands = {"User/UpdateSquad", "CharacterService/LevelUp", "Item/LevelUp"};
+        private static readonly string[] SquadCommands = {"User/UpdateSquad", "CharacterService/LevelUp", "Item/LevelUp", "Matchmaking/CancelAttack", "Matchmaking/BattleEnd", "User/EndLevel"};
     }
 }

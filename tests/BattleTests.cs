@@ -11,6 +11,7 @@ using Zaltanix.Zombies.Model.Combat;
 using Zaltanix.Zombies.Model.Rooms;
 using Zaltanix.Zombies.Model.User;
 using Zaltanix.Zombies.UI.Menus;
+using UnityEngine;
 using Xunit;
 
 namespace Zaltanix.Zombies.Tests
@@ -83,6 +84,29 @@ namespace Zaltanix.Zombies.Tests
                 Assert.True(GameHost.Click("AcceptButton"));
                 Assert.True(game.RunUntil(() => game.Find<PvpBattleResultPopup>()?.ContinueButton.gameObject.activeInHierarchy == true));
                 GameHost.Click("ContinueButton");
+                Assert.True(game.RunUntil(() => game.Log.Count(line => line == "Kernel: TaskShowOfferMenu") == 2, 1200));
+                Assert.Equal(1, GameHost.Kernel.CurrentScene.id);
+            }
+        }
+
+        // The battle's three minutes run out (the engine runs six times faster) with no leader guarding the rival's headquarters: a victory.
+        [Fact]
+        public void WhenTheBattleTimeRunsOutTheResultReachesTheServerAndContinueGoesBackToTheCity()
+        {
+            using (TestGame game = new TestGame())
+            {
+                GameServer.Player player = GameHost.Server.FindPlayer(game.Project<UserModel>("localplayer").id_user);
+                Battle battle = EnterPvpBattle(game);
+                int elo = player.GetResource("elo");
+                Deploy(game);
+                Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
+                Time.timeScale = 6f;
+                Assert.True(game.RunUntil(() => battle.finished.Value, 2400));
+                Time.timeScale = 1f;
+                Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);
+                Assert.True(game.RunUntil(() => game.Find<PvpBattleResultPopup>()?.ContinueButton.gameObject.activeInHierarchy == true));
+                Assert.True(game.RunUntil(() => player.GetResource("elo") == elo + battle.eloOnVictory));
+                Assert.True(GameHost.Click("ContinueButton"));
                 Assert.True(game.RunUntil(() => game.Log.Count(line => line == "Kernel: TaskShowOfferMenu") == 2, 1200));
                 Assert.Equal(1, GameHost.Kernel.CurrentScene.id);
             }

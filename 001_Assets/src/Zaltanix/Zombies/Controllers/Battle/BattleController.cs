@@ -110,7 +110,6 @@ namespace Zaltanix.Zombies.Controllers.Battle
         {
             if(Battle.finished.Value) // Must be called only once
                 return;
-            Battle.finished.Value = true;
             
             Enemy opponent = _enemiesWarehouse.Find(Battle.opponentId);
             _enemyProvider.RegisterBattleWith(opponent);
@@ -130,6 +129,7 @@ namespace Zaltanix.Zombies.Controllers.Battle
             {
                 Battle.result.Value = Model.Combat.Battle.BATTLE_RESULT.DEFEAT;
             }
+            Battle.finished.Value = true;
 
             Battle.Paused = true;
 
