@@ -26,6 +26,7 @@ namespace Zaltanix.Zombies.Host
         public static void Start()
         {
             EngineLoop.Reset();
+            typeof(Zaltanix.Zombies.Tasks.TaskShowOfferMenu).GetProperty("IsCompleted", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).SetValue(null, false); // a new run of the app
             Server?.Stop();
             Server = new GameServer.Server(ServerUrl, System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Data"));
             int startTime = (int) DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -162,6 +163,13 @@ namespace Zaltanix.Zombies.Host
                 }
             }
             return last < 0;
+        }
+
+        // The application goes to the background for the given seconds and comes back.
+        public static void Pause(float seconds)
+        {
+            EngineLoop.Pause(seconds);
+            EngineLoop.Step(FrameTime);
         }
 
         // The event system's input module sees each touch first: the tutorial's FilteredInputModule lets through only what it names.

@@ -47,10 +47,13 @@ namespace Zaltanix.Zombies.Host
                             Console.WriteLine("No input field named '" + (words.Length > 1 ? words[1] : string.Empty) + "'");
                         }
                         break;
+                    case "pause":
+                        GameHost.Pause(float.Parse(words[1], CultureInfo.InvariantCulture));
+                        break;
                     case "quit":
                         return 0;
                     default:
-                        Console.WriteLine("Commands: frames N, tree, click NAME, tap X Y, type FIELD TEXT, quit");
+                        Console.WriteLine("Commands: frames N, tree, click NAME, tap X Y, type FIELD TEXT, pause SECONDS, quit");
                         break;
                 }
             }

@@ -12,6 +12,7 @@ namespace Zaltanix.Zombies.Host
     {
         private static void ConfigureTutorial(SceneBuilder scene)
         {
+            ConfigurePlatformScene(scene);
             Tasks.TaskSetupStates setup = scene.Get<Tasks.TaskSetupStates>();
             setup.states = setup.states.Concat(new[] {"Battle"}).ToArray();
             TutorialController main = scene.GetAll<TutorialController>().First(t => t.tutorialId == "MAIN");

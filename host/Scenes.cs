@@ -128,6 +128,7 @@ namespace Zaltanix.Zombies.Host
             UISettings uiSettings = ScriptableObject.CreateInstance<UISettings>();
             uiSettings.menus.AddRange(AllMenus().Select(menu => new MenuModel {menuName = menu.Split(':')[0]}));
             project.GetComponentInChildren<GameSystemsInstaller>().uiSettings = uiSettings;
+            ConfigurePlatform(project);
         }
 
         private static void BuildBoot()

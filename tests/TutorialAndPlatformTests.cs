@@ -80,5 +80,63 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(-1, ServerProgress("tutorial_PVP"));
             }
         }
+
+        [Fact]
+        public void ThePlayerRatesTheGameInTheStoreAndTurnsMusicAndEffectsOffInTheSettings()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Zaltanix.Core.Game.Audio.AudioSystem audio = game.Project<Zaltanix.Core.Game.Audio.AudioSystem>();
+                GameHost.Click("closeButton");
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_RatePopup")));
+                GameHost.Click("yesButton");
+                Assert.Equal("https://play.google.com/store/apps/details?id=com.zaltanix.zombies", UnityEngine.Application.lastOpenedUrl);
+                Assert.DoesNotContain("UI_RatePopup", GameHost.VisibleMenus());
+
+                Assert.True(GameHost.Click("settingsButton"));
+                GameHost.Click("musicToggle/button");
+                Assert.Equal(0f, audio.GetVolume(Zaltanix.Core.Game.Audio.AudioSystem.ECategory.BGM));
+                Assert.Equal(1f, audio.GetVolume(Zaltanix.Core.Game.Audio.AudioSystem.ECategory.EFFECTS));
+                GameHost.Click("effectsToggle/button");
+                Assert.Equal(0f, audio.GetVolume(Zaltanix.Core.Game.Audio.AudioSystem.ECategory.EFFECTS_EVENTS));
+                GameHost.Click("musicToggle/button");
+                Assert.Equal(1f, audio.GetVolume(Zaltanix.Core.Game.Audio.AudioSystem.ECategory.BGM_EVENTS));
+                Assert.True(PlayerPrefsX.GetBool("MUSIC_ENABLED") && !PlayerPrefsX.GetBool("EFFECTS_ENABLED"));
+            }
+        }
+
+        [Fact]
+        public void SayingNoToTheRatePopupOpensNothingAndTheSavedSoundChoicesApplyAtTheNextStart()
+        {
+            using (TestGame game = new TestGame())
+            {
+                GameHost.Click("closeButton");
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_RatePopup")));
+                string opened = UnityEngine.Application.lastOpenedUrl;
+                GameHost.Click("noButton");
+                Assert.DoesNotContain("UI_RatePopup", GameHost.VisibleMenus());
+                Assert.Same(opened, UnityEngine.Application.lastOpenedUrl);
+
+                PlayerPrefsX.SetBool("MUSIC_ENABLED", false);
+                game.Find<zaltanix.kernel.RestartManager>().Restart();
+                Assert.True(GameHost.RunUntilIdle(1200));
+                Assert.Equal(0f, game.Project<Zaltanix.Core.Game.Audio.AudioSystem>().GetVolume(Zaltanix.Core.Game.Audio.AudioSystem.ECategory.BGM));
+                Assert.Equal(1f, game.Project<Zaltanix.Core.Game.Audio.AudioSystem>().GetVolume(Zaltanix.Core.Game.Audio.AudioSystem.ECategory.EFFECTS));
+            }
+        }
+
+        [Fact]
+        public void LeavingTheGameSchedulesItsLocalNotificationsAndComingBackCancelsThem()
+        {
+            using (TestGame game = new TestGame())
+            {
+                GameHost.Pause(60f);
+                string[] scheduled = game.Log.Where(line => line.StartsWith("[Notifications] zombies_default #")).ToArray();
+                Assert.Single(scheduled, line => line.EndsWith("Zombies - NA_MAX_JUNKYARD_NOTIFICATION_TITLE"));
+                Assert.Single(scheduled, line => line.EndsWith("Zombies - HE_NOTIFICATION_ONE_HOUR_TO_FINISH_TITLE"));
+                int id = int.Parse(scheduled[0].Split('#', ' ')[3]);
+                Assert.Equal(Unity.Notifications.Android.NotificationStatus.Unknown, Unity.Notifications.Android.AndroidNotificationCenter.CheckScheduledNotificationStatus(id));
+            }
+        }
     }
 }

@@ -63,6 +63,7 @@ namespace Unity.Notifications.Android
             }
             _lastId++;
             _scheduled[_lastId] = notification;
+            UnityEngine.Debug.Log("[Notifications] " + channelId + " #" + _lastId + " at " + notification.FireTime.ToString("u") + ": " + notification.Title + " - " + notification.Text);
             return _lastId;
         }
 

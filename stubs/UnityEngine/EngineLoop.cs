@@ -303,6 +303,20 @@ namespace UnityEngine
             obj.isDestroyed = true;
         }
 
+        // The application goes to the background for the given real seconds and comes back: OnApplicationPause(true), then (false).
+        public static void Pause(float seconds)
+        {
+            foreach (MonoBehaviour behaviour in LiveBehaviours().Where(b => b.isActiveAndEnabled))
+            {
+                behaviour.InvokeMessage("OnApplicationPause", true);
+            }
+            Time.Sleep(seconds);
+            foreach (MonoBehaviour behaviour in LiveBehaviours().Where(b => b.isActiveAndEnabled))
+            {
+                behaviour.InvokeMessage("OnApplicationPause", false);
+            }
+        }
+
         public static void MakeAsset(GameObject prefab)
         {
             prefab.isAsset = true;

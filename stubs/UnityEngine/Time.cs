@@ -48,6 +48,11 @@ namespace UnityEngine
             time += deltaTime;
         }
 
+        internal static void Sleep(float seconds)
+        {
+            realtimeSinceStartup += seconds;
+        }
+
         internal static void Reset()
         {
             time = 0f;
