@@ -31,6 +31,7 @@ namespace Zaltanix.Zombies.Host
             JoinButton<UI.Menus.MainMenu>("UI_MainMenu", "settingsButton", "OnSettingsClicked");
             JoinButton<UI.Menus.SettingsMenu>("UI_SettingsMenu", "musicToggle/button", "OnMusicButton");
             JoinButton<UI.Menus.SettingsMenu>("UI_SettingsMenu", "effectsToggle/button", "OnEffectsButton");
+            JoinButton<UI.Widgets.Buttons.SocialButton>("UI_SettingsMenu", "socialButton/connectedToggle/button", "OnConnectButton", Resources.Load<GameObject>("UI_SettingsMenu").GetComponentInChildren<UI.Widgets.Buttons.SocialButton>(true));
         }
     }
 }

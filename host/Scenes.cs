@@ -43,7 +43,7 @@ namespace Zaltanix.Zombies.Host
             "DiCustomFactoriesInstaller", "DiHordeEventInstaller",
             "DISalesInstaller", "DiCombatLogInstaller", "DIRoomServiceInstaller", "DISquadServiceInstaller", "DIBattleServiceInstaller",
             "DICharacterServiceInstaller", "DITutorialSystemInstaller", "DISystemsInstaller", "DiAuthenticationInstaller",
-            "DiAchievementSystemInstallerExampe", "DIGameSettingsInstaller", "DIRankingInstaller", "DIFactionsSystemInstaller", "DIChatInstaller",
+            "DIGameSettingsInstaller", "DIRankingInstaller", "DIFactionsSystemInstaller", "DIChatInstaller",
             "DiClanSystemInstaller", "DiDebugInstaller"
         };
 
@@ -55,7 +55,8 @@ namespace Zaltanix.Zombies.Host
             "DISnapshotCameraInstaller", "DIProjectilesControllersInstaller", "DICharactersControllersInstaller", "DiMovementSystemInstaller",
             "DiNumberDisplayerInstaller", "DiStatesControllerInstaller", "DiRoomSystemInstaller", "DiSkillSystemInstaller", "DiWeaponsInstaller",
             "DIFactionsControllerInstaller", "DITutorialControllersInstaller", "DiCombatLogUiInstaller", "DIArenasInstaller", "DIPathfindingInstaller",
-            "DIARInstaller", "DIARStudioInstaller", "DiGachaPrizesInstaller", "DiEnemyProviderInstaller", "DIBattleControllersInstaller", "DiItemInstaller", "DiCharacterInstaller", "DiHordeEventGameplayInstaller"
+            "DIARInstaller", "DIARStudioInstaller", "DiGachaPrizesInstaller", "DiEnemyProviderInstaller", "DIBattleControllersInstaller", "DiItemInstaller", "DiCharacterInstaller", "DiHordeEventGameplayInstaller",
+            "Zaltanix.Zombies.Achievements.DiAchievementSystemInstaller"
         };
 
         public static readonly string[] Menus =

@@ -51,6 +51,7 @@ namespace GooglePlayGames
 
         public void ReportProgress(string achievementId, double progress, Action<bool> callback)
         {
+            UnityEngine.Debug.Log("[PlayGames] " + (IsAuthenticated() ? _signedInId : "nobody") + " reports achievement " + achievementId + " at " + progress + "%");
             callback?.Invoke(IsAuthenticated() && !string.IsNullOrEmpty(achievementId));
         }
 
