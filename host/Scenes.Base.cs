@@ -37,8 +37,10 @@ namespace Zaltanix.Zombies.Host
             OneShotEffects(scene);
             JoinButton<Zaltanix.Zombies.UI.Menus.BuildingMenu>("UI_BuildingMenu", "SaveButton", "OnSaveChangesButtonClicked");
             JoinButton<Zaltanix.Zombies.UI.Menus.BuildingMenu>("UI_BuildingMenu", "cancelButton", "OnCancelChangesButtonClicked");
+            ContextualRoomWidgetPrefab();
+            ConfirmationPopupPrefab();
             scene.Get<Zaltanix.Zombies.Tasks.TaskInitWarehouses>().Completed += task => PrintWarehouses();
-            scene.Get<Zaltanix.Zombies.Tasks.TaskBuildCamp>().Completed += task => PrintBaseCamp(scene);
+            scene.Get<Zaltanix.Zombies.Tasks.TaskCenterCamera>().Completed += task => scene.Get<BaseCampController>().StartCoroutine(PrintBaseCamp(scene));
             Zaltanix.Kernel.IMessageBusGlobalSubscriber bus = ProjectContext.Instance.Container.Resolve<Zaltanix.Kernel.IMessageBusGlobalSubscriber>();
             if (_printedBus != bus)
             {
@@ -51,7 +53,9 @@ namespace Zaltanix.Zombies.Host
                 SceneBuilder.Set(plane, "_longClickDuration", 0.5f);
                 SceneBuilder.Set(plane, "_width", 16 * scene.Get<RoomController>().SectorDimensions.x);
                 SceneBuilder.Set(plane, "_height", 6 * scene.Get<RoomController>().SectorDimensions.y);
+                plane.transform.rotation = Quaternion.Euler(-90f, 0f, 0f);
             }
+            BaseCamera(scene);
             RoomFramesController frames = scene.Get<RoomFramesController>();
             MeshFilter frame = scene.Add<MeshFilter>(scene.Child(frames.gameObject, "Frame"));
             frames.RoomFramesByTypeList = ProjectContext.Instance.Container.Resolve<GameStaticModel>().Rooms.Select(id => new RoomFramesController.RoomFramesByType
@@ -60,14 +64,30 @@ namespace Zaltanix.Zombies.Host
             }).ToList();
         }
 
-        // The base as TaskBuildCamp shows it: its sectors, rooms, exterior walls, doors and underground floor.
-        private static void PrintBaseCamp(SceneBuilder scene)
+        // The base as TaskBuildCamp shows it: its sectors, rooms, exterior walls, doors and underground floor, once the camera is centred on it.
+        private static System.Collections.IEnumerator PrintBaseCamp(SceneBuilder scene)
         {
+            yield return new WaitWhile(() => scene.Get<Zaltanix.Zombies.Utils.CameraBoxedZoom>().IsTweening);
             BaseCamp camp = scene.Get<BaseCampController>().View.Model;
             UndergroundFloorController underground = scene.Get<UndergroundFloorController>();
             Debug.Log("Base camp: " + camp.Width + "x" + camp.Height + " sectors; rooms " + string.Join(", ", camp.Select(room => room.Id + " level " + room.Level + " at " + room.X + "," + room.Y + " (tap " + TapOn(room) + ")"))
                       + "; " + UnityEngine.Object.FindObjectsOfType<Zaltanix.Zombies.Views.Rooms.ExteriorWallView>().Length + " exterior walls; " + scene.Get<Zaltanix.Zombies.Controllers.Obstacles.DoorObstaclesController>().Count() + " doors; "
                       + underground.UndergroundTilePool.pooledElements.Count(element => element.IsUsed && element.SceneObject.activeSelf) + " underground tiles");
+        }
+
+        // The camera as the scene file sets it: looking at the base standing before it, moved within the base's width and height and zoomed between two distances.
+        private static void BaseCamera(SceneBuilder scene)
+        {
+            Zaltanix.Zombies.Tasks.TaskSetupCamera setup = scene.Get<Zaltanix.Zombies.Tasks.TaskSetupCamera>();
+            Vector2 sector = scene.Get<RoomController>().SectorDimensions;
+            scene.MainCamera.transform.rotation = Quaternion.identity;
+            SceneBuilder.Set(setup, "_initialPosition", new Vector3(0f, 7f, -32f));
+            SceneBuilder.Set(setup, "_minZoom", -10f);
+            SceneBuilder.Set(setup, "_maxZoom", -60f);
+            Transform[] pivots = {(Transform) typeof(Zaltanix.Zombies.Tasks.TaskSetupCamera).GetField("_topLeftMovementPivot", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(setup),
+                (Transform) typeof(Zaltanix.Zombies.Tasks.TaskSetupCamera).GetField("_bottomRightMovementPivot", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(setup)};
+            pivots[0].position = new Vector3(-8f * sector.x, 3f * sector.y + 7f, 0f);
+            pivots[1].position = new Vector3(8f * sector.x, -3f * sector.y, 0f);
         }
 
         // The screen point of a room's centre, for the typed input's tap.
@@ -119,21 +139,24 @@ namespace Zaltanix.Zombies.Host
             JoinButton<Zaltanix.Zombies.UI.Menus.BuildMenu>("UI_BuildMenu", "closeBuildButton", "OnCloseButtonClick");
         }
 
-        // A part of a menu or widget that its prefab holds on a child of its own (the builder found the owner's own component).
+        // A part of a menu or widget that its prefab holds on a child of its own (the builder had given it the owner's own component or another field's).
         private static void ChildPart<T>(string menu, string field) where T : Component
         {
-            ChildPart(Resources.Load<GameObject>(menu).GetComponent<T>(), field);
+            ChildPart(Resources.Load<GameObject>(menu).GetComponentInChildren<T>(true), field);
         }
 
-        private static void ChildPart(Component owner, string field)
+        private static Component ChildPart(Component owner, string field)
         {
             FieldInfo info = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (((Component) info.GetValue(owner)).gameObject == owner.gameObject)
+            Component current = info.GetValue(owner) as Component;
+            if (current == null || current.gameObject == owner.gameObject || current.name != field.TrimStart('_'))
             {
-                GameObject part = new GameObject(field.TrimStart('_'), typeof(RectTransform));
-                part.transform.SetParent(owner.transform, false);
-                info.SetValue(owner, part.GetComponent(info.FieldType) ?? part.AddComponent(info.FieldType));
+                GameObject part = UnityEngine.Object.Instantiate(SceneBuilder.Prefab(info.FieldType), owner.transform);
+                part.name = field.TrimStart('_');
+                current = part.GetComponent(info.FieldType);
+                info.SetValue(owner, current);
             }
+            return current;
         }
 
         // The main menu a menu shows with is the scene's, set by the UIController: the prefab holds none.
@@ -169,6 +192,33 @@ namespace Zaltanix.Zombies.Host
                 pool.pooledObject = effect;
                 return new Zaltanix.Zombies.Utils.Data.PoolByTypeNode {Type = name, Pool = pool};
             }).ToArray();
+        }
+
+        // The main menu's contextual room widget: a price button to upgrade (or finish) with gems and one to upgrade with resources.
+        private static void ContextualRoomWidgetPrefab()
+        {
+            ChildPart<Zaltanix.Zombies.UI.Widgets.ContextualRoomWidget>("UI_MainMenu", "ResourcesOfferButton");
+            ChildPart<Zaltanix.Zombies.UI.Widgets.ContextualRoomWidget>("UI_MainMenu", "RoomWarningMessage");
+            Zaltanix.Zombies.UI.Widgets.ContextualRoomWidget widget = Resources.Load<GameObject>("UI_MainMenu").GetComponentInChildren<Zaltanix.Zombies.UI.Widgets.ContextualRoomWidget>(true);
+            foreach (var offer in new[] {"PremiumOfferButton:OnPremiumUpdateButtonClicked", "ResourcesOfferButton:OnResourceUpdateClicked"}.Select(entry => entry.Split(':')))
+            {
+                JoinButton<Zaltanix.Zombies.UI.Menus.MainMenu>("UI_MainMenu", "ContextualRoomWidget/" + offer[0], offer[1], widget);
+                Zaltanix.Zombies.UI.Widgets.PriceButton price = widget.transform.Find(offer[0]).GetComponent<Zaltanix.Zombies.UI.Widgets.PriceButton>();
+                if (price.button.gameObject != price.gameObject)
+                {
+                    UnityEngine.Object.DestroyImmediate(price.button.gameObject);
+                    price.button = price.GetComponent<Button>();
+                }
+            }
+        }
+
+        // The confirmation popup's accept and cancel buttons.
+        private static void ConfirmationPopupPrefab()
+        {
+            Zaltanix.Zombies.UI.Menus.ConfirmationPopup popup = Resources.Load<GameObject>("UI_ConfirmationPopup").GetComponent<Zaltanix.Zombies.UI.Menus.ConfirmationPopup>();
+            JoinButton<Zaltanix.Zombies.UI.Menus.ConfirmationPopup>("UI_ConfirmationPopup", "AcceptButton", "OnAcceptButtonClick");
+            JoinButton<Zaltanix.Zombies.UI.Menus.ConfirmationPopup>("UI_ConfirmationPopup", "cancelButton", "OnCancelButtonClick");
+            SceneBuilder.Set(popup, "_cancelButton", popup.transform.Find("cancelButton").gameObject);
         }
 
         // A menu that the UIController stacks over the main menu, with the state its prefab names.

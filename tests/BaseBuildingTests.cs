@@ -28,12 +28,30 @@ namespace Zaltanix.Zombies.Tests
             return game.Scene<BaseCampController>().View.Model;
         }
 
-        // The player taps a room (the main menu shows with its contextual widget), then opens the build menu.
+        // The player taps a room (the main menu shows with its contextual widget, or the room's produced resources are collected).
+        private static RoomModel TapRoom(TestGame game, string id)
+        {
+            RoomModel room = Camp(game).Single(r => r.Id == id);
+            string[] tap = Scenes.TapOn(room).Split(' ');
+            GameHost.Tap(float.Parse(tap[0]), float.Parse(tap[1]));
+            return room;
+        }
+
         private static void OpenBuildMenu(TestGame game)
         {
-            string[] tap = Scenes.TapOn(Camp(game).GetRoom(7, 3)).Split(' ');
-            GameHost.Tap(float.Parse(tap[0]), float.Parse(tap[1]));
+            TapRoom(game, "headquarters-1");
             Assert.True(GameHost.Click("buildButton"));
+        }
+
+        private static JToken ServerBuilding(TestGame game, RoomModel room)
+        {
+            return Player(game).DynamicData["buildings"][room.Building.Id];
+        }
+
+        private static void AssertResource(TestGame game, string id, int amount)
+        {
+            Assert.Equal(amount, Player(game).GetResource(id));
+            Assert.Equal(amount, game.Project<UserController>().GetResourceAmount(id));
         }
 
         [Fact]
@@ -99,6 +117,45 @@ namespace Zaltanix.Zombies.Tests
                 GameHost.Click("warehouseButton");
                 Assert.Equal(StatesController.STATE_MANAGEMENT, game.Scene<StatesController>().CurrentStateId);
                 Assert.Single(Camp(game), room => room.Template.id == "warehouse");
+            }
+        }
+    
+        [Fact]
+        public void ARoomIsUpgradedWithMaterials()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel headquarters = TapRoom(game, "headquarters-1");
+                Assert.True(GameHost.Click("ResourcesOfferButton"));
+                Assert.True(GameHost.Click("AcceptButton"));
+                Assert.True(game.RunUntil(() => (int) ServerBuilding(game, headquarters)["bIsBuilding"] == 1));
+                Assert.True(headquarters.Building.IsBuilding);
+                AssertResource(game, "materials", 200);
+                AssertResource(game, "supplies", 600);
+                AssertResource(game, "builder", 0);
+            }
+        }
+
+        [Fact]
+        public void UpgradesNeedTheMainBuildingsLevelAndGemsUpgradeAtOnce()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel junkyard = TapRoom(game, "junkyard-1");
+                Zaltanix.Zombies.UI.Widgets.ContextualRoomWidget widget = game.Find<Zaltanix.Zombies.UI.Widgets.ContextualRoomWidget>();
+                Assert.True(widget.RoomWarningMessage.gameObject.activeSelf);
+                Assert.False(widget.ResourcesOfferButton.gameObject.activeSelf);
+                Assert.False(game.Scene<RoomSystem>().Build(junkyard.Id, 1));
+
+                RoomModel headquarters = TapRoom(game, "headquarters-1");
+                Assert.True(GameHost.Click("PremiumOfferButton"));
+                Assert.True(GameHost.Click("AcceptButton"));
+                Assert.True(game.RunUntil(() => (int) ServerBuilding(game, headquarters)["level"] == 1));
+                Assert.Equal(1, headquarters.Level);
+                AssertResource(game, "gems", 86);
+                AssertResource(game, "materials", 1000);
+                TapRoom(game, "junkyard-1");
+                Assert.True(widget.ResourcesOfferButton.gameObject.activeSelf);
             }
         }
     }
