@@ -29,6 +29,10 @@ namespace Zaltanix.Zombies.Host
                     case "frames":
                         GameHost.Frames(words.Length > 1 ? int.Parse(words[1]) : 1);
                         break;
+                    case "wait":
+                        EngineLoop.Step(float.Parse(words[1], CultureInfo.InvariantCulture));
+                        GameHost.Frames(1);
+                        break;
                     case "tree":
                         Console.Write(GameHost.Tree());
                         break;
@@ -50,7 +54,7 @@ namespace Zaltanix.Zombies.Host
                     case "quit":
                         return 0;
                     default:
-                        Console.WriteLine("Commands: frames N, tree, click NAME, tap X Y, type FIELD TEXT, quit");
+                        Console.WriteLine("Commands: frames N, wait SECONDS, tree, click NAME, tap X Y, type FIELD TEXT, quit");
                         break;
                 }
             }

@@ -39,6 +39,7 @@ namespace Zaltanix.Zombies.Host
             JoinButton<Zaltanix.Zombies.UI.Menus.BuildingMenu>("UI_BuildingMenu", "cancelButton", "OnCancelChangesButtonClicked");
             ContextualRoomWidgetPrefab();
             ConfirmationPopupPrefab();
+            JoinButton<Zaltanix.Zombies.UI.Menus.FinishRoomPopup>("UI_FinishRoomPopup", "acceptButton", "OnAcceptButtonClicked");
             scene.Get<Zaltanix.Zombies.Tasks.TaskInitWarehouses>().Completed += task => PrintWarehouses();
             scene.Get<Zaltanix.Zombies.Tasks.TaskCenterCamera>().Completed += task => scene.Get<BaseCampController>().StartCoroutine(PrintBaseCamp(scene));
             Zaltanix.Kernel.IMessageBusGlobalSubscriber bus = ProjectContext.Instance.Container.Resolve<Zaltanix.Kernel.IMessageBusGlobalSubscriber>();

@@ -12,6 +12,7 @@ using Zaltanix.Zombies.Controllers.States;
 using Zaltanix.Zombies.Host;
 using Zaltanix.Zombies.Model.BaseCamps;
 using Zaltanix.Zombies.Model.Rooms;
+using UnityEngine;
 using Xunit;
 
 namespace Zaltanix.Zombies.Tests
@@ -156,6 +157,48 @@ namespace Zaltanix.Zombies.Tests
                 AssertResource(game, "materials", 1000);
                 TapRoom(game, "junkyard-1");
                 Assert.True(widget.ResourcesOfferButton.gameObject.activeSelf);
+            }
+        }
+    
+        private static RoomModel StartUpgrade(TestGame game, string id)
+        {
+            RoomModel room = TapRoom(game, id);
+            Assert.True(GameHost.Click("ResourcesOfferButton"));
+            Assert.True(GameHost.Click("AcceptButton"));
+            Assert.True(game.RunUntil(() => (int) ServerBuilding(game, room)["bIsBuilding"] == 1));
+            return room;
+        }
+
+        [Fact]
+        public void AnUpgradeFinishesOnItsTimer()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel headquarters = StartUpgrade(game, "headquarters-1");
+                EngineLoop.Step(121f);
+                Assert.True(game.RunUntil(() => (int) ServerBuilding(game, headquarters)["level"] == 1));
+                Assert.Equal(1, headquarters.Level);
+                Assert.False(headquarters.Building.IsBuilding);
+                AssertResource(game, "builder", 1);
+            }
+        }
+
+        [Fact]
+        public void ABuildingRoomFinishesOnlyOnTimeOrForGemsWhenItsBuilderIsWanted()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel headquarters = StartUpgrade(game, "headquarters-1");
+                Assert.False(game.Scene<RoomSystem>().FinishBuild(headquarters.Id));
+                Assert.True(GameHost.Click("buildButton"));
+                Assert.True(GameHost.Click("productionButton"));
+                Assert.True(GameHost.Click("orchardButton"));
+                Assert.True(GameHost.Click("acceptButton"));
+                Assert.True(game.RunUntil(() => (int) ServerBuilding(game, headquarters)["level"] == 1));
+                Assert.Equal(1, headquarters.Level);
+                AssertResource(game, "gems", 98);
+                AssertResource(game, "builder", 1);
+                Assert.NotEqual(StatesController.STATE_MANAGEMENT, game.Scene<StatesController>().CurrentStateId);
             }
         }
     }
