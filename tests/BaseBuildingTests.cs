@@ -201,5 +201,39 @@ namespace Zaltanix.Zombies.Tests
                 Assert.NotEqual(StatesController.STATE_MANAGEMENT, game.Scene<StatesController>().CurrentStateId);
             }
         }
+    
+        [Fact]
+        public void ProducedResourcesAreCollectedByTappingTheRoom()
+        {
+            using (TestGame game = new TestGame())
+            {
+                List<RoomResourcesCollectedEvent> collected = new List<RoomResourcesCollectedEvent>();
+                game.Project<IMessageBusGlobalSubscriber>().Subscribe<RoomResourcesCollectedEvent>(e => collected.Add((RoomResourcesCollectedEvent) e));
+                EngineLoop.Step(600f);
+                GameHost.Frames(30);
+                TapRoom(game, "junkyard-1");
+                Assert.True(game.RunUntil(() => collected.Count == 1));
+                AssertResource(game, "materials", 1060);
+            }
+        }
+
+        [Fact]
+        public void ARoomStoresUpToItsStorageAndCollectingStopsAtThePlayersCapacity()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomSystem rooms = game.Scene<RoomSystem>();
+                Assert.Equal(3500, game.Project<zaltanix.buildings.BuildingsController>().CalculateMaxCapacity("materials"));
+                int[] amounts = Enumerable.Range(0, 6).Select(i =>
+                {
+                    EngineLoop.Step(6000f);
+                    int amount = rooms.CollectResources("junkyard-1");
+                    game.RunUntil(() => Player(game).GetResource("materials") == game.Project<UserController>().GetResourceAmount("materials"));
+                    return amount;
+                }).ToArray();
+                Assert.Equal(new[] {500, 500, 500, 500, 500, 0}, amounts);
+                AssertResource(game, "materials", 3500);
+            }
+        }
     }
 }
