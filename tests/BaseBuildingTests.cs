@@ -235,5 +235,22 @@ namespace Zaltanix.Zombies.Tests
                 AssertResource(game, "materials", 3500);
             }
         }
+    
+        [Fact]
+        public void EachRoomEventIsSentToTheAnalytics()
+        {
+            using (TestGame game = new TestGame())
+            {
+                StartUpgrade(game, "headquarters-1");
+                EngineLoop.Step(600f);
+                GameHost.Frames(30);
+                TapRoom(game, "junkyard-1");
+                Assert.True(game.RunUntil(() => game.Log.Contains("[GameAnalytics] resource Source:materials:Collect:junkyard 60")));
+                Assert.Contains("[GameAnalytics] design Room:Operations:BUILD_STARTED:headquarters:1 800", game.Log);
+                Assert.Contains("[GameAnalytics] resource Sink:supplies:Build:headquarters 400", game.Log);
+                Assert.Contains("[GameAnalytics] design Room:Operations:BUILD_FINISHED:headquarters:1 0", game.Log);
+                Assert.Contains("[GameAnalytics] design Room:Operations:COLLECTED:junkyard:0 0", game.Log);
+            }
+        }
     }
 }
