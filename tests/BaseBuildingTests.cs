@@ -12,6 +12,7 @@ using Zaltanix.Zombies.Controllers.States;
 using Zaltanix.Zombies.Host;
 using Zaltanix.Zombies.Model.BaseCamps;
 using Zaltanix.Zombies.Model.Rooms;
+using UnityEngine;
 using Xunit;
 
 namespace Zaltanix.Zombies.Tests
@@ -28,12 +29,30 @@ namespace Zaltanix.Zombies.Tests
             return game.Scene<BaseCampController>().View.Model;
         }
 
-        // The player taps a room (the main menu shows with its contextual widget), then opens the build menu.
+        // The player taps a room (the main menu shows with its contextual widget, or the room's produced resources are collected).
+        private static RoomModel TapRoom(TestGame game, string id)
+        {
+            RoomModel room = Camp(game).Single(r => r.Id == id);
+            string[] tap = Scenes.TapOn(room).Split(' ');
+            GameHost.Tap(float.Parse(tap[0]), float.Parse(tap[1]));
+            return room;
+        }
+
         private static void OpenBuildMenu(TestGame game)
         {
-            string[] tap = Scenes.TapOn(Camp(game).GetRoom(7, 3)).Split(' ');
-            GameHost.Tap(float.Parse(tap[0]), float.Parse(tap[1]));
+            TapRoom(game, "headquarters-1");
             Assert.True(GameHost.Click("buildButton"));
+        }
+
+        private static JToken ServerBuilding(TestGame game, RoomModel room)
+        {
+            return Player(game).DynamicData["buildings"][room.Building.Id];
+        }
+
+        private static void AssertResource(TestGame game, string id, int amount)
+        {
+            Assert.Equal(amount, Player(game).GetResource(id));
+            Assert.Equal(amount, game.Project<UserController>().GetResourceAmount(id));
         }
 
         [Fact]
@@ -99,6 +118,138 @@ namespace Zaltanix.Zombies.Tests
                 GameHost.Click("warehouseButton");
                 Assert.Equal(StatesController.STATE_MANAGEMENT, game.Scene<StatesController>().CurrentStateId);
                 Assert.Single(Camp(game), room => room.Template.id == "warehouse");
+            }
+        }
+    
+        [Fact]
+        public void ARoomIsUpgradedWithMaterials()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel headquarters = TapRoom(game, "headquarters-1");
+                Assert.True(GameHost.Click("ResourcesOfferButton"));
+                Assert.True(GameHost.Click("AcceptButton"));
+                Assert.True(game.RunUntil(() => (int) ServerBuilding(game, headquarters)["bIsBuilding"] == 1));
+                Assert.True(headquarters.Building.IsBuilding);
+                AssertResource(game, "materials", 200);
+                AssertResource(game, "supplies", 600);
+                AssertResource(game, "builder", 0);
+            }
+        }
+
+        [Fact]
+        public void UpgradesNeedTheMainBuildingsLevelAndGemsUpgradeAtOnce()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel junkyard = TapRoom(game, "junkyard-1");
+                Zaltanix.Zombies.UI.Widgets.ContextualRoomWidget widget = game.Find<Zaltanix.Zombies.UI.Widgets.ContextualRoomWidget>();
+                Assert.True(widget.RoomWarningMessage.gameObject.activeSelf);
+                Assert.False(widget.ResourcesOfferButton.gameObject.activeSelf);
+                Assert.False(game.Scene<RoomSystem>().Build(junkyard.Id, 1));
+
+                RoomModel headquarters = TapRoom(game, "headquarters-1");
+                Assert.True(GameHost.Click("PremiumOfferButton"));
+                Assert.True(GameHost.Click("AcceptButton"));
+                Assert.True(game.RunUntil(() => (int) ServerBuilding(game, headquarters)["level"] == 1));
+                Assert.Equal(1, headquarters.Level);
+                AssertResource(game, "gems", 86);
+                AssertResource(game, "materials", 1000);
+                TapRoom(game, "junkyard-1");
+                Assert.True(widget.ResourcesOfferButton.gameObject.activeSelf);
+            }
+        }
+    
+        private static RoomModel StartUpgrade(TestGame game, string id)
+        {
+            RoomModel room = TapRoom(game, id);
+            Assert.True(GameHost.Click("ResourcesOfferButton"));
+            Assert.True(GameHost.Click("AcceptButton"));
+            Assert.True(game.RunUntil(() => (int) ServerBuilding(game, room)["bIsBuilding"] == 1));
+            return room;
+        }
+
+        [Fact]
+        public void AnUpgradeFinishesOnItsTimer()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel headquarters = StartUpgrade(game, "headquarters-1");
+                EngineLoop.Step(121f);
+                Assert.True(game.RunUntil(() => (int) ServerBuilding(game, headquarters)["level"] == 1));
+                Assert.Equal(1, headquarters.Level);
+                Assert.False(headquarters.Building.IsBuilding);
+                AssertResource(game, "builder", 1);
+            }
+        }
+
+        [Fact]
+        public void ABuildingRoomFinishesOnlyOnTimeOrForGemsWhenItsBuilderIsWanted()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel headquarters = StartUpgrade(game, "headquarters-1");
+                Assert.False(game.Scene<RoomSystem>().FinishBuild(headquarters.Id));
+                Assert.True(GameHost.Click("buildButton"));
+                Assert.True(GameHost.Click("productionButton"));
+                Assert.True(GameHost.Click("orchardButton"));
+                Assert.True(GameHost.Click("acceptButton"));
+                Assert.True(game.RunUntil(() => (int) ServerBuilding(game, headquarters)["level"] == 1));
+                Assert.Equal(1, headquarters.Level);
+                AssertResource(game, "gems", 98);
+                AssertResource(game, "builder", 1);
+                Assert.NotEqual(StatesController.STATE_MANAGEMENT, game.Scene<StatesController>().CurrentStateId);
+            }
+        }
+    
+        [Fact]
+        public void ProducedResourcesAreCollectedByTappingTheRoom()
+        {
+            using (TestGame game = new TestGame())
+            {
+                List<RoomResourcesCollectedEvent> collected = new List<RoomResourcesCollectedEvent>();
+                game.Project<IMessageBusGlobalSubscriber>().Subscribe<RoomResourcesCollectedEvent>(e => collected.Add((RoomResourcesCollectedEvent) e));
+                EngineLoop.Step(600f);
+                GameHost.Frames(30);
+                TapRoom(game, "junkyard-1");
+                Assert.True(game.RunUntil(() => collected.Count == 1));
+                AssertResource(game, "materials", 1060);
+            }
+        }
+
+        [Fact]
+        public void ARoomStoresUpToItsStorageAndCollectingStopsAtThePlayersCapacity()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomSystem rooms = game.Scene<RoomSystem>();
+                Assert.Equal(3500, game.Project<zaltanix.buildings.BuildingsController>().CalculateMaxCapacity("materials"));
+                int[] amounts = Enumerable.Range(0, 6).Select(i =>
+                {
+                    EngineLoop.Step(6000f);
+                    int amount = rooms.CollectResources("junkyard-1");
+                    game.RunUntil(() => Player(game).GetResource("materials") == game.Project<UserController>().GetResourceAmount("materials"));
+                    return amount;
+                }).ToArray();
+                Assert.Equal(new[] {500, 500, 500, 500, 500, 0}, amounts);
+                AssertResource(game, "materials", 3500);
+            }
+        }
+    
+        [Fact]
+        public void EachRoomEventIsSentToTheAnalytics()
+        {
+            using (TestGame game = new TestGame())
+            {
+                StartUpgrade(game, "headquarters-1");
+                EngineLoop.Step(600f);
+                GameHost.Frames(30);
+                TapRoom(game, "junkyard-1");
+                Assert.True(game.RunUntil(() => game.Log.Contains("[GameAnalytics] resource Source:materials:Collect:junkyard 60")));
+                Assert.Contains("[GameAnalytics] design Room:Operations:BUILD_STARTED:headquarters:1 800", game.Log);
+                Assert.Contains("[GameAnalytics] resource Sink:supplies:Build:headquarters 400", game.Log);
+                Assert.Contains("[GameAnalytics] design Room:Operations:BUILD_FINISHED:headquarters:1 0", game.Log);
+                Assert.Contains("[GameAnalytics] design Room:Operations:COLLECTED:junkyard:0 0", game.Log);
             }
         }
     }
