@@ -58,6 +58,7 @@ namespace Zaltanix.Zombies.Host
             {
                 RoomType = id, RoomFilters = new List<RoomFramesController.MeshFilterListWrapper> {new RoomFramesController.MeshFilterListWrapper {MeshFilters = new List<MeshFilter> {frame}}}
             }).ToList();
+            ConfigureBaseLayout(scene);
         }
 
         // The base as TaskBuildCamp shows it: its sectors, rooms, exterior walls, doors and underground floor.

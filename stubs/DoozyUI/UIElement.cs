@@ -1,4 +1,4 @@
-// Stand-in for DoozyUI's UIElement (the DoozyUI asset is not available outside Unity): showing activates the element's GameObject, hiding deactivates it at the end of the frame.
+// Stand-in for DoozyUI's UIElement (the DoozyUI asset is not available outside Unity): showing activates the element's GameObject, hiding deactivates it at the end of the frame; the animation events are raised at once.
 using UnityEngine;
 
 namespace DoozyUI
@@ -8,6 +8,10 @@ namespace DoozyUI
         public string elementName = "";
         public bool startHidden;
         public bool isVisible;
+        public UnityEngine.Events.UnityEvent onInAnimationsStart = new UnityEngine.Events.UnityEvent();
+        public UnityEngine.Events.UnityEvent onInAnimationsFinish = new UnityEngine.Events.UnityEvent();
+        public UnityEngine.Events.UnityEvent onOutAnimationsStart = new UnityEngine.Events.UnityEvent();
+        public UnityEngine.Events.UnityEvent onOutAnimationsFinish = new UnityEngine.Events.UnityEvent();
 
         private InitialData _initialData;
 
@@ -44,16 +48,28 @@ namespace DoozyUI
         public void Show(bool instant = false)
         {
             UIManager.CancelHide(this);
+            bool shown = isVisible && gameObject.activeSelf;
             isVisible = true;
             if (!gameObject.activeSelf)
             {
                 gameObject.SetActive(true);
             }
+            if (!shown)
+            {
+                onInAnimationsStart.Invoke();
+                onInAnimationsFinish.Invoke();
+            }
         }
 
         public void Hide(bool instant = false, bool shouldDisable = true)
         {
+            bool shown = isVisible;
             isVisible = false;
+            if (shown)
+            {
+                onOutAnimationsStart.Invoke();
+                onOutAnimationsFinish.Invoke();
+            }
             if (shouldDisable)
             {
                 UIManager.ScheduleHide(this);

@@ -259,7 +259,7 @@ namespace Zaltanix.Zombies.Model.Rooms
             {
                 foreach (RoomImprovement ri in Improvements)
                 {
-                    if (ri.Type == RoomImprovement.EType.Built)
+                    if (ri != null && ri.Type == RoomImprovement.EType.Built)
                     {
                         return true;
                     }

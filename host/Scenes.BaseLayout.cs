@@ -1,0 +1,52 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using Zaltanix.Zombies.UI;
+using Zaltanix.Zombies.UI.Menus;
+using Zaltanix.Zombies.UI.Widgets;
+
+namespace Zaltanix.Zombies.Host
+{
+    // The rooms' menus as their prefabs hold them: the room menu with its character slots and assign widget, the edit menus.
+    public static partial class Scenes
+    {
+        private static void ConfigureBaseLayout(SceneBuilder scene)
+        {
+            BaseCamera(scene);
+            GameObject roomMenu = Resources.Load<GameObject>("UI_RoomMenu");
+            RoomMenu menu = roomMenu.GetComponent<RoomMenu>();
+            if (roomMenu.transform.Find("characterSlotsTitle") == null)
+            {
+                menu.characterSlotsTitles = new[] {"leaderSlotsTitle", "characterSlotsTitle"}.Select(title => scene.Child(roomMenu, title).AddComponent<TextMeshProUGUI>()).ToArray();
+            }
+            StackedMenu("UI_RoomMenu", UIController.EState.Edit);
+            AssignCharactersRoomWidget assign = menu.assignCharactersWidget;
+            DoozyUI.UIElement element = assign.GetComponent<DoozyUI.UIElement>() ?? assign.gameObject.AddComponent<DoozyUI.UIElement>();
+            SceneBuilder.Set(assign, "_uiElement", element);
+            Clicks.Join(element.onInAnimationsStart, assign, "OnInAnimationStart");
+            Clicks.Join(element.onOutAnimationsStart, assign, "OnOutAnimationStart");
+            Clicks.Join(element.onOutAnimationsFinish, assign, "OnOutAnimationFinish");
+            menu.GetComponentInChildren<MainImprovementWidget>(true).GetComponentInChildren<Zaltanix.Core.Game.Utils.Pools.ObjectPool>(true).pooledObject = SceneBuilder.Prefab(typeof(SpecField));
+            ContextualRoomWidget contextual = Resources.Load<GameObject>("UI_MainMenu").GetComponentInChildren<ContextualRoomWidget>(true);
+            GameObject modify = contextual.transform.Find("modifyButton")?.gameObject ?? scene.Child(contextual.gameObject, "modifyButton");
+            Clicks.Join((modify.GetComponent<UnityEngine.UI.Button>() ?? modify.AddComponent<UnityEngine.UI.Button>()).onClick, contextual, "OnModifyButtonClicked");
+            Zaltanix.Zombies.Utils.Data.PoolByType uiFx = scene.Get<Zaltanix.Zombies.Installers.DIFxInstaller>().uiPool;
+            Zaltanix.Core.Game.Utils.Pools.ObjectPool selected = scene.Add<Zaltanix.Core.Game.Utils.Pools.ObjectPool>(scene.Child(uiFx.gameObject, "Pool SelectedCharacter"));
+            selected.pooledObject = SceneBuilder.Prefab(typeof(Zaltanix.Zombies.Utils.Behaviours.Particles.OneShotParticle));
+            uiFx.pools = uiFx.pools.Concat(new[] {new Zaltanix.Zombies.Utils.Data.PoolByTypeNode {Type = "SelectedCharacter", Pool = selected}}).ToArray();
+        }
+
+        // The camera TaskSetupCamera places once the guided tutorial is done: where the scene's main camera looks at the base, panning along it.
+        private static void BaseCamera(SceneBuilder scene)
+        {
+            Zaltanix.Zombies.Tasks.TaskSetupCamera task = scene.Get<Zaltanix.Zombies.Tasks.TaskSetupCamera>();
+            Vector3 position = scene.MainCamera.transform.position;
+            float half = 8 * scene.Get<Zaltanix.Zombies.Controllers.Rooms.RoomController>().SectorDimensions.x;
+            SceneBuilder.Set(task, "_initialPosition", position);
+            SceneBuilder.Set(task, "_minZoom", position.z);
+            SceneBuilder.Set(task, "_maxZoom", position.z);
+            task.transform.Find("topLeftMovementPivot").position = new Vector3(position.x - half, position.y, 0f);
+            task.transform.Find("bottomRightMovementPivot").position = new Vector3(position.x + half, position.y, 0f);
+        }
+    }
+}

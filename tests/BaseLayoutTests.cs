@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Zaltanix.Core.Game.Base.Warehouses;
+using Zaltanix.Game;
+using Zaltanix.Zombies.Controllers.BaseCamps;
+using Zaltanix.Zombies.Host;
+using Zaltanix.Zombies.Model.Characters;
+using Zaltanix.Zombies.Model.Rooms;
+using Zaltanix.Zombies.Systems.Rooms;
+using Zaltanix.Zombies.Systems.Rooms.Events;
+using UnityEngine;
+using Xunit;
+
+namespace Zaltanix.Zombies.Tests
+{
+    // Issue 5, jobs 6 to 9: staffing rooms, their improvements, rearranging them and moving rooms.
+    public class BaseLayoutTests
+    {
+        private static void Click(string name)
+        {
+            Assert.True(GameHost.Click(name), "click " + name);
+            GameHost.Frames(5);
+        }
+
+        // Taps the room on the screen (a producing room collects at the first tap) and opens its menu from the contextual widget.
+        private static RoomModel OpenRoomMenu(TestGame game, string templateId)
+        {
+            RoomModel room = game.Scene<BaseCampController>().View.Model.First(r => r.Template.id == templateId);
+            string[] tap = Scenes.TapOn(room).Split(' ');
+            for (int i = 0; i < 2 && Object.FindObjectOfType<Zaltanix.Zombies.UI.Widgets.ContextualRoomWidget>()?.RoomModel != room; i++)
+            {
+                GameHost.Tap(float.Parse(tap[0]), float.Parse(tap[1]));
+                GameHost.Frames(5);
+            }
+            Click("modifyButton");
+            Assert.Contains("UI_RoomMenu", GameHost.VisibleMenus());
+            Assert.Equal(room, Object.FindObjectOfType<Zaltanix.Zombies.UI.Menus.RoomMenu>().roomToShow);
+            return room;
+        }
+
+        private static JObject ServerRoom(TestGame game, string id)
+        {
+            return (JObject) GameHost.Server.FindPlayer(game.Project<GameStaticModel>().LocalUserId).DynamicData["rooms"][id];
+        }
+
+        [Fact]
+        public void AWorkerAndTheLeaderAssignedInTheRoomMenuStaffTheRoomsOnClientAndServer()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Click("closeButton");
+                RoomModel junkyard = OpenRoomMenu(game, "junkyard");
+                Click("CharacterSlot0");
+                Click("AssignCharacter0");
+                Click("closeButton");
+                Click("closeButton");
+                Assert.True(game.RunUntil(() => ServerRoom(game, junkyard.Id)["workers"].Any()));
+                Character farmer = (Character) game.Project<IWarehouse<zaltanix.core.model.character.Character>>().Find((string) ServerRoom(game, junkyard.Id)["workers"][0]);
+                Assert.Equal(junkyard, farmer.AssignedRoom);
+
+                RoomModel headquarters = OpenRoomMenu(game, "headquarters");
+                Click("CharacterSlot0");
+                Click("AssignCharacter2");
+                Click("closeButton");
+                Click("closeButton");
+                Assert.True(game.RunUntil(() => ServerRoom(game, headquarters.Id)["fighters"].Any()));
+                Assert.True(headquarters.GetFighter(0).IsLeader);
+                Assert.Equal((string) ServerRoom(game, headquarters.Id)["fighters"][0], headquarters.GetFighter(0).Id);
+                Assert.Contains("[GameAnalytics] design Room:Fighters:headquarters:" + headquarters.GetFighter(0).Template.id + " 0", game.Log);
+            }
+        }
+
+        [Fact]
+        public void ARoomTakesNoMoreStaffThanItsSlotsOnClientAndServer()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel junkyard = game.Scene<BaseCampController>().View.Model.First(r => r.Template.id == "junkyard");
+                Character[] workers = game.Scene<BaseCampController>().View.Model.Characters.Where(c => c.Role == CharacterStaticModel.ERole.Worker).ToArray();
+                List<RoomOperationFailedEvent> failed = new List<RoomOperationFailedEvent>();
+                game.Project<Zaltanix.Kernel.IMessageBusGlobalSubscriber>().Subscribe<RoomOperationFailedEvent>(e => failed.Add((RoomOperationFailedEvent) e));
+                Assert.Equal(1, junkyard.WorkerSlotsCount);
+                Assert.True(junkyard.AssignWorker(workers[0], 0));
+                game.Scene<RoomSystem>().UpdateWorkersAssigment(new[] {workers[0].Id});
+                Assert.True(game.RunUntil(() => ServerRoom(game, junkyard.Id)["workers"].Count() == 1));
+
+                Assert.True(junkyard.UnassignWorker(workers[0]));
+                Assert.Null(workers[0].AssignedRoom);
+                Assert.True(junkyard.AssignWorker(workers[1], 0));
+                game.Scene<RoomSystem>().UpdateWorkersAssigment(new[] {workers[1].Id});
+                Assert.True(game.RunUntil(() => failed.Count == 1));
+                Assert.Equal("UPDATE_WORKERS", failed[0].Operation);
+                Assert.Equal(zaltanix.ErrorCodes.BuildingsMaxQuantity, failed[0].ErrorCode);
+                Assert.Equal(workers[0].Id, (string) ServerRoom(game, junkyard.Id)["workers"][0]);
+            }
+        }
+    }
+}
