@@ -26,7 +26,10 @@ namespace Zaltanix.Zombies.Host
             Clicks.Join(element.onInAnimationsStart, assign, "OnInAnimationStart");
             Clicks.Join(element.onOutAnimationsStart, assign, "OnOutAnimationStart");
             Clicks.Join(element.onOutAnimationsFinish, assign, "OnOutAnimationFinish");
-            menu.GetComponentInChildren<MainImprovementWidget>(true).GetComponentInChildren<Zaltanix.Core.Game.Utils.Pools.ObjectPool>(true).pooledObject = SceneBuilder.Prefab(typeof(SpecField));
+            foreach (Component specs in new Component[] {menu.GetComponentInChildren<MainImprovementWidget>(true), menu.GetComponentInChildren<RoomImprovementInfoWidget>(true)})
+            {
+                specs.GetComponentInChildren<Zaltanix.Core.Game.Utils.Pools.ObjectPool>(true).pooledObject = SceneBuilder.Prefab(typeof(SpecField));
+            }
             ContextualRoomWidget contextual = Resources.Load<GameObject>("UI_MainMenu").GetComponentInChildren<ContextualRoomWidget>(true);
             GameObject modify = contextual.transform.Find("modifyButton")?.gameObject ?? scene.Child(contextual.gameObject, "modifyButton");
             Clicks.Join((modify.GetComponent<UnityEngine.UI.Button>() ?? modify.AddComponent<UnityEngine.UI.Button>()).onClick, contextual, "OnModifyButtonClicked");

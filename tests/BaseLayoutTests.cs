@@ -3,6 +3,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Game;
+using zaltanix.corebase.user;
 using Zaltanix.Zombies.Controllers.BaseCamps;
 using Zaltanix.Zombies.Host;
 using Zaltanix.Zombies.Model.Characters;
@@ -93,6 +94,67 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal("UPDATE_WORKERS", failed[0].Operation);
                 Assert.Equal(zaltanix.ErrorCodes.BuildingsMaxQuantity, failed[0].ErrorCode);
                 Assert.Equal(workers[0].Id, (string) ServerRoom(game, junkyard.Id)["workers"][0]);
+            }
+        }
+
+        // The player's headquarters at level 1 with materials to spare, as the server keeps them, the game restarted on them.
+        private static void HeadquartersAtLevel1(TestGame game)
+        {
+            GameServer.Player player = GameHost.Server.FindPlayer(game.Project<GameStaticModel>().LocalUserId);
+            player.DynamicData["buildings"]["MAIN_BUILDING-" + player.IdUser]["level"] = 1;
+            player.SetResource("materials", 2000);
+            game.Find<zaltanix.kernel.RestartManager>().Restart();
+            Assert.True(GameHost.RunUntilIdle(1200));
+        }
+
+        private static void BuyImprovement()
+        {
+            Click("cannon");
+            Click("roomImprovementInfoWidget/priceButton");
+            Click("roomImprovementInfoWidget/confirmButton");
+        }
+
+        [Fact]
+        public void AnImprovementIsBuiltInItsRoomAndUpgradedFromTheRoomMenu()
+        {
+            using (TestGame game = new TestGame())
+            {
+                HeadquartersAtLevel1(game);
+                Click("closeButton");
+                RoomModel headquarters = OpenRoomMenu(game, "headquarters");
+                BuyImprovement();
+                Assert.Contains("UI_BuildImprovementsMenu", GameHost.VisibleMenus());
+                Click("saveButton");
+                Assert.True(game.RunUntil(() => ServerRoom(game, headquarters.Id)["improvements"][1].Type == JTokenType.String));
+                string cannon = (string) ServerRoom(game, headquarters.Id)["improvements"][1];
+                Assert.Equal(cannon, headquarters.GetImprovement("cannon").Id);
+                Assert.Equal(1700, GameHost.Server.FindPlayer(game.Project<GameStaticModel>().LocalUserId).GetResource("materials"));
+
+                OpenRoomMenu(game, "headquarters");
+                BuyImprovement();
+                Assert.True(game.RunUntil(() => (int) GameHost.Server.FindPlayer(game.Project<GameStaticModel>().LocalUserId).DynamicData["improvements"][cannon]["level"] == 1));
+                Assert.Equal(1, headquarters.GetImprovement("cannon").Level);
+                Assert.Equal(900, game.Project<UserController>().GetResourceAmount("materials"));
+            }
+        }
+
+        [Fact]
+        public void AnImprovementNeedsItsRoomsLevelOnTheServerAndItsCostOnTheClient()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomSystem rooms = game.Scene<RoomSystem>();
+                RoomModel headquarters = game.Scene<BaseCampController>().View.Model.First(r => r.Template.id == "headquarters");
+                List<RoomImprovementOperationFailedEvent> failed = new List<RoomImprovementOperationFailedEvent>();
+                game.Project<Zaltanix.Kernel.IMessageBusGlobalSubscriber>().Subscribe<RoomImprovementOperationFailedEvent>(e => failed.Add((RoomImprovementOperationFailedEvent) e));
+                string main = headquarters.MainImprovement.Id;
+                Assert.True(rooms.UpgradeImprovement(headquarters.Id, main));
+                Assert.True(game.RunUntil(() => failed.Count == 1));
+                Assert.Equal(zaltanix.ErrorCodes.BuildingsInvalidLevel, failed[0].ErrorCode);
+                Assert.Equal(0, (int) GameHost.Server.FindPlayer(game.Project<GameStaticModel>().LocalUserId).DynamicData["improvements"][main]["level"]);
+
+                game.Project<UserController>().SpendResource("materials", game.Project<UserController>().GetResourceAmount("materials"));
+                Assert.Null(rooms.CreateImprovementPlaceholder(headquarters.Id, "cannon"));
             }
         }
     }
