@@ -37,6 +37,13 @@ namespace Zaltanix.Zombies.Host
             Zaltanix.Core.Game.Utils.Pools.ObjectPool selected = scene.Add<Zaltanix.Core.Game.Utils.Pools.ObjectPool>(scene.Child(uiFx.gameObject, "Pool SelectedCharacter"));
             selected.pooledObject = SceneBuilder.Prefab(typeof(Zaltanix.Zombies.Utils.Behaviours.Particles.OneShotParticle));
             uiFx.pools = uiFx.pools.Concat(new[] {new Zaltanix.Zombies.Utils.Data.PoolByTypeNode {Type = "SelectedCharacter", Pool = selected}}).ToArray();
+            foreach (Zaltanix.Zombies.Controllers.Rooms.RoomButtonController buttons in scene.GetAll<Zaltanix.Zombies.Controllers.Rooms.RoomButtonController>().Where(c => c.Pools.Length == 0))
+            {
+                GameObject node = scene.Child(buttons.gameObject, "Pool RoomButtonView");
+                Zaltanix.Frameworks.MVC.GenericPooledController pool = scene.Add<Zaltanix.Frameworks.MVC.GenericPooledController>(node);
+                pool.Pool = scene.Pool(node, typeof(Zaltanix.Zombies.Views.Rooms.RoomButtonView));
+                buttons.Pools = new[] {new Zaltanix.Frameworks.MVC.PoolByTypeNode {Type = "RoomButtonView", Pool = pool}};
+            }
         }
 
         // The camera TaskSetupCamera places once the guided tutorial is done: where the scene's main camera looks at the base, panning along it.

@@ -6,6 +6,7 @@ using Zaltanix.Game;
 using zaltanix.corebase.user;
 using Zaltanix.Zombies.Controllers.BaseCamps;
 using Zaltanix.Zombies.Host;
+using Zaltanix.Zombies.Model.BaseCamps;
 using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Model.Rooms;
 using Zaltanix.Zombies.Systems.Rooms;
@@ -155,6 +156,27 @@ namespace Zaltanix.Zombies.Tests
 
                 game.Project<UserController>().SpendResource("materials", game.Project<UserController>().GetResourceAmount("materials"));
                 Assert.Null(rooms.CreateImprovementPlaceholder(headquarters.Id, "cannon"));
+            }
+        }
+
+        [Fact]
+        public void ARoomMovedInTheEditMenuIsSavedOnTheServer()
+        {
+            using (TestGame game = new TestGame())
+            {
+                BaseCampController controller = game.Scene<BaseCampController>();
+                BaseCamp camp = controller.View.Model;
+                RoomModel warehouse = camp.First(r => r.Template.id == "warehouse");
+                controller.View.EnterEditMode();
+                GameHost.Frames(5);
+                Assert.Contains("UI_EditMenu", GameHost.VisibleMenus());
+                Assert.True(controller.RemoveRoom(camp, warehouse));
+                Assert.True(controller.PlaceRoom(camp, warehouse, 12, 3));
+                Object.FindObjectOfType<Zaltanix.Zombies.UI.Menus.EditMenu>().OnSaveChangesButtonClicked();
+                Assert.True(game.RunUntil(() => (int) ServerRoom(game, warehouse.Id)["x"] == 12));
+                Assert.Equal(3, (int) ServerRoom(game, warehouse.Id)["y"]);
+                Assert.Same(warehouse, camp.GetRoom(13, 3));
+                Assert.Equal(Zaltanix.Zombies.Controllers.States.StatesController.STATE_MANAGEMENT, game.Scene<Zaltanix.Zombies.Controllers.States.StatesController>().CurrentStateId);
             }
         }
     }
