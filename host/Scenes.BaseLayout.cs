@@ -12,7 +12,6 @@ namespace Zaltanix.Zombies.Host
     {
         private static void ConfigureBaseLayout(SceneBuilder scene)
         {
-            BaseCamera(scene);
             GameObject roomMenu = Resources.Load<GameObject>("UI_RoomMenu");
             RoomMenu menu = roomMenu.GetComponent<RoomMenu>();
             if (roomMenu.transform.Find("characterSlotsTitle") == null)
@@ -44,19 +43,6 @@ namespace Zaltanix.Zombies.Host
                 pool.Pool = scene.Pool(node, typeof(Zaltanix.Zombies.Views.Rooms.RoomButtonView));
                 buttons.Pools = new[] {new Zaltanix.Frameworks.MVC.PoolByTypeNode {Type = "RoomButtonView", Pool = pool}};
             }
-        }
-
-        // The camera TaskSetupCamera places once the guided tutorial is done: where the scene's main camera looks at the base, panning along it.
-        private static void BaseCamera(SceneBuilder scene)
-        {
-            Zaltanix.Zombies.Tasks.TaskSetupCamera task = scene.Get<Zaltanix.Zombies.Tasks.TaskSetupCamera>();
-            Vector3 position = scene.MainCamera.transform.position;
-            float half = 8 * scene.Get<Zaltanix.Zombies.Controllers.Rooms.RoomController>().SectorDimensions.x;
-            SceneBuilder.Set(task, "_initialPosition", position);
-            SceneBuilder.Set(task, "_minZoom", position.z);
-            SceneBuilder.Set(task, "_maxZoom", position.z);
-            task.transform.Find("topLeftMovementPivot").position = new Vector3(position.x - half, position.y, 0f);
-            task.transform.Find("bottomRightMovementPivot").position = new Vector3(position.x + half, position.y, 0f);
         }
     }
 }
