@@ -148,6 +148,7 @@ namespace Zaltanix.Zombies.Host
             if (field != null)
             {
                 field.text = text;
+                field.Submit();
             }
             return field != null;
         }

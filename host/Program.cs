@@ -16,6 +16,7 @@ namespace Zaltanix.Zombies.Host
                 Console.WriteLine("The kernel still waits on " + GameHost.Kernel?.CurrentTask?.GetType().Name);
                 return 1;
             }
+            GameServer.SocialCommands.SeedWorld(GameHost.Server);
             string line;
             while ((line = Console.ReadLine()) != null)
             {

@@ -3,6 +3,7 @@ using zaltanix.ui;
 using Zaltanix.Zombies.Host;
 using Zaltanix.Zombies.Model.User;
 using Zaltanix.Zombies.UI.Menus;
+using Zaltanix.Zombies.Views.Factions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -16,9 +17,26 @@ namespace Zaltanix.Zombies.Tests
             return Object.FindObjectOfType<MenuProvider>().GetComponentsInChildren<T>(true).First(m => m.name == name);
         }
 
+        private static GameServer.Player Me(TestGame game)
+        {
+            return GameHost.Server.FindPlayer(game.Project<UserModel>("localplayer").id_user);
+        }
+
+        private static void Search(TestGame game, string name)
+        {
+            GameHost.Type("searchInput", name);
+            Assert.True(game.RunUntil(() => Menu<FactionsMenu>("UI_Factions").GetComponentsInChildren<FactionJoinView>().Length == 1));
+        }
+
+        private static bool Click(TestGame game, string name, System.Func<bool> until)
+        {
+            return GameHost.Click(name) && game.RunUntil(until);
+        }
+
         // From the first screen: the offer closed, the main menu's clan button, the nickname popup when the player is still a guest.
         private static void SetNick(TestGame game, string nick)
         {
+            GameServer.SocialCommands.SeedWorld(GameHost.Server);
             GameHost.Click("closeButton");
             Assert.True(GameHost.Click("clanButton"));
             Assert.True(GameHost.Type("inputField", nick));
@@ -33,9 +51,98 @@ namespace Zaltanix.Zombies.Tests
             {
                 SetNick(game, "Rider");
 
-                Assert.Equal("Rider", (string) GameHost.Server.Players.First().User["nick"]);
+                Assert.Equal("Rider", (string) Me(game).User["nick"]);
                 Assert.Equal("Rider", game.Project<UserModel>("localplayer").nick.Value);
                 Assert.True(Menu<FactionsMenu>("UI_Factions").IsVisible);
+            }
+        }
+
+        [Fact]
+        public void APlayerBrowsesSearchesJoinsAndLeavesAClan()
+        {
+            using (TestGame game = new TestGame())
+            {
+                SetNick(game, "Rider");
+                FactionsMenu factions = Menu<FactionsMenu>("UI_Factions");
+                Assert.True(game.RunUntil(() => factions.GetComponentsInChildren<FactionJoinView>().Length == 2));
+                Search(game, "wolv");
+                string wolves = factions.GetComponentInChildren<FactionJoinView>().Model.Id;
+
+                Assert.True(Click(game, "joinButton", () => Menu<OwnFactionMenu>("UI_OwnFactionMenu").GetComponentsInChildren<MemberFactionView>().Length == 3));
+                Assert.Equal(wolves, (string) Me(game).User["clanId"]);
+                Assert.Equal(wolves, game.Project<UserModel>("localplayer").clanId);
+
+                game.Project<zaltanix.kernel.RestartManager>().Restart();
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_NewOfferMenu"), 1200));
+                Assert.NotNull(game.Project<Zaltanix.Core.Game.Base.Warehouses.IWarehouse<Zaltanix.Frameworks.Clans.Model.IClan>>().Find(wolves));
+                GameHost.Click("closeButton");
+                Assert.True(Click(game, "clanButton", () => Menu<OwnFactionMenu>("UI_OwnFactionMenu").GetComponentsInChildren<MemberFactionView>().Length == 3));
+
+                GameHost.Click("abandonButton");
+                Assert.True(Click(game, "AcceptButton", () => (string) Me(game).User["clanId"] == "none" && game.Project<UserModel>("localplayer").clanId == "none"));
+                Assert.True(Menu<MainMenu>("UI_MainMenu").IsVisible);
+            }
+        }
+
+        [Fact]
+        public void ALeaderCreatesAClanWithItsShieldAndColourAndKicksAMember()
+        {
+            using (TestGame game = new TestGame())
+            {
+                SetNick(game, "Rider");
+                GameHost.Click("createFactionButton");
+                CreateFactionMenu create = Menu<CreateFactionMenu>("UI_CreateFactionMenu");
+                create.GetComponentsInChildren<ScrollRect>().First(s => s.transform.parent.name == "insigniaScroller").verticalNormalizedPosition = 0.375f;
+                GameHost.Frames(1);
+                UnityEngine.EventSystems.PointerInput.Click(create.GetComponentsInChildren<Toggle>()[1].gameObject);
+                GameHost.Type("nameInputText", "Rangers");
+                Assert.True(Click(game, "createButton", () => Menu<OwnFactionMenu>("UI_OwnFactionMenu").GetComponentsInChildren<MemberFactionView>().Length == 1));
+
+                Newtonsoft.Json.Linq.JObject visuals = (Newtonsoft.Json.Linq.JObject) Me(game).User["clanVisuals"];
+                Assert.Equal("ShieldInsignia2", (string) visuals["ShieldInsignia"]);
+                Assert.Equal("#" + ColorUtility.ToHtmlStringRGBA(new Color(0.11f, 0.25f, 0.55f)), (string) visuals["ColorShield"]);
+                string clanId = (string) Me(game).User["clanId"];
+                string session = (string) Newtonsoft.Json.Linq.JObject.Parse(GameHost.Server.Handle("/User/Register", new System.Collections.Generic.Dictionary<string, string> {["version"] = "1.0.0", ["device"] = "friend"}))["session"];
+                GameHost.Server.Handle("/Clan/Join", new System.Collections.Generic.Dictionary<string, string> {["session"] = session, ["clanId"] = clanId});
+
+                GameHost.Click("closeButton");
+                Assert.True(Click(game, "clanButton", () => Menu<OwnFactionMenu>("UI_OwnFactionMenu").GetComponentsInChildren<MemberFactionView>().Length == 2));
+                MemberFactionView friend = Menu<OwnFactionMenu>("UI_OwnFactionMenu").GetComponentsInChildren<MemberFactionView>().First(m => m.Model.Id != Me(game).IdUser);
+                UnityEngine.EventSystems.PointerInput.Click(friend.gameObject);
+                GameHost.Click("kickButton");
+                Assert.True(Click(game, "AcceptButton", () => Menu<OwnFactionMenu>("UI_OwnFactionMenu").GetComponentsInChildren<MemberFactionView>().Length == 1));
+                Assert.Equal("none", (string) GameHost.Server.Players.First(p => p.Device == "friend").User["clanId"]);
+            }
+        }
+
+        [Fact]
+        public void RefusedNicksAndClanRequestsReachTheirErrorPaths()
+        {
+            using (TestGame game = new TestGame())
+            {
+                NicknameMenu popup = Menu<NicknameMenu>("UI_Nickname_Popup");
+                SetNick(game, "Zed");
+                Assert.True(popup.errorLabel.gameObject.activeSelf);
+                popup.errorLabel.gameObject.SetActive(false);
+                GameHost.Type("inputField", "hunter");
+                Assert.True(Click(game, "acceptButton", () => popup.errorLabel.gameObject.activeSelf && popup.IsVisible));
+                Assert.Equal("guest", (string) Me(game).User["nick"]);
+                GameHost.Type("inputField", "Rider");
+                Assert.True(Click(game, "acceptButton", () => Menu<FactionsMenu>("UI_Factions").IsVisible));
+
+                GameHost.Click("createFactionButton");
+                GameHost.Type("nameInputText", "wolves");
+                Assert.True(Click(game, "createButton", () => game.Log.Contains("[Notification] UI_ERROR: ER_NameInUse")));
+                GameHost.Click("closeButton");
+                Search(game, "wolves");
+                Assert.True(Click(game, "joinButton", () => Menu<OwnFactionMenu>("UI_OwnFactionMenu").IsVisible));
+                GameHost.Click("abandonButton");
+                Assert.True(Click(game, "AcceptButton", () => Menu<MainMenu>("UI_MainMenu").IsVisible && (string) Me(game).User["clanId"] == "none"));
+                Assert.True(Click(game, "clanButton", () => Menu<FactionsMenu>("UI_Factions").GetComponentsInChildren<FactionJoinView>().Length == 2));
+                Search(game, "wolves");
+                Assert.True(Click(game, "joinButton", () => game.Log.Contains("[Notification] UI_ERROR: ER_InCooldownToLeave")));
+                Assert.InRange(game.Project<Zaltanix.Frameworks.Clans.Systems.ClanSystem>().CalculateRemainigTimeToJoin(), 1, 24 * 3600);
+                Assert.Equal("none", (string) Me(game).User["clanId"]);
             }
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for the game server's social services (the Zaltanix game server is not available here): clans (suggestions, search, create, join, leave, kick with the join cooldown) and the combat log, kept for all players of the server.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -19,7 +20,7 @@ namespace GameServer
         public const int ClanInCooldownToLeave = 708;
     }
 
-    internal class SocialCommands
+    public class SocialCommands
     {
         public const string NoClan = "none";
         public const int JoinCooldown = 24 * 3600;
@@ -50,6 +51,40 @@ namespace GameServer
             server.Register("/Clan/Leave", commands.Leave);
             server.Register("/Clan/Kick", commands.Kick);
             server.Register("/CombatLog/Refresh", RefreshCombatLog);
+        }
+
+        // The other players of the world and their clans (Data/World), registered as any player is (the typed run and the tests that meet them seed them).
+        public static void SeedWorld(Server server)
+        {
+            JObject world = new JObject();
+            foreach (string file in Directory.GetFiles(Path.Combine(server.DataPath, "World"), "*.json").OrderBy(f => f))
+            {
+                world.Merge(JObject.Parse(File.ReadAllText(file)));
+            }
+            if (server.Players.Any(p => world["players"].Any(seed => (string) seed["device"] == p.Device)))
+            {
+                return;
+            }
+            Dictionary<string, string> sessions = new Dictionary<string, string>();
+            foreach (JObject seed in world["players"].OfType<JObject>())
+            {
+                Player player = server.CreatePlayer((string) seed["device"]);
+                server.OpenSession(player);
+                player.SetResource("elo", (int) seed["elo"]);
+                sessions[player.Device] = player.Session;
+                server.Handle("/User/UpdateNick", new Dictionary<string, string> {["session"] = player.Session, ["nick"] = (string) seed["nick"]});
+            }
+            foreach (JObject clan in world["clans"].OfType<JObject>())
+            {
+                JObject created = JObject.Parse(server.Handle("/Clan/Create", new Dictionary<string, string>
+                {
+                    ["session"] = sessions[(string) clan["leader"]], ["name"] = (string) clan["name"], ["description"] = (string) clan["description"], ["visuals"] = clan["visuals"].ToString()
+                }));
+                foreach (string member in clan["members"].Values<string>())
+                {
+                    server.Handle("/Clan/Join", new Dictionary<string, string> {["session"] = sessions[member], ["clanId"] = (string) created["clan"]["id"]});
+                }
+            }
         }
 
         #region Clans

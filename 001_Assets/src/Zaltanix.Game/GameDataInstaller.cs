@@ -29,6 +29,7 @@ namespace Zaltanix.Game
             Container.Bind<GameDynamicModel>().AsTransient();
             Container.Bind<GameDynamicModel>().WithId("rival").AsTransient();
             Container.Bind<UserModel>().WithId("rival").To<Zaltanix.Zombies.Model.User.UserModel>().AsTransient();
+            Container.Bind<Zaltanix.Frameworks.Clans.Model.IClansContainer>().WithId("localplayer").To<GameDynamicModel>().AsSingle();
             Container.Bind<IInitializable>().FromInstance(this);
             Container.Bind<zaltanix.buildings.Building>().AsTransient();
             Container.Bind<zaltanix.corebase.Player>().AsTransient();
