@@ -7,6 +7,7 @@ using Zaltanix.Zombies.UI;
 using Zaltanix.Zombies.UI.Menus;
 using Zaltanix.Zombies.UI.Widgets;
 using Zaltanix.Zombies.Views.Factions;
+using Zenject;
 
 namespace Zaltanix.Zombies.Host
 {
@@ -22,6 +23,7 @@ namespace Zaltanix.Zombies.Host
             MenuButton("UI_Nickname_Popup", "acceptButton", "OnAcceptButtonClicked");
             MenuButton("UI_Nickname_Popup", "cancelButton", "OnCancelButtonClicked");
             ConfigureClans(scene);
+            ConfigureChat(scene);
             ConfigureTutorial(scene);
         }
 
@@ -82,6 +84,34 @@ namespace Zaltanix.Zombies.Host
             pools.memberFactionPool = scene.Pool(pools.gameObject, typeof(MemberFactionView));
             PrefabButton(pools.memberFactionPool.pooledObject, null, "OnClickCallback");
             pools.colorTooglePool = scene.Pool(pools.gameObject, typeof(ColorToggleWidget));
+        }
+
+        private static void ConfigureChat(SceneBuilder scene)
+        {
+            zaltanix.chat.PhotonChatController photon = ProjectContext.Instance.GetComponentInChildren<Zaltanix.Game.GameSystemsInstaller>().photonChatController;
+            if (photon.GetComponent<ChatCommandIsAlive>() == null)
+            {
+                photon.gameObject.AddComponent<ChatCommandIsAlive>();
+            }
+            StackedMenu("UI_ChatMenu", UIController.EState.Chat);
+            MenuButton("UI_MainMenu", "chatButton", "OnChatButtonClicked");
+            MenuButton("UI_ChatMenu", "tabGeneral", "OnGeneralTabSelected");
+            MenuButton("UI_ChatMenu", "tabFaction", "OnFactionTabSelected");
+            ChatMenu chat = Resources.Load<GameObject>("UI_ChatMenu").GetComponent<ChatMenu>();
+            if (chat.ChatInput.onEndEdit.GetPersistentEventCount() == 0)
+            {
+                chat.ChatInput.onEndEdit.AddPersistentListener(chat, "OnInputEditionFinished");
+            }
+            Zaltanix.Zombies.Controllers.Chat.ChatMessagesController messages = chat.GetComponentInChildren<Zaltanix.Zombies.Controllers.Chat.ChatMessagesController>(true);
+            if (messages.Pools == null || messages.Pools.Length == 0)
+            {
+                messages.Pools = new[] {"own", "other"}.Select(type =>
+                {
+                    Zaltanix.Frameworks.MVC.GenericPooledController pool = scene.Add<Zaltanix.Frameworks.MVC.GenericPooledController>(scene.Child(messages.gameObject, "Pool " + type));
+                    pool.Pool = scene.Pool(pool.gameObject, typeof(Zaltanix.Zombies.UI.Widgets.ChatMessageView));
+                    return new Zaltanix.Frameworks.MVC.PoolByTypeNode {Type = type, Pool = pool};
+                }).ToArray();
+            }
         }
 
         // A scroller of the clan creation's shields: four of them, its cells from the factions controller's pool.

@@ -4,6 +4,9 @@ using Zaltanix.Zombies.Host;
 using Zaltanix.Zombies.Model.User;
 using Zaltanix.Zombies.UI.Menus;
 using Zaltanix.Zombies.Views.Factions;
+using Zaltanix.Zombies.UI.Widgets;
+using ExitGames.Client.Photon.Chat;
+using zaltanix.core.game.chat;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -143,6 +146,107 @@ namespace Zaltanix.Zombies.Tests
                 Assert.True(Click(game, "joinButton", () => game.Log.Contains("[Notification] UI_ERROR: ER_InCooldownToLeave")));
                 Assert.InRange(game.Project<Zaltanix.Frameworks.Clans.Systems.ClanSystem>().CalculateRemainigTimeToJoin(), 1, 24 * 3600);
                 Assert.Equal("none", (string) Me(game).User["clanId"]);
+            }
+        }
+
+        // Another player's chat client, as the Photon stand-in holds it.
+        private class OtherPlayer : IChatClientListener
+        {
+            public readonly System.Collections.Generic.List<string> Received = new System.Collections.Generic.List<string>();
+            public readonly ChatClient Client;
+
+            public OtherPlayer(TestGame game, string nick, string channel)
+            {
+                ChatSettings settings = game.Project<ChatSettings>();
+                Client = new ChatClient(this);
+                Client.Connect(settings.AppId, settings.AppVersion, new AuthenticationValues(nick));
+                Client.Service();
+                Client.Subscribe(new[] {channel}, 0);
+            }
+
+            public bool Got(string text)
+            {
+                Client.Service();
+                return Received.Any(m => m.Contains(text));
+            }
+
+            public void Say(string channel, string text)
+            {
+                Client.PublishMessage(channel, Newtonsoft.Json.JsonConvert.SerializeObject(new Zaltanix.Zombies.Model.Chat.ChatMessage {SenderId = Client.UserId, MessageText = text, ClanId = string.Empty}));
+            }
+
+            public void OnGetMessages(string channelName, string[] senders, object[] messages)
+            {
+                Received.AddRange(messages.Select(m => channelName + ":" + m));
+            }
+
+            public void OnConnected() { }
+            public void OnDisconnected() { }
+            public void OnPrivateMessage(string sender, object message, string channelName) { }
+            public void OnSubscribed(string[] channels, bool[] results) { }
+            public void OnUnsubscribed(string[] channels) { }
+        }
+
+        private static bool Shows(string text)
+        {
+            return Menu<ChatMenu>("UI_ChatMenu").GetComponentsInChildren<ChatMessageView>().Any(v => v.messageLabel.text == text);
+        }
+
+        [Fact]
+        public void AChatMessageReachesTheRegionAndAnotherPlayersReplyIsShown()
+        {
+            using (TestGame game = new TestGame())
+            {
+                string region = game.Project<ChatController>().chatRegion;
+                Assert.Equal(Zaltanix.Core.Game.Utils.LanguageUtil.GetDeviceLanguage().ToString(), region);
+                OtherPlayer hunter = new OtherPlayer(game, "Hunter", region);
+                GameHost.Click("closeButton");
+                Assert.True(GameHost.Click("chatButton"));
+                Assert.True(GameHost.Type("ChatInput", "Anyone near the mall?"));
+                Assert.True(Shows("Anyone near the mall?"));
+                Assert.True(game.RunUntil(() => hunter.Got("Anyone near the mall?")));
+
+                hunter.Say(region, "On my way");
+                Assert.True(game.RunUntil(() => Shows("On my way")));
+                hunter.Client.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void TheClanTabNeedsAClanAndReachesOnlyItsMembersAndOnlyAnOnlinePlayerAnswersAlive()
+        {
+            using (TestGame game = new TestGame())
+            {
+                SetNick(game, "Rider");
+                GameHost.Click("closeButton");
+                Assert.True(GameHost.Click("chatButton"));
+                Assert.True(Click(game, "tabFaction", () => game.Log.Contains("[Notification] ER_NotInClan: ER_NotInClan")));
+                Assert.Equal(ChatMenu.EChatMenuMode.REGION, Menu<ChatMenu>("UI_ChatMenu").ChatMenuMode);
+                GameHost.Click("closeButton");
+
+                Assert.True(Click(game, "clanButton", () => Menu<FactionsMenu>("UI_Factions").GetComponentsInChildren<FactionJoinView>().Length == 2));
+                Search(game, "wolves");
+                Assert.True(Click(game, "joinButton", () => Menu<OwnFactionMenu>("UI_OwnFactionMenu").IsVisible));
+                string clanChannel = game.Project<ChatSettings>().ClanChannelSuffix + game.Project<UserModel>("localplayer").clanId;
+                OtherPlayer maggie = new OtherPlayer(game, "Maggie", clanChannel);
+                OtherPlayer crow = new OtherPlayer(game, "Crow", game.Project<ChatController>().chatRegion);
+                GameHost.Click("closeButton");
+                Assert.True(GameHost.Click("chatButton"));
+                Assert.True(GameHost.Click("tabFaction"));
+                Assert.True(GameHost.Type("ChatInput", "Wolves, gather"));
+                Assert.True(game.RunUntil(() => maggie.Got(clanChannel + ":") && maggie.Got("Wolves, gather")));
+                Assert.False(crow.Got("Wolves, gather"));
+                maggie.Client.Disconnect();
+                crow.Client.Disconnect();
+
+                string alive = null;
+                game.Project<ChatIsConnected.Factory>().Create().IsUserConnected(Me(game).IdUser, 1f, () => alive = "alive", () => alive = "timeout");
+                Assert.True(game.RunUntil(() => alive != null));
+                Assert.Equal("alive", alive);
+                alive = null;
+                game.Project<ChatIsConnected.Factory>().Create().IsUserConnected(GameHost.Server.Players.First(p => p.Nick == "Hunter").IdUser, 1f, () => alive = "alive", () => alive = "timeout");
+                Assert.True(game.RunUntil(() => alive != null, 120));
+                Assert.Equal("timeout", alive);
             }
         }
     }

@@ -120,6 +120,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(arg0);
             foreach (Delegate listener in Listeners())
             {
                 ((UnityAction<T0>) listener)(arg0);

@@ -208,6 +208,11 @@ namespace Zaltanix.Zombies.UI.Menus
             uo.TransitionTo(UIController.EState.Settings);
         }
 
+        public void OnChatButtonClicked()
+        {
+            uo.TransitionTo(UIController.EState.Chat);
+        }
+
         public void OnBattleLogButtonClicked()
         {
             uo.TransitionTo(UIController.EState.BattleLog);
