@@ -24,6 +24,7 @@ namespace Zaltanix.Zombies.Host
             MenuButton("UI_Nickname_Popup", "cancelButton", "OnCancelButtonClicked");
             ConfigureClans(scene);
             ConfigureChat(scene);
+            ConfigureCombatLog(scene);
             ConfigureTutorial(scene);
         }
 
@@ -112,6 +113,15 @@ namespace Zaltanix.Zombies.Host
                     return new Zaltanix.Frameworks.MVC.PoolByTypeNode {Type = type, Pool = pool};
                 }).ToArray();
             }
+        }
+
+        private static void ConfigureCombatLog(SceneBuilder scene)
+        {
+            StackedMenu("UI_CombatLogMenu", UIController.EState.BattleLog);
+            MenuButton("UI_MainMenu", "battleLogButton", "OnBattleLogButtonClicked");
+            MenuButton("UI_CombatLogMenu", "attackTab", "OnAttackTabClick");
+            MenuButton("UI_CombatLogMenu", "defenseTab", "OnDefenseTabClick");
+            PrefabButton(scene.Get<Zaltanix.Zombies.Controllers.CombatLog.CombatLogEntryController>().Pool.pooledObject, "revengeButton", "OnRevengeButtonClick");
         }
 
         // A scroller of the clan creation's shields: four of them, its cells from the factions controller's pool.

@@ -5,6 +5,7 @@ using Zaltanix.Zombies.Model.User;
 using Zaltanix.Zombies.UI.Menus;
 using Zaltanix.Zombies.Views.Factions;
 using Zaltanix.Zombies.UI.Widgets;
+using Zaltanix.Zombies.Views.CombatLog;
 using ExitGames.Client.Photon.Chat;
 using zaltanix.core.game.chat;
 using UnityEngine;
@@ -247,6 +248,59 @@ namespace Zaltanix.Zombies.Tests
                 game.Project<ChatIsConnected.Factory>().Create().IsUserConnected(GameHost.Server.Players.First(p => p.Nick == "Hunter").IdUser, 1f, () => alive = "alive", () => alive = "timeout");
                 Assert.True(game.RunUntil(() => alive != null, 120));
                 Assert.Equal("timeout", alive);
+            }
+        }
+
+        // Raids recorded by the server as its battles record them, then the game restarted to load them and the combat log opened.
+        private static CombatLogMenu OpenCombatLog(TestGame game, System.Action<GameServer.Player> before, params string[] raiders)
+        {
+            GameServer.SocialCommands.SeedWorld(GameHost.Server);
+            foreach (string raider in raiders)
+            {
+                GameServer.Player other = GameHost.Server.Players.First(p => p.Nick == raider.TrimStart('!'));
+                bool attack = raider.StartsWith("!");
+                GameServer.SocialCommands.RecordBattle(GameHost.Server, attack ? Me(game) : other, attack ? other : Me(game), "pvp", raider != "Crow", 12,
+                    new System.Collections.Generic.Dictionary<string, int> {{"money", 40}}, new System.Collections.Generic.Dictionary<string, int>());
+            }
+            before(Me(game));
+            game.Project<zaltanix.kernel.RestartManager>().Restart();
+            Assert.True(game.RunUntil(() => game.Log.Count(l => l == "Kernel: TaskShowOfferMenu") == 2, 1200));
+            GameHost.Frames(60);
+            GameHost.Click("closeButton");
+            Assert.True(Click(game, "battleLogButton", () => Menu<CombatLogMenu>("UI_CombatLogMenu").IsVisible));
+            return Menu<CombatLogMenu>("UI_CombatLogMenu");
+        }
+
+        [Fact]
+        public void ARaidShowsInTheDefenseLogAndItsRevengeEntersTheBattleScene()
+        {
+            using (TestGame game = new TestGame())
+            {
+                CombatLogEntryView entry = OpenCombatLog(game, me => { }, "Hunter").GetComponentsInChildren<CombatLogEntryView>().Single();
+                Assert.Equal("Hunter", entry.Model.OpponentNick);
+
+                Assert.True(Click(game, "revengeButton", () => GameHost.Kernel.CurrentScene.id == 2 && GameHost.Kernel.IsIdle));
+                Zaltanix.Zombies.Model.Combat.Battle battle = game.Project<Zaltanix.Zombies.Model.Combat.Battle>();
+                Assert.Equal(entry.Model.Id, battle.revengeCombatLogID);
+                Assert.Equal(GameHost.Server.Players.First(p => p.Nick == "Hunter").IdUser, battle.opponentId);
+            }
+        }
+
+        [Fact]
+        public void TheLogTabsFilterAttacksFromDefensesAndRevengeNeedsAnOpenRevengeAndSupplies()
+        {
+            using (TestGame game = new TestGame())
+            {
+                CombatLogMenu log = OpenCombatLog(game, me => me.SetResource("supplies", 0), "Hunter", "Crow", "!Maggie");
+                CombatLogEntryView[] defenses = log.GetComponentsInChildren<CombatLogEntryView>();
+                Assert.Equal(new[] {"Crow", "Hunter"}, defenses.Select(e => e.Model.OpponentNick).OrderBy(n => n));
+                Assert.False(defenses.First(e => e.Model.OpponentNick == "Crow").GetComponentsInChildren<Button>().First(b => b.name == "revengeButton").interactable);
+                UnityEngine.EventSystems.PointerInput.Click(defenses.First(e => e.Model.OpponentNick == "Hunter").GetComponentsInChildren<Button>().First(b => b.name == "revengeButton").gameObject);
+                Assert.True(game.RunUntil(() => game.Log.Any(l => l.Contains("UI_NOT_ENOUGH_SUPPLIES"))));
+                Assert.Equal(1, GameHost.Kernel.CurrentScene.id);
+
+                Assert.True(Click(game, "attackTab", () => log.GetComponentsInChildren<CombatLogEntryView>().Length == 1));
+                Assert.Equal("Maggie", log.GetComponentInChildren<CombatLogEntryView>().Model.OpponentNick);
             }
         }
     }
