@@ -149,6 +149,7 @@ namespace Zaltanix.Zombies.Host
             if (field != null)
             {
                 field.text = text;
+                field.Submit();
             }
             return field != null;
         }
