@@ -10,6 +10,7 @@ using Zaltanix.Zombies.UI.Menus;
 using Zaltanix.Zombies.UI.Menus.Gacha;
 using Zaltanix.Zombies.UI.Widgets;
 using Zaltanix.Zombies.Views.QuestsGroup;
+using Zaltanix.Zombies.Views.Quests;
 using Zaltanix.Zombies.Installers;
 using Zaltanix.Assets.Zaltanix.Zombies.UI.Menus.BuildMenu;
 using Zaltanix.Zombies.UI.Widgets.Gacha;
@@ -40,6 +41,24 @@ namespace Zaltanix.Zombies.Host
             AddEffects(scene, scene.Get<OneShotFXSystem>().pool, ResourceEffects);
             GachaOpening(Menu("UI_GachaOpeningMenu"));
             Shop(scene, Menu("UI_ShopMenu"));
+            Quests();
+        }
+
+        // The daily quests menu (its group set in the prefab) and the quest views its controller pools, with their claim button.
+        private static void Quests()
+        {
+            SceneBuilder.Set(Menu("UI_QuestMenu").GetComponent<QuestGroupMenu>(), "id", "24H-QUESTS");
+            OnClick(Menu("UI_MainMenu"), "questButton", "OnQuestMenuButtonClicked");
+            OnClick(Menu("UI_QuestMenu"), "closeButton", "OnCloseButtonClick");
+            GameObject view = SceneBuilder.Prefab(typeof(QuestView));
+            foreach (System.Type part in new[] {typeof(LayoutElement), typeof(CanvasGroup)})
+            {
+                if (view.GetComponent(part) == null)
+                {
+                    view.AddComponent(part);
+                }
+            }
+            OnClick(view, "claimButton", "OnClaimButtonClicked", "claimQuestButton");
         }
 
         // The animated parts of a menu (its RectTransform fields) as children of their own, not the menu's own transform.
@@ -170,8 +189,8 @@ namespace Zaltanix.Zombies.Host
             })).ToArray();
         }
 
-        // A button of a prefab (found by its path, else made under the prefab's root) whose onClick calls a method of
-        // the button's own component that has it, else of the prefab's first, as the prefab's persistent listener does;
+        // A button of a prefab (found by its path, else made under its parent there) whose onClick calls a method of
+        // the nearest component up from the button that has it, else of the prefab's first, as the prefab's persistent listener does;
         // a serialized field of that component named after the button is set to it.
         private static GameObject OnClick(GameObject prefab, string path, string method, string name = null)
         {
@@ -180,9 +199,9 @@ namespace Zaltanix.Zombies.Host
             GameObject button = found != null ? found.gameObject : new GameObject(path, typeof(RectTransform));
             if (found == null)
             {
-                button.transform.SetParent(prefab.transform, false);
+                button.transform.SetParent(path.Contains("/") ? prefab.transform.Find(path.Substring(0, path.LastIndexOf('/'))) ?? prefab.transform : prefab.transform, false);
             }
-            Component target = button.GetComponents<MonoBehaviour>().Concat(prefab.GetComponentsInChildren<MonoBehaviour>(true)).First(c => c.GetType().GetMethod(method, new System.Type[0]) != null);
+            Component target = button.GetComponentsInParent<MonoBehaviour>(true).Concat(prefab.GetComponentsInChildren<MonoBehaviour>(true)).First(c => c.GetType().GetMethod(method, new System.Type[0]) != null);
             FieldInfo field = target.GetType().GetField("_" + path, BindingFlags.Instance | BindingFlags.NonPublic);
             if (field != null && typeof(Component).IsAssignableFrom(field.FieldType))
             {

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using zaltanix.corebase.user;
+using zaltanix.gacha;
 using zaltanix.inapp;
 using Zaltanix.Zombies.Host;
 using Zaltanix.Zombies.UI.Menus.Gacha;
@@ -111,6 +113,45 @@ namespace Zaltanix.Zombies.Tests
                 Assert.True(game.RunUntil(() => (int) Player.DynamicData["incrementalSales"]["HERO_FRAGMENTS"]["times_purchased"] == 1));
                 Assert.Equal(90, Player.GetResource("characters_currency"));
                 Assert.Equal(90, user.GetResourceAmount("characters_currency"));
+            }
+        }
+
+        [Fact]
+        public void AGachaBoxBoughtInTheShopOpensAndRevealsItsPrizes()
+        {
+            using (TestGame game = new TestGame())
+            {
+                OpenShop(game);
+                UserController user = game.Project<UserController>();
+                Assert.True(GameHost.Click("buyBoxButton"));
+                Assert.True(GameHost.Click("AcceptButton"));
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+                Assert.Equal(0, Player.GetResource("gems"));
+                Assert.Equal(0, user.GetResourceAmount("gems"));
+                Assert.NotEmpty(game.Find<GachaOpeningMenu>().Prizes);
+
+                UnityEngine.GameObject exit = game.Find<GachaOpeningMenu>().transform.Find("exitButton").gameObject;
+                Assert.True(game.RunUntil(() => GameHost.Click("backgroundButton") && exit.activeSelf));
+                Assert.True(GameHost.Click("exitButton"));
+                Assert.True(game.RunUntil(() => !GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+                Assert.Equal(Player.GetResource("gold"), user.GetResourceAmount("gold"));
+            }
+        }
+
+        [Fact]
+        public void ASpinIsRefusedForAnUnknownBoxOrWithoutTheGemsOnTheClientOrTheServer()
+        {
+            using (TestGame game = new TestGame())
+            {
+                GachaSpinSystem spins = game.Project<GachaSpinSystem>();
+                List<int> results = new List<int>();
+                foreach (string spin in new[] {"PREMIUM_BOX", "NO_BOX", "BASIC_BOX", "BASIC_BOX"})
+                {
+                    spins.LaunchSpin(spin, prizes => results.Add(prizes.Length > 0 ? 0 : -1), results.Add);
+                }
+                Assert.True(game.RunUntil(() => results.Count == 4));
+                Assert.Equal(new[] {604, 601, 0, 604}, results);
+                Assert.Equal(0, Player.GetResource("gems"));
             }
         }
     }
