@@ -3,6 +3,9 @@ using System.Linq;
 using zaltanix.corebase.user;
 using zaltanix.gacha;
 using zaltanix.inapp;
+using Zaltanix.Core.Game.Base.Model.Quests;
+using Zaltanix.Core.Game.Base.Systems;
+using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Zombies.Host;
 using Zaltanix.Zombies.UI.Menus.Gacha;
 using Zaltanix.Zombies.UI.Widgets;
@@ -152,6 +155,45 @@ namespace Zaltanix.Zombies.Tests
                 Assert.True(game.RunUntil(() => results.Count == 4));
                 Assert.Equal(new[] {604, 601, 0, 604}, results);
                 Assert.Equal(0, Player.GetResource("gems"));
+            }
+        }
+
+        [Fact]
+        public void ADailyQuestCompletedByASpinIsClaimedFromTheQuestMenu()
+        {
+            using (TestGame game = new TestGame())
+            {
+                bool spun = false;
+                game.Project<GachaSpinSystem>().LaunchSpin("BASIC_BOX", prizes => spun = true, error => { });
+                Assert.True(game.RunUntil(() => spun));
+                Assert.True(GameHost.Click("closeButton"));
+                Assert.True(GameHost.Click("questButton"));
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_QuestMenu")));
+                Assert.True(GameHost.Click("claimQuestButton"));
+                Assert.True(GameHost.Click("AcceptButton"));
+                Assert.True(game.RunUntil(() => (bool) Player.DynamicData["quests"]["24H-QUESTS-1"]["claimed"]));
+                Assert.Equal(20, Player.GetResource("gems"));
+                Assert.True(game.RunUntil(() => game.Project<UserController>().GetResourceAmount("gems") == 20));
+            }
+        }
+
+        [Fact]
+        public void AQuestNotCompletedOrAlreadyClaimedIsRefused()
+        {
+            using (TestGame game = new TestGame())
+            {
+                IWarehouse<QuestGroup> groups = game.Project<IWarehouse<QuestGroup>>();
+                QuestsSystem quests = game.Project<QuestsSystem>();
+                List<int> results = new List<int>();
+                QuestGroup daily = groups.Find("24H-QUESTS");
+                QuestGroup gems = groups.Find("24H-FREE-GEMS");
+                quests.Claim(daily, daily.Quests["24H-QUESTS-1"], call => results.Add(0), call => results.Add(call.errorCode));
+                quests.Claim(gems, gems.Quests["24H-FREE-GEMS-1"], call => results.Add(0), call => results.Add(call.errorCode));
+                quests.Claim(gems, gems.Quests["24H-FREE-GEMS-1"], call => results.Add(0), call => results.Add(call.errorCode));
+                Assert.True(game.RunUntil(() => results.Count == 3));
+                Assert.Equal(new[] {813, 0, 814}, results);
+                Assert.False(daily.Quests["24H-QUESTS-1"].IsClaimed);
+                Assert.Equal(105, Player.GetResource("gems"));
             }
         }
     }

@@ -95,14 +95,14 @@ namespace zaltanix.corebase
             set { _jsonSystem.PopulateDictionary(_progress, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, TQuest> quests
         {
             get { return _quests; }
             set { _jsonSystem.PopulateDictionary(_quests, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, TQuestGroup> questGroups
         {
             get { return _questGroups; }
