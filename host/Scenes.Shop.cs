@@ -102,7 +102,6 @@ namespace Zaltanix.Zombies.Host
             Object.DestroyImmediate(menu.widgetsParent.gameObject, true);
             menu.widgetsParent = new GameObject("widgetsParent", typeof(RectTransform)).transform;
             menu.widgetsParent.SetParent(prefab.transform, false);
-            SceneBuilder.Set(menu, "_freeGachaItem", Part<ShopVideoQuestItem>(prefab, "freeGachaItem"));
             OnClick(prefab, "fillMaterials", "OnClicked");
             OnClick(prefab, "smallGachaItem/buyBoxButton", "OnPriceButtonClicked");
             OnClick(prefab, "smallInAppItem/priceButton/button", "OnPriceButtonClick", "buyGemsButton");

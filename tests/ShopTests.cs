@@ -196,5 +196,44 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(105, Player.GetResource("gems"));
             }
         }
+
+        [Fact]
+        public void AWatchedVideoClaimsFreeGemsAndAFreeGachaBox()
+        {
+            using (TestGame game = new TestGame())
+            {
+                OpenShop(game);
+                UserController user = game.Project<UserController>();
+                int gold = Player.GetResource("gold");
+                Assert.True(GameHost.Click("freeGemsVideoButton"));
+                Assert.True(game.RunUntil(() => user.GetResourceAmount("gems") == 105));
+                Assert.Equal(105, Player.GetResource("gems"));
+                Assert.True((bool) Player.DynamicData["quests"]["24H-FREE-GEMS-1"]["claimed"]);
+
+                Assert.True(GameHost.Click("freeGachaVideoButton"));
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+                Assert.NotEmpty(game.Find<GachaOpeningMenu>().Prizes);
+                Assert.True(Player.GetResource("gold") >= gold + 300);
+                Assert.Contains(game.Log, line => line.Contains("Source:gold:Gacha:Video 300"));
+            }
+        }
+
+        [Fact]
+        public void FreeGemsVideosStopAfterTheDailyThree()
+        {
+            using (TestGame game = new TestGame())
+            {
+                OpenShop(game);
+                for (int i = 1; i <= 3; i++)
+                {
+                    Assert.True(GameHost.Click("freeGemsVideoButton"));
+                    Assert.True(game.RunUntil(() => Player.GetResource("gems") == 100 + 5 * i && !GameHost.VisibleMenus().Contains("UI_LoadingPopup")));
+                }
+                GameHost.Click("freeGemsVideoButton");
+                GameHost.Frames(60);
+                Assert.Equal(115, Player.GetResource("gems"));
+                Assert.Equal(115, game.Project<UserController>().GetResourceAmount("gems"));
+            }
+        }
     }
 }
