@@ -42,6 +42,24 @@ namespace Zaltanix.Zombies.Host
             GachaOpening(Menu("UI_GachaOpeningMenu"));
             Shop(scene, Menu("UI_ShopMenu"));
             Quests();
+            FreeBuilderOffer(Menu("UI_BaseCampMenu"));
+        }
+
+        // The base camp menu's free builder offer, claimable an hour after the tutorial, its background button claiming it.
+        private static void FreeBuilderOffer(GameObject prefab)
+        {
+            BaseCampMenu menu = prefab.GetComponent<BaseCampMenu>();
+            List<BaseCampMenuOfferWidget> offers = (List<BaseCampMenuOfferWidget>) Field(menu, "_offerWidgets");
+            if (offers.Count > 0)
+            {
+                return;
+            }
+            BaseCampMenuOfferWidget offer = Part<BaseCampMenuOfferWidget>(prefab, "freeBuilderOffer");
+            offer.gameObject.AddComponent<LayoutElement>();
+            SceneBuilder.Set(offer, "_type", BaseCampMenuOfferWidget.EType.FREE_BUILDER);
+            SceneBuilder.Set(offer, "_offerDelay", 3600);
+            offers.Add(offer);
+            OnClick(prefab, "freeBuilderOffer/backgroundImage", "OnClick", "freeBuilderButton");
         }
 
         // The daily quests menu (its group set in the prefab) and the quest views its controller pools, with their claim button.

@@ -235,5 +235,27 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(115, game.Project<UserController>().GetResourceAmount("gems"));
             }
         }
+
+        [Fact]
+        public void TheFreeBuilderOfferIsClaimedOnceFromTheBaseCampMenu()
+        {
+            using (TestGame game = new TestGame())
+            {
+                zaltanix.buildings.BuildingsController buildings = game.Project<zaltanix.buildings.BuildingsController>();
+                int builders = buildings.CalculateMaxCapacity("builder");
+                Assert.True(GameHost.Click("closeButton"));
+                for (int i = 0; i < 2; i++)
+                {
+                    GameHost.Frames(60);
+                    Assert.True(GameHost.Click("freeBuilderButton"));
+                }
+                Assert.True(game.RunUntil(() => buildings.CalculateMaxCapacity("builder") == builders + 1));
+                Assert.True((bool) Player.User["freeBuilderClaimed"]);
+                Assert.True(game.Project<Zaltanix.Zombies.Model.User.UserModel>("localplayer").freeBuilderClaimed);
+                GameHost.Click("freeBuilderButton");
+                GameHost.Frames(60);
+                Assert.Equal(builders + 1, buildings.CalculateMaxCapacity("builder"));
+            }
+        }
     }
 }
