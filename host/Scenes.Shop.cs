@@ -43,6 +43,7 @@ namespace Zaltanix.Zombies.Host
             Shop(scene, Menu("UI_ShopMenu"));
             Quests();
             FreeBuilderOffer(Menu("UI_BaseCampMenu"));
+            OnClick(Menu("UI_HordeEventOfferMenu"), "priceButton/button", "OnBuyButtonCallback", "buyBonusBoxButton");
         }
 
         // The base camp menu's free builder offer, claimable an hour after the tutorial, its background button claiming it.
