@@ -10,6 +10,7 @@ using Zaltanix.Zombies.UI.Menus;
 using Zaltanix.Zombies.UI.Menus.Gacha;
 using Zaltanix.Zombies.UI.Widgets;
 using Zaltanix.Zombies.Views.QuestsGroup;
+using Zaltanix.Zombies.Views.Quests;
 using Zaltanix.Zombies.Installers;
 using Zaltanix.Assets.Zaltanix.Zombies.UI.Menus.BuildMenu;
 using Zaltanix.Zombies.UI.Widgets.Gacha;
@@ -40,6 +41,43 @@ namespace Zaltanix.Zombies.Host
             AddEffects(scene, scene.Get<OneShotFXSystem>().pool, ResourceEffects);
             GachaOpening(Menu("UI_GachaOpeningMenu"));
             Shop(scene, Menu("UI_ShopMenu"));
+            Quests();
+            FreeBuilderOffer(Menu("UI_BaseCampMenu"));
+            OnClick(Menu("UI_HordeEventOfferMenu"), "priceButton/button", "OnBuyButtonCallback", "buyBonusBoxButton");
+        }
+
+        // The base camp menu's free builder offer, claimable an hour after the tutorial, its background button claiming it.
+        private static void FreeBuilderOffer(GameObject prefab)
+        {
+            BaseCampMenu menu = prefab.GetComponent<BaseCampMenu>();
+            List<BaseCampMenuOfferWidget> offers = (List<BaseCampMenuOfferWidget>) Field(menu, "_offerWidgets");
+            if (offers.Count > 0)
+            {
+                return;
+            }
+            BaseCampMenuOfferWidget offer = Part<BaseCampMenuOfferWidget>(prefab, "freeBuilderOffer");
+            offer.gameObject.AddComponent<LayoutElement>();
+            SceneBuilder.Set(offer, "_type", BaseCampMenuOfferWidget.EType.FREE_BUILDER);
+            SceneBuilder.Set(offer, "_offerDelay", 3600);
+            offers.Add(offer);
+            OnClick(prefab, "freeBuilderOffer/backgroundImage", "OnClick", "freeBuilderButton");
+        }
+
+        // The daily quests menu (its group set in the prefab) and the quest views its controller pools, with their claim button.
+        private static void Quests()
+        {
+            SceneBuilder.Set(Menu("UI_QuestMenu").GetComponent<QuestGroupMenu>(), "id", "24H-QUESTS");
+            OnClick(Menu("UI_MainMenu"), "questButton", "OnQuestMenuButtonClicked");
+            OnClick(Menu("UI_QuestMenu"), "closeButton", "OnCloseButtonClick");
+            GameObject view = SceneBuilder.Prefab(typeof(QuestView));
+            foreach (System.Type part in new[] {typeof(LayoutElement), typeof(CanvasGroup)})
+            {
+                if (view.GetComponent(part) == null)
+                {
+                    view.AddComponent(part);
+                }
+            }
+            OnClick(view, "claimButton", "OnClaimButtonClicked", "claimQuestButton");
         }
 
         // The animated parts of a menu (its RectTransform fields) as children of their own, not the menu's own transform.
@@ -83,7 +121,6 @@ namespace Zaltanix.Zombies.Host
             Object.DestroyImmediate(menu.widgetsParent.gameObject, true);
             menu.widgetsParent = new GameObject("widgetsParent", typeof(RectTransform)).transform;
             menu.widgetsParent.SetParent(prefab.transform, false);
-            SceneBuilder.Set(menu, "_freeGachaItem", Part<ShopVideoQuestItem>(prefab, "freeGachaItem"));
             OnClick(prefab, "fillMaterials", "OnClicked");
             OnClick(prefab, "smallGachaItem/buyBoxButton", "OnPriceButtonClicked");
             OnClick(prefab, "smallInAppItem/priceButton/button", "OnPriceButtonClick", "buyGemsButton");
@@ -170,8 +207,8 @@ namespace Zaltanix.Zombies.Host
             })).ToArray();
         }
 
-        // A button of a prefab (found by its path, else made under the prefab's root) whose onClick calls a method of
-        // the button's own component that has it, else of the prefab's first, as the prefab's persistent listener does;
+        // A button of a prefab (found by its path, else made under its parent there) whose onClick calls a method of
+        // the nearest component up from the button that has it, else of the prefab's first, as the prefab's persistent listener does;
         // a serialized field of that component named after the button is set to it.
         private static GameObject OnClick(GameObject prefab, string path, string method, string name = null)
         {
@@ -180,9 +217,9 @@ namespace Zaltanix.Zombies.Host
             GameObject button = found != null ? found.gameObject : new GameObject(path, typeof(RectTransform));
             if (found == null)
             {
-                button.transform.SetParent(prefab.transform, false);
+                button.transform.SetParent(path.Contains("/") ? prefab.transform.Find(path.Substring(0, path.LastIndexOf('/'))) ?? prefab.transform : prefab.transform, false);
             }
-            Component target = button.GetComponents<MonoBehaviour>().Concat(prefab.GetComponentsInChildren<MonoBehaviour>(true)).First(c => c.GetType().GetMethod(method, new System.Type[0]) != null);
+            Component target = button.GetComponentsInParent<MonoBehaviour>(true).Concat(prefab.GetComponentsInChildren<MonoBehaviour>(true)).First(c => c.GetType().GetMethod(method, new System.Type[0]) != null);
             FieldInfo field = target.GetType().GetField("_" + path, BindingFlags.Instance | BindingFlags.NonPublic);
             if (field != null && typeof(Component).IsAssignableFrom(field.FieldType))
             {
