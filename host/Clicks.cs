@@ -19,7 +19,9 @@ namespace Zaltanix.Zombies.Host
             {"CharacterWidgetView", new[] {"_button:OnButtonClick"}},
             {"SquadCharacterSlotWidget", new[] {"_button:OnButtonClick"}},
             {"SelectedCharacterWidget", new[] {"_useButton:OnUseButtonClick", "_infoButton:OnInfoButtonClick", "_upgradeButton:OnInfoButtonClick"}},
-            {"ConfirmablePriceButton", new[] {"_priceButton:AskForConfirmation", "_confirmButton:ConfirmPurhcase"}}
+            {"ConfirmablePriceButton", new[] {"_priceButton:AskForConfirmation", "_confirmButton:ConfirmPurhcase"}},
+            {"HordeEventWidget", new[] {":OnClick"}},
+            {"HordeEventMainMenu", new[] {"_playButton:OnPlayButtonClicked", "_rankingButton:OnRankingButtonClicked", "_storeButton:OnShopButtonClicked", "rewardsButton:OnRewardsButtonClicked"}}
         };
 
         public static void Join(IEnumerable<GameObject> roots)

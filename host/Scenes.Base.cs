@@ -37,8 +37,14 @@ namespace Zaltanix.Zombies.Host
             OneShotEffects(scene);
             JoinButton<Zaltanix.Zombies.UI.Menus.BuildingMenu>("UI_BuildingMenu", "SaveButton", "OnSaveChangesButtonClicked");
             JoinButton<Zaltanix.Zombies.UI.Menus.BuildingMenu>("UI_BuildingMenu", "cancelButton", "OnCancelChangesButtonClicked");
-            scene.Get<Zaltanix.Zombies.Tasks.TaskInitWarehouses>().Completed += task => PrintWarehouses();
-            scene.Get<Zaltanix.Zombies.Tasks.TaskBuildCamp>().Completed += task => PrintBaseCamp(scene);
+            foreach (Zaltanix.Zombies.Tasks.TaskInitWarehouses warehouses in scene.GetAll<Zaltanix.Zombies.Tasks.TaskInitWarehouses>())
+            {
+                warehouses.Completed += task => PrintWarehouses();
+            }
+            foreach (Zaltanix.Zombies.Tasks.TaskBuildCamp camp in scene.GetAll<Zaltanix.Zombies.Tasks.TaskBuildCamp>())
+            {
+                camp.Completed += task => PrintBaseCamp(scene);
+            }
             Zaltanix.Kernel.IMessageBusGlobalSubscriber bus = ProjectContext.Instance.Container.Resolve<Zaltanix.Kernel.IMessageBusGlobalSubscriber>();
             if (_printedBus != bus)
             {

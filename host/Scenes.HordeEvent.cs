@@ -1,4 +1,8 @@
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
+using Zaltanix.Zombies.UI;
+using Zaltanix.Zombies.UI.Menus.HordeEvent;
 using Zenject;
 
 namespace Zaltanix.Zombies.Host
@@ -6,17 +10,70 @@ namespace Zaltanix.Zombies.Host
     // The horde event scene (3) and the live-ops menus.
     public static partial class Scenes
     {
-        private static readonly string[] LiveOpsMenus = { };
+        private static readonly string[] LiveOpsMenus = {"UI_HordeEventGameplayMenu:HordeEventGameplayMenu"};
 
+        public static readonly string[] HordeEventTasks =
+        {
+            "TaskSetupFactions", "TaskInitializeControllers", "TaskSetupStates", "TaskSetupHordeEventPathfinding", "TaskInitializeUIController",
+            "TaskShowHordeEventBasecamp", "TaskShowHordeEventSquad", "TaskSetupCamera", "TaskCenterCamera", "TaskShowInitialMenus"
+        };
+
+        // The horde event's arena as its scene file sets it: the invisible rooms the squad holds, where it stands, where the zombies come in.
         private static void BuildHordeEvent()
         {
-            SceneBuilder scene = new SceneBuilder();
-            scene.Finish(scene.Object<SceneContext>("SceneContext"));
+            BuildBaseCampScene(HordeEventTasks, new string[0], scene =>
+            {
+                SceneBuilder.Set(scene.Get<Zaltanix.Zombies.Tasks.TaskShowInitialMenus>(), "menuNames", new[] {"UI_HordeEventGameplayMenu"});
+                Zaltanix.Zombies.Tasks.TaskShowHordeEventBasecamp basecamp = scene.Get<Zaltanix.Zombies.Tasks.TaskShowHordeEventBasecamp>();
+                SceneBuilder.Set(basecamp, "_centerPoint", new Vector2(6f, 3f));
+                SceneBuilder.Set(basecamp, "_dimensions", new Vector2(8f, 1f));
+                foreach (Zaltanix.Zombies.Utils.Input.MouseToGrid grid in scene.GetAll<Zaltanix.Zombies.Utils.Input.MouseToGrid>())
+                {
+                    SceneBuilder.Set(grid, "_columns", 16);
+                    SceneBuilder.Set(grid, "_rows", 6);
+                }
+                Zaltanix.Zombies.Gameplay.HordeEvent.HordeEventEnvironment environment = scene.Get<Zaltanix.Zombies.Gameplay.HordeEvent.HordeEventEnvironment>();
+                SceneBuilder.Set(environment, "_squadSpawnPoints", Enumerable.Range(0, 5).Select(i => Point(scene, environment.gameObject, "SquadSpawn" + i, new Vector3(-7f + i, 0f, 0f))).ToArray());
+                Zaltanix.Zombies.Controllers.Events.HordeEventEnemySpawner spawner = scene.Get<Zaltanix.Zombies.Controllers.Events.HordeEventEnemySpawner>();
+                SceneBuilder.Set(spawner, "_regularEnemyId", "Zombie");
+                SceneBuilder.Set(spawner, "_bossEnemyId", "Zombie");
+                SceneBuilder.Set(spawner, "_leftSpawnPoint", Point(scene, spawner.gameObject, "LeftSpawn", new Vector3(-22f, 0f, 0f)));
+                SceneBuilder.Set(spawner, "_rightSpawnPoint", Point(scene, spawner.gameObject, "RightSpawn", new Vector3(14f, 0f, 0f)));
+                Zaltanix.Zombies.Utils.Behaviours.AdvancedLocomotion locomotion = SceneBuilder.Prefab(SceneBuilder.FindType("CharacterView")).GetComponent<Zaltanix.Zombies.Utils.Behaviours.AdvancedLocomotion>();
+                locomotion.warmupSpeedCurve = locomotion.cooldownSpeedCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f));
+                locomotion.warmupDistance = locomotion.cooldownDistance = 0.5f;
+                locomotion.arrivalDistance = 0.1f;
+                locomotion.turnSpeed = 10f;
+                Zaltanix.Zombies.Installers.DiNumberDisplayerInstaller numbers = scene.Get<Zaltanix.Zombies.Installers.DiNumberDisplayerInstaller>();
+                SceneBuilder.Set(numbers, "_damagePool", scene.Pool(numbers.gameObject, SceneBuilder.FindType("DamageNumberDisplayer")));
+                SceneBuilder.Set(numbers, "_scorePool", scene.Pool(numbers.gameObject, SceneBuilder.FindType("ScoreNumberDisplayer")));
+                foreach (Slider slider in SceneBuilder.Prefab(SceneBuilder.FindType("SkillView")).GetComponentsInChildren<Slider>(true).Where(slider => slider.GetComponent<Graphic>() == null))
+                {
+                    slider.gameObject.AddComponent<Image>();
+                }
+            });
         }
 
+        private static Transform Point(SceneBuilder scene, GameObject parent, string name, Vector3 position)
+        {
+            Transform point = scene.Child(parent, name).transform;
+            point.position = position;
+            return point;
+        }
+
+        // The horde event menus' states and own parts, as their prefabs hold them.
         static partial void ConfigureLiveOps(SceneBuilder scene)
         {
             ConfigureShop(scene);
+            StackedMenu("UI_HordeEventMainMenu", UIController.EState.HordeEvent);
+            StackedMenu("UI_HordeEventRankingMenu", UIController.EState.HordeEventRanking);
+            StackedMenu("UI_HordeEventRewardMenu", UIController.EState.HordeEventReward);
+            StackedMenu("UI_HordeEventEndMenu", UIController.EState.HordeEventEndMenu);
+            foreach (string menu in new[] {"UI_HordeEventMainMenu", "UI_HordeEventRankingMenu", "UI_HordeEventRewardMenu", "UI_HordeEventEndMenu", "UI_HordeEventGameplayMenu"})
+            {
+                OwnParts(Menu(menu).GetComponent<Zaltanix.Zombies.UI.Menus.Menu>());
+            }
+            JoinButton<HordeEventEndMenu>("UI_HordeEventEndMenu", "continueButton", "OnAcceptButtonClicked");
         }
     }
 }

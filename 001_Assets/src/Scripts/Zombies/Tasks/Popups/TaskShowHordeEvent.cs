@@ -101,6 +101,7 @@ namespace Zaltanix.Zombies.Tasks
                     baseCamp.AddRoom(roomModel, x, y);
                 }
             }
+            _baseCampController.InitializeUnderground(baseCamp);
             _baseCampController.Show(baseCamp);
             _baseCampController.RefreshExteriorWalls(baseCamp);
             _baseCampController.CheckLayoutConnectivity(baseCamp);

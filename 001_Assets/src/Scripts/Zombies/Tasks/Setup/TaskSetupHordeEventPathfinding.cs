@@ -16,7 +16,9 @@ namespace Zaltanix.Zombies.Tasks
 
         protected override void DoStart()
         {
-            PathfinderData data = new PathfinderData("horde_event", 2, 1);
+            _pathfinderController.SetCurrentPointGraph();
+            _mouseToGrid.Initialize(_mouseToGrid.Columns, _mouseToGrid.Rows);
+            PathfinderData data = new PathfinderData("horde_event", _mouseToGrid.Columns, _mouseToGrid.Rows);
             Vector2 gridCellSize = new Vector2(_mouseToGrid.CellWidth, _mouseToGrid.CellHeight);
 
             _pathfinderController.SetInitialGrid(data, gridCellSize);
