@@ -74,6 +74,22 @@ namespace Zaltanix.Zombies.Host
                 OwnParts(Menu(menu).GetComponent<Zaltanix.Zombies.UI.Menus.Menu>());
             }
             JoinButton<HordeEventEndMenu>("UI_HordeEventEndMenu", "continueButton", "OnAcceptButtonClicked");
+            Zaltanix.Kernel.IMessageBusGlobalSubscriber bus = ProjectContext.Instance.Container.Resolve<Zaltanix.Kernel.IMessageBusGlobalSubscriber>();
+            if (_printedHordeBus != bus)
+            {
+                _printedHordeBus = bus;
+                bus.Subscribe<Zaltanix.Zombies.Model.HordeEvent.Events.HordeEventLevelFinishedEvent>(PrintHordeLevel);
+            }
+        }
+
+        private static object _printedHordeBus;
+
+        // A level's score as the server took it (the client's event model and the server stand-in's player).
+        private static void PrintHordeLevel(Zaltanix.Messaging.IMessageBusEvent message)
+        {
+            Zaltanix.Zombies.Model.HordeEvent.HordeEventModel model = ((Zaltanix.Zombies.Model.HordeEvent.Events.HordeEventLevelFinishedEvent) message).Model;
+            Newtonsoft.Json.Linq.JToken server = GameHost.Server.FindPlayer(ProjectContext.Instance.Container.Resolve<Zaltanix.Game.GameStaticModel>().LocalUserId)?.DynamicData["hordeEvents"]?[model.Id];
+            Debug.Log("Horde event " + model.Id + " level submitted: score " + model.Score + ", next level " + (model.CurrentLevel + 1) + "; server: " + server?.ToString(Newtonsoft.Json.Formatting.None));
         }
     }
 }

@@ -1,6 +1,8 @@
 using System.Linq;
 using Zaltanix.Zombies.Controllers.Events;
 using Zaltanix.Zombies.Host;
+using Zaltanix.Zombies.Model.HordeEvent;
+using Zaltanix.Zombies.Systems.HordeEvent;
 using Zaltanix.Zombies.UI;
 using Zaltanix.Zombies.Views.Characters;
 using Xunit;
@@ -64,6 +66,57 @@ namespace Zaltanix.Zombies.Tests
 
                 Assert.True(game.RunUntil(() => controller.LevelScore.Value > 0));
                 Assert.Equal(10, controller.LevelScore.Value);
+            }
+        }
+
+        // Surrender from the gameplay menu: the level ends, the end menu shows and its continue button goes back to the city.
+        private static void Surrender(TestGame game)
+        {
+            Assert.True(GameHost.Click("UI_HordeEventGameplayMenu/closeButton"));
+            Assert.True(GameHost.Click("AcceptButton"));
+            Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_HordeEventEndMenu")));
+        }
+
+        [Fact]
+        public void SurrenderingSubmitsTheScoreAndContinueGoesBackToTheCity()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Play(game);
+                CharacterView[] views = UnityEngine.Object.FindObjectsOfType<CharacterView>();
+                CharacterView enemy = views.First(v => v.Model.Id == "HORDE_1_LEVEL_1_WAVE_1_0");
+                enemy.Health.ApplyDamage(views.First(v => v.Model.Id.StartsWith("Sheriff")), enemy.Health.HealthPoints);
+
+                Surrender(game);
+                Assert.True(game.RunUntil(() => game.Log.Any(l => l.StartsWith("Horde event HORDE_1 level submitted"))));
+                Assert.True(GameHost.Click("continueButton"));
+
+                Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 1 && GameHost.RunUntilIdle(600), 900));
+                Assert.Equal(10, (int) Player.DynamicData["hordeEvents"]["HORDE_1"]["score"]);
+                Assert.Equal(10, game.Project<HordeEventSystem>().AvailableEvents.First().Score);
+                Assert.Contains("[GameAnalytics] design HordeEvent:Combat:Defeat:0 0", game.Log);
+            }
+        }
+
+        // The server takes a level's score only within what its waves can give, and only once per play (the token it started with).
+        [Fact]
+        public void AnImpossibleScoreAdoptsTheServersAndAPlayEndsOnce()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Play(game);
+                HordeEventSystem system = game.Project<HordeEventSystem>();
+                HordeEventModel hordeEvent = system.AvailableEvents.First();
+                hordeEvent.Data.score = 5;
+                game.Scene<HordeEventController>().LevelScore.Value = 1000000;
+                Surrender(game);
+                Assert.True(game.RunUntil(() => hordeEvent.Score == 0));
+                Assert.Equal(0, (int) Player.DynamicData["hordeEvents"]["HORDE_1"]["score"]);
+
+                EHordeEventError error = EHordeEventError.None;
+                system.FinishGameplay(hordeEvent, new HordeEventGameplayResultModel(hordeEvent, hordeEvent.Levels[0], 10, true), null, (e, score) => error = e);
+                Assert.True(game.RunUntil(() => error != EHordeEventError.None));
+                Assert.Equal(EHordeEventError.NotPlaying, error);
             }
         }
     }
