@@ -74,6 +74,16 @@ namespace Zaltanix.Zombies.Host
                 OwnParts(Menu(menu).GetComponent<Zaltanix.Zombies.UI.Menus.Menu>());
             }
             JoinButton<HordeEventEndMenu>("UI_HordeEventEndMenu", "continueButton", "OnAcceptButtonClicked");
+            Zaltanix.Zombies.Installers.DIUIControllerInstaller installer = scene.Get<Zaltanix.Zombies.Installers.DIUIControllerInstaller>();
+            installer.tireRewardPool = scene.Pool(installer.gameObject, typeof(HordeEventTierRewardWidget));
+            ((Zaltanix.Core.Game.Utils.Pools.ObjectPool) Field(installer.tireRewardPool.pooledObject.GetComponent<HordeEventTierRewardWidget>(), "_rewardItemPool")).pooledObject = SceneBuilder.Prefab(typeof(HordeEventRewardItemWidget));
+            Zaltanix.Zombies.Controllers.Ranking.RankingViewController ranking = scene.Get<Zaltanix.Zombies.Controllers.Ranking.RankingViewController>();
+            if ((ranking.Pools ?? new Zaltanix.Frameworks.MVC.PoolByTypeNode[0]).All(node => node.Type != "event"))
+            {
+                Zaltanix.Frameworks.MVC.GenericPooledController pool = scene.Add<Zaltanix.Frameworks.MVC.GenericPooledController>(scene.Child(ranking.gameObject, "Pool event"));
+                pool.Pool = scene.Pool(pool.gameObject, typeof(Zaltanix.Zombies.Views.Ranking.PlayerRankingView));
+                ranking.Pools = (ranking.Pools ?? new Zaltanix.Frameworks.MVC.PoolByTypeNode[0]).Concat(new[] {new Zaltanix.Frameworks.MVC.PoolByTypeNode {Type = "event", Pool = pool}}).ToArray();
+            }
             Zaltanix.Kernel.IMessageBusGlobalSubscriber bus = ProjectContext.Instance.Container.Resolve<Zaltanix.Kernel.IMessageBusGlobalSubscriber>();
             if (_printedHordeBus != bus)
             {

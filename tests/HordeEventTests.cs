@@ -4,6 +4,7 @@ using Zaltanix.Zombies.Host;
 using Zaltanix.Zombies.Model.HordeEvent;
 using Zaltanix.Zombies.Systems.HordeEvent;
 using Zaltanix.Zombies.UI;
+using Zaltanix.Zombies.UI.Menus.HordeEvent;
 using Zaltanix.Zombies.Views.Characters;
 using Xunit;
 
@@ -117,6 +118,20 @@ namespace Zaltanix.Zombies.Tests
                 system.FinishGameplay(hordeEvent, new HordeEventGameplayResultModel(hordeEvent, hordeEvent.Levels[0], 10, true), null, (e, score) => error = e);
                 Assert.True(game.RunUntil(() => error != EHordeEventError.None));
                 Assert.Equal(EHordeEventError.NotPlaying, error);
+            }
+        }
+
+        [Fact]
+        public void TheRewardsMenuShowsTheEventsTiers()
+        {
+            using (TestGame game = new TestGame())
+            {
+                OpenEvent();
+                Assert.True(GameHost.Click("rewardsButton"));
+
+                Assert.Contains("UI_HordeEventRewardMenu", GameHost.VisibleMenus());
+                Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<HordeEventTierRewardWidget>().Length);
+                Assert.Contains("[GameAnalytics] design HordeEvent:UI:RewardsMenu:Show 0", game.Log);
             }
         }
     }
