@@ -40,8 +40,14 @@ namespace Zaltanix.Zombies.Host
             ContextualRoomWidgetPrefab();
             ConfirmationPopupPrefab();
             JoinButton<Zaltanix.Zombies.UI.Menus.FinishRoomPopup>("UI_FinishRoomPopup", "acceptButton", "OnAcceptButtonClicked");
-            scene.Get<Zaltanix.Zombies.Tasks.TaskInitWarehouses>().Completed += task => PrintWarehouses();
-            scene.Get<Zaltanix.Zombies.Tasks.TaskCenterCamera>().Completed += task => scene.Get<BaseCampController>().StartCoroutine(PrintBaseCamp(scene));
+            foreach (Zaltanix.Zombies.Tasks.TaskInitWarehouses warehouses in scene.GetAll<Zaltanix.Zombies.Tasks.TaskInitWarehouses>())
+            {
+                warehouses.Completed += task => PrintWarehouses();
+            }
+            foreach (Zaltanix.Zombies.Tasks.TaskCenterCamera camera in scene.GetAll<Zaltanix.Zombies.Tasks.TaskCenterCamera>())
+            {
+                camera.Completed += task => scene.Get<BaseCampController>().StartCoroutine(PrintBaseCamp(scene));
+            }
             Zaltanix.Kernel.IMessageBusGlobalSubscriber bus = ProjectContext.Instance.Container.Resolve<Zaltanix.Kernel.IMessageBusGlobalSubscriber>();
             if (_printedBus != bus)
             {

@@ -1,0 +1,138 @@
+using System.Linq;
+using Zaltanix.Zombies.Controllers.Events;
+using Zaltanix.Zombies.Host;
+using Zaltanix.Zombies.Model.HordeEvent;
+using Zaltanix.Zombies.Systems.HordeEvent;
+using Zaltanix.Zombies.UI;
+using Zaltanix.Zombies.UI.Menus.HordeEvent;
+using Zaltanix.Zombies.Views.Characters;
+using Xunit;
+
+namespace Zaltanix.Zombies.Tests
+{
+    public class HordeEventTests
+    {
+        private static GameServer.Player Player
+        {
+            get { return GameHost.Server.Players.Single(); }
+        }
+
+        // From the first screen: the offer closed, the base camp menu's horde event widget.
+        private static void OpenEvent()
+        {
+            Assert.True(GameHost.Click("closeButton"));
+            Assert.True(GameHost.Click("hordeEventWidget"));
+        }
+
+        // Play, the guest's nickname asked first, then the event's scene until its first wave.
+        private static void Play(TestGame game)
+        {
+            OpenEvent();
+            Assert.True(GameHost.Click("playButton"));
+            Assert.True(GameHost.Type("inputField", "Rider"));
+            Assert.True(GameHost.Click("acceptButton"));
+            Assert.True(game.RunUntil(() => game.Log.Contains("Wave 1 started"), 900));
+        }
+
+        [Fact]
+        public void TheHordeEventWidgetOpensTheEventMenu()
+        {
+            using (TestGame game = new TestGame())
+            {
+                OpenEvent();
+
+                Assert.Contains("UI_HordeEventMainMenu", GameHost.VisibleMenus());
+                Assert.Equal(UIController.EState.HordeEvent, game.Scene<UIController>().CurrentState);
+                Assert.Contains("[GameAnalytics] design HordeEvent:UI:Menu:Show 0", game.Log);
+            }
+        }
+
+        [Fact]
+        public void PlayingPaysTheEntryEntersTheEventSceneAndScoresTheKills()
+        {
+            using (TestGame game = new TestGame())
+            {
+                int supplies = Player.GetResource("supplies");
+
+                Play(game);
+
+                Assert.Equal(3, GameHost.Kernel.CurrentScene.id);
+                Assert.Equal(supplies - 100, Player.GetResource("supplies"));
+                Assert.Equal(supplies - 100, game.Project<zaltanix.corebase.user.UserController>().GetResourceAmount("supplies"));
+                HordeEventController controller = game.Scene<HordeEventController>();
+                Assert.Equal(3, controller.Squad.Characters.Count(c => c != null));
+                CharacterView[] views = UnityEngine.Object.FindObjectsOfType<CharacterView>();
+                CharacterView enemy = views.First(v => v.Model.Id == "HORDE_1_LEVEL_1_WAVE_1_0");
+                enemy.Health.ApplyDamage(views.First(v => v.Model.Id.StartsWith("Sheriff")), enemy.Health.HealthPoints);
+
+                Assert.True(game.RunUntil(() => controller.LevelScore.Value > 0));
+                Assert.Equal(10, controller.LevelScore.Value);
+            }
+        }
+
+        // Surrender from the gameplay menu: the level ends, the end menu shows and its continue button goes back to the city.
+        private static void Surrender(TestGame game)
+        {
+            Assert.True(GameHost.Click("UI_HordeEventGameplayMenu/closeButton"));
+            Assert.True(GameHost.Click("AcceptButton"));
+            Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_HordeEventEndMenu")));
+        }
+
+        [Fact]
+        public void SurrenderingSubmitsTheScoreAndContinueGoesBackToTheCity()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Play(game);
+                CharacterView[] views = UnityEngine.Object.FindObjectsOfType<CharacterView>();
+                CharacterView enemy = views.First(v => v.Model.Id == "HORDE_1_LEVEL_1_WAVE_1_0");
+                enemy.Health.ApplyDamage(views.First(v => v.Model.Id.StartsWith("Sheriff")), enemy.Health.HealthPoints);
+
+                Surrender(game);
+                Assert.True(game.RunUntil(() => game.Log.Any(l => l.StartsWith("Horde event HORDE_1 level submitted"))));
+                Assert.True(GameHost.Click("continueButton"));
+
+                Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 1 && GameHost.RunUntilIdle(600), 900));
+                Assert.Equal(10, (int) Player.DynamicData["hordeEvents"]["HORDE_1"]["score"]);
+                Assert.Equal(10, game.Project<HordeEventSystem>().AvailableEvents.First().Score);
+                Assert.Contains("[GameAnalytics] design HordeEvent:Combat:Defeat:0 0", game.Log);
+            }
+        }
+
+        // The server takes a level's score only within what its waves can give, and only once per play (the token it started with).
+        [Fact]
+        public void AnImpossibleScoreAdoptsTheServersAndAPlayEndsOnce()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Play(game);
+                HordeEventSystem system = game.Project<HordeEventSystem>();
+                HordeEventModel hordeEvent = system.AvailableEvents.First();
+                hordeEvent.Data.score = 5;
+                game.Scene<HordeEventController>().LevelScore.Value = 1000000;
+                Surrender(game);
+                Assert.True(game.RunUntil(() => hordeEvent.Score == 0));
+                Assert.Equal(0, (int) Player.DynamicData["hordeEvents"]["HORDE_1"]["score"]);
+
+                EHordeEventError error = EHordeEventError.None;
+                system.FinishGameplay(hordeEvent, new HordeEventGameplayResultModel(hordeEvent, hordeEvent.Levels[0], 10, true), null, (e, score) => error = e);
+                Assert.True(game.RunUntil(() => error != EHordeEventError.None));
+                Assert.Equal(EHordeEventError.NotPlaying, error);
+            }
+        }
+
+        [Fact]
+        public void TheRewardsMenuShowsTheEventsTiers()
+        {
+            using (TestGame game = new TestGame())
+            {
+                OpenEvent();
+                Assert.True(GameHost.Click("rewardsButton"));
+
+                Assert.Contains("UI_HordeEventRewardMenu", GameHost.VisibleMenus());
+                Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<HordeEventTierRewardWidget>().Length);
+                Assert.Contains("[GameAnalytics] design HordeEvent:UI:RewardsMenu:Show 0", game.Log);
+            }
+        }
+    }
+}
