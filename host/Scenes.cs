@@ -174,6 +174,7 @@ namespace Zaltanix.Zombies.Host
             AddTutorial(scene, "TutorialPVP", "PVP").gameObject.AddComponent<PVPTutorialCondition>();
             GameObject canvas = scene.Root("Canvas");
             scene.Add<Canvas>(canvas);
+            scene.Add<Zaltanix.Zombies.UI.UIController>(canvas);
             scene.Bind(scene.Add<MenuProvider>(canvas));
             scene.AddInstallers(context, SceneInstallers);
             scene.Finish(context, () =>
@@ -193,6 +194,9 @@ namespace Zaltanix.Zombies.Host
         private static void ConfigureBaseScene(SceneBuilder scene, string[] states)
         {
             scene.Get<Zaltanix.Zombies.Tasks.TaskSetupStates>().states = states;
+            Zaltanix.Zombies.Controllers.Events.HordeEventEnemySpawner spawner = scene.Get<Zaltanix.Zombies.Controllers.Events.HordeEventEnemySpawner>();
+            SceneBuilder.Set(spawner, "_regularEnemyId", "Zombie");
+            SceneBuilder.Set(spawner, "_bossEnemyId", "Zombie");
             Vector2 sector = new Vector2(4f, 3f);
             scene.Get<Zaltanix.Zombies.Controllers.Rooms.RoomController>().SectorDimensions = sector;
             ScenePools.Fill(scene);

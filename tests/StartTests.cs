@@ -4,6 +4,7 @@ using zaltanix.game.remotepush;
 using Zaltanix.Kernel;
 using Zaltanix.Messaging;
 using Zaltanix.Zombies.Host;
+using Zaltanix.Zombies.UI;
 using UnityEngine;
 using Xunit;
 using Zenject;
@@ -38,6 +39,46 @@ namespace Zaltanix.Zombies.Tests
             {
                 Application.logMessageReceived -= record;
             }
+        }
+
+        // The city's tasks in their order to the offer, closed to the main screen; the same screen again after the horde event scene, with no error logged.
+        [Fact]
+        public void TheCityRunsItsTasksToTheMainScreenAndComesBackToItAfterTheHordeEvent()
+        {
+            List<string> errors = new List<string>();
+            Application.LogCallback record = (message, stack, type) => { if (type != LogType.Log && type != LogType.Warning) errors.Add(message); };
+            Application.logMessageReceived += record;
+            try
+            {
+                using (TestGame game = new TestGame())
+                {
+                    AssertMainScreen(game);
+                    List<string> ran = game.Log.SkipWhile(line => line != "Kernel: entering scene 1 City").Where(line => line.StartsWith("Kernel: Task") && !line.EndsWith("UI_NewOfferMenu")).Select(line => line.Substring("Kernel: ".Length)).ToList();
+                    Assert.Equal(Scenes.CityTasks.Select(task => task.Split('.').Last()), ran);
+
+                    Assert.True(GameHost.Click("hordeEventWidget") && GameHost.Click("playButton") && GameHost.Type("inputField", "Rider") && GameHost.Click("acceptButton"));
+                    Assert.True(game.RunUntil(() => game.Log.Contains("Wave 1 started"), 900));
+                    Assert.True(GameHost.Click("UI_HordeEventGameplayMenu/closeButton") && GameHost.Click("AcceptButton"));
+                    Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_HordeEventEndMenu")));
+                    Assert.True(GameHost.Click("continueButton"));
+                    Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 1 && GameHost.VisibleMenus().Contains("UI_NewOfferMenu"), 1200));
+                    AssertMainScreen(game);
+                    Assert.Empty(errors);
+                }
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
+        }
+
+        private static void AssertMainScreen(TestGame game)
+        {
+            Assert.True(GameHost.Click("closeButton"));
+            Assert.True(game.RunUntil(() => GameHost.Kernel.IsIdle));
+            Assert.Equal(UIController.EState.Management, game.Scene<UIController>().CurrentState);
+            Assert.Contains("UI_MainMenu", GameHost.VisibleMenus());
+            Assert.Contains("UI_BaseCampMenu", GameHost.VisibleMenus());
         }
     }
 }

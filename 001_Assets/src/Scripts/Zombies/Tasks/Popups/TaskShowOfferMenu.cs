@@ -110,6 +110,7 @@ namespace Zaltanix.Zombies.Tasks
         private void OnMenuClosed()
         {
             if (IsCompleted) {
+                Complete();
                 return;
             }
 
