@@ -56,7 +56,8 @@ namespace Zaltanix.Zombies.Host
             "DiNumberDisplayerInstaller", "DiStatesControllerInstaller", "DiRoomSystemInstaller", "DiSkillSystemInstaller", "DiWeaponsInstaller",
             "DIFactionsControllerInstaller", "DITutorialControllersInstaller", "DiCombatLogUiInstaller", "DIArenasInstaller", "DIPathfindingInstaller",
             "DIARInstaller", "DIARStudioInstaller", "DiGachaPrizesInstaller", "DiEnemyProviderInstaller", "DIBattleControllersInstaller", "DiItemInstaller", "DiCharacterInstaller", "DiHordeEventGameplayInstaller",
-            "Zaltanix.Zombies.Achievements.DiAchievementSystemInstaller"
+            "Zaltanix.Zombies.Achievements.DiAchievementSystemInstaller",
+            "DIAREngineInstaller"
         };
 
         public static readonly string[] Menus =

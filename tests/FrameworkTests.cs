@@ -4,6 +4,7 @@ using zaltanix.ui;
 using Zaltanix.Core.Game.Utils.Pools;
 using Zaltanix.Frameworks.MVC;
 using Zaltanix.Test.MVC;
+using Zaltanix.Tests.Quests;
 using Zaltanix.Zombies.Host;
 using Zaltanix.Zombies.UI.Menus;
 using UnityEngine;
@@ -129,6 +130,31 @@ namespace Zaltanix.Zombies.Tests
                 test();
                 Assert.True(IntegrationTest.Passed, IntegrationTest.FailReason);
             }
+        }
+
+        // The quests test scene: its installer, its controllers and menu, and the task that registers a group with one quest and shows the menu.
+        [Fact]
+        public void TheQuestsTestSceneShowsItsGroupAndQuest()
+        {
+            TaskLoadQuestsExample task = null;
+            LoadScene((scene, context) =>
+            {
+                GameObject view = SceneBuilder.Prefab(typeof(QuestView));
+                GameObject progress = new GameObject("progressLabel", typeof(TMPro.TextMeshProUGUI), typeof(UnityEngine.UI.Slider));
+                progress.transform.SetParent(view.transform, false);
+                SceneBuilder.Set(view.GetComponent<QuestView>(), "_progressLabel", new[] {progress.GetComponent<TMPro.TextMeshProUGUI>()});
+                SceneBuilder.Set(view.GetComponent<QuestView>(), "_progressBar", new[] {progress.GetComponent<UnityEngine.UI.Slider>()});
+                context.Installers.Add(scene.Add<DIQuestsTestInstaller>(scene.Child(context.gameObject, "Installer")));
+                task = scene.Add<TaskLoadQuestsExample>(scene.Root("Task"));
+            });
+
+            task.Run();
+
+            QuestsGroupView group = UnityEngine.Object.FindObjectsOfType<QuestsGroupView>().Single();
+            QuestView quest = UnityEngine.Object.FindObjectsOfType<QuestView>().Single();
+            Assert.Equal("TEST_GROUP_01-001", group.transform.Find("titleLabel").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.True(quest.transform.IsChildOf(group.transform));
+            Assert.Equal(new[] {"KILL_ZOMBIES_5-001", " * gold 100\n", "0/5"}, new[] {"titleLabel", "rewardsLabel", "progressLabel"}.Select(label => quest.transform.Find(label).GetComponent<TMPro.TextMeshProUGUI>().text));
         }
     }
 }
