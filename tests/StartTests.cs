@@ -72,6 +72,24 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
+        // A gacha box bought in the shop: the fragments the server draws (its dice seeded to draw the Sheriff's and the Biker's) reach the items the warehouse holds.
+        [Fact]
+        public void TheFragmentsAServerReplyGivesReachTheItemsWarehouse()
+        {
+            using (TestGame game = new TestGame())
+            {
+                GameHost.Server.Random = new System.Random(5);
+                Assert.True(GameHost.Click("closeButton") && GameHost.Click("shopButton"));
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_ShopMenu")));
+                Assert.True(GameHost.Click("buyBoxButton") && GameHost.Click("AcceptButton"));
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+
+                Newtonsoft.Json.Linq.JToken server = GameHost.Server.Players.Single().DynamicData["items"];
+                Assert.Equal(new[] {17, 9}, new[] {"FRAGMENT_SHERIFF-1", "FRAGMENT_BIKER-1"}.Select(id => (int) server[id]["quantity"]));
+                Assert.Equal(new[] {17, 9}, new[] {"FRAGMENT_SHERIFF-1", "FRAGMENT_BIKER-1"}.Select(id => game.Scene<Zaltanix.Zombies.Systems.ItemSystem>().FindItem(id).Quantity));
+            }
+        }
+
         private static void AssertMainScreen(TestGame game)
         {
             Assert.True(GameHost.Click("closeButton"));

@@ -53,42 +53,42 @@ namespace zaltanix.corebase
 
         #region JSON
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, TPlayer> players
         {
             get { return _players; }
             set { _jsonSystem.PopulateDictionary(_players, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, TCharacter> characters
         {
             get { return _characters; }
             set { _jsonSystem.PopulateDictionary(_characters, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, TItem> items
         {
             get { return _items; }
             set { _jsonSystem.PopulateDictionary(_items, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, TBuilding> buildings
         {
             get { return _buildings; }
             set { _jsonSystem.PopulateDictionary(_buildings, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, TInventory> inventories
         {
             get { return _inventories; }
             set { _jsonSystem.PopulateDictionary(_inventories, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, TProgress> progress
         {
             get { return _progress; }
@@ -109,49 +109,49 @@ namespace zaltanix.corebase
             set { _jsonSystem.PopulateDictionary(_questGroups, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, TStatistics> statistics
         {
             get { return _statistics; }
             set { _jsonSystem.PopulateDictionary(_statistics, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, TSale> sales
         {
             get { return _sales; }
             set { _jsonSystem.PopulateDictionary(_sales, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, TIncrementalSale> incrementalSales
         {
             get { return _incrementalSales; }
             set { _jsonSystem.PopulateDictionary(_incrementalSales, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, TFriend> friends
         {
             get { return _friends; }
             set { _jsonSystem.PopulateDictionary(_friends, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, ChestDynamicModel> playerChests
         {
             get { return _playerChests; }
             set { _jsonSystem.PopulateDictionary(_playerChests, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Dictionary<string, ChestDynamicModel> freeChests
         {
             get { return _freeChests; }
             set { _jsonSystem.PopulateDictionary(_freeChests, value); }
         }
 
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public TInbox inbox
         {
             get { return _inbox; }
