@@ -56,7 +56,8 @@ namespace Zaltanix.Zombies.Host
             "DiNumberDisplayerInstaller", "DiStatesControllerInstaller", "DiRoomSystemInstaller", "DiSkillSystemInstaller", "DiWeaponsInstaller",
             "DIFactionsControllerInstaller", "DITutorialControllersInstaller", "DiCombatLogUiInstaller", "DIArenasInstaller", "DIPathfindingInstaller",
             "DIARInstaller", "DIARStudioInstaller", "DiGachaPrizesInstaller", "DiEnemyProviderInstaller", "DIBattleControllersInstaller", "DiItemInstaller", "DiCharacterInstaller", "DiHordeEventGameplayInstaller",
-            "Zaltanix.Zombies.Achievements.DiAchievementSystemInstaller"
+            "Zaltanix.Zombies.Achievements.DiAchievementSystemInstaller",
+            "DIAREngineInstaller"
         };
 
         public static readonly string[] Menus =
@@ -174,6 +175,7 @@ namespace Zaltanix.Zombies.Host
             AddTutorial(scene, "TutorialPVP", "PVP").gameObject.AddComponent<PVPTutorialCondition>();
             GameObject canvas = scene.Root("Canvas");
             scene.Add<Canvas>(canvas);
+            scene.Add<Zaltanix.Zombies.UI.UIController>(canvas);
             scene.Bind(scene.Add<MenuProvider>(canvas));
             scene.AddInstallers(context, SceneInstallers);
             scene.Finish(context, () =>
@@ -193,6 +195,9 @@ namespace Zaltanix.Zombies.Host
         private static void ConfigureBaseScene(SceneBuilder scene, string[] states)
         {
             scene.Get<Zaltanix.Zombies.Tasks.TaskSetupStates>().states = states;
+            Zaltanix.Zombies.Controllers.Events.HordeEventEnemySpawner spawner = scene.Get<Zaltanix.Zombies.Controllers.Events.HordeEventEnemySpawner>();
+            SceneBuilder.Set(spawner, "_regularEnemyId", "Zombie");
+            SceneBuilder.Set(spawner, "_bossEnemyId", "Zombie");
             Vector2 sector = new Vector2(4f, 3f);
             scene.Get<Zaltanix.Zombies.Controllers.Rooms.RoomController>().SectorDimensions = sector;
             ScenePools.Fill(scene);
