@@ -40,6 +40,7 @@ namespace Zaltanix.Zombies.Host
             ContextualRoomWidgetPrefab();
             ConfirmationPopupPrefab();
             JoinButton<Zaltanix.Zombies.UI.Menus.FinishRoomPopup>("UI_FinishRoomPopup", "acceptButton", "OnAcceptButtonClicked");
+            JoinButton<Zaltanix.Zombies.UI.Menus.BuyResourcesPopup>("UI_BuyResourcesPopup", "buyButton/button", "OnBuyButtonClick");
             foreach (Zaltanix.Zombies.Tasks.TaskInitWarehouses warehouses in scene.GetAll<Zaltanix.Zombies.Tasks.TaskInitWarehouses>())
             {
                 warehouses.Completed += task => PrintWarehouses();
@@ -101,9 +102,15 @@ namespace Zaltanix.Zombies.Host
         // The screen point of a room's centre, for the typed input's tap.
         public static string TapOn(RoomModel room)
         {
+            return TapOn(room.X + room.Width / 2f, room.Y + room.Height / 2f);
+        }
+
+        // The screen point of a point of the base's grid.
+        public static string TapOn(float gridX, float gridY)
+        {
             var grid = UnityEngine.Object.FindObjectOfType<BaseCampController>().View.mouseToGrid;
-            Vector3 centre = grid.ConvertToWorldPosition(room.X + room.Width / 2f, room.Y + room.Height / 2f, Zaltanix.Zombies.Utils.Input.MouseToGrid.EPivotType.BottomLeft);
-            Vector2 screen = grid.GetComponent<Zaltanix.Zombies.Utils.Input.InputPlane>().ConvertToScreenPosition(centre);
+            Vector3 point = grid.ConvertToWorldPosition(gridX, gridY, Zaltanix.Zombies.Utils.Input.MouseToGrid.EPivotType.BottomLeft);
+            Vector2 screen = grid.GetComponent<Zaltanix.Zombies.Utils.Input.InputPlane>().ConvertToScreenPosition(point);
             return Mathf.RoundToInt(screen.x) + " " + Mathf.RoundToInt(screen.y);
         }
 

@@ -252,5 +252,53 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Contains("[GameAnalytics] design Room:Operations:COLLECTED:junkyard:0 0", game.Log);
             }
         }
+
+        // The headquarters at level 1 and the player's materials and gems as the server keeps them, the game restarted on them; the junkyard's upgrade asked for.
+        private static RoomModel UpgradeJunkyardShortOfMaterials(TestGame game, int gems)
+        {
+            Player(game).DynamicData["buildings"]["MAIN_BUILDING-" + Player(game).IdUser]["level"] = 1;
+            Player(game).SetResource("materials", 200);
+            Player(game).SetResource("gems", gems);
+            game.Find<zaltanix.kernel.RestartManager>().Restart();
+            Assert.True(GameHost.RunUntilIdle(1200));
+            RoomModel junkyard = TapRoom(game, "junkyard-1");
+            Assert.True(GameHost.Click("ResourcesOfferButton"));
+            Assert.True(GameHost.Click("AcceptButton"));
+            Assert.Contains("UI_BuyResourcesPopup", GameHost.VisibleMenus());
+            Assert.True(GameHost.Click("buyButton/button"));
+            return junkyard;
+        }
+
+        [Fact]
+        public void MaterialsShortAreBoughtWithGemsFromTheBuyResourcesPopup()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel junkyard = UpgradeJunkyardShortOfMaterials(game, 100);
+                Assert.True(game.RunUntil(() => (int) ServerBuilding(game, junkyard)["bIsBuilding"] == 1));
+                AssertResource(game, "gems", 96);
+                AssertResource(game, "materials", 0);
+            }
+        }
+
+        [Fact]
+        public void GemsShortAreAskedForAndAConversionTheServerRefusesIsASyncError()
+        {
+            using (TestGame game = new TestGame())
+            {
+                UpgradeJunkyardShortOfMaterials(game, 3);
+                GameHost.Frames(5);
+                Assert.Contains("UI_BuyPremiumPopup", GameHost.VisibleMenus());
+                AssertResource(game, "materials", 200);
+                AssertResource(game, "gems", 3);
+
+                List<zaltanix.corebase.SyncErrorEvent> errors = new List<zaltanix.corebase.SyncErrorEvent>();
+                game.Project<IMessageBusGlobalSubscriber>().Subscribe<zaltanix.corebase.SyncErrorEvent>(e => errors.Add((zaltanix.corebase.SyncErrorEvent) e));
+                Player(game).SetResource("gems", 0);
+                Assert.True(game.Project<Zaltanix.Zombies.Model.User.UserModel>("localplayer").ConvertResourcesFromPremium("gems", "materials", 100));
+                Assert.True(game.RunUntil(() => errors.Count == 1));
+                Assert.Equal(200, Player(game).GetResource("materials"));
+            }
+        }
     }
 }
