@@ -193,5 +193,35 @@ namespace Zaltanix.Zombies.Host
             Input.ReleaseMouse(0, position);
             EngineLoop.Step(FrameTime);
         }
+
+        // The player presses at (x1, y1), moves the finger to (x2, y2) over a few frames and lifts it there.
+        public static void Drag(float x1, float y1, float x2, float y2)
+        {
+            PointerInput.Exit();
+            InputModuleTakes(null);
+            for (int i = 0; i <= DragFrames + 1; i++)
+            {
+                float t = Mathf.Clamp01((i - 1f) / DragFrames);
+                Vector3 position = new Vector3(x1 + (x2 - x1) * t, y1 + (y2 - y1) * t, 0f);
+                Input.currentTouches.Clear();
+                Input.currentTouches.Add(new Touch {fingerId = 0, position = position, phase = i == 0 ? TouchPhase.Began : i > DragFrames ? TouchPhase.Ended : TouchPhase.Moved, tapCount = 1});
+                if (i == 0)
+                {
+                    Input.PressMouse(0, position);
+                }
+                else if (i > DragFrames)
+                {
+                    Input.ReleaseMouse(0, position);
+                }
+                else
+                {
+                    Input.mousePosition = position;
+                }
+                EngineLoop.Step(FrameTime);
+            }
+            Input.currentTouches.Clear();
+        }
+
+        public const int DragFrames = 15;
     }
 }

@@ -46,6 +46,9 @@ namespace Zaltanix.Zombies.Host
                     case "tap":
                         GameHost.Tap(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
                         break;
+                    case "drag":
+                        GameHost.Drag(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture));
+                        break;
                     case "type":
                         if (words.Length < 2 || !GameHost.Type(words[1], string.Join(" ", words, 2, words.Length - 2)))
                         {
@@ -58,7 +61,7 @@ namespace Zaltanix.Zombies.Host
                     case "quit":
                         return 0;
                     default:
-                        Console.WriteLine("Commands: frames N, wait SECONDS, tree, click NAME, tap X Y, type FIELD TEXT, pause SECONDS, quit");
+                        Console.WriteLine("Commands: frames N, wait SECONDS, tree, click NAME, tap X Y, drag X1 Y1 X2 Y2, type FIELD TEXT, pause SECONDS, quit");
                         break;
                 }
             }

@@ -273,7 +273,14 @@ namespace Zaltanix.Zombies.Host
             string failure = message is Zaltanix.Zombies.Systems.Rooms.Events.RoomOperationFailedEvent failed ? " " + failed.Operation + " error " + failed.ErrorCode : string.Empty;
             Debug.Log(message.GetType().Name + failure + ": " + room.Id + " (" + room.Template.id + ") level " + room.Level + (room.Building != null && room.Building.IsBuilding ? " building" : string.Empty)
                       + "; server: " + (building == null ? "no building" : "level " + building["level"] + (((int?) building["bIsBuilding"] ?? 0) != 0 ? " building until " + building["buildEndTime"] : string.Empty))
-                      + ", resources " + player?.Resources.ToString(Newtonsoft.Json.Formatting.None));
+                      + ", resources " + player?.Resources.ToString(Newtonsoft.Json.Formatting.None)
+                      + (message is Zaltanix.Zombies.Systems.Rooms.Events.RoomLayoutUpdatedEvent ? "; improvements " + string.Join(", ", room.Improvements.Where(i => i != null).Select(i => PrintImprovement(i, player))) : string.Empty));
+        }
+
+        private static string PrintImprovement(RoomImprovement improvement, GameServer.Player player)
+        {
+            Newtonsoft.Json.Linq.JToken server = player?.DynamicData["improvements"]?[improvement.Id];
+            return improvement.Template.id + " at " + improvement.X + "," + improvement.Y + " (server " + server?["x"] + "," + server?["y"] + ")";
         }
 
         // What TaskInitWarehouses filled the warehouses with, from the shipped data and the player's state.

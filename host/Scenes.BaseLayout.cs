@@ -32,6 +32,20 @@ namespace Zaltanix.Zombies.Host
             ContextualRoomWidget contextual = Resources.Load<GameObject>("UI_MainMenu").GetComponentInChildren<ContextualRoomWidget>(true);
             GameObject modify = contextual.transform.Find("modifyButton")?.gameObject ?? scene.Child(contextual.gameObject, "modifyButton");
             Clicks.Join((modify.GetComponent<UnityEngine.UI.Button>() ?? modify.AddComponent<UnityEngine.UI.Button>()).onClick, contextual, "OnModifyButtonClicked");
+            MenuButton("UI_MainMenu", "_editButton", "OnEditModeButtonClicked");
+            JoinButton<EditMenu>("UI_EditMenu", "saveButton", "OnSaveChangesButtonClicked");
+            JoinButton<EditMenu>("UI_EditMenu", "cancelButton", "OnCancelChangesButtonClicked");
+            GameObject edit = roomMenu.transform.Find("EditButton")?.gameObject ?? scene.Child(roomMenu, "EditButton");
+            Clicks.Join((edit.GetComponent<UnityEngine.UI.Button>() ?? edit.AddComponent<UnityEngine.UI.Button>()).onClick, menu.improvementsWidget, "OnRoomEditButtonClick");
+            menu.EditButton = edit;
+            JoinButton<EditImprovementsMenu>("UI_EditImprovementsMenu", "saveButton", "OnSaveChangesButtonClicked");
+            JoinButton<EditImprovementsMenu>("UI_EditImprovementsMenu", "cancelButton", "OnCancelChangesButtonClicked");
+            RoomImprovementGrids(scene);
+            GameObject editImprovements = Resources.Load<GameObject>("UI_EditImprovementsMenu");
+            if (editImprovements.GetComponent<ImprovementTaps>() == null)
+            {
+                editImprovements.AddComponent<ImprovementTaps>();
+            }
             Zaltanix.Zombies.Utils.Data.PoolByType uiFx = scene.Get<Zaltanix.Zombies.Installers.DIFxInstaller>().uiPool;
             Zaltanix.Core.Game.Utils.Pools.ObjectPool selected = scene.Add<Zaltanix.Core.Game.Utils.Pools.ObjectPool>(scene.Child(uiFx.gameObject, "Pool SelectedCharacter"));
             selected.pooledObject = SceneBuilder.Prefab(typeof(Zaltanix.Zombies.Utils.Behaviours.Particles.OneShotParticle));
@@ -43,6 +57,53 @@ namespace Zaltanix.Zombies.Host
                 pool.Pool = scene.Pool(node, typeof(Zaltanix.Zombies.Views.Rooms.RoomButtonView));
                 buttons.Pools = new[] {new Zaltanix.Frameworks.MVC.PoolByTypeNode {Type = "RoomButtonView", Pool = pool}};
             }
+        }
+
+        // Each room prefab's improvement grid, shown only while its improvements are edited: two cells per sector each way, on an input plane over the room standing upright like the base's.
+        private static void RoomImprovementGrids(SceneBuilder scene)
+        {
+            Zaltanix.Game.GameStaticModel data = Zenject.ProjectContext.Instance.Container.Resolve<Zaltanix.Game.GameStaticModel>();
+            Zaltanix.Zombies.Controllers.Rooms.RoomController rooms = scene.Get<Zaltanix.Zombies.Controllers.Rooms.RoomController>();
+            foreach (Zaltanix.Frameworks.MVC.PoolByTypeNode node in rooms.Pools)
+            {
+                zaltanix.buildings.BuildingStaticModel building = data.GetBuilding(data.GetRoom(node.Type)?.building_static_id ?? string.Empty);
+                Zaltanix.Zombies.Views.Rooms.RoomView view = node.Pool.Pool.pooledObject.GetComponent<Zaltanix.Zombies.Views.Rooms.RoomView>();
+                if (building == null || view == null || view.mouseToGrid == null)
+                {
+                    continue;
+                }
+                view.mouseToGrid.gameObject.SetActive(false);
+                view.mouseToGrid.transform.localPosition = new Vector3((building.width - 1) * rooms.SectorDimensions.x / 2f, (building.height - 1) * rooms.SectorDimensions.y / 2f, 0f);
+                view.mouseToGrid.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);
+                SceneBuilder.Set(view.mouseToGrid, "_columns", building.width * 2);
+                SceneBuilder.Set(view.mouseToGrid, "_rows", building.height * 2);
+                SceneBuilder.Set(view.inputPlane, "_camera", null);
+                SceneBuilder.Set(view.inputPlane, "_longClickDuration", 0.5f);
+                SceneBuilder.Set(view.inputPlane, "_width", building.width * rooms.SectorDimensions.x);
+                SceneBuilder.Set(view.inputPlane, "_height", building.height * rooms.SectorDimensions.y);
+            }
+        }
+    }
+
+    // The room's improvement grid once the edit menu has focused the camera on it: where each improvement stands and the screen points of its cells, for the typed input's tap and drag.
+    public class ImprovementTaps : MonoBehaviour
+    {
+        private void OnEnable()
+        {
+            StartCoroutine(Print());
+        }
+
+        private System.Collections.IEnumerator Print()
+        {
+            yield return new WaitForSeconds(0.1f);
+            yield return new WaitWhile(() => FindObjectOfType<Zaltanix.Zombies.Utils.CameraBoxedZoom>().IsTweening);
+            Zaltanix.Zombies.Model.Rooms.RoomModel room = GetComponent<EditImprovementsMenu>().RoomToShow;
+            Zaltanix.Zombies.Views.Rooms.RoomView view = FindObjectOfType<Zaltanix.Zombies.Controllers.Rooms.RoomController>().FindView(room);
+            Zaltanix.Zombies.Utils.Input.MouseToGrid grid = view.mouseToGrid;
+            System.Func<float, float, Vector2> screen = (x, y) => view.inputPlane.ConvertToScreenPosition(grid.ConvertToWorldPosition(x + 0.5f, y + 0.5f, Zaltanix.Zombies.Utils.Input.MouseToGrid.EPivotType.BottomLeft));
+            Debug.Log("Room improvements: " + room.Id + " " + string.Join(", ", room.Improvements.Where(i => i != null).Select(i => i.Template.id + " at " + i.X + "," + i.Y))
+                      + "; cell columns tap x " + string.Join(" ", Enumerable.Range(0, grid.Columns).Select(x => Mathf.RoundToInt(screen(x, 0).x)))
+                      + ", rows tap y " + string.Join(" ", Enumerable.Range(0, grid.Rows).Select(y => Mathf.RoundToInt(screen(0, y).y))));
         }
     }
 }

@@ -159,24 +159,56 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
+        // The player taps a room in the edit mode and drags it by its first cell to the given cell.
+        private static RoomModel DragRoom(TestGame game, string templateId, int x, int y)
+        {
+            RoomModel room = game.Scene<BaseCampController>().View.Model.First(r => r.Template.id == templateId);
+            float[] from = Scenes.TapOn(room.X + 0.5f, room.Y + 0.5f).Split(' ').Select(float.Parse).ToArray();
+            float[] to = Scenes.TapOn(x + 0.5f, y + 0.5f).Split(' ').Select(float.Parse).ToArray();
+            GameHost.Tap(from[0], from[1]);
+            GameHost.Drag(from[0], from[1], to[0], to[1]);
+            GameHost.Frames(5);
+            return room;
+        }
+
         [Fact]
-        public void ARoomMovedInTheEditMenuIsSavedOnTheServer()
+        public void ARoomDraggedInTheEditModeIsSavedOnTheServer()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Click("closeButton");
+                Click("editButton");
+                Assert.Contains("UI_EditMenu", GameHost.VisibleMenus());
+                RoomModel warehouse = DragRoom(game, "warehouse", 12, 3);
+                Click("saveButton");
+                Assert.True(game.RunUntil(() => (int) ServerRoom(game, warehouse.Id)["x"] == 12));
+                Assert.Equal(3, (int) ServerRoom(game, warehouse.Id)["y"]);
+                Assert.Same(warehouse, game.Scene<BaseCampController>().View.Model.GetRoom(13, 3));
+                Assert.Equal(Zaltanix.Zombies.Controllers.States.StatesController.STATE_MANAGEMENT, game.Scene<Zaltanix.Zombies.Controllers.States.StatesController>().CurrentStateId);
+            }
+        }
+
+        [Fact]
+        public void ARoomLeftWhereItCannotStandIsNotSavedAndALayoutTheServerRefusesIsNotKept()
         {
             using (TestGame game = new TestGame())
             {
                 BaseCampController controller = game.Scene<BaseCampController>();
-                BaseCamp camp = controller.View.Model;
-                RoomModel warehouse = camp.First(r => r.Template.id == "warehouse");
-                controller.View.EnterEditMode();
-                GameHost.Frames(5);
+                Click("closeButton");
+                Click("editButton");
+                RoomModel warehouse = DragRoom(game, "warehouse", 2, 5);
+                Click("saveButton");
                 Assert.Contains("UI_EditMenu", GameHost.VisibleMenus());
-                Assert.True(controller.RemoveRoom(camp, warehouse));
-                Assert.True(controller.PlaceRoom(camp, warehouse, 12, 3));
-                Object.FindObjectOfType<Zaltanix.Zombies.UI.Menus.EditMenu>().OnSaveChangesButtonClicked();
-                Assert.True(game.RunUntil(() => (int) ServerRoom(game, warehouse.Id)["x"] == 12));
+                Assert.False(controller.IsValidLayout(controller.View.Model));
+                Click("cancelButton");
+                warehouse = controller.View.Model.GetRoomById(warehouse.Id);
+                Assert.Equal(5, warehouse.X);
+                Assert.True(controller.IsValidLayout(controller.View.Model));
+
+                warehouse.Y = 5;
+                game.Scene<RoomSystem>().UpdateLayout(controller.View.Model);
+                Assert.True(game.RunUntil(() => game.Log.Any(line => line.EndsWith("Finished with error /RoomService/UpdateLayout_0"))));
                 Assert.Equal(3, (int) ServerRoom(game, warehouse.Id)["y"]);
-                Assert.Same(warehouse, camp.GetRoom(13, 3));
-                Assert.Equal(Zaltanix.Zombies.Controllers.States.StatesController.STATE_MANAGEMENT, game.Scene<Zaltanix.Zombies.Controllers.States.StatesController>().CurrentStateId);
             }
         }
     }
