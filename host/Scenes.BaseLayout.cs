@@ -99,11 +99,16 @@ namespace Zaltanix.Zombies.Host
             yield return new WaitWhile(() => FindObjectOfType<Zaltanix.Zombies.Utils.CameraBoxedZoom>().IsTweening);
             Zaltanix.Zombies.Model.Rooms.RoomModel room = GetComponent<EditImprovementsMenu>().RoomToShow;
             Zaltanix.Zombies.Views.Rooms.RoomView view = FindObjectOfType<Zaltanix.Zombies.Controllers.Rooms.RoomController>().FindView(room);
-            Zaltanix.Zombies.Utils.Input.MouseToGrid grid = view.mouseToGrid;
-            System.Func<float, float, Vector2> screen = (x, y) => view.inputPlane.ConvertToScreenPosition(grid.ConvertToWorldPosition(x + 0.5f, y + 0.5f, Zaltanix.Zombies.Utils.Input.MouseToGrid.EPivotType.BottomLeft));
             Debug.Log("Room improvements: " + room.Id + " " + string.Join(", ", room.Improvements.Where(i => i != null).Select(i => i.Template.id + " at " + i.X + "," + i.Y))
-                      + "; cell columns tap x " + string.Join(" ", Enumerable.Range(0, grid.Columns).Select(x => Mathf.RoundToInt(screen(x, 0).x)))
-                      + ", rows tap y " + string.Join(" ", Enumerable.Range(0, grid.Rows).Select(y => Mathf.RoundToInt(screen(0, y).y))));
+                      + "; cell columns tap x " + string.Join(" ", Enumerable.Range(0, view.mouseToGrid.Columns).Select(x => TapOnCell(view, x, 0).x))
+                      + ", rows tap y " + string.Join(" ", Enumerable.Range(0, view.mouseToGrid.Rows).Select(y => TapOnCell(view, 0, y).y)));
+        }
+
+        // The screen point of a cell of a room's improvement grid.
+        public static Vector2Int TapOnCell(Zaltanix.Zombies.Views.Rooms.RoomView view, int x, int y)
+        {
+            Vector2 screen = view.inputPlane.ConvertToScreenPosition(view.mouseToGrid.ConvertToWorldPosition(x + 0.5f, y + 0.5f, Zaltanix.Zombies.Utils.Input.MouseToGrid.EPivotType.BottomLeft));
+            return new Vector2Int(Mathf.RoundToInt(screen.x), Mathf.RoundToInt(screen.y));
         }
     }
 }

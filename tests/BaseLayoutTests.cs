@@ -211,5 +211,73 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(3, (int) ServerRoom(game, warehouse.Id)["y"]);
             }
         }
+
+        // The headquarters at level 1 with a cannon built, its improvements' edit menu opened from the room menu's edit button.
+        private static RoomModel EditHeadquartersImprovements(TestGame game)
+        {
+            HeadquartersAtLevel1(game);
+            Click("closeButton");
+            OpenRoomMenu(game, "headquarters");
+            BuyImprovement();
+            Click("saveButton");
+            RoomModel headquarters = OpenRoomMenu(game, "headquarters");
+            Click("EditButton");
+            GameHost.Frames(60);
+            Assert.Contains("UI_EditImprovementsMenu", GameHost.VisibleMenus());
+            return headquarters;
+        }
+
+        // The player taps an improvement and drags it to the given cell of its room's grid.
+        private static void DragImprovement(TestGame game, RoomModel room, Zaltanix.Zombies.Model.Rooms.Improvements.RoomImprovement improvement, int x, int y)
+        {
+            Zaltanix.Zombies.Views.Rooms.RoomView view = game.Scene<Zaltanix.Zombies.Controllers.Rooms.RoomController>().FindView(room);
+            Vector2Int from = ImprovementTaps.TapOnCell(view, improvement.X, improvement.Y), to = ImprovementTaps.TapOnCell(view, x, y);
+            GameHost.Tap(from.x, from.y);
+            GameHost.Drag(from.x, from.y, to.x, to.y);
+            GameHost.Frames(5);
+        }
+
+        private static JToken ServerImprovement(TestGame game, string id)
+        {
+            return GameHost.Server.FindPlayer(game.Project<GameStaticModel>().LocalUserId).DynamicData["improvements"][id];
+        }
+
+        [Fact]
+        public void AnImprovementDraggedInTheEditImprovementsMenuIsSavedOnTheServer()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel headquarters = EditHeadquartersImprovements(game);
+                var cannon = headquarters.GetImprovement("cannon");
+                DragImprovement(game, headquarters, cannon, 5, 0);
+                Click("saveButton");
+                Assert.True(game.RunUntil(() => (int) ServerImprovement(game, cannon.Id)["x"] == 5));
+                Assert.Equal(5, cannon.X);
+                Assert.Same(cannon, headquarters.ImprovementsGrid[5, 0]);
+            }
+        }
+
+        [Fact]
+        public void AGroundImprovementRaisedIsNotSavedAndTheServerRefusesOneOutOfTheRoom()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel headquarters = EditHeadquartersImprovements(game);
+                var cannon = headquarters.GetImprovement("cannon");
+                DragImprovement(game, headquarters, cannon, 1, 1);
+                Click("saveButton");
+                Assert.Contains("UI_EditImprovementsMenu", GameHost.VisibleMenus());
+                Click("cancelButton");
+                Assert.Same(cannon, headquarters.ImprovementsGrid[0, 0]);
+
+                List<RoomOperationFailedEvent> failed = new List<RoomOperationFailedEvent>();
+                game.Project<Zaltanix.Kernel.IMessageBusGlobalSubscriber>().Subscribe<RoomOperationFailedEvent>(e => failed.Add((RoomOperationFailedEvent) e));
+                cannon.X = 6;
+                Assert.True(game.Scene<RoomSystem>().UpdateInternalLayout(headquarters.Id));
+                Assert.True(game.RunUntil(() => failed.Count == 1));
+                Assert.Equal("UPDATE_LAYOUT", failed[0].Operation);
+                Assert.Equal(0, (int) ServerImprovement(game, cannon.Id)["x"]);
+            }
+        }
     }
 }
