@@ -41,6 +41,10 @@ namespace Zaltanix.Zombies.Host
             JoinButton<EditImprovementsMenu>("UI_EditImprovementsMenu", "saveButton", "OnSaveChangesButtonClicked");
             JoinButton<EditImprovementsMenu>("UI_EditImprovementsMenu", "cancelButton", "OnCancelChangesButtonClicked");
             RoomImprovementGrids(scene);
+            if (Resources.Load<GameObject>("UI_EditMenu").GetComponent<EditedBaseCamp>() == null)
+            {
+                Resources.Load<GameObject>("UI_EditMenu").AddComponent<EditedBaseCamp>();
+            }
             GameObject editImprovements = Resources.Load<GameObject>("UI_EditImprovementsMenu");
             if (editImprovements.GetComponent<ImprovementTaps>() == null)
             {
@@ -109,6 +113,19 @@ namespace Zaltanix.Zombies.Host
         {
             Vector2 screen = view.inputPlane.ConvertToScreenPosition(view.mouseToGrid.ConvertToWorldPosition(x + 0.5f, y + 0.5f, Zaltanix.Zombies.Utils.Input.MouseToGrid.EPivotType.BottomLeft));
             return new Vector2Int(Mathf.RoundToInt(screen.x), Mathf.RoundToInt(screen.y));
+        }
+    }
+
+    // The rooms where the edit mode leaves them (saved or cancelled), with the screen point of each room's centre.
+    public class EditedBaseCamp : MonoBehaviour
+    {
+        private void OnDisable()
+        {
+            Zaltanix.Zombies.Controllers.BaseCamps.BaseCampController controller = FindObjectOfType<Zaltanix.Zombies.Controllers.BaseCamps.BaseCampController>();
+            if (controller != null && controller.View != null && controller.View.Model != null)
+            {
+                Debug.Log("Base camp edited: " + string.Join(", ", controller.View.Model.Where(room => !(room is Zaltanix.Zombies.Model.Rooms.ExteriorWall)).Select(room => room.Id + " at " + room.X + "," + room.Y + " (tap " + Scenes.TapOn(room) + ")")));
+            }
         }
     }
 }
