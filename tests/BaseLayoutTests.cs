@@ -159,24 +159,124 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
+        // The player taps a room in the edit mode and drags it by its first cell to the given cell.
+        private static RoomModel DragRoom(TestGame game, string templateId, int x, int y)
+        {
+            RoomModel room = game.Scene<BaseCampController>().View.Model.First(r => r.Template.id == templateId);
+            float[] from = Scenes.TapOn(room.X + 0.5f, room.Y + 0.5f).Split(' ').Select(float.Parse).ToArray();
+            float[] to = Scenes.TapOn(x + 0.5f, y + 0.5f).Split(' ').Select(float.Parse).ToArray();
+            GameHost.Tap(from[0], from[1]);
+            GameHost.Drag(from[0], from[1], to[0], to[1]);
+            GameHost.Frames(5);
+            return room;
+        }
+
         [Fact]
-        public void ARoomMovedInTheEditMenuIsSavedOnTheServer()
+        public void ARoomDraggedInTheEditModeIsSavedOnTheServer()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Click("closeButton");
+                Click("editButton");
+                Assert.Contains("UI_EditMenu", GameHost.VisibleMenus());
+                RoomModel warehouse = DragRoom(game, "warehouse", 12, 3);
+                Click("saveButton");
+                Assert.True(game.RunUntil(() => (int) ServerRoom(game, warehouse.Id)["x"] == 12));
+                Assert.Equal(3, (int) ServerRoom(game, warehouse.Id)["y"]);
+                Assert.Same(warehouse, game.Scene<BaseCampController>().View.Model.GetRoom(13, 3));
+                Assert.Equal(Zaltanix.Zombies.Controllers.States.StatesController.STATE_MANAGEMENT, game.Scene<Zaltanix.Zombies.Controllers.States.StatesController>().CurrentStateId);
+            }
+        }
+
+        [Fact]
+        public void ARoomLeftWhereItCannotStandIsNotSavedAndALayoutTheServerRefusesIsNotKept()
         {
             using (TestGame game = new TestGame())
             {
                 BaseCampController controller = game.Scene<BaseCampController>();
-                BaseCamp camp = controller.View.Model;
-                RoomModel warehouse = camp.First(r => r.Template.id == "warehouse");
-                controller.View.EnterEditMode();
-                GameHost.Frames(5);
+                Click("closeButton");
+                Click("editButton");
+                RoomModel warehouse = DragRoom(game, "warehouse", 2, 5);
+                Click("saveButton");
                 Assert.Contains("UI_EditMenu", GameHost.VisibleMenus());
-                Assert.True(controller.RemoveRoom(camp, warehouse));
-                Assert.True(controller.PlaceRoom(camp, warehouse, 12, 3));
-                Object.FindObjectOfType<Zaltanix.Zombies.UI.Menus.EditMenu>().OnSaveChangesButtonClicked();
-                Assert.True(game.RunUntil(() => (int) ServerRoom(game, warehouse.Id)["x"] == 12));
+                Assert.False(controller.IsValidLayout(controller.View.Model));
+                Click("cancelButton");
+                warehouse = controller.View.Model.GetRoomById(warehouse.Id);
+                Assert.Equal(5, warehouse.X);
+                Assert.True(controller.IsValidLayout(controller.View.Model));
+
+                warehouse.Y = 5;
+                game.Scene<RoomSystem>().UpdateLayout(controller.View.Model);
+                Assert.True(game.RunUntil(() => game.Log.Any(line => line.EndsWith("Finished with error /RoomService/UpdateLayout_0"))));
                 Assert.Equal(3, (int) ServerRoom(game, warehouse.Id)["y"]);
-                Assert.Same(warehouse, camp.GetRoom(13, 3));
-                Assert.Equal(Zaltanix.Zombies.Controllers.States.StatesController.STATE_MANAGEMENT, game.Scene<Zaltanix.Zombies.Controllers.States.StatesController>().CurrentStateId);
+            }
+        }
+
+        // The headquarters at level 1 with a cannon built, its improvements' edit menu opened from the room menu's edit button.
+        private static RoomModel EditHeadquartersImprovements(TestGame game)
+        {
+            HeadquartersAtLevel1(game);
+            Click("closeButton");
+            OpenRoomMenu(game, "headquarters");
+            BuyImprovement();
+            Click("saveButton");
+            RoomModel headquarters = OpenRoomMenu(game, "headquarters");
+            Click("EditButton");
+            GameHost.Frames(60);
+            Assert.Contains("UI_EditImprovementsMenu", GameHost.VisibleMenus());
+            return headquarters;
+        }
+
+        // The player taps an improvement and drags it to the given cell of its room's grid.
+        private static void DragImprovement(TestGame game, RoomModel room, Zaltanix.Zombies.Model.Rooms.Improvements.RoomImprovement improvement, int x, int y)
+        {
+            Zaltanix.Zombies.Views.Rooms.RoomView view = game.Scene<Zaltanix.Zombies.Controllers.Rooms.RoomController>().FindView(room);
+            Vector2Int from = ImprovementTaps.TapOnCell(view, improvement.X, improvement.Y), to = ImprovementTaps.TapOnCell(view, x, y);
+            GameHost.Tap(from.x, from.y);
+            GameHost.Drag(from.x, from.y, to.x, to.y);
+            GameHost.Frames(5);
+        }
+
+        private static JToken ServerImprovement(TestGame game, string id)
+        {
+            return GameHost.Server.FindPlayer(game.Project<GameStaticModel>().LocalUserId).DynamicData["improvements"][id];
+        }
+
+        [Fact]
+        public void AnImprovementDraggedInTheEditImprovementsMenuIsSavedOnTheServer()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel headquarters = EditHeadquartersImprovements(game);
+                var cannon = headquarters.GetImprovement("cannon");
+                DragImprovement(game, headquarters, cannon, 5, 0);
+                Click("saveButton");
+                Assert.True(game.RunUntil(() => (int) ServerImprovement(game, cannon.Id)["x"] == 5));
+                Assert.Equal(5, cannon.X);
+                Assert.Same(cannon, headquarters.ImprovementsGrid[5, 0]);
+            }
+        }
+
+        [Fact]
+        public void AGroundImprovementRaisedIsNotSavedAndTheServerRefusesOneOutOfTheRoom()
+        {
+            using (TestGame game = new TestGame())
+            {
+                RoomModel headquarters = EditHeadquartersImprovements(game);
+                var cannon = headquarters.GetImprovement("cannon");
+                DragImprovement(game, headquarters, cannon, 1, 1);
+                Click("saveButton");
+                Assert.Contains("UI_EditImprovementsMenu", GameHost.VisibleMenus());
+                Click("cancelButton");
+                Assert.Same(cannon, headquarters.ImprovementsGrid[0, 0]);
+
+                List<RoomOperationFailedEvent> failed = new List<RoomOperationFailedEvent>();
+                game.Project<Zaltanix.Kernel.IMessageBusGlobalSubscriber>().Subscribe<RoomOperationFailedEvent>(e => failed.Add((RoomOperationFailedEvent) e));
+                cannon.X = 6;
+                Assert.True(game.Scene<RoomSystem>().UpdateInternalLayout(headquarters.Id));
+                Assert.True(game.RunUntil(() => failed.Count == 1));
+                Assert.Equal("UPDATE_LAYOUT", failed[0].Operation);
+                Assert.Equal(0, (int) ServerImprovement(game, cannon.Id)["x"]);
             }
         }
     }
