@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Zombies.Controllers.BaseCamps;
@@ -89,7 +90,7 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
-        // The battle's three minutes run out (the engine runs six times faster) with no leader guarding the rival's headquarters: a victory.
+        // The battle's three minutes run out (the engine runs six times faster) with the rival's leader alive in its headquarters and nothing plundered: a defeat.
         [Fact]
         public void WhenTheBattleTimeRunsOutTheResultReachesTheServerAndContinueGoesBackToTheCity()
         {
@@ -103,9 +104,11 @@ namespace Zaltanix.Zombies.Tests
                 Time.timeScale = 6f;
                 Assert.True(game.RunUntil(() => battle.finished.Value, 2400));
                 Time.timeScale = 1f;
-                Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);
+                Assert.Equal("Hockey", battle.opponentLeader.TemplateId);
+                Assert.Equal(Battle.BATTLE_RESULT.DEFEAT, battle.result.Value);
                 Assert.True(game.RunUntil(() => game.Find<PvpBattleResultPopup>()?.ContinueButton.gameObject.activeInHierarchy == true));
-                Assert.True(game.RunUntil(() => player.GetResource("elo") == elo + battle.eloOnVictory));
+                Assert.True(game.RunUntil(() => player.DynamicData["combatLogEntries"].Children().Any()));
+                Assert.Equal(elo - Math.Min(elo, battle.eloOnDefeat), player.GetResource("elo"));
                 Assert.True(GameHost.Click("ContinueButton"));
                 Assert.True(game.RunUntil(() => game.Log.Count(line => line == "Kernel: TaskShowOfferMenu") == 2, 1200));
                 Assert.Equal(1, GameHost.Kernel.CurrentScene.id);
