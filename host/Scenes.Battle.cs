@@ -1,4 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
+using BehaviorDesigner.Runtime;
+using Newtonsoft.Json.Linq;
+using Zaltanix.Zombies.Gameplay;
+using Zaltanix.Zombies.Gameplay.Items.Weapons;
+using Zaltanix.Zombies.Installers;
+using Zaltanix.Zombies.Views.Characters;
+using Zaltanix.Zombies.Views.Obstacles.Static;
 using System.Reflection;
 using DG.Tweening;
 using UnityEngine;
@@ -43,6 +51,8 @@ namespace Zaltanix.Zombies.Host
                 SceneBuilder.Set(scene.Get<Zaltanix.Zombies.Tasks.TaskInitWarehouses>(), "_shouldUseOpponentData", true);
                 SceneBuilder.Set(scene.Get<Zaltanix.Zombies.Tasks.TaskBuildCamp>(), "_shouldUseOpponentData", true);
                 SetupCamera(scene);
+                // The base's grid lies over its sectors (its centre at the middle of the 16x6 sectors), as the pathfinder's nodes and the rooms do.
+                scene.Get<BaseCampController>().ViewPrefab.mouseToGrid.transform.localPosition = new Vector3(8f * 4f, 3f * 3f, 0f);
             });
         }
 
@@ -50,6 +60,7 @@ namespace Zaltanix.Zombies.Host
         static partial void ConfigureCombat(SceneBuilder scene)
         {
             ConfigureSquad(scene);
+            ConfigureFighters(scene);
             BaseCampView baseCamp = scene.Get<BaseCampController>().ViewPrefab;
             baseCamp.leftSpawnPoints = SpawnPoints(baseCamp.leftDeployArea, 1f);
             baseCamp.rightSpawnPoints = SpawnPoints(baseCamp.rightDeployArea, -1f);
@@ -67,6 +78,106 @@ namespace Zaltanix.Zombies.Host
             Clicks.Join(confirmation.AcceptButton.onClick, confirmation, "OnAcceptButtonClick");
             PvpBattleResultPopup pvpResult = Menu<PvpBattleResultPopup>("UI_PvpBattleResultPopup");
             Clicks.Join(pvpResult.ContinueButton.onClick, pvpResult, "OnAcceptButtonClick");
+        }
+
+        // The character prefab's locomotion (its controller and body on the root, the speed curves and distances the prefab gives), the weapons pool (a prefab per character weapon type: melee strikes, ranged fires a bullet from the bullets pool) and the character prefab's combat parts:
+        // its attack tree, the core collider sight and bullets find it by, a trigger for its sight and its model's attack clip.
+        private static void ConfigureFighters(SceneBuilder scene)
+        {
+            DiWeaponsInstaller installer = scene.Get<DiWeaponsInstaller>();
+            Dictionary<string, bool> types = ScenePools.Data["characters"].Children<JProperty>().Select(p => p.Value).Where(c => (string) c["weapon_type"] != "none")
+                .GroupBy(c => (string) c["weapon_type"]).ToDictionary(g => g.Key, g => (string) g.First()["attack_type"] == "RANGED");
+            AddPools(scene, (PoolByType) Field(installer, "_weaponsPool"), types.ToDictionary(p => p.Key, p => WeaponPrefab(p.Key, p.Value)));
+            GameObject bullet = SceneBuilder.Prefab(typeof(Bullet));
+            (bullet.GetComponent<BoxCollider>() ?? bullet.AddComponent<BoxCollider>()).isTrigger = true;
+            (bullet.GetComponent<Rigidbody>() ?? bullet.AddComponent<Rigidbody>()).useGravity = false;
+            AddPools(scene, (PoolByType) Field(installer, "_bulletsPool"), new Dictionary<string, GameObject> {{"Bullet", bullet}});
+            GameObject character = SceneBuilder.Prefab(typeof(CharacterView));
+            foreach (BehaviorTree tree in character.GetComponentsInChildren<BehaviorTree>(true))
+            {
+                tree.ExternalBehavior = Trees.CharacterTree;
+            }
+            CharacterView view = character.GetComponent<CharacterView>();
+            (view.CoreCollider.GetComponent<CoreColliderLogic>() ?? view.CoreCollider.gameObject.AddComponent<CoreColliderLogic>()).BaseViewObject = character;
+            view.SightLogic.GetComponent<BoxCollider>().isTrigger = true;
+            DoorObstacleView door = SceneBuilder.Prefab(typeof(DoorObstacleView)).GetComponent<DoorObstacleView>();
+            if (!(door.DoorCollider is BoxCollider))
+            {
+                GameObject doorCollider = door.DoorCollider.gameObject;
+                Object.DestroyImmediate(door.DoorCollider);
+                door.DoorCollider = doorCollider.AddComponent<BoxCollider>();
+                doorCollider.AddComponent<CoreColliderLogic>().BaseViewObject = door.gameObject;
+            }
+            AdvancedLocomotion locomotion = character.GetComponent<AdvancedLocomotion>();
+            locomotion.character = character.GetComponent<CharacterController>() ?? character.AddComponent<CharacterController>();
+            locomotion.body = character.GetComponent<Rigidbody>() ?? character.AddComponent<Rigidbody>();
+            locomotion.body.isKinematic = true;
+            locomotion.warmupSpeedCurve = locomotion.cooldownSpeedCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f));
+            locomotion.arrivalDistance = 0.1f;
+            locomotion.turnSpeed = 10f;
+            locomotion.warmupDistance = locomotion.cooldownDistance = 0.5f;
+            locomotion.climbThreshold = 0.5f;
+            locomotion.climbSpeed = 2f;
+            Animator animator = locomotion.animator;
+            animator.runtimeAnimatorController.animationClips = new[] {new AnimationClip {name = "Attack", length = 1f}};
+            SceneBuilder.Set(animator.GetComponent<AttackTriggerLogic>() ?? animator.gameObject.AddComponent<AttackTriggerLogic>(), "_useLegacyLogic", false);
+            if (animator.GetComponent<AttackClip>() == null)
+            {
+                animator.gameObject.AddComponent<AttackClip>();
+            }
+        }
+
+        private static GameObject WeaponPrefab(string type, bool ranged)
+        {
+            GameObject weapon = new GameObject(type);
+            EngineLoop.MakeAsset(weapon);
+            weapon.AddComponent<Weapon>();
+            if (ranged)
+            {
+                RangedAttackPerformer performer = weapon.AddComponent<RangedAttackPerformer>();
+                SceneBuilder.Set(performer, "_bulletName", "Bullet");
+                SceneBuilder.Set(performer, "_bulletOriginPivots", new[] {NewChild(weapon.transform, "muzzle", Vector3.zero)});
+            }
+            else
+            {
+                weapon.AddComponent<MeleeAttackPerformer>();
+            }
+            return weapon;
+        }
+
+        private static void AddPools(SceneBuilder scene, PoolByType pools, Dictionary<string, GameObject> prefabs)
+        {
+            pools.pools = pools.pools.Where(node => !prefabs.ContainsKey(node.Type)).Concat(prefabs.Select(pair =>
+            {
+                ObjectPool pool = scene.Add<ObjectPool>(scene.Child(pools.gameObject, "Pool " + pair.Key));
+                pool.pooledObject = pair.Value;
+                return new PoolByTypeNode {Type = pair.Key, Pool = pool};
+            })).ToArray();
+        }
+
+        // The character model's attack clip: while the animator's attack is on, its event strikes once per clip (the clip lasts the time per attack the AI sets as AttackSpeed).
+        public class AttackClip : MonoBehaviour
+        {
+            private float _time;
+
+            private void Update()
+            {
+                Animator animator = GetComponent<Animator>();
+                if (!animator.GetBool("AttackToggle"))
+                {
+                    _time = 0f;
+                    return;
+                }
+                if (_time == 0f)
+                {
+                    SendMessage("AttackStartAction");
+                }
+                _time += Time.deltaTime;
+                if (_time * animator.GetFloat("AttackSpeed") >= 1f)
+                {
+                    _time = 0f;
+                }
+            }
         }
 
         // The camera's limits the battle scene file gives TaskSetupCamera: it faces the base, its zoom is its distance behind it.

@@ -1,5 +1,10 @@
 using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
+using Zaltanix.Zombies.Behaviours.Entities;
+using Zaltanix.Zombies.Behaviours.Entities.Characters.Attack;
+using Zaltanix.Zombies.Behaviours.Entities.Characters.Skills.Actions;
+using Zaltanix.Zombies.Behaviours.Entities.Characters.Skills.Conditionals;
 
 namespace Zaltanix.Zombies.Host
 {
@@ -7,28 +12,46 @@ namespace Zaltanix.Zombies.Host
     public static class Trees
     {
         private static ExternalBehaviorTree _entityTree;
+        private static ExternalBehaviorTree _characterTree;
 
         public static ExternalBehaviorTree EntityTree
         {
+            get { return _entityTree ?? (_entityTree = NewTree()); }
+        }
+
+        // A character's attack loop: alive → an enemy on sight → attack it → come in range → strike → wait the time per attack → finish and start over.
+        public static ExternalBehaviorTree CharacterTree
+        {
             get
             {
-                if (_entityTree == null)
+                if (_characterTree == null)
                 {
-                    _entityTree = ScriptableObject.CreateInstance<ExternalBehaviorTree>();
-                    foreach (string name in new[] {"AttackEnabled", "Attacking", "EnableAttackLoop", "PreAttacking", "MustAttack", "MustPatrol", "DebugEnabled", "HasReachedSkillTargetRoom", "IsSkillActive", "IsSkillWaitingForTarget"})
+                    _characterTree = NewTree();
+                    _characterTree.Tasks.AddRange(new Task[]
                     {
-                        _entityTree.VariableTypes[name] = typeof(SharedBool);
-                    }
-                    foreach (string name in new[] {"AttackRange", "AttackTimer", "TimePerAttack", "PatrolWaitingTime"})
-                    {
-                        _entityTree.VariableTypes[name] = typeof(SharedFloat);
-                    }
-                    _entityTree.VariableTypes["TargeteableEntity"] = typeof(SharedAIEntityController);
-                    _entityTree.VariableTypes["PatrolPath"] = typeof(SharedPath);
-                    _entityTree.VariableTypes["TargetGameObject"] = typeof(SharedGameObject);
+                        new IsEntityAliveConditional(), new HasEnemyOnSightConditional(), new AttackNearestEnemyAction(), new PreAttackCheckAction(), new AttackEntityAction(),
+                        new Wait {waitTime = new SharedFloat {Name = "TimePerAttack"}}, new FinishAttackAction()
+                    });
                 }
-                return _entityTree;
+                return _characterTree;
             }
+        }
+
+        private static ExternalBehaviorTree NewTree()
+        {
+            ExternalBehaviorTree tree = ScriptableObject.CreateInstance<ExternalBehaviorTree>();
+            foreach (string name in new[] {"AttackEnabled", "Attacking", "EnableAttackLoop", "PreAttacking", "MustAttack", "MustPatrol", "DebugEnabled", "HasReachedSkillTargetRoom", "IsSkillActive", "IsSkillWaitingForTarget"})
+            {
+                tree.VariableTypes[name] = typeof(SharedBool);
+            }
+            foreach (string name in new[] {"AttackRange", "AttackTimer", "TimePerAttack", "PatrolWaitingTime"})
+            {
+                tree.VariableTypes[name] = typeof(SharedFloat);
+            }
+            tree.VariableTypes["TargeteableEntity"] = typeof(SharedAIEntityController);
+            tree.VariableTypes["PatrolPath"] = typeof(SharedPath);
+            tree.VariableTypes["TargetGameObject"] = typeof(SharedGameObject);
+            return tree;
         }
     }
 }

@@ -7,6 +7,8 @@ using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Views.Characters;
 using Zaltanix.Zombies.Controllers.Rooms;
 using Zaltanix.Zombies.Controllers.States;
+using Zaltanix.Zombies.Controllers.Squads;
+using Zaltanix.Zombies.Utils.Behaviours;
 using Zaltanix.Zombies.Host;
 using Zaltanix.Zombies.Model.Combat;
 using Zaltanix.Zombies.Model.Rooms;
@@ -87,6 +89,28 @@ namespace Zaltanix.Zombies.Tests
                 GameHost.Click("ContinueButton");
                 Assert.True(game.RunUntil(() => game.Log.Count(line => line == "Kernel: TaskShowOfferMenu") == 2, 1200));
                 Assert.Equal(1, GameHost.Kernel.CurrentScene.id);
+            }
+        }
+
+        // The squad sent to the rival's headquarters (what the squad widget's drop onto a room calls) walks the pathfinder's path from the deploy area up into the base.
+        [Fact]
+        public void TheSquadSentToARoomWalksThePathIntoTheBase()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Battle battle = EnterPvpBattle(game);
+                Deploy(game);
+                Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
+                RoomModel headquarters = game.Project<IWarehouse<RoomModel>>().Find("headquarters-" + battle.opponentId);
+                game.Scene<SquadController>().MoveAllSquadToPositionInGrid(headquarters.ReturnMiddleSectorCoordsInGrid());
+                CharacterView[] squad = battle.localPlayerSquad.Characters.Where(character => character != null).Select(character => game.Scene<CharactersController>().FindView(character)).ToArray();
+                Assert.True(game.RunUntil(() => squad.All(view => view.MovementController.Locomotion.State == AdvancedLocomotion.EState.Moving), 120));
+                Assert.True(game.RunUntil(() => squad.All(view => view.MovementController.Locomotion.State == AdvancedLocomotion.EState.Idle), 1200));
+                foreach (CharacterView view in squad)
+                {
+                    Assert.InRange(view.transform.position.y, headquarters.Y * 3f, headquarters.Y * 3f + 1f);
+                    Assert.InRange(view.transform.position.x, -1f, headquarters.X * 4f);
+                }
             }
         }
 

@@ -20,6 +20,7 @@ namespace BehaviorDesigner.Runtime
     public class ExternalBehaviorTree : ExternalBehavior
     {
         public readonly List<Type> TaskTypes = new List<Type>();
+        public readonly List<Task> Tasks = new List<Task>();
         public readonly Dictionary<string, Type> VariableTypes = new Dictionary<string, Type>();
     }
 
@@ -76,6 +77,10 @@ namespace BehaviorDesigner.Runtime
             foreach (Type taskType in tree.TaskTypes)
             {
                 AddTask((Task) Activator.CreateInstance(taskType));
+            }
+            foreach (Task task in tree.Tasks)
+            {
+                AddTask(task.Copy());
             }
         }
 

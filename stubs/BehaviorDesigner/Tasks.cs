@@ -35,6 +35,11 @@ namespace BehaviorDesigner.Runtime.Tasks
             set { _friendlyName = value; }
         }
 
+        internal Task Copy()
+        {
+            return (Task) MemberwiseClone();
+        }
+
         public virtual void OnAwake()
         {
         }
@@ -73,6 +78,22 @@ namespace BehaviorDesigner.Runtime.Tasks
 
     public abstract class Conditional : Task
     {
+    }
+
+    public class Wait : Action
+    {
+        public SharedFloat waitTime = 1f;
+        private float _startTime;
+
+        public override void OnStart()
+        {
+            _startTime = Time.time;
+        }
+
+        public override TaskStatus OnUpdate()
+        {
+            return Time.time - _startTime < waitTime.Value ? TaskStatus.Running : TaskStatus.Success;
+        }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]

@@ -46,6 +46,7 @@ namespace UnityEngine
             }
             RunInvokes();
             CallOnStarted("FixedUpdate");
+            PhysicsStep.Run(deltaTime);
             CallOnStarted("Update");
             foreach (Coroutine coroutine in _coroutines.ToList())
             {
