@@ -51,8 +51,16 @@ namespace Zaltanix.Zombies.Host
                 SceneBuilder.Set(scene.Get<Zaltanix.Zombies.Tasks.TaskInitWarehouses>(), "_shouldUseOpponentData", true);
                 SceneBuilder.Set(scene.Get<Zaltanix.Zombies.Tasks.TaskBuildCamp>(), "_shouldUseOpponentData", true);
                 SetupCamera(scene);
-                // The base's grid lies over its sectors (its centre at the middle of the 16x6 sectors), as the pathfinder's nodes and the rooms do.
-                scene.Get<BaseCampController>().ViewPrefab.mouseToGrid.transform.localPosition = new Vector3(8f * 4f, 3f * 3f, 0f);
+                // The base's grid lies over its sectors (its centre at the middle of the 16x6 sectors), as the pathfinder's nodes and the rooms do; so does the grid the movement system reads.
+                MouseToGrid baseGrid = scene.Get<BaseCampController>().ViewPrefab.mouseToGrid;
+                baseGrid.transform.localPosition = new Vector3(8f * 4f, 3f * 3f, 0f);
+                MouseToGrid grid = (MouseToGrid) Field(scene.Get<DiMovementSystemInstaller>(), "_grid");
+                grid.transform.SetPositionAndRotation(baseGrid.transform.position, baseGrid.transform.rotation);
+                InputPlane plane = grid.GetComponent<InputPlane>() ?? grid.gameObject.AddComponent<InputPlane>();
+                SceneBuilder.Set(plane, "_width", 16 * 4f);
+                SceneBuilder.Set(plane, "_height", 6 * 3f);
+                SceneBuilder.Set(grid, "_columns", 16);
+                SceneBuilder.Set(grid, "_rows", 6);
             });
         }
 
@@ -80,7 +88,7 @@ namespace Zaltanix.Zombies.Host
             Clicks.Join(pvpResult.ContinueButton.onClick, pvpResult, "OnAcceptButtonClick");
         }
 
-        // The character prefab's locomotion (its controller and body on the root, the speed curves and distances the prefab gives), the weapons pool (a prefab per character weapon type: melee strikes, ranged fires a bullet from the bullets pool) and the character prefab's combat parts:
+        // The damage numbers' pools, the character prefab's locomotion (its controller and body on the root, the speed curves and distances the prefab gives), the weapons pool (a prefab per character weapon type: melee strikes, ranged fires a bullet from the bullets pool) and the character prefab's combat parts:
         // its attack tree, the core collider sight and bullets find it by, a trigger for its sight and its model's attack clip.
         private static void ConfigureFighters(SceneBuilder scene)
         {
@@ -92,6 +100,10 @@ namespace Zaltanix.Zombies.Host
             (bullet.GetComponent<BoxCollider>() ?? bullet.AddComponent<BoxCollider>()).isTrigger = true;
             (bullet.GetComponent<Rigidbody>() ?? bullet.AddComponent<Rigidbody>()).useGravity = false;
             AddPools(scene, (PoolByType) Field(installer, "_bulletsPool"), new Dictionary<string, GameObject> {{"Bullet", bullet}});
+            foreach (string pool in new[] {"_damagePool", "_scorePool"})
+            {
+                ((ObjectPool) Field(scene.Get<DiNumberDisplayerInstaller>(), pool)).pooledObject = SceneBuilder.Prefab(typeof(DamageNumberDisplayer));
+            }
             GameObject character = SceneBuilder.Prefab(typeof(CharacterView));
             foreach (BehaviorTree tree in character.GetComponentsInChildren<BehaviorTree>(true))
             {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Zombies.Controllers.BaseCamps;
+using Zaltanix.Zombies.Controllers.Battle;
 using Zaltanix.Zombies.Controllers.Characters;
 using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Views.Characters;
@@ -92,9 +93,9 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
-        // The squad sent to the rival's headquarters (what the squad widget's drop onto a room calls) walks the pathfinder's path from the deploy area up into the base.
+        // The squad sent to the rival's headquarters (what the squad widget's drop onto a room calls) walks the pathfinder's path from the deploy area up into it.
         [Fact]
-        public void TheSquadSentToARoomWalksThePathIntoTheBase()
+        public void TheSquadSentToARoomWalksThePathIntoIt()
         {
             using (TestGame game = new TestGame())
             {
@@ -109,8 +110,31 @@ namespace Zaltanix.Zombies.Tests
                 foreach (CharacterView view in squad)
                 {
                     Assert.InRange(view.transform.position.y, headquarters.Y * 3f, headquarters.Y * 3f + 1f);
-                    Assert.InRange(view.transform.position.x, -1f, headquarters.X * 4f);
+                    Assert.InRange(view.transform.position.x, headquarters.X * 4f, (headquarters.X + headquarters.Width) * 4f);
                 }
+            }
+        }
+
+        // With the headquarters discovered (what its door's fall does), the squad sent there meets the rival's leader: the attack trees strike through the weapons
+        // until the leader's health runs out; his death reaches the battle, which counts its primary goal done (the warehouse is still to plunder).
+        [Fact]
+        public void TheSquadFightsTheRivalsLeaderUntilHeDiesAndTheBattleCountsItsGoal()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Battle battle = EnterPvpBattle(game);
+                Deploy(game);
+                Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
+                RoomModel headquarters = game.Project<IWarehouse<RoomModel>>().Find("headquarters-" + battle.opponentId);
+                game.Scene<BattleController>().EnterRoom(headquarters);
+                game.Scene<SquadController>().MoveAllSquadToPositionInGrid(headquarters.ReturnMiddleSectorCoordsInGrid());
+                Time.timeScale = 3f;
+                Assert.True(game.RunUntil(() => battle.opponentLeader.IsDead, 1800));
+                Time.timeScale = 1f;
+                Assert.Equal(0f, game.Scene<CharactersController>().FindView(battle.opponentLeader).Health.HealthPoints);
+                Assert.Contains(battle.localPlayerSquad.Characters, character => character != null && character.HealthPoints < character.HealthPointsCapacity);
+                Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);
+                Assert.False(battle.finished.Value);
             }
         }
 

@@ -202,7 +202,13 @@ namespace UnityEngine
             set { _enabled = value; }
         }
 
-        public bool isTrigger { get; set; }
+        [SerializeField] private bool _isTrigger;
+
+        public bool isTrigger
+        {
+            get { return _isTrigger; }
+            set { _isTrigger = value; }
+        }
 
         public Rigidbody attachedRigidbody
         {
