@@ -7,6 +7,7 @@ using Zaltanix.Zombies.Gameplay.Items.Weapons;
 using Zaltanix.Zombies.Installers;
 using Zaltanix.Zombies.Views.Characters;
 using Zaltanix.Zombies.Views.Obstacles.Static;
+using Zaltanix.Zombies.Views.Rooms.Improvements;
 using System.Reflection;
 using DG.Tweening;
 using UnityEngine;
@@ -119,6 +120,12 @@ namespace Zaltanix.Zombies.Host
                 Object.DestroyImmediate(door.DoorCollider);
                 door.DoorCollider = doorCollider.AddComponent<BoxCollider>();
                 doorCollider.AddComponent<CoreColliderLogic>().BaseViewObject = door.gameObject;
+            }
+            foreach (var node in scene.Get<Zaltanix.Zombies.Controllers.Rooms.Improvements.RoomImprovementsController>().Pools)
+            {
+                GameObject improvement = node.Pool.Pool.pooledObject;
+                BoxCollider core = (BoxCollider) typeof(RoomImprovementView).GetField("_coreCollider", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(improvement.GetComponent<RoomImprovementView>());
+                (core.GetComponent<CoreColliderLogic>() ?? core.gameObject.AddComponent<CoreColliderLogic>()).BaseViewObject = improvement;
             }
             AdvancedLocomotion locomotion = character.GetComponent<AdvancedLocomotion>();
             locomotion.character = character.GetComponent<CharacterController>() ?? character.AddComponent<CharacterController>();

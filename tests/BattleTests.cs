@@ -6,6 +6,7 @@ using Zaltanix.Zombies.Controllers.Battle;
 using Zaltanix.Zombies.Controllers.Characters;
 using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Views.Characters;
+using Zaltanix.Zombies.Views.Squads;
 using Zaltanix.Zombies.Controllers.Rooms;
 using Zaltanix.Zombies.Controllers.States;
 using Zaltanix.Zombies.Controllers.Squads;
@@ -93,7 +94,7 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
-        // The squad sent to the rival's headquarters (what the squad widget's drop onto a room calls) walks the pathfinder's path from the deploy area up into it.
+        // The squad sent to the rival's headquarters (the gameplay menu's squad widget dropped onto the room) walks the pathfinder's path from the deploy area up into it.
         [Fact]
         public void TheSquadSentToARoomWalksThePathIntoIt()
         {
@@ -103,7 +104,7 @@ namespace Zaltanix.Zombies.Tests
                 Deploy(game);
                 Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
                 RoomModel headquarters = game.Project<IWarehouse<RoomModel>>().Find("headquarters-" + battle.opponentId);
-                game.Scene<SquadController>().MoveAllSquadToPositionInGrid(headquarters.ReturnMiddleSectorCoordsInGrid());
+                game.Find<SquadView>().ActivateActionOnRoom(game.Scene<RoomController>().FindView(headquarters));
                 CharacterView[] squad = battle.localPlayerSquad.Characters.Where(character => character != null).Select(character => game.Scene<CharactersController>().FindView(character)).ToArray();
                 Assert.True(game.RunUntil(() => squad.All(view => view.MovementController.Locomotion.State == AdvancedLocomotion.EState.Moving), 120));
                 Assert.True(game.RunUntil(() => squad.All(view => view.MovementController.Locomotion.State == AdvancedLocomotion.EState.Idle), 1200));
@@ -127,7 +128,7 @@ namespace Zaltanix.Zombies.Tests
                 Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
                 RoomModel headquarters = game.Project<IWarehouse<RoomModel>>().Find("headquarters-" + battle.opponentId);
                 game.Scene<BattleController>().EnterRoom(headquarters);
-                game.Scene<SquadController>().MoveAllSquadToPositionInGrid(headquarters.ReturnMiddleSectorCoordsInGrid());
+                game.Find<SquadView>().ActivateActionOnRoom(game.Scene<RoomController>().FindView(headquarters));
                 Time.timeScale = 3f;
                 Assert.True(game.RunUntil(() => battle.opponentLeader.IsDead, 1800));
                 Time.timeScale = 1f;
@@ -135,6 +136,35 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Contains(battle.localPlayerSquad.Characters, character => character != null && character.HealthPoints < character.HealthPointsCapacity);
                 Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);
                 Assert.False(battle.finished.Value);
+            }
+        }
+
+        // The rival's blows that kill the last of the squad end the battle: a defeat, sent to the server.
+        [Fact]
+        public void WhenTheWholeSquadDiesTheBattleEndsInDefeat()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Battle battle = EnterPvpBattle(game);
+                Deploy(game);
+                Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
+                CharacterView leader = game.Scene<CharactersController>().FindView(battle.opponentLeader);
+                Character[] squad = battle.localPlayerSquad.Characters.Where(character => character != null).ToArray();
+                foreach (Character character in squad)
+                {
+                    Assert.False(battle.finished.Value);
+                    CharacterView view = game.Scene<CharactersController>().FindView(character);
+                    for (int blow = 0; blow < 100 && !character.IsDead; blow++)
+                    {
+                        view.Health.ApplyDamage(leader, 50f);
+                    }
+                    Assert.True(character.IsDead);
+                }
+                Assert.True(battle.finished.Value);
+                Assert.Equal(Battle.BATTLE_RESULT.DEFEAT, battle.result.Value);
+                Assert.True(game.RunUntil(() => game.Find<PvpBattleResultPopup>()?.ContinueButton.gameObject.activeInHierarchy == true));
+                GameServer.Player player = GameHost.Server.FindPlayer(game.Project<UserModel>("localplayer").id_user);
+                Assert.True(game.RunUntil(() => player.DynamicData["combatLogEntries"].Children().Any()));
             }
         }
 
