@@ -89,8 +89,9 @@ namespace Zaltanix.Zombies.Host
             Clicks.Join(pvpResult.ContinueButton.onClick, pvpResult, "OnAcceptButtonClick");
         }
 
-        // The damage numbers' pools, the character prefab's locomotion (its controller and body on the root, the speed curves and distances the prefab gives), the weapons pool (a prefab per character weapon type: melee strikes, ranged fires a bullet from the bullets pool) and the character prefab's combat parts:
-        // its attack tree, the core collider sight and bullets find it by, a trigger for its sight and its model's attack clip.
+        // The combat parts of the prefabs: the weapons pool (a prefab per character weapon type: melee strikes, ranged fires a bullet from the bullets pool), the damage numbers,
+        // the character's attack tree, its sight trigger, the core colliders sight and bullets find characters, doors and improvements by, the character's locomotion
+        // (controller and body on its root, the speed curves and distances) and its model's attack clip.
         private static void ConfigureFighters(SceneBuilder scene)
         {
             DiWeaponsInstaller installer = scene.Get<DiWeaponsInstaller>();
