@@ -1,11 +1,16 @@
+using System;
 using System.Linq;
 using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Zombies.Controllers.BaseCamps;
+using Zaltanix.Zombies.Controllers.Battle;
 using Zaltanix.Zombies.Controllers.Characters;
 using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Views.Characters;
+using Zaltanix.Zombies.Views.Squads;
 using Zaltanix.Zombies.Controllers.Rooms;
 using Zaltanix.Zombies.Controllers.States;
+using Zaltanix.Zombies.Controllers.Squads;
+using Zaltanix.Zombies.Utils.Behaviours;
 using Zaltanix.Zombies.Host;
 using Zaltanix.Zombies.Model.Combat;
 using Zaltanix.Zombies.Model.Rooms;
@@ -89,7 +94,81 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
-        // The battle's three minutes run out (the engine runs six times faster) with no leader guarding the rival's headquarters: a victory.
+        // The squad sent to the rival's headquarters (the gameplay menu's squad widget dropped onto the room) walks the pathfinder's path from the deploy area up into it.
+        [Fact]
+        public void TheSquadSentToARoomWalksThePathIntoIt()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Battle battle = EnterPvpBattle(game);
+                Deploy(game);
+                Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
+                RoomModel headquarters = game.Project<IWarehouse<RoomModel>>().Find("headquarters-" + battle.opponentId);
+                game.Find<SquadView>().ActivateActionOnRoom(game.Scene<RoomController>().FindView(headquarters));
+                CharacterView[] squad = battle.localPlayerSquad.Characters.Where(character => character != null).Select(character => game.Scene<CharactersController>().FindView(character)).ToArray();
+                Assert.True(game.RunUntil(() => squad.All(view => view.MovementController.Locomotion.State == AdvancedLocomotion.EState.Moving), 120));
+                Assert.True(game.RunUntil(() => squad.All(view => view.MovementController.Locomotion.State == AdvancedLocomotion.EState.Idle), 1200));
+                foreach (CharacterView view in squad)
+                {
+                    Assert.InRange(view.transform.position.y, headquarters.Y * 3f, headquarters.Y * 3f + 1f);
+                    Assert.InRange(view.transform.position.x, headquarters.X * 4f, (headquarters.X + headquarters.Width) * 4f);
+                }
+            }
+        }
+
+        // With the headquarters discovered (what its door's fall does), the squad sent there meets the rival's leader: the attack trees strike through the weapons
+        // until the leader's health runs out; his death reaches the battle, which counts its primary goal done (the warehouse is still to plunder).
+        [Fact]
+        public void TheSquadFightsTheRivalsLeaderUntilHeDiesAndTheBattleCountsItsGoal()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Battle battle = EnterPvpBattle(game);
+                Deploy(game);
+                Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
+                RoomModel headquarters = game.Project<IWarehouse<RoomModel>>().Find("headquarters-" + battle.opponentId);
+                game.Scene<BattleController>().EnterRoom(headquarters);
+                game.Find<SquadView>().ActivateActionOnRoom(game.Scene<RoomController>().FindView(headquarters));
+                Time.timeScale = 3f;
+                Assert.True(game.RunUntil(() => battle.opponentLeader.IsDead, 1800));
+                Time.timeScale = 1f;
+                Assert.Equal(0f, game.Scene<CharactersController>().FindView(battle.opponentLeader).Health.HealthPoints);
+                Assert.Contains(battle.localPlayerSquad.Characters, character => character != null && character.HealthPoints < character.HealthPointsCapacity);
+                Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);
+                Assert.False(battle.finished.Value);
+            }
+        }
+
+        // The rival's blows that kill the last of the squad end the battle: a defeat, sent to the server.
+        [Fact]
+        public void WhenTheWholeSquadDiesTheBattleEndsInDefeat()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Battle battle = EnterPvpBattle(game);
+                Deploy(game);
+                Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
+                CharacterView leader = game.Scene<CharactersController>().FindView(battle.opponentLeader);
+                Character[] squad = battle.localPlayerSquad.Characters.Where(character => character != null).ToArray();
+                foreach (Character character in squad)
+                {
+                    Assert.False(battle.finished.Value);
+                    CharacterView view = game.Scene<CharactersController>().FindView(character);
+                    for (int blow = 0; blow < 100 && !character.IsDead; blow++)
+                    {
+                        view.Health.ApplyDamage(leader, 50f);
+                    }
+                    Assert.True(character.IsDead);
+                }
+                Assert.True(battle.finished.Value);
+                Assert.Equal(Battle.BATTLE_RESULT.DEFEAT, battle.result.Value);
+                Assert.True(game.RunUntil(() => game.Find<PvpBattleResultPopup>()?.ContinueButton.gameObject.activeInHierarchy == true));
+                GameServer.Player player = GameHost.Server.FindPlayer(game.Project<UserModel>("localplayer").id_user);
+                Assert.True(game.RunUntil(() => player.DynamicData["combatLogEntries"].Children().Any()));
+            }
+        }
+
+        // The battle's three minutes run out (the engine runs six times faster) with the rival's leader alive in its headquarters and nothing plundered: a defeat.
         [Fact]
         public void WhenTheBattleTimeRunsOutTheResultReachesTheServerAndContinueGoesBackToTheCity()
         {
@@ -103,9 +182,11 @@ namespace Zaltanix.Zombies.Tests
                 Time.timeScale = 6f;
                 Assert.True(game.RunUntil(() => battle.finished.Value, 2400));
                 Time.timeScale = 1f;
-                Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);
+                Assert.Equal("Hockey", battle.opponentLeader.TemplateId);
+                Assert.Equal(Battle.BATTLE_RESULT.DEFEAT, battle.result.Value);
                 Assert.True(game.RunUntil(() => game.Find<PvpBattleResultPopup>()?.ContinueButton.gameObject.activeInHierarchy == true));
-                Assert.True(game.RunUntil(() => player.GetResource("elo") == elo + battle.eloOnVictory));
+                Assert.True(game.RunUntil(() => player.DynamicData["combatLogEntries"].Children().Any()));
+                Assert.Equal(elo - Math.Min(elo, battle.eloOnDefeat), player.GetResource("elo"));
                 Assert.True(GameHost.Click("ContinueButton"));
                 Assert.True(game.RunUntil(() => game.Log.Count(line => line == "Kernel: TaskShowOfferMenu") == 2, 1200));
                 Assert.Equal(1, GameHost.Kernel.CurrentScene.id);
