@@ -80,9 +80,13 @@ namespace Zaltanix.Zombies.Host
             Zaltanix.Zombies.Controllers.Ranking.RankingViewController ranking = scene.Get<Zaltanix.Zombies.Controllers.Ranking.RankingViewController>();
             if ((ranking.Pools ?? new Zaltanix.Frameworks.MVC.PoolByTypeNode[0]).All(node => node.Type != "event"))
             {
-                Zaltanix.Frameworks.MVC.GenericPooledController pool = scene.Add<Zaltanix.Frameworks.MVC.GenericPooledController>(scene.Child(ranking.gameObject, "Pool event"));
+                Zaltanix.Frameworks.MVC.GenericPooledController pool = scene.Add<Zaltanix.Zombies.Controllers.Ranking.SeasonRankingController>(scene.Child(ranking.gameObject, "Pool event"));
                 pool.Pool = scene.Pool(pool.gameObject, typeof(Zaltanix.Zombies.Views.Ranking.PlayerRankingView));
                 ranking.Pools = (ranking.Pools ?? new Zaltanix.Frameworks.MVC.PoolByTypeNode[0]).Concat(new[] {new Zaltanix.Frameworks.MVC.PoolByTypeNode {Type = "event", Pool = pool}}).ToArray();
+            }
+            foreach (string service in new[] {"ZombiesEvent", "InBox", "Gacha"})
+            {
+                UnityEngine.Networking.InProcessHosts.Register(GameHost.ServerUrl + service, (command, form) => EchoLiveOpsCall("/" + service + "/" + command.TrimStart('/'), form));
             }
             Zaltanix.Kernel.IMessageBusGlobalSubscriber bus = ProjectContext.Instance.Container.Resolve<Zaltanix.Kernel.IMessageBusGlobalSubscriber>();
             if (_printedHordeBus != bus)
@@ -93,6 +97,14 @@ namespace Zaltanix.Zombies.Host
         }
 
         private static object _printedHordeBus;
+
+        // The server's answers to the horde event, inbox and gacha calls, printed as they go by.
+        private static string EchoLiveOpsCall(string command, System.Collections.Generic.IDictionary<string, string> form)
+        {
+            string reply = GameHost.Server.Handle(command, form);
+            Debug.Log("Server " + command + " " + string.Join(" ", form.Where(p => p.Key != "session").Select(p => p.Key + "=" + p.Value)) + " -> " + (reply.Length > 300 ? reply.Substring(0, 300) + "..." : reply));
+            return reply;
+        }
 
         // A level's score as the server took it (the client's event model and the server stand-in's player).
         private static void PrintHordeLevel(Zaltanix.Messaging.IMessageBusEvent message)

@@ -47,6 +47,14 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
+        // The squad's sheriff kills the wave's first zombie.
+        private static void KillFirstZombie()
+        {
+            CharacterView[] views = UnityEngine.Object.FindObjectsOfType<CharacterView>();
+            CharacterView enemy = views.First(v => v.Model.Id == "HORDE_1_LEVEL_1_WAVE_1_0");
+            enemy.Health.ApplyDamage(views.First(v => v.Model.Id.StartsWith("Sheriff")), enemy.Health.HealthPoints);
+        }
+
         [Fact]
         public void PlayingPaysTheEntryEntersTheEventSceneAndScoresTheKills()
         {
@@ -61,9 +69,7 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(supplies - 100, game.Project<zaltanix.corebase.user.UserController>().GetResourceAmount("supplies"));
                 HordeEventController controller = game.Scene<HordeEventController>();
                 Assert.Equal(3, controller.Squad.Characters.Count(c => c != null));
-                CharacterView[] views = UnityEngine.Object.FindObjectsOfType<CharacterView>();
-                CharacterView enemy = views.First(v => v.Model.Id == "HORDE_1_LEVEL_1_WAVE_1_0");
-                enemy.Health.ApplyDamage(views.First(v => v.Model.Id.StartsWith("Sheriff")), enemy.Health.HealthPoints);
+                KillFirstZombie();
 
                 Assert.True(game.RunUntil(() => controller.LevelScore.Value > 0));
                 Assert.Equal(10, controller.LevelScore.Value);
@@ -84,9 +90,7 @@ namespace Zaltanix.Zombies.Tests
             using (TestGame game = new TestGame())
             {
                 Play(game);
-                CharacterView[] views = UnityEngine.Object.FindObjectsOfType<CharacterView>();
-                CharacterView enemy = views.First(v => v.Model.Id == "HORDE_1_LEVEL_1_WAVE_1_0");
-                enemy.Health.ApplyDamage(views.First(v => v.Model.Id.StartsWith("Sheriff")), enemy.Health.HealthPoints);
+                KillFirstZombie();
 
                 Surrender(game);
                 Assert.True(game.RunUntil(() => game.Log.Any(l => l.StartsWith("Horde event HORDE_1 level submitted"))));
@@ -132,6 +136,28 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Contains("UI_HordeEventRewardMenu", GameHost.VisibleMenus());
                 Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<HordeEventTierRewardWidget>().Length);
                 Assert.Contains("[GameAnalytics] design HordeEvent:UI:RewardsMenu:Show 0", game.Log);
+            }
+        }
+
+        [Fact]
+        public void TheRankingListsThePlayersWithTheirScores()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Play(game);
+                KillFirstZombie();
+                Surrender(game);
+                Assert.True(GameHost.Click("continueButton"));
+                Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 1 && GameHost.RunUntilIdle(600), 900));
+                OpenEvent();
+                Assert.True(GameHost.Click("rankingButton"));
+                Assert.True(game.RunUntil(() => game.Find<Zaltanix.Zombies.Views.Ranking.PlayerRankingView>() != null));
+
+                Assert.Contains("UI_HordeEventRankingMenu", GameHost.VisibleMenus());
+                Zaltanix.Zombies.Views.Ranking.PlayerRankingView row = game.Find<Zaltanix.Zombies.Views.Ranking.PlayerRankingView>();
+                Assert.Equal("Rider", row.Model.nick);
+                Assert.Equal((int) Player.DynamicData["hordeEvents"]["HORDE_1"]["score"], row.Model.ranking_score);
+                Assert.Equal(10, row.Model.ranking_score);
             }
         }
     }
