@@ -30,7 +30,7 @@ namespace Zaltanix.Zombies.Host
             Server?.Stop();
             Server = new GameServer.Server(ServerUrl, System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Data"));
             int startTime = (int) DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            Server.Clock = () => startTime + (int) Time.time;
+            Server.Clock = () => startTime + (int) Time.realtimeSinceStartup;
             Server.Start();
             Scenes.Register();
             SceneManager.LoadScene(0);

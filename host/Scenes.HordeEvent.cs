@@ -74,6 +74,10 @@ namespace Zaltanix.Zombies.Host
                 OwnParts(Menu(menu).GetComponent<Zaltanix.Zombies.UI.Menus.Menu>());
             }
             JoinButton<HordeEventEndMenu>("UI_HordeEventEndMenu", "continueButton", "OnAcceptButtonClicked");
+            JoinButton<Zaltanix.Zombies.UI.Menus.Seasons.HordeEventClaimRewardsMenu>("UI_HordeEventClaimRewardsMenu", "claimButton", "OnClaimRewardButtonClicked");
+            JoinButton<Zaltanix.Zombies.UI.Menus.Seasons.HordeEventClaimRewardsMenu>("UI_HordeEventClaimRewardsMenu", "rewardsButton", "OnRewardsButtonClick");
+            JoinButton<Zaltanix.Zombies.UI.Menus.Seasons.ClaimSeasonRewardsPopup>("UI_ClaimSeasonRewardsPopup", "claimButton", "OnClaimRewardButtonClicked");
+            SeasonTiers(Menu("UI_ClaimSeasonRewardsPopup").GetComponent<Zaltanix.Zombies.UI.Menus.Seasons.ClaimSeasonRewardsPopup>());
             Zaltanix.Zombies.Installers.DIUIControllerInstaller installer = scene.Get<Zaltanix.Zombies.Installers.DIUIControllerInstaller>();
             installer.tireRewardPool = scene.Pool(installer.gameObject, typeof(HordeEventTierRewardWidget));
             ((Zaltanix.Core.Game.Utils.Pools.ObjectPool) Field(installer.tireRewardPool.pooledObject.GetComponent<HordeEventTierRewardWidget>(), "_rewardItemPool")).pooledObject = SceneBuilder.Prefab(typeof(HordeEventRewardItemWidget));
@@ -97,6 +101,23 @@ namespace Zaltanix.Zombies.Host
         }
 
         private static object _printedHordeBus;
+
+        // The season claim popup's look per reward tier (rank 0 to 3): its colour, box image and the box the gacha opens.
+        private static void SeasonTiers(Zaltanix.Zombies.UI.Menus.Seasons.ClaimSeasonRewardsPopup popup)
+        {
+            System.Type type = typeof(Zaltanix.Zombies.UI.Menus.Seasons.ClaimSeasonRewardsPopup).GetNestedType("RewardTierSetup", System.Reflection.BindingFlags.NonPublic);
+            string[] boxes = {"pvp_box", "basic_box", "basic_box", "premium_box"};
+            System.Array setups = System.Array.CreateInstance(type, boxes.Length);
+            for (int i = 0; i < boxes.Length; i++)
+            {
+                object setup = System.Activator.CreateInstance(type, true);
+                type.GetField("color").SetValue(setup, Color.Lerp(Color.white, Color.yellow, i / 3f));
+                type.GetField("boxImage").SetValue(setup, boxes[i]);
+                type.GetField("boxModel").SetValue(setup, boxes[i]);
+                setups.SetValue(setup, i);
+            }
+            SceneBuilder.Set(popup, "_setups", setups);
+        }
 
         // The server's answers to the horde event, inbox and gacha calls, printed as they go by.
         private static string EchoLiveOpsCall(string command, System.Collections.Generic.IDictionary<string, string> form)

@@ -160,5 +160,73 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(10, row.Model.ranking_score);
             }
         }
-    }
+    
+        // The app sleeps past the end of the event and the season (their rewards then wait in the inbox) and restarts into the city, where the claim popup shows.
+        private static void SleepPastTheEnd(TestGame game, string popup)
+        {
+            GameHost.Pause((int) GameHost.Server.StaticData["seasons"]["SEASON_1"]["end_date"] - GameHost.Server.Clock() + 60);
+            Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains(popup), 1200));
+        }
+
+        [Fact]
+        public void TheEventsRewardIsClaimedFromTheInboxWhenTheEventHasEnded()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Play(game);
+                KillFirstZombie();
+                Surrender(game);
+                Assert.True(GameHost.Click("continueButton"));
+                Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 1 && GameHost.RunUntilIdle(600), 900));
+                int gems = Player.GetResource("gems");
+                SleepPastTheEnd(game, "UI_HordeEventClaimRewardsMenu");
+                Assert.True(GameHost.Click("claimButton"));
+
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+                Assert.NotEmpty(game.Find<Zaltanix.Zombies.UI.Menus.Gacha.GachaOpeningMenu>().Prizes);
+                Assert.Null(Player.DynamicData["inbox"]["messages"]["EVENT-HORDE_1"]);
+                Assert.True(Player.GetResource("gems") >= gems + 500);
+                Assert.Equal(Player.GetResource("gems"), game.Project<zaltanix.corebase.user.UserController>().GetResourceAmount("gems"));
+            }
+        }
+
+        [Fact]
+        public void TheSeasonsRewardIsClaimedFromTheInboxWhenTheSeasonHasEnded()
+        {
+            using (TestGame game = new TestGame())
+            {
+                int gold = Player.GetResource("gold");
+                SleepPastTheEnd(game, "UI_ClaimSeasonRewardsPopup");
+                Assert.True(GameHost.Click("claimButton"));
+
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+                Assert.Null(Player.DynamicData["inbox"]["messages"]["SEASON-SEASON_1"]);
+                Assert.Equal(gold + 1000, Player.GetResource("gold"));
+                Assert.Equal(gold + 1000, game.Project<zaltanix.corebase.user.UserController>().GetResourceAmount("gold"));
+                Assert.Contains("[GameAnalytics] resource Source:gold:Seasons:Rewards 1000", game.Log);
+            }
+        }
+
+        // A claim of a message the inbox doesn't hold, or holds no more, is refused and reaches the call's fail path.
+        [Fact]
+        public void AClaimOfAnUnknownOrClaimedMessageIsRefused()
+        {
+            using (TestGame game = new TestGame())
+            {
+                int[] codes = new int[3];
+                foreach (int i in new[] {0, 1, 2})
+                {
+                    zaltanix.coreserver.calls.inbox.CallInBoxClaim call = game.Project<zaltanix.coreserver.calls.inbox.CallInBoxClaim.Factory>().Create();
+                    call.MessageId = i == 0 ? "NO-SUCH-MESSAGE" : "WELCOME";
+                    call.Call(reply => codes[i] = -1, reply => codes[i] = reply.errorCode);
+                    Assert.True(game.RunUntil(() => codes[i] != 0));
+                }
+
+                Assert.True(codes[0] > 0);
+                Assert.Equal(-1, codes[1]);
+                Assert.Equal(codes[0], codes[2]);
+                Assert.Null(Player.DynamicData["inbox"]["messages"]["WELCOME"]);
+            }
+        }
+}
 }

@@ -80,6 +80,7 @@ namespace GameServer
             server.Register("/ZombiesEvent/Start", commands.StartEvent);
             server.Register("/ZombiesEvent/End", commands.EndEvent);
             server.Register("/ZombiesEvent/RefreshRanking", commands.RefreshRanking);
+            server.SessionOpened += commands.IssueRewards;
         }
 
         #region Statistics
@@ -103,11 +104,17 @@ namespace GameServer
 
         #region Inbox
 
+        // The rewards of the events and seasons that have ended reach the inbox at login and at each refresh.
+        private void IssueRewards(Player player)
+        {
+            IssueEventRewards(player, _server.Clock());
+            IssueSeasonRewards(player, _server.Clock());
+        }
+
         private JObject RefreshInbox(Player player, IDictionary<string, string> form)
         {
             int now = _server.Clock();
-            IssueEventRewards(player, now);
-            IssueSeasonRewards(player, now);
+            IssueRewards(player);
             JObject messages = Messages(player);
             foreach (JProperty message in messages.Properties().ToList())
             {

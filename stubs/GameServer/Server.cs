@@ -45,6 +45,8 @@ namespace GameServer
 
         public Random Random { get; set; } = new Random();
 
+        public event Action<Player> SessionOpened;
+
         public IEnumerable<Player> Players
         {
             get { return _players; }
@@ -182,6 +184,7 @@ namespace GameServer
             }
             player.Session = Guid.NewGuid().ToString("N");
             _sessions[player.Session] = player;
+            SessionOpened?.Invoke(player);
         }
 
         public static string Parameter(IDictionary<string, string> form, string name)
