@@ -78,6 +78,15 @@ namespace Zaltanix.Zombies.Host
             JoinButton<Zaltanix.Zombies.UI.Menus.Seasons.HordeEventClaimRewardsMenu>("UI_HordeEventClaimRewardsMenu", "rewardsButton", "OnRewardsButtonClick");
             JoinButton<Zaltanix.Zombies.UI.Menus.Seasons.ClaimSeasonRewardsPopup>("UI_ClaimSeasonRewardsPopup", "claimButton", "OnClaimRewardButtonClicked");
             SeasonTiers(Menu("UI_ClaimSeasonRewardsPopup").GetComponent<Zaltanix.Zombies.UI.Menus.Seasons.ClaimSeasonRewardsPopup>());
+            foreach (Zaltanix.Zombies.UI.Widgets.Buttons.WelcomeSaleButton sale in Menu("UI_MainMenu").GetComponentsInChildren<Zaltanix.Zombies.UI.Widgets.Buttons.WelcomeSaleButton>(true))
+            {
+                GameObject container = ((Transform) Field(sale, "_container")).gameObject;
+                if (container.GetComponent<Zaltanix.Zombies.UI.Animations.OutPositionAnimated>() == null)
+                {
+                    container.AddComponent<Zaltanix.Zombies.UI.Animations.InPositionAnimated>();
+                    container.AddComponent<Zaltanix.Zombies.UI.Animations.OutPositionAnimated>();
+                }
+            }
             Zaltanix.Zombies.Installers.DIUIControllerInstaller installer = scene.Get<Zaltanix.Zombies.Installers.DIUIControllerInstaller>();
             installer.tireRewardPool = scene.Pool(installer.gameObject, typeof(HordeEventTierRewardWidget));
             ((Zaltanix.Core.Game.Utils.Pools.ObjectPool) Field(installer.tireRewardPool.pooledObject.GetComponent<HordeEventTierRewardWidget>(), "_rewardItemPool")).pooledObject = SceneBuilder.Prefab(typeof(HordeEventRewardItemWidget));

@@ -228,5 +228,61 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Null(Player.DynamicData["inbox"]["messages"]["WELCOME"]);
             }
         }
+
+        // The event menu's store: the bonus box offer, its buy button and the confirmation.
+        private static void BuyBonusBox()
+        {
+            Assert.True(GameHost.Click("hordeEventWidget"));
+            Assert.True(GameHost.Click("storeButton"));
+            Assert.True(GameHost.Click("buyBonusBoxButton"));
+            Assert.True(GameHost.Click("AcceptButton"));
+        }
+
+        [Fact]
+        public void TheEventsBonusBoxIsBoughtWithGemsAndOpens()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Billing.Store.Pay("com.zaltanix.zombies.welcome_pack");
+                Assert.True(GameHost.Click("payButton"));
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+                UnityEngine.GameObject exit = game.Find<Zaltanix.Zombies.UI.Menus.Gacha.GachaOpeningMenu>().transform.Find("exitButton").gameObject;
+                for (int i = 0; i < 20 && !exit.activeSelf; i++)
+                {
+                    GameHost.Click("backgroundButton");
+                    GameHost.Frames(30);
+                }
+                Assert.True(GameHost.Click("exitButton"));
+                int gems = Player.GetResource("gems");
+
+                BuyBonusBox();
+
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+                Assert.Equal("HORDE_BOX", game.Find<Zaltanix.Zombies.UI.Menus.Gacha.GachaOpeningMenu>().GachaId);
+                Assert.NotEmpty(game.Find<Zaltanix.Zombies.UI.Menus.Gacha.GachaOpeningMenu>().Prizes);
+                Assert.Equal(gems - 200, Player.GetResource("gems"));
+                Assert.Equal(gems - 200, game.Project<zaltanix.corebase.user.UserController>().GetResourceAmount("gems"));
+                Assert.Contains("[GameAnalytics] design HordeEvent:Gachas:Purchased:HORDE_BOX 0", game.Log);
+            }
+        }
+
+        // Without the box's gems the purchase stops at the client's resource check: the premium popup, no spin on the server.
+        [Fact]
+        public void TheBonusBoxIsNotBoughtWithoutItsGems()
+        {
+            using (TestGame game = new TestGame())
+            {
+                int gems = Player.GetResource("gems");
+                Assert.True(GameHost.Click("closeButton"));
+
+                BuyBonusBox();
+                GameHost.Frames(30);
+
+                Assert.Contains("UI_BuyPremiumPopup", GameHost.VisibleMenus());
+                Assert.DoesNotContain("UI_GachaOpeningMenu", GameHost.VisibleMenus());
+                Assert.Equal(gems, Player.GetResource("gems"));
+                Assert.DoesNotContain(game.Log, line => line.Contains("Gacha/Spin"));
+            }
+        }
 }
 }
