@@ -74,15 +74,32 @@ namespace Zaltanix.Zombies.Host
                 OwnParts(Menu(menu).GetComponent<Zaltanix.Zombies.UI.Menus.Menu>());
             }
             JoinButton<HordeEventEndMenu>("UI_HordeEventEndMenu", "continueButton", "OnAcceptButtonClicked");
+            JoinButton<Zaltanix.Zombies.UI.Menus.Seasons.HordeEventClaimRewardsMenu>("UI_HordeEventClaimRewardsMenu", "claimButton", "OnClaimRewardButtonClicked");
+            JoinButton<Zaltanix.Zombies.UI.Menus.Seasons.HordeEventClaimRewardsMenu>("UI_HordeEventClaimRewardsMenu", "rewardsButton", "OnRewardsButtonClick");
+            JoinButton<Zaltanix.Zombies.UI.Menus.Seasons.ClaimSeasonRewardsPopup>("UI_ClaimSeasonRewardsPopup", "claimButton", "OnClaimRewardButtonClicked");
+            SeasonTiers(Menu("UI_ClaimSeasonRewardsPopup").GetComponent<Zaltanix.Zombies.UI.Menus.Seasons.ClaimSeasonRewardsPopup>());
+            foreach (Zaltanix.Zombies.UI.Widgets.Buttons.WelcomeSaleButton sale in Menu("UI_MainMenu").GetComponentsInChildren<Zaltanix.Zombies.UI.Widgets.Buttons.WelcomeSaleButton>(true))
+            {
+                GameObject container = ((Transform) Field(sale, "_container")).gameObject;
+                if (container.GetComponent<Zaltanix.Zombies.UI.Animations.OutPositionAnimated>() == null)
+                {
+                    container.AddComponent<Zaltanix.Zombies.UI.Animations.InPositionAnimated>();
+                    container.AddComponent<Zaltanix.Zombies.UI.Animations.OutPositionAnimated>();
+                }
+            }
             Zaltanix.Zombies.Installers.DIUIControllerInstaller installer = scene.Get<Zaltanix.Zombies.Installers.DIUIControllerInstaller>();
             installer.tireRewardPool = scene.Pool(installer.gameObject, typeof(HordeEventTierRewardWidget));
             ((Zaltanix.Core.Game.Utils.Pools.ObjectPool) Field(installer.tireRewardPool.pooledObject.GetComponent<HordeEventTierRewardWidget>(), "_rewardItemPool")).pooledObject = SceneBuilder.Prefab(typeof(HordeEventRewardItemWidget));
             Zaltanix.Zombies.Controllers.Ranking.RankingViewController ranking = scene.Get<Zaltanix.Zombies.Controllers.Ranking.RankingViewController>();
             if ((ranking.Pools ?? new Zaltanix.Frameworks.MVC.PoolByTypeNode[0]).All(node => node.Type != "event"))
             {
-                Zaltanix.Frameworks.MVC.GenericPooledController pool = scene.Add<Zaltanix.Frameworks.MVC.GenericPooledController>(scene.Child(ranking.gameObject, "Pool event"));
+                Zaltanix.Frameworks.MVC.GenericPooledController pool = scene.Add<Zaltanix.Zombies.Controllers.Ranking.SeasonRankingController>(scene.Child(ranking.gameObject, "Pool event"));
                 pool.Pool = scene.Pool(pool.gameObject, typeof(Zaltanix.Zombies.Views.Ranking.PlayerRankingView));
                 ranking.Pools = (ranking.Pools ?? new Zaltanix.Frameworks.MVC.PoolByTypeNode[0]).Concat(new[] {new Zaltanix.Frameworks.MVC.PoolByTypeNode {Type = "event", Pool = pool}}).ToArray();
+            }
+            foreach (string service in new[] {"ZombiesEvent", "InBox", "Gacha"})
+            {
+                UnityEngine.Networking.InProcessHosts.Register(GameHost.ServerUrl + service, (command, form) => EchoLiveOpsCall("/" + service + "/" + command.TrimStart('/'), form));
             }
             Zaltanix.Kernel.IMessageBusGlobalSubscriber bus = ProjectContext.Instance.Container.Resolve<Zaltanix.Kernel.IMessageBusGlobalSubscriber>();
             if (_printedHordeBus != bus)
@@ -93,6 +110,31 @@ namespace Zaltanix.Zombies.Host
         }
 
         private static object _printedHordeBus;
+
+        // The season claim popup's look per reward tier (rank 0 to 3): its colour, box image and the box the gacha opens.
+        private static void SeasonTiers(Zaltanix.Zombies.UI.Menus.Seasons.ClaimSeasonRewardsPopup popup)
+        {
+            System.Type type = typeof(Zaltanix.Zombies.UI.Menus.Seasons.ClaimSeasonRewardsPopup).GetNestedType("RewardTierSetup", System.Reflection.BindingFlags.NonPublic);
+            string[] boxes = {"pvp_box", "basic_box", "basic_box", "premium_box"};
+            System.Array setups = System.Array.CreateInstance(type, boxes.Length);
+            for (int i = 0; i < boxes.Length; i++)
+            {
+                object setup = System.Activator.CreateInstance(type, true);
+                type.GetField("color").SetValue(setup, Color.Lerp(Color.white, Color.yellow, i / 3f));
+                type.GetField("boxImage").SetValue(setup, boxes[i]);
+                type.GetField("boxModel").SetValue(setup, boxes[i]);
+                setups.SetValue(setup, i);
+            }
+            SceneBuilder.Set(popup, "_setups", setups);
+        }
+
+        // The server's answers to the horde event, inbox and gacha calls, printed as they go by.
+        private static string EchoLiveOpsCall(string command, System.Collections.Generic.IDictionary<string, string> form)
+        {
+            string reply = GameHost.Server.Handle(command, form);
+            Debug.Log("Server " + command + " " + string.Join(" ", form.Where(p => p.Key != "session").Select(p => p.Key + "=" + p.Value)) + " -> " + (reply.Length > 300 ? reply.Substring(0, 300) + "..." : reply));
+            return reply;
+        }
 
         // A level's score as the server took it (the client's event model and the server stand-in's player).
         private static void PrintHordeLevel(Zaltanix.Messaging.IMessageBusEvent message)

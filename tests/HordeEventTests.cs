@@ -47,6 +47,14 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
+        // The squad's sheriff kills the wave's first zombie.
+        private static void KillFirstZombie()
+        {
+            CharacterView[] views = UnityEngine.Object.FindObjectsOfType<CharacterView>();
+            CharacterView enemy = views.First(v => v.Model.Id == "HORDE_1_LEVEL_1_WAVE_1_0");
+            enemy.Health.ApplyDamage(views.First(v => v.Model.Id.StartsWith("Sheriff")), enemy.Health.HealthPoints);
+        }
+
         [Fact]
         public void PlayingPaysTheEntryEntersTheEventSceneAndScoresTheKills()
         {
@@ -61,9 +69,7 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(supplies - 100, game.Project<zaltanix.corebase.user.UserController>().GetResourceAmount("supplies"));
                 HordeEventController controller = game.Scene<HordeEventController>();
                 Assert.Equal(3, controller.Squad.Characters.Count(c => c != null));
-                CharacterView[] views = UnityEngine.Object.FindObjectsOfType<CharacterView>();
-                CharacterView enemy = views.First(v => v.Model.Id == "HORDE_1_LEVEL_1_WAVE_1_0");
-                enemy.Health.ApplyDamage(views.First(v => v.Model.Id.StartsWith("Sheriff")), enemy.Health.HealthPoints);
+                KillFirstZombie();
 
                 Assert.True(game.RunUntil(() => controller.LevelScore.Value > 0));
                 Assert.Equal(10, controller.LevelScore.Value);
@@ -84,9 +90,7 @@ namespace Zaltanix.Zombies.Tests
             using (TestGame game = new TestGame())
             {
                 Play(game);
-                CharacterView[] views = UnityEngine.Object.FindObjectsOfType<CharacterView>();
-                CharacterView enemy = views.First(v => v.Model.Id == "HORDE_1_LEVEL_1_WAVE_1_0");
-                enemy.Health.ApplyDamage(views.First(v => v.Model.Id.StartsWith("Sheriff")), enemy.Health.HealthPoints);
+                KillFirstZombie();
 
                 Surrender(game);
                 Assert.True(game.RunUntil(() => game.Log.Any(l => l.StartsWith("Horde event HORDE_1 level submitted"))));
@@ -134,5 +138,151 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Contains("[GameAnalytics] design HordeEvent:UI:RewardsMenu:Show 0", game.Log);
             }
         }
-    }
+
+        [Fact]
+        public void TheRankingListsThePlayersWithTheirScores()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Play(game);
+                KillFirstZombie();
+                Surrender(game);
+                Assert.True(GameHost.Click("continueButton"));
+                Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 1 && GameHost.RunUntilIdle(600), 900));
+                OpenEvent();
+                Assert.True(GameHost.Click("rankingButton"));
+                Assert.True(game.RunUntil(() => game.Find<Zaltanix.Zombies.Views.Ranking.PlayerRankingView>() != null));
+
+                Assert.Contains("UI_HordeEventRankingMenu", GameHost.VisibleMenus());
+                Zaltanix.Zombies.Views.Ranking.PlayerRankingView row = game.Find<Zaltanix.Zombies.Views.Ranking.PlayerRankingView>();
+                Assert.Equal("Rider", row.Model.nick);
+                Assert.Equal((int) Player.DynamicData["hordeEvents"]["HORDE_1"]["score"], row.Model.ranking_score);
+                Assert.Equal(10, row.Model.ranking_score);
+            }
+        }
+    
+        // The app sleeps past the end of the event and the season (their rewards then wait in the inbox) and restarts into the city, where the claim popup shows.
+        private static void SleepPastTheEnd(TestGame game, string popup)
+        {
+            GameHost.Pause((int) GameHost.Server.StaticData["seasons"]["SEASON_1"]["end_date"] - GameHost.Server.Clock() + 60);
+            Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains(popup), 1200));
+        }
+
+        [Fact]
+        public void TheEventsRewardIsClaimedFromTheInboxWhenTheEventHasEnded()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Play(game);
+                KillFirstZombie();
+                Surrender(game);
+                Assert.True(GameHost.Click("continueButton"));
+                Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 1 && GameHost.RunUntilIdle(600), 900));
+                int gems = Player.GetResource("gems");
+                SleepPastTheEnd(game, "UI_HordeEventClaimRewardsMenu");
+                Assert.True(GameHost.Click("claimButton"));
+
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+                Assert.NotEmpty(game.Find<Zaltanix.Zombies.UI.Menus.Gacha.GachaOpeningMenu>().Prizes);
+                Assert.Null(Player.DynamicData["inbox"]["messages"]["EVENT-HORDE_1"]);
+                Assert.True(Player.GetResource("gems") >= gems + 500);
+                Assert.Equal(Player.GetResource("gems"), game.Project<zaltanix.corebase.user.UserController>().GetResourceAmount("gems"));
+            }
+        }
+
+        [Fact]
+        public void TheSeasonsRewardIsClaimedFromTheInboxWhenTheSeasonHasEnded()
+        {
+            using (TestGame game = new TestGame())
+            {
+                int gold = Player.GetResource("gold");
+                SleepPastTheEnd(game, "UI_ClaimSeasonRewardsPopup");
+                Assert.True(GameHost.Click("claimButton"));
+
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+                Assert.Null(Player.DynamicData["inbox"]["messages"]["SEASON-SEASON_1"]);
+                Assert.Equal(gold + 1000, Player.GetResource("gold"));
+                Assert.Equal(gold + 1000, game.Project<zaltanix.corebase.user.UserController>().GetResourceAmount("gold"));
+                Assert.Contains("[GameAnalytics] resource Source:gold:Seasons:Rewards 1000", game.Log);
+            }
+        }
+
+        // A claim of a message the inbox doesn't hold, or holds no more, is refused and reaches the call's fail path.
+        [Fact]
+        public void AClaimOfAnUnknownOrClaimedMessageIsRefused()
+        {
+            using (TestGame game = new TestGame())
+            {
+                int[] codes = new int[3];
+                foreach (int i in new[] {0, 1, 2})
+                {
+                    zaltanix.coreserver.calls.inbox.CallInBoxClaim call = game.Project<zaltanix.coreserver.calls.inbox.CallInBoxClaim.Factory>().Create();
+                    call.MessageId = i == 0 ? "NO-SUCH-MESSAGE" : "WELCOME";
+                    call.Call(reply => codes[i] = -1, reply => codes[i] = reply.errorCode);
+                    Assert.True(game.RunUntil(() => codes[i] != 0));
+                }
+
+                Assert.True(codes[0] > 0);
+                Assert.Equal(-1, codes[1]);
+                Assert.Equal(codes[0], codes[2]);
+                Assert.Null(Player.DynamicData["inbox"]["messages"]["WELCOME"]);
+            }
+        }
+
+        // The event menu's store: the bonus box offer, its buy button and the confirmation.
+        private static void BuyBonusBox()
+        {
+            Assert.True(GameHost.Click("hordeEventWidget"));
+            Assert.True(GameHost.Click("storeButton"));
+            Assert.True(GameHost.Click("buyBonusBoxButton"));
+            Assert.True(GameHost.Click("AcceptButton"));
+        }
+
+        [Fact]
+        public void TheEventsBonusBoxIsBoughtWithGemsAndOpens()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Billing.Store.Pay("com.zaltanix.zombies.welcome_pack");
+                Assert.True(GameHost.Click("payButton"));
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+                UnityEngine.GameObject exit = game.Find<Zaltanix.Zombies.UI.Menus.Gacha.GachaOpeningMenu>().transform.Find("exitButton").gameObject;
+                for (int i = 0; i < 20 && !exit.activeSelf; i++)
+                {
+                    GameHost.Click("backgroundButton");
+                    GameHost.Frames(30);
+                }
+                Assert.True(GameHost.Click("exitButton"));
+                int gems = Player.GetResource("gems");
+
+                BuyBonusBox();
+
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+                Assert.Equal("HORDE_BOX", game.Find<Zaltanix.Zombies.UI.Menus.Gacha.GachaOpeningMenu>().GachaId);
+                Assert.NotEmpty(game.Find<Zaltanix.Zombies.UI.Menus.Gacha.GachaOpeningMenu>().Prizes);
+                Assert.Equal(gems - 200, Player.GetResource("gems"));
+                Assert.Equal(gems - 200, game.Project<zaltanix.corebase.user.UserController>().GetResourceAmount("gems"));
+                Assert.Contains("[GameAnalytics] design HordeEvent:Gachas:Purchased:HORDE_BOX 0", game.Log);
+            }
+        }
+
+        // Without the box's gems the purchase stops at the client's resource check: the premium popup, no spin on the server.
+        [Fact]
+        public void TheBonusBoxIsNotBoughtWithoutItsGems()
+        {
+            using (TestGame game = new TestGame())
+            {
+                int gems = Player.GetResource("gems");
+                Assert.True(GameHost.Click("closeButton"));
+
+                BuyBonusBox();
+                GameHost.Frames(30);
+
+                Assert.Contains("UI_BuyPremiumPopup", GameHost.VisibleMenus());
+                Assert.DoesNotContain("UI_GachaOpeningMenu", GameHost.VisibleMenus());
+                Assert.Equal(gems, Player.GetResource("gems"));
+                Assert.DoesNotContain(game.Log, line => line.Contains("Gacha/Spin"));
+            }
+        }
+}
 }
