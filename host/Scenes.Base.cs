@@ -268,6 +268,10 @@ namespace Zaltanix.Zombies.Host
                 return;
             }
             RoomModel room = ((Zaltanix.Zombies.Systems.Rooms.Events.RoomEvent) message).Room;
+            if (room == null)
+            {
+                return;
+            }
             GameServer.Player player = GameHost.Server.FindPlayer(ProjectContext.Instance.Container.Resolve<GameStaticModel>().LocalUserId);
             Newtonsoft.Json.Linq.JToken building = player?.DynamicData["buildings"]?[room.Building?.Id ?? string.Empty];
             string failure = message is Zaltanix.Zombies.Systems.Rooms.Events.RoomOperationFailedEvent failed ? " " + failed.Operation + " error " + failed.ErrorCode : string.Empty;

@@ -66,7 +66,7 @@ namespace Zaltanix.Zombies.Tests
                 Click("AssignCharacter2");
                 Click("closeButton");
                 Click("closeButton");
-                Assert.True(game.RunUntil(() => ServerRoom(game, headquarters.Id)["fighters"].Any()));
+                Assert.True(game.RunUntil(() => game.Log.Any(line => line.StartsWith("[GameAnalytics] design Room:Fighters:headquarters:"))));
                 Assert.True(headquarters.GetFighter(0).IsLeader);
                 Assert.Equal((string) ServerRoom(game, headquarters.Id)["fighters"][0], headquarters.GetFighter(0).Id);
                 Assert.Contains("[GameAnalytics] design Room:Fighters:headquarters:" + headquarters.GetFighter(0).Template.id + " 0", game.Log);
