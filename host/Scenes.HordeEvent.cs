@@ -27,23 +27,21 @@ namespace Zaltanix.Zombies.Host
                 Zaltanix.Zombies.Tasks.TaskShowHordeEventBasecamp basecamp = scene.Get<Zaltanix.Zombies.Tasks.TaskShowHordeEventBasecamp>();
                 SceneBuilder.Set(basecamp, "_centerPoint", new Vector2(6f, 3f));
                 SceneBuilder.Set(basecamp, "_dimensions", new Vector2(8f, 1f));
+                // The arena lies over the base's sectors as the pathfinder's nodes do (sector x centred at x * 4, row y's floor at y * 3): the base's grid and the one
+                // the movement system and the pathfinding task read lie over the 16x6 sectors; the squad stands mid-row 3, the zombies come in at either end.
+                Zaltanix.Zombies.Controllers.BaseCamps.BaseCampController baseCamp = scene.Get<Zaltanix.Zombies.Controllers.BaseCamps.BaseCampController>();
+                baseCamp.ViewParent = Point(scene, baseCamp.gameObject, "Arena", new Vector3(8f * 4f - 2f, 3f * 3f, 0f));
                 foreach (Zaltanix.Zombies.Utils.Input.MouseToGrid grid in scene.GetAll<Zaltanix.Zombies.Utils.Input.MouseToGrid>())
                 {
                     SceneBuilder.Set(grid, "_columns", 16);
                     SceneBuilder.Set(grid, "_rows", 6);
+                    grid.transform.SetPositionAndRotation(baseCamp.ViewParent.position, baseCamp.ViewPrefab.mouseToGrid.transform.rotation);
                 }
                 Zaltanix.Zombies.Gameplay.HordeEvent.HordeEventEnvironment environment = scene.Get<Zaltanix.Zombies.Gameplay.HordeEvent.HordeEventEnvironment>();
-                SceneBuilder.Set(environment, "_squadSpawnPoints", Enumerable.Range(0, 5).Select(i => Point(scene, environment.gameObject, "SquadSpawn" + i, new Vector3(-7f + i, 0f, 0f))).ToArray());
+                SceneBuilder.Set(environment, "_squadSpawnPoints", Enumerable.Range(0, 5).Select(i => Point(scene, environment.gameObject, "SquadSpawn" + i, new Vector3(24f + i, 9f, 0f))).ToArray());
                 Zaltanix.Zombies.Controllers.Events.HordeEventEnemySpawner spawner = scene.Get<Zaltanix.Zombies.Controllers.Events.HordeEventEnemySpawner>();
-                SceneBuilder.Set(spawner, "_regularEnemyId", "Zombie");
-                SceneBuilder.Set(spawner, "_bossEnemyId", "Zombie");
-                SceneBuilder.Set(spawner, "_leftSpawnPoint", Point(scene, spawner.gameObject, "LeftSpawn", new Vector3(-22f, 0f, 0f)));
-                SceneBuilder.Set(spawner, "_rightSpawnPoint", Point(scene, spawner.gameObject, "RightSpawn", new Vector3(14f, 0f, 0f)));
-                Zaltanix.Zombies.Utils.Behaviours.AdvancedLocomotion locomotion = SceneBuilder.Prefab(SceneBuilder.FindType("CharacterView")).GetComponent<Zaltanix.Zombies.Utils.Behaviours.AdvancedLocomotion>();
-                locomotion.warmupSpeedCurve = locomotion.cooldownSpeedCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f));
-                locomotion.warmupDistance = locomotion.cooldownDistance = 0.5f;
-                locomotion.arrivalDistance = 0.1f;
-                locomotion.turnSpeed = 10f;
+                SceneBuilder.Set(spawner, "_leftSpawnPoint", Point(scene, spawner.gameObject, "LeftSpawn", new Vector3(8f, 9f, 0f)));
+                SceneBuilder.Set(spawner, "_rightSpawnPoint", Point(scene, spawner.gameObject, "RightSpawn", new Vector3(44f, 9f, 0f)));
                 Zaltanix.Zombies.Installers.DiNumberDisplayerInstaller numbers = scene.Get<Zaltanix.Zombies.Installers.DiNumberDisplayerInstaller>();
                 SceneBuilder.Set(numbers, "_damagePool", scene.Pool(numbers.gameObject, SceneBuilder.FindType("DamageNumberDisplayer")));
                 SceneBuilder.Set(numbers, "_scorePool", scene.Pool(numbers.gameObject, SceneBuilder.FindType("ScoreNumberDisplayer")));

@@ -47,12 +47,12 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
-        // The squad's sheriff kills the wave's first zombie.
-        private static void KillFirstZombie()
+        // The wave's zombies walk in from both ends of the arena to the squad, which fights them until the first one's score reaches the level's.
+        private static HordeEventController FirstKill(TestGame game)
         {
-            CharacterView[] views = UnityEngine.Object.FindObjectsOfType<CharacterView>();
-            CharacterView enemy = views.First(v => v.Model.Id == "HORDE_1_LEVEL_1_WAVE_1_0");
-            enemy.Health.ApplyDamage(views.First(v => v.Model.Id.StartsWith("Sheriff")), enemy.Health.HealthPoints);
+            HordeEventController controller = game.Scene<HordeEventController>();
+            Assert.True(game.RunUntil(() => controller.LevelScore.Value > 0, 1200));
+            return controller;
         }
 
         [Fact]
@@ -67,12 +67,17 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(3, GameHost.Kernel.CurrentScene.id);
                 Assert.Equal(supplies - 100, Player.GetResource("supplies"));
                 Assert.Equal(supplies - 100, game.Project<zaltanix.corebase.user.UserController>().GetResourceAmount("supplies"));
-                HordeEventController controller = game.Scene<HordeEventController>();
-                Assert.Equal(3, controller.Squad.Characters.Count(c => c != null));
-                KillFirstZombie();
+                CharacterView[] views = UnityEngine.Object.FindObjectsOfType<CharacterView>();
+                Assert.Equal(3, game.Scene<HordeEventController>().Squad.Characters.Count(c => c != null));
+                CharacterView zombie = views.First(v => v.Model.Id == "HORDE_1_LEVEL_1_WAVE_1_0");
+                float start = zombie.transform.position.x;
 
-                Assert.True(game.RunUntil(() => controller.LevelScore.Value > 0));
+                HordeEventController controller = FirstKill(game);
+
                 Assert.Equal(10, controller.LevelScore.Value);
+                Assert.Contains(views, v => v.Model.Id.StartsWith("HORDE_1_LEVEL_1_WAVE_1") && !v.Health.IsAlive);
+                Assert.True(zombie.transform.position.x > start + 5f);
+                Assert.True(controller.IsPlayingLevel);
             }
         }
 
@@ -90,7 +95,7 @@ namespace Zaltanix.Zombies.Tests
             using (TestGame game = new TestGame())
             {
                 Play(game);
-                KillFirstZombie();
+                FirstKill(game);
 
                 Surrender(game);
                 Assert.True(game.RunUntil(() => game.Log.Any(l => l.StartsWith("Horde event HORDE_1 level submitted"))));
@@ -145,7 +150,7 @@ namespace Zaltanix.Zombies.Tests
             using (TestGame game = new TestGame())
             {
                 Play(game);
-                KillFirstZombie();
+                FirstKill(game);
                 Surrender(game);
                 Assert.True(GameHost.Click("continueButton"));
                 Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 1 && GameHost.RunUntilIdle(600), 900));
@@ -174,7 +179,7 @@ namespace Zaltanix.Zombies.Tests
             using (TestGame game = new TestGame())
             {
                 Play(game);
-                KillFirstZombie();
+                FirstKill(game);
                 Surrender(game);
                 Assert.True(GameHost.Click("continueButton"));
                 Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 1 && GameHost.RunUntilIdle(600), 900));
