@@ -139,7 +139,10 @@ namespace Zaltanix.Zombies.Host
             zaltanix.kernel.Kernel kernel = scene.Object<zaltanix.kernel.Kernel>("Kernel");
             kernel.settings = Settings();
             scene.AddChildren(kernel.gameObject, BootTasks);
-            BuildProjectContext(scene, kernel);
+            if (ProjectContext.Instance.Installers.Count == 0)
+            {
+                BuildProjectContext(scene, kernel);
+            }
 
             GameObject canvas = scene.Root("Canvas");
             scene.Add<Canvas>(canvas);

@@ -72,6 +72,35 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
+        // Back after more than the inactivity limit, the game restarts (boot, login, the city) on the project context it has: one chat client each, no error logged.
+        [Fact]
+        public void ComingBackAfterLongInactivityRestartsTheGameWithNoErrorLogged()
+        {
+            List<string> errors = new List<string>();
+            Application.LogCallback record = (message, stack, type) => { if (type != LogType.Log && type != LogType.Warning) errors.Add(message); };
+            Application.logMessageReceived += record;
+            try
+            {
+                using (TestGame game = new TestGame())
+                {
+                    int logged = game.Log.Count;
+                    GameHost.Pause(game.Project<zaltanix.kernel.RestartManager>().maxInactivitySeconds + 60f);
+                    Assert.True(GameHost.RunUntilIdle(1200));
+                    GameHost.Frames(60);
+
+                    Assert.Contains("Kernel: entering scene 0 Boot", game.Log.Skip(logged));
+                    Assert.Equal(1, GameHost.Kernel.CurrentScene.id);
+                    Assert.Single(Object.FindObjectsOfType<zaltanix.chat.PhotonChatController>());
+                    Assert.Single(Object.FindObjectsOfType<zaltanix.core.game.chat.ChatController>());
+                    Assert.Empty(errors);
+                }
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
+        }
+
         // A gacha box bought in the shop: the fragments the server draws (its dice seeded to draw the Sheriff's and the Biker's) reach the items the warehouse holds.
         [Fact]
         public void TheFragmentsAServerReplyGivesReachTheItemsWarehouse()
