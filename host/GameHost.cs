@@ -119,15 +119,7 @@ namespace Zaltanix.Zombies.Host
         // NAME, or "ancestor/.../NAME" (each an ancestor of the next), with "#n" for the n-th such object in the tree's order.
         public static bool Click(string name)
         {
-            string[] path = name.Split('/');
-            int hash = path[path.Length - 1].LastIndexOf('#');
-            int index = 1;
-            if (hash > 0 && int.TryParse(path[path.Length - 1].Substring(hash + 1), out index))
-            {
-                path[path.Length - 1] = path[path.Length - 1].Substring(0, hash);
-            }
-            GameObject target = SceneManager.GetActiveScene().GetRootGameObjects().Concat(DontDestroyOnLoadRoots()).SelectMany(root => root.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
-                .Where(go => go.name == path[path.Length - 1] && go.activeInHierarchy && (go.GetComponent<Button>() != null || go.GetComponent<IPointerClickHandler>() != null) && HasAncestors(go.transform.parent, path, path.Length - 2)).Skip(index - 1).FirstOrDefault();
+            GameObject target = Find(name);
             if (target == null)
             {
                 return false;
@@ -140,6 +132,19 @@ namespace Zaltanix.Zombies.Host
             bool handled = PointerInput.Click(target);
             EngineLoop.Step(FrameTime);
             return handled;
+        }
+
+        private static GameObject Find(string name)
+        {
+            string[] path = name.Split('/');
+            int hash = path[path.Length - 1].LastIndexOf('#');
+            int index = 1;
+            if (hash > 0 && int.TryParse(path[path.Length - 1].Substring(hash + 1), out index))
+            {
+                path[path.Length - 1] = path[path.Length - 1].Substring(0, hash);
+            }
+            return SceneManager.GetActiveScene().GetRootGameObjects().Concat(DontDestroyOnLoadRoots()).SelectMany(root => root.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
+                .Where(go => go.name == path[path.Length - 1] && go.activeInHierarchy && (go.GetComponent<Button>() != null || go.GetComponent<IPointerClickHandler>() != null) && HasAncestors(go.transform.parent, path, path.Length - 2)).Skip(index - 1).FirstOrDefault();
         }
 
         // The player types TEXT into the active input field named NAME.
@@ -223,5 +228,24 @@ namespace Zaltanix.Zombies.Host
         }
 
         public const int DragFrames = 15;
+
+        // The player drags the object named NAME (as Click names it) to the screen point (x, y) over a few frames and lets it go there.
+        public static bool Drag(string name, float x, float y)
+        {
+            GameObject target = Find(name);
+            if (target == null)
+            {
+                return false;
+            }
+            Vector3 from = Input.mousePosition;
+            for (int i = 1; i <= DragFrames; i++)
+            {
+                Input.mousePosition = Vector3.Lerp(from, new Vector3(x, y, 0f), (float) i / DragFrames);
+                EngineLoop.Step(FrameTime);
+            }
+            bool handled = PointerInput.Drag(target, from, new Vector2(x, y));
+            EngineLoop.Step(FrameTime);
+            return handled;
+        }
     }
 }

@@ -47,6 +47,15 @@ namespace Zaltanix.Zombies.Host
                         GameHost.Tap(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
                         break;
                     case "drag":
+                        float x1;
+                        if (!float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x1))
+                        {
+                            if (!GameHost.Drag(words[1], float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)))
+                            {
+                                Console.WriteLine("Nothing to drag named '" + words[1] + "'");
+                            }
+                            break;
+                        }
                         GameHost.Drag(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture));
                         break;
                     case "type":
@@ -61,7 +70,7 @@ namespace Zaltanix.Zombies.Host
                     case "quit":
                         return 0;
                     default:
-                        Console.WriteLine("Commands: frames N, wait SECONDS, tree, click NAME, tap X Y, drag X1 Y1 X2 Y2, type FIELD TEXT, pause SECONDS, quit");
+                        Console.WriteLine("Commands: frames N, wait SECONDS, tree, click NAME, tap X Y, drag X1 Y1 X2 Y2, drag NAME X Y, type FIELD TEXT, pause SECONDS, quit");
                         break;
                 }
             }

@@ -14,6 +14,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Zaltanix.Zombies.Controllers.BaseCamps;
+using Zaltanix.Core.Game.Utils;
 using Zaltanix.Core.Game.Utils.Pools;
 using Zaltanix.Zombies.Controllers.Rooms;
 using Zaltanix.Zombies.Systems;
@@ -45,6 +46,8 @@ namespace Zaltanix.Zombies.Host
 
         private static readonly string[] BattleStates = {"Deploy", "Battle"};
 
+        private const float LaneDepth = -3f;
+
         private static void BuildBattle()
         {
             BuildBaseCampScene(BattleTasks, BattleStates, scene =>
@@ -62,6 +65,8 @@ namespace Zaltanix.Zombies.Host
                 SceneBuilder.Set(plane, "_height", 6 * 3f);
                 SceneBuilder.Set(grid, "_columns", 16);
                 SceneBuilder.Set(grid, "_rows", 6);
+                // The walking lanes lie in front of the rooms' back walls, nearer the camera than the characters' limit for fighting (CharactersController.ZAxisLimit).
+                scene.Get<Zaltanix.Zombies.Controllers.Pathfinder.PathfinderController>().NodeZDepth = LaneDepth;
             });
         }
 
@@ -70,6 +75,7 @@ namespace Zaltanix.Zombies.Host
         {
             ConfigureSquad(scene);
             ConfigureFighters(scene);
+            PrintFight();
             BaseCampView baseCamp = scene.Get<BaseCampController>().ViewPrefab;
             baseCamp.leftSpawnPoints = SpawnPoints(baseCamp.leftDeployArea, 1f);
             baseCamp.rightSpawnPoints = SpawnPoints(baseCamp.rightDeployArea, -1f);
@@ -83,6 +89,8 @@ namespace Zaltanix.Zombies.Host
             Child(gameplay, "squadParent");
             Child(gameplay, "skillsParent");
             Child(gameplay, "goalAnimatedElement");
+            SceneBuilder.Set(ProjectContext.Instance.Container.Resolve<IColorLibrary>(), "_colors", new[] {"enemy_damage", "enemmy_damage", "allied_damage", "allied_heal", "blocked_damage"}
+                .Zip(new[] {Color.yellow, Color.yellow, Color.red, Color.green, Color.grey}, (key, color) => new ColorLibrary.AssociatedColor {key = key, color = color}).ToList());
             ConfirmationPopup confirmation = Menu<ConfirmationPopup>("UI_ConfirmationPopup");
             Clicks.Join(confirmation.AcceptButton.onClick, confirmation, "OnAcceptButtonClick");
             PvpBattleResultPopup pvpResult = Menu<PvpBattleResultPopup>("UI_PvpBattleResultPopup");
@@ -114,6 +122,7 @@ namespace Zaltanix.Zombies.Host
             CharacterView view = character.GetComponent<CharacterView>();
             (view.CoreCollider.GetComponent<CoreColliderLogic>() ?? view.CoreCollider.gameObject.AddComponent<CoreColliderLogic>()).BaseViewObject = character;
             view.SightLogic.GetComponent<BoxCollider>().isTrigger = true;
+            view.SightLogic.GetComponent<BoxCollider>().size = new Vector3(-4f * LaneDepth, 1f, 1f);
             DoorObstacleView door = SceneBuilder.Prefab(typeof(DoorObstacleView)).GetComponent<DoorObstacleView>();
             if (!(door.DoorCollider is BoxCollider))
             {
@@ -122,6 +131,9 @@ namespace Zaltanix.Zombies.Host
                 door.DoorCollider = doorCollider.AddComponent<BoxCollider>();
                 doorCollider.AddComponent<CoreColliderLogic>().BaseViewObject = door.gameObject;
             }
+            door.DoorCollider.gameObject.layer = LayerMask.NameToLayer("DoorObstacle");
+            ((BoxCollider) door.DoorCollider).size = new Vector3(0.5f, scene.Get<RoomController>().SectorDimensions.y, -2f * LaneDepth);
+            ((BoxCollider) door.DoorCollider).center = new Vector3(0f, 0f, LaneDepth);
             foreach (var node in scene.Get<Zaltanix.Zombies.Controllers.Rooms.Improvements.RoomImprovementsController>().Pools)
             {
                 GameObject improvement = node.Pool.Pool.pooledObject;
@@ -145,6 +157,28 @@ namespace Zaltanix.Zombies.Host
             {
                 animator.gameObject.AddComponent<AttackClip>();
             }
+        }
+
+        private static object _printedFightBus;
+
+        // What the log shows of a fight: each door that falls (with the rooms discovered so far) and each character that dies.
+        private static void PrintFight()
+        {
+            Zaltanix.Kernel.IMessageBusGlobalSubscriber bus = ProjectContext.Instance.Container.Resolve<Zaltanix.Kernel.IMessageBusGlobalSubscriber>();
+            if (_printedFightBus == bus)
+            {
+                return;
+            }
+            _printedFightBus = bus;
+            bus.Subscribe<DoorObstacleView.DoorDieEvent>(e => Debug.Log("Battle: " + ((DoorObstacleView.DoorDieEvent) e).Door.name + " broken; rooms discovered: "
+                                                                      + string.Join(", ", ProjectContext.Instance.Container.Resolve<Zaltanix.Zombies.Model.Combat.Battle>().discoveredRooms.Select(room => room.Id))));
+            bus.Subscribe<Zaltanix.Zombies.States.Events.BattleStartedEvent>(e =>
+            {
+                foreach (CharacterView view in Object.FindObjectsOfType<CharacterView>())
+                {
+                    view.Health.MessageBus.Subscribe<Health.DeathEvent>(death => Debug.Log("Battle: " + view.Model.Id + " of " + view.Model.Faction.Id + " died"));
+                }
+            });
         }
 
         private static GameObject WeaponPrefab(string type, bool ranged)
@@ -219,7 +253,8 @@ namespace Zaltanix.Zombies.Host
             BaseCampView view = scene.Get<BaseCampController>().View;
             InputPlane plane = view.mouseToGrid.GetComponent<InputPlane>();
             Vector2 left = plane.ConvertToScreenPosition(view.leftDeployArea.position), right = plane.ConvertToScreenPosition(view.rightDeployArea.position);
-            Debug.Log("Deploy areas: left tap " + Mathf.RoundToInt(left.x) + " " + Mathf.RoundToInt(left.y) + ", right tap " + Mathf.RoundToInt(right.x) + " " + Mathf.RoundToInt(right.y));
+            Debug.Log("Deploy areas: left tap " + Mathf.RoundToInt(left.x) + " " + Mathf.RoundToInt(left.y) + ", right tap " + Mathf.RoundToInt(right.x) + " " + Mathf.RoundToInt(right.y)
+                      + "; rooms " + string.Join(", ", view.Model.Select(room => room.Id + " tap " + TapOn(room))));
         }
 
         // The squad's places in a deploy area, one per character of the largest squad, in a row towards the base.

@@ -1,10 +1,10 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
+using BehaviorDesigner.Runtime.Tasks.Unity.SharedVariables;
 using UnityEngine;
 using Zaltanix.Zombies.Behaviours.Entities;
 using Zaltanix.Zombies.Behaviours.Entities.Characters.Attack;
 using Zaltanix.Zombies.Behaviours.Entities.Characters.Skills.Actions;
-using Zaltanix.Zombies.Behaviours.Entities.Characters.Skills.Conditionals;
 
 namespace Zaltanix.Zombies.Host
 {
@@ -19,7 +19,8 @@ namespace Zaltanix.Zombies.Host
             get { return _entityTree ?? (_entityTree = NewTree()); }
         }
 
-        // A character's attack loop: alive → an enemy on sight → attack it → come in range → strike → wait the time per attack → finish and start over.
+        // A character's attack loop: alive → attack the nearest enemy on sight, if any → go on only with a target to attack (that one, or the door in its path its sight gave it)
+        // → come in range → strike → wait the time per attack → finish and start over.
         public static ExternalBehaviorTree CharacterTree
         {
             get
@@ -29,7 +30,8 @@ namespace Zaltanix.Zombies.Host
                     _characterTree = NewTree();
                     _characterTree.Tasks.AddRange(new Task[]
                     {
-                        new IsEntityAliveConditional(), new HasEnemyOnSightConditional(), new AttackNearestEnemyAction(), new PreAttackCheckAction(), new AttackEntityAction(),
+                        new IsEntityAliveConditional(), new AttackNearestEnemyAction(), new CompareSharedBool {variable = new SharedBool {Name = "MustAttack"}, compareTo = true},
+                        new PreAttackCheckAction(), new AttackEntityAction(),
                         new Wait {waitTime = new SharedFloat {Name = "TimePerAttack"}}, new FinishAttackAction()
                     });
                 }

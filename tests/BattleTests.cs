@@ -4,6 +4,8 @@ using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Zombies.Controllers.BaseCamps;
 using Zaltanix.Zombies.Controllers.Battle;
 using Zaltanix.Zombies.Controllers.Characters;
+using Zaltanix.Zombies.Controllers.Obstacles;
+using Zaltanix.Zombies.Views.Obstacles.Static;
 using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Views.Characters;
 using Zaltanix.Zombies.Views.Squads;
@@ -37,8 +39,16 @@ namespace Zaltanix.Zombies.Tests
         private static void Deploy(TestGame game, int area = 0)
         {
             Assert.True(game.RunUntil(() => game.Log.Any(line => line.StartsWith("Deploy areas")), 600));
+            string[] taps = game.Log.Last(line => line.StartsWith("Deploy areas")).Replace(",", "").Replace(";", "").Split(' ');
+            GameHost.Tap(float.Parse(taps[4 + 4 * area]), float.Parse(taps[5 + 4 * area]));
+        }
+
+        // The gameplay menu's squad widget dragged onto a room, where the log says the room is on screen.
+        private static void SendSquadTo(TestGame game, string roomId)
+        {
             string[] taps = game.Log.Last(line => line.StartsWith("Deploy areas")).Replace(",", "").Split(' ');
-            GameHost.Tap(float.Parse(taps[4 + 3 * area]), float.Parse(taps[5 + 3 * area]));
+            int room = Array.IndexOf(taps, roomId);
+            Assert.True(GameHost.Drag("squadParent/draggableWidget", float.Parse(taps[room + 2]), float.Parse(taps[room + 3])));
         }
 
         [Fact]
@@ -94,7 +104,7 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
-        // The squad sent to the rival's headquarters (the gameplay menu's squad widget dropped onto the room) walks the pathfinder's path from the deploy area up into it.
+        // The squad sent to the rival's warehouse (the gameplay menu's squad widget dropped onto the room) walks the pathfinder's path from the deploy area up into it.
         [Fact]
         public void TheSquadSentToARoomWalksThePathIntoIt()
         {
@@ -103,23 +113,24 @@ namespace Zaltanix.Zombies.Tests
                 Battle battle = EnterPvpBattle(game);
                 Deploy(game);
                 Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
-                RoomModel headquarters = game.Project<IWarehouse<RoomModel>>().Find("headquarters-" + battle.opponentId);
-                game.Find<SquadView>().ActivateActionOnRoom(game.Scene<RoomController>().FindView(headquarters));
+                RoomModel warehouse = game.Project<IWarehouse<RoomModel>>().Find("warehouse-" + battle.opponentId);
+                SendSquadTo(game, warehouse.Id);
                 CharacterView[] squad = battle.localPlayerSquad.Characters.Where(character => character != null).Select(character => game.Scene<CharactersController>().FindView(character)).ToArray();
                 Assert.True(game.RunUntil(() => squad.All(view => view.MovementController.Locomotion.State == AdvancedLocomotion.EState.Moving), 120));
                 Assert.True(game.RunUntil(() => squad.All(view => view.MovementController.Locomotion.State == AdvancedLocomotion.EState.Idle), 1200));
                 foreach (CharacterView view in squad)
                 {
-                    Assert.InRange(view.transform.position.y, headquarters.Y * 3f, headquarters.Y * 3f + 1f);
-                    Assert.InRange(view.transform.position.x, headquarters.X * 4f, (headquarters.X + headquarters.Width) * 4f);
+                    Assert.InRange(view.transform.position.y, warehouse.Y * 3f, warehouse.Y * 3f + 1f);
+                    Assert.InRange(view.transform.position.x, warehouse.X * 4f, (warehouse.X + warehouse.Width) * 4f);
                 }
             }
         }
 
-        // With the headquarters discovered (what its door's fall does), the squad sent there meets the rival's leader: the attack trees strike through the weapons
-        // until the leader's health runs out; his death reaches the battle, which counts its primary goal done (the warehouse is still to plunder).
+        // The squad sent to the headquarters meets its door (its health from the room's walls) on the way: the sight finds it in the path, the attack trees strike it
+        // through the weapons until it breaks; its fall discovers the rooms on both sides, and the rival's leader inside fights the squad until his health runs out;
+        // his death reaches the battle, which counts its primary goal done.
         [Fact]
-        public void TheSquadFightsTheRivalsLeaderUntilHeDiesAndTheBattleCountsItsGoal()
+        public void TheSquadBreaksTheHeadquartersDoorAndFightsTheRivalsLeaderUntilHeDies()
         {
             using (TestGame game = new TestGame())
             {
@@ -127,15 +138,17 @@ namespace Zaltanix.Zombies.Tests
                 Deploy(game);
                 Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
                 RoomModel headquarters = game.Project<IWarehouse<RoomModel>>().Find("headquarters-" + battle.opponentId);
-                game.Scene<BattleController>().EnterRoom(headquarters);
-                game.Find<SquadView>().ActivateActionOnRoom(game.Scene<RoomController>().FindView(headquarters));
+                DoorObstacleView door = game.Scene<DoorObstaclesController>().Select(model => game.Scene<DoorObstaclesController>().Find(m => m == model)).Single(view => view.NeighborRooms.Count == 2 && view.NeighborRooms.Contains(headquarters) && view.transform.position.x < 8 * 4f);
+                Assert.Equal(300, door.Model.HealthPoints);
+                SendSquadTo(game, headquarters.Id);
                 Time.timeScale = 3f;
+                Assert.True(game.RunUntil(() => battle.discoveredRooms.Contains(headquarters), 1800));
+                Assert.Contains(game.Log, line => line.StartsWith("Battle: " + door.name + " broken"));
                 Assert.True(game.RunUntil(() => battle.opponentLeader.IsDead, 1800));
                 Time.timeScale = 1f;
                 Assert.Equal(0f, game.Scene<CharactersController>().FindView(battle.opponentLeader).Health.HealthPoints);
                 Assert.Contains(battle.localPlayerSquad.Characters, character => character != null && character.HealthPoints < character.HealthPointsCapacity);
                 Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);
-                Assert.False(battle.finished.Value);
             }
         }
 

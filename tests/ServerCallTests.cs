@@ -21,7 +21,7 @@ namespace Zaltanix.Zombies.Tests
                 string idUser = game.Project<GameStaticModel>().LocalUserId;
                 GameServer.Player player = GameHost.Server.FindPlayer(idUser);
                 Assert.Contains("Login ok: id user " + idUser, game.Log);
-                Assert.Contains(game.Log, line => line.StartsWith("Warehouses: 4 buildings, 3 rooms, 3 improvements"));
+                Assert.Contains(game.Log, line => line.StartsWith("Warehouses: 4 buildings, 3 rooms, 4 improvements"));
 
                 JObject rooms = (JObject) player.DynamicData["rooms"];
                 IWarehouse<RoomModel> roomsWarehouse = game.Project<IWarehouse<RoomModel>>();

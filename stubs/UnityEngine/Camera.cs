@@ -131,6 +131,7 @@ namespace UnityEngine
         WorldSpace
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }

@@ -240,9 +240,20 @@ namespace UnityEngine
 
     public sealed class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
+        [SerializeField] private Vector3 _center;
+        [SerializeField] private Vector3 _size = Vector3.one;
 
-        public Vector3 size { get; set; } = Vector3.one;
+        public Vector3 center
+        {
+            get { return _center; }
+            set { _center = value; }
+        }
+
+        public Vector3 size
+        {
+            get { return _size; }
+            set { _size = value; }
+        }
 
         public override Bounds bounds
         {
