@@ -10,6 +10,7 @@ using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Views.Characters;
 using Zaltanix.Zombies.Views.Squads;
 using Zaltanix.Zombies.Controllers.Rooms;
+using Zaltanix.Zombies.Controllers.Rooms.Improvements;
 using Zaltanix.Zombies.Controllers.States;
 using Zaltanix.Zombies.Controllers.Squads;
 using Zaltanix.Zombies.Utils.Behaviours;
@@ -149,6 +150,45 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(0f, game.Scene<CharactersController>().FindView(battle.opponentLeader).Health.HealthPoints);
                 Assert.Contains(battle.localPlayerSquad.Characters, character => character != null && character.HealthPoints < character.HealthPointsCapacity);
                 Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);
+            }
+        }
+
+        // The warehouse's crate stands in its room; the squad sent to the headquarters breaks in (the door's fall discovers the warehouse too), beats the leader and
+        // destroys the crate: the plunder and the leader's death end the battle in victory; the result popup sends the plundered warehouse to the server
+        // (BattleSystem.Plunder → /Matchmaking/BattleEnd), which moves its materials from the rival to the player; continue goes back to the city.
+        [Fact]
+        public void PlunderingTheWarehouseAndBeatingTheLeaderWinsAndTheServerMovesThePlunder()
+        {
+            using (TestGame game = new TestGame())
+            {
+                GameServer.Player player = GameHost.Server.FindPlayer(game.Project<UserModel>("localplayer").id_user);
+                Battle battle = EnterPvpBattle(game);
+                GameServer.Player rival = GameHost.Server.FindPlayer(battle.opponentId);
+                int materials = player.GetResource("materials"), rivalMaterials = rival.GetResource("materials");
+                RoomModel warehouse = game.Project<IWarehouse<RoomModel>>().Find("warehouse-" + battle.opponentId);
+                Vector3 crate = game.Scene<RoomImprovementsController>().FindView(warehouse.MainImprovement).transform.position;
+                Assert.InRange(crate.x, warehouse.X * 4f, (warehouse.X + warehouse.Width + 1) * 4f);
+                Assert.InRange(crate.y, warehouse.Y * 3f, (warehouse.Y + 1) * 3f);
+                Deploy(game);
+                Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
+                SendSquadTo(game, "headquarters-" + battle.opponentId);
+                Time.timeScale = 3f;
+                Assert.True(game.RunUntil(() => battle.finished.Value, 3600));
+                Time.timeScale = 1f;
+                int plunder = battle.plunderables[warehouse.Id];
+                Assert.True(warehouse.hasBeenPlundered);
+                Assert.Contains("Plunder amount: " + plunder, game.Log);
+                Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);
+                Assert.True(game.RunUntil(() => game.Find<PvpBattleResultPopup>()?.ContinueButton.gameObject.activeInHierarchy == true));
+                Assert.True(game.RunUntil(() => player.GetResource("materials") == materials + plunder));
+                Assert.Equal(rivalMaterials - plunder, rival.GetResource("materials"));
+                Assert.True(GameHost.Click("ContinueButton"));
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
+                GameObject exit = game.Find<Zaltanix.Zombies.UI.Menus.Gacha.GachaOpeningMenu>().transform.Find("exitButton").gameObject;
+                Assert.True(game.RunUntil(() => exit.activeSelf || !GameHost.Click("backgroundButton")));
+                Assert.True(GameHost.Click("exitButton"));
+                Assert.True(game.RunUntil(() => game.Log.Count(line => line == "Kernel: TaskShowOfferMenu") == 2, 1200));
+                Assert.Equal(1, GameHost.Kernel.CurrentScene.id);
             }
         }
 
