@@ -120,6 +120,8 @@ namespace Zaltanix.Zombies.Host
                 tree.ExternalBehavior = Trees.CharacterTree;
             }
             CharacterView view = character.GetComponent<CharacterView>();
+            character.GetComponent<Zaltanix.Zombies.Behaviours.AIEntityController>().SkillBhvrTree = Trees.SkillTree;
+            character.GetComponent<Zaltanix.Zombies.Behaviours.AIEntityController>().ProjectilePivots = new List<Transform> {NewChild(character.transform, "pivot", Vector3.zero)};
             (view.CoreCollider.GetComponent<CoreColliderLogic>() ?? view.CoreCollider.gameObject.AddComponent<CoreColliderLogic>()).BaseViewObject = character;
             view.SightLogic.GetComponent<BoxCollider>().isTrigger = true;
             view.SightLogic.GetComponent<BoxCollider>().size = new Vector3(-4f * LaneDepth, 1f, 1f);
@@ -157,11 +159,25 @@ namespace Zaltanix.Zombies.Host
             {
                 animator.gameObject.AddComponent<AttackClip>();
             }
+            var projectiles = scene.Get<Zaltanix.Zombies.Controllers.Projectiles.ProjectilesController>();
+            Zaltanix.Frameworks.MVC.GenericPooledController projectilePool = scene.Add<Zaltanix.Frameworks.MVC.GenericPooledController>(scene.Child(projectiles.gameObject, "Pool Bullet"));
+            projectilePool.Pool = scene.Pool(projectilePool.gameObject, typeof(Zaltanix.Zombies.Views.Projectiles.ProjectileView));
+            projectiles.Pools = new[] {new Zaltanix.Frameworks.MVC.PoolByTypeNode {Type = "Bullet", Pool = projectilePool}};
+            foreach (var node in scene.Get<Zaltanix.Zombies.Controllers.Characters.CharactersController>().Pools)
+            {
+                System.Type performer = SceneBuilder.FindType(node.Type + "SkillPerformer");
+                if (performer != null && node.Pool.Pool.pooledObject == character)
+                {
+                    node.Pool.Pool.pooledObject = Object.Instantiate(character);
+                    EngineLoop.MakeAsset(node.Pool.Pool.pooledObject);
+                    node.Pool.Pool.pooledObject.AddComponent(performer);
+                }
+            }
         }
 
         private static object _printedFightBus;
 
-        // What the log shows of a fight: each door that falls (with the rooms discovered so far) and each character that dies.
+        // What the log shows of a fight: each door that falls (with the rooms discovered so far), each character that dies and each skill performed.
         private static void PrintFight()
         {
             Zaltanix.Kernel.IMessageBusGlobalSubscriber bus = ProjectContext.Instance.Container.Resolve<Zaltanix.Kernel.IMessageBusGlobalSubscriber>();
@@ -177,6 +193,10 @@ namespace Zaltanix.Zombies.Host
                 foreach (CharacterView view in Object.FindObjectsOfType<CharacterView>())
                 {
                     view.Health.MessageBus.Subscribe<Health.DeathEvent>(death => Debug.Log("Battle: " + view.Model.Id + " of " + view.Model.Faction.Id + " died"));
+                    if (view.Model.Skill != null && view.Model.Skill.OnSkillExecution != null)
+                    {
+                        view.Model.Skill.OnSkillExecution += success => Debug.Log("Battle: " + view.Model.Id + " performed " + view.Model.Skill.Template.id + (success ? ", cooldown " + view.Model.Skill.Template.cooldown + " s" : " (failed)"));
+                    }
                 }
             });
         }

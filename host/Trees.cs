@@ -5,6 +5,8 @@ using UnityEngine;
 using Zaltanix.Zombies.Behaviours.Entities;
 using Zaltanix.Zombies.Behaviours.Entities.Characters.Attack;
 using Zaltanix.Zombies.Behaviours.Entities.Characters.Skills.Actions;
+using Zaltanix.Zombies.Behaviours.Entities.Characters.Skills.Conditionals;
+using Zaltanix.Assets.Zaltanix.Zombies.Behaviours.Entities.Characters.Skills.Actions;
 
 namespace Zaltanix.Zombies.Host
 {
@@ -13,13 +15,28 @@ namespace Zaltanix.Zombies.Host
     {
         private static ExternalBehaviorTree _entityTree;
         private static ExternalBehaviorTree _characterTree;
+        private static ExternalBehaviorTree _skillTree;
 
         public static ExternalBehaviorTree EntityTree
         {
             get { return _entityTree ?? (_entityTree = NewTree()); }
         }
 
-        // A character's attack loop: alive → attack the nearest enemy on sight, if any → go on only with a target to attack (that one, or the door in its path its sight gave it)
+        // A character's skill: started → in range of the target room (else the attack loop fights on the way there) → perform it (its performer, then executed: the cooldown).
+        public static ExternalBehaviorTree SkillTree
+        {
+            get
+            {
+                if (_skillTree == null)
+                {
+                    _skillTree = NewTree();
+                    _skillTree.Tasks.AddRange(new Task[] {new CompareSharedBool {variable = new SharedBool {Name = "IsSkillActive"}, compareTo = true}, new IsInRangeForSkillConditional(), new PerformSkillAction()});
+                }
+                return _skillTree;
+            }
+        }
+
+        // A character's attack loop (while no skill is active, else the skill tree): alive → attack the nearest enemy on sight, if any → go on only with a target to attack (that one, or the door in its path its sight gave it)
         // → come in range → strike → wait the time per attack → finish and start over.
         public static ExternalBehaviorTree CharacterTree
         {
@@ -30,7 +47,7 @@ namespace Zaltanix.Zombies.Host
                     _characterTree = NewTree();
                     _characterTree.Tasks.AddRange(new Task[]
                     {
-                        new IsEntityAliveConditional(), new AttackNearestEnemyAction(), new CompareSharedBool {variable = new SharedBool {Name = "MustAttack"}, compareTo = true},
+                        new IsEntityAliveConditional(), new Selector {Children = {new Sequence {Children = SkillTree.Tasks}, new AttackNearestEnemyAction()}}, new CompareSharedBool {variable = new SharedBool {Name = "MustAttack"}, compareTo = true},
                         new PreAttackCheckAction(), new AttackEntityAction(),
                         new Wait {waitTime = new SharedFloat {Name = "TimePerAttack"}}, new FinishAttackAction()
                     });

@@ -9,6 +9,7 @@ using Zaltanix.Zombies.Views.Obstacles.Static;
 using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Views.Characters;
 using Zaltanix.Zombies.Views.Squads;
+using Zaltanix.Zombies.Views.Skills;
 using Zaltanix.Zombies.Controllers.Rooms;
 using Zaltanix.Zombies.Controllers.Rooms.Improvements;
 using Zaltanix.Zombies.Controllers.States;
@@ -243,6 +244,32 @@ namespace Zaltanix.Zombies.Tests
                 Assert.True(GameHost.Click("ContinueButton"));
                 Assert.True(game.RunUntil(() => game.Log.Count(line => line == "Kernel: TaskShowOfferMenu") == 2, 1200));
                 Assert.Equal(1, GameHost.Kernel.CurrentScene.id);
+            }
+        }
+
+        // The Sheriff's skill widget dragged onto the headquarters the squad is sent to: the skill is valid there, he goes in, his skill tree performs it
+        // (SheriffSkillPerformer) once he is in the room and its cooldown starts: the widget can't be dragged again (a drag starts nothing) until the cooldown is over.
+        [Fact]
+        public void TheSheriffsSkillDraggedOntoTheHeadquartersIsPerformedThereAndThenCoolsDown()
+        {
+            using (TestGame game = new TestGame())
+            {
+                Battle battle = EnterPvpBattle(game);
+                Deploy(game);
+                Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
+                SendSquadTo(game, "headquarters-" + battle.opponentId);
+                string[] taps = game.Log.Last(line => line.StartsWith("Deploy areas")).Replace(",", "").Split(' ');
+                int room = Array.IndexOf(taps, "headquarters-" + battle.opponentId);
+                Assert.True(GameHost.Drag("skillsParent/draggableWidget", float.Parse(taps[room + 2]), float.Parse(taps[room + 3])));
+                CharacterView sheriff = game.Scene<CharactersController>().FindView(battle.localPlayerSquad.Characters.First(c => c != null && c.TemplateId == "Sheriff"));
+                Assert.True(sheriff.IsSkillOnProgress);
+                Assert.True(game.RunUntil(() => game.Log.Any(line => line.StartsWith("Battle: " + sheriff.Model.Id + " performed SKILL_QUICK_DRAW, cooldown 10 s")), 3000));
+                Assert.False(sheriff.IsSkillOnProgress);
+                SkillView skill = UnityEngine.Object.FindObjectsOfType<SkillView>().Single(view => view.Model == sheriff.Model);
+                Assert.False(skill.draggableWidget.enabled);
+                GameHost.Drag("skillsParent/draggableWidget", float.Parse(taps[room + 2]), float.Parse(taps[room + 3]));
+                Assert.False(sheriff.IsSkillOnProgress);
+                Assert.True(game.RunUntil(() => skill.draggableWidget.enabled, 900));
             }
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for Behavior Designer's BehaviorTree (the Behavior Designer asset is not available outside Unity): the tree runs its tasks as one sequence, a step each frame.
+// Stand-in for Behavior Designer's BehaviorTree (the Behavior Designer asset is not available outside Unity): the tree runs its tasks as one sequence, a step each frame (a Sequence/Selector task runs its children within its step).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -105,6 +105,16 @@ namespace BehaviorDesigner.Runtime
                 }
             }
             task.OnAwake();
+            if (task is ParentTask)
+            {
+                ((ParentTask) task).Children.ForEach(AddChild);
+            }
+        }
+
+        private void AddChild(Task task)
+        {
+            AddTask(task);
+            _source.Tasks.Remove(task);
         }
 
         public SharedVariable GetVariable(string name)
@@ -123,7 +133,7 @@ namespace BehaviorDesigner.Runtime
             Load();
             item.Name = name;
             _source.Variables[name] = item;
-            foreach (Task task in _source.Tasks)
+            foreach (Task task in AllTasks(_source.Tasks))
             {
                 foreach (FieldInfo field in SharedFields(task))
                 {
@@ -224,6 +234,21 @@ namespace BehaviorDesigner.Runtime
             if (!RestartWhenComplete)
             {
                 _running = false;
+            }
+        }
+
+        private static IEnumerable<Task> AllTasks(List<Task> tasks)
+        {
+            foreach (Task task in tasks)
+            {
+                yield return task;
+                if (task is ParentTask)
+                {
+                    foreach (Task child in AllTasks(((ParentTask) task).Children))
+                    {
+                        yield return child;
+                    }
+                }
             }
         }
 

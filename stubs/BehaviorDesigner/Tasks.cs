@@ -1,5 +1,6 @@
 // Stand-in for Behavior Designer's tasks (the Behavior Designer asset is not available outside Unity).
 using System;
+using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
@@ -35,7 +36,7 @@ namespace BehaviorDesigner.Runtime.Tasks
             set { _friendlyName = value; }
         }
 
-        internal Task Copy()
+        internal virtual Task Copy()
         {
             return (Task) MemberwiseClone();
         }
@@ -116,5 +117,76 @@ namespace BehaviorDesigner.Runtime.Tasks
         }
 
         public Type ComponentType { get; private set; }
+    }
+
+    public abstract class ParentTask : Task
+    {
+        public List<Task> Children = new List<Task>();
+        private int _current;
+        private bool _started;
+
+        protected abstract TaskStatus StopsOn { get; }
+
+        internal override Task Copy()
+        {
+            ParentTask copy = (ParentTask) base.Copy();
+            copy.Children = Children.ConvertAll(c => c.Copy());
+            return copy;
+        }
+
+        public override void OnStart()
+        {
+            _current = 0;
+            _started = false;
+        }
+
+        public override TaskStatus OnUpdate()
+        {
+            for (; _current < Children.Count; _current++)
+            {
+                if (!_started)
+                {
+                    Children[_current].OnStart();
+                    _started = true;
+                }
+                TaskStatus status = Children[_current].OnUpdate();
+                if (status == TaskStatus.Running)
+                {
+                    return status;
+                }
+                Children[_current].OnEnd();
+                _started = false;
+                if (status == StopsOn)
+                {
+                    return status;
+                }
+            }
+            return StopsOn == TaskStatus.Failure ? TaskStatus.Success : TaskStatus.Failure;
+        }
+
+        public override void OnEnd()
+        {
+            if (_started && _current < Children.Count)
+            {
+                Children[_current].OnEnd();
+            }
+            _started = false;
+        }
+    }
+
+    public class Sequence : ParentTask
+    {
+        protected override TaskStatus StopsOn
+        {
+            get { return TaskStatus.Failure; }
+        }
+    }
+
+    public class Selector : ParentTask
+    {
+        protected override TaskStatus StopsOn
+        {
+            get { return TaskStatus.Success; }
+        }
     }
 }
