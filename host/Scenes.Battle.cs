@@ -120,8 +120,9 @@ namespace Zaltanix.Zombies.Host
                 tree.ExternalBehavior = Trees.CharacterTree;
             }
             CharacterView view = character.GetComponent<CharacterView>();
-            character.GetComponent<Zaltanix.Zombies.Behaviours.AIEntityController>().SkillBhvrTree = Trees.SkillTree;
-            character.GetComponent<Zaltanix.Zombies.Behaviours.AIEntityController>().ProjectilePivots = new List<Transform> {NewChild(character.transform, "pivot", Vector3.zero)};
+            Zaltanix.Zombies.Behaviours.AIEntityController ai = character.GetComponent<Zaltanix.Zombies.Behaviours.AIEntityController>();
+            ai.SkillBhvrTree = Trees.SkillTree;
+            ai.ProjectilePivots = new List<Transform> {NewChild(character.transform, "pivot", Vector3.zero)};
             (view.CoreCollider.GetComponent<CoreColliderLogic>() ?? view.CoreCollider.gameObject.AddComponent<CoreColliderLogic>()).BaseViewObject = character;
             view.SightLogic.GetComponent<BoxCollider>().isTrigger = true;
             view.SightLogic.GetComponent<BoxCollider>().size = new Vector3(-4f * LaneDepth, 1f, 1f);

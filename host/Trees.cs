@@ -36,8 +36,8 @@ namespace Zaltanix.Zombies.Host
             }
         }
 
-        // A character's attack loop (while no skill is active, else the skill tree): alive → attack the nearest enemy on sight, if any → go on only with a target to attack (that one, or the door in its path its sight gave it)
-        // → come in range → strike → wait the time per attack → finish and start over.
+        // A character's attack loop: alive → its skill tree if it performs (else attack the nearest enemy on sight, if any) → go on only with a target to attack (that one,
+        // or the door in its path its sight gave it) → come in range → strike → wait the time per attack → finish and start over.
         public static ExternalBehaviorTree CharacterTree
         {
             get
