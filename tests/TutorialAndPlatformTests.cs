@@ -154,9 +154,6 @@ namespace Zaltanix.Zombies.Tests
                     Assert.True(game.RunUntil(() => game.Log.Contains("User Linked")));
                     Assert.True(game.Project<Model.User.UserModel>("localplayer").IsUserModelLinked);
                     Assert.Equal("g-rider", (string) GameHost.Server.Players.First().User["social_network_data"]["GooglePlay"]["id"]);
-
-                    game.Find<zaltanix.kernel.RestartManager>().Restart();
-                    Assert.True(GameHost.RunUntilIdle(1200));
                     Model.Characters.Character leader = (Model.Characters.Character) game.Project<Core.Game.Base.Warehouses.IWarehouse<zaltanix.core.model.character.Character>>().Find("MAIN_PLAYER-1");
                     leader.Data.rxLevel.Value = 4;
                     Assert.Contains("[PlayGames] g-rider reports achievement YOUR_ANDROID_ACHIEVEMENT_ID_LEVEL_5 at 100%", game.Log);

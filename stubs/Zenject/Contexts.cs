@@ -61,7 +61,10 @@ namespace Zenject
                 container.InjectGameObject(root);
             }
             container.ResolveRoots();
-            container.InitializeAll();
+            if (!(this is SceneContext))
+            {
+                container.InitializeAll();
+            }
         }
 
         private void OnDestroy()
@@ -92,6 +95,11 @@ namespace Zenject
         private void Awake()
         {
             Run();
+        }
+
+        private void Start()
+        {
+            Container.InitializeAll();
         }
 
         public void Run()

@@ -18,7 +18,6 @@ namespace zaltanix.kernel
         private bool _advancing;
         private bool _booting;
         private SceneModel _loadingScene;
-        private bool _sceneLoaded;
         private Action _onSceneEntered;
 
         public SceneModel CurrentScene { get; private set; }
@@ -57,17 +56,6 @@ namespace zaltanix.kernel
             RunTasks();
         }
 
-        private void Update()
-        {
-            if (_sceneLoaded)
-            {
-                _sceneLoaded = false;
-                CurrentScene = _loadingScene;
-                _loadingScene = null;
-                RunTasks();
-            }
-        }
-
         public void EnterScene(int id, Action onSceneEntered = null)
         {
             EnterScene(settings.GetSceneById(id), onSceneEntered);
@@ -88,7 +76,9 @@ namespace zaltanix.kernel
         {
             if (_loadingScene != null && scene.name == _loadingScene.name)
             {
-                _sceneLoaded = true;
+                CurrentScene = _loadingScene;
+                _loadingScene = null;
+                RunTasks();
             }
         }
 
