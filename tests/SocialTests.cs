@@ -251,7 +251,7 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
-        // Raids recorded by the server as its battles record them, then the game restarted to load them and the combat log opened.
+        // The seeded world's raid (Hunter's) and raids recorded by the server as its battles record them, then the game restarted to load them and the combat log opened.
         private static CombatLogMenu OpenCombatLog(TestGame game, System.Action<GameServer.Player> before, params string[] raiders)
         {
             GameServer.SocialCommands.SeedWorld(GameHost.Server);
@@ -276,7 +276,7 @@ namespace Zaltanix.Zombies.Tests
         {
             using (TestGame game = new TestGame())
             {
-                CombatLogEntryView entry = OpenCombatLog(game, me => { }, "Hunter").GetComponentsInChildren<CombatLogEntryView>().Single();
+                CombatLogEntryView entry = OpenCombatLog(game, me => { }).GetComponentsInChildren<CombatLogEntryView>().Single();
                 Assert.Equal("Hunter", entry.Model.OpponentNick);
 
                 Assert.True(Click(game, "revengeButton", () => GameHost.Kernel.CurrentScene.id == 2 && GameHost.Kernel.IsIdle));
@@ -291,7 +291,7 @@ namespace Zaltanix.Zombies.Tests
         {
             using (TestGame game = new TestGame())
             {
-                CombatLogMenu log = OpenCombatLog(game, me => me.SetResource("supplies", 0), "Hunter", "Crow", "!Maggie");
+                CombatLogMenu log = OpenCombatLog(game, me => me.SetResource("supplies", 0), "Crow", "!Maggie");
                 CombatLogEntryView[] defenses = log.GetComponentsInChildren<CombatLogEntryView>();
                 Assert.Equal(new[] {"Crow", "Hunter"}, defenses.Select(e => e.Model.OpponentNick).OrderBy(n => n));
                 Assert.False(defenses.First(e => e.Model.OpponentNick == "Crow").GetComponentsInChildren<Button>().First(b => b.name == "revengeButton").interactable);

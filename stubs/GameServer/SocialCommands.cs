@@ -53,7 +53,7 @@ namespace GameServer
             server.Register("/CombatLog/Refresh", RefreshCombatLog);
         }
 
-        // The other players of the world and their clans (Data/World), registered as any player is (the typed run and the tests that meet them seed them).
+        // The other players of the world, their clans and their raids on the players already there (Data/World), registered and played as any player is (the typed run and the tests that meet them seed them).
         public static void SeedWorld(Server server)
         {
             JObject world = new JObject();
@@ -65,6 +65,7 @@ namespace GameServer
             {
                 return;
             }
+            Player[] own = server.Players.ToArray();
             Dictionary<string, string> sessions = new Dictionary<string, string>();
             foreach (JObject seed in world["players"].OfType<JObject>())
             {
@@ -83,6 +84,18 @@ namespace GameServer
                 foreach (string member in clan["members"].Values<string>())
                 {
                     server.Handle("/Clan/Join", new Dictionary<string, string> {["session"] = sessions[member], ["clanId"] = (string) created["clan"]["id"]});
+                }
+            }
+            foreach (Player defender in own)
+            {
+                foreach (string raider in world["raids"].Values<string>())
+                {
+                    server.Handle("/Matchmaking/AttackEnemy", new Dictionary<string, string> {["session"] = sessions[raider], ["enemyId"] = defender.IdUser});
+                    server.Handle("/Matchmaking/BattleEnd", new Dictionary<string, string>
+                    {
+                        ["session"] = sessions[raider], ["rivalId"] = defender.IdUser, ["victory"] = "true", ["warehouses"] = "[]",
+                        ["battleToken"] = (string) server.Players.First(p => p.Device == raider).User["lastBattleToken"]
+                    });
                 }
             }
         }
