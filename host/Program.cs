@@ -16,6 +16,15 @@ namespace Zaltanix.Zombies.Host
                 Console.WriteLine("The kernel still waits on " + GameHost.Kernel?.CurrentTask?.GetType().Name);
                 return 1;
             }
+            if (Array.IndexOf(args, "tutorial") >= 0)
+            {
+                foreach (GameServer.Player player in GameHost.Server.Players)
+                {
+                    player.User["tutorialFinishTime"] = -1;
+                }
+                UnityEngine.Object.FindObjectOfType<zaltanix.kernel.RestartManager>().Restart();
+                GameHost.RunUntilIdle(MaxFrames);
+            }
             GameServer.SocialCommands.SeedWorld(GameHost.Server);
             string line;
             while ((line = Console.ReadLine()) != null)
