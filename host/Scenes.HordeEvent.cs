@@ -99,15 +99,45 @@ namespace Zaltanix.Zombies.Host
             {
                 UnityEngine.Networking.InProcessHosts.Register(GameHost.ServerUrl + service, (command, form) => EchoLiveOpsCall("/" + service + "/" + command.TrimStart('/'), form));
             }
+            ZombiePrefab(scene);
             Zaltanix.Kernel.IMessageBusGlobalSubscriber bus = ProjectContext.Instance.Container.Resolve<Zaltanix.Kernel.IMessageBusGlobalSubscriber>();
             if (_printedHordeBus != bus)
             {
                 _printedHordeBus = bus;
                 bus.Subscribe<Zaltanix.Zombies.Model.HordeEvent.Events.HordeEventLevelFinishedEvent>(PrintHordeLevel);
+                bus.Subscribe<Zaltanix.Zombies.Controllers.Events.HordeEventLevelStartedEvent>(e => PrintSquad(view => view.Health.MessageBus.Subscribe<Zaltanix.Zombies.Utils.Behaviours.Health.DeathEvent>(death => Debug.Log("Horde event: " + view.Model.Id + " died"))));
+                bus.Subscribe<Zaltanix.Zombies.Controllers.Events.HordeEventWaveFinishedEvent>(e => PrintSquad(view => Debug.Log("Horde event: " + view.Model.Id + " " + Mathf.FloorToInt(view.Model.HealthPoints) + "/" + view.Model.HealthPointsCapacity + " hp")));
             }
         }
 
         private static object _printedHordeBus;
+
+        private static void PrintSquad(System.Action<Zaltanix.Zombies.Views.Characters.CharacterView> print)
+        {
+            Zaltanix.Zombies.Controllers.Events.HordeEventController controller = Object.FindObjectOfType<Zaltanix.Zombies.Controllers.Events.HordeEventController>();
+            foreach (Zaltanix.Zombies.Model.Characters.Character character in controller.Squad.Characters.Where(c => c != null))
+            {
+                print(Object.FindObjectsOfType<Zaltanix.Zombies.Views.Characters.CharacterView>().First(v => v.Model == character));
+            }
+        }
+
+        // The zombies' prefab: unarmed (weapon "none"), their model's attack event strikes from its hand (the legacy attack: a bullet from the hand pivot to the target).
+        private static void ZombiePrefab(SceneBuilder scene)
+        {
+            string[] types = ScenePools.Data["characters"].Children<Newtonsoft.Json.Linq.JProperty>().Where(p => (string) p.Value["role"] == "Zombie").Select(p => (string) p.Value["type"]).ToArray();
+            foreach (var node in scene.Get<Zaltanix.Zombies.Controllers.Characters.CharactersController>().Pools.Where(node => types.Contains(node.Type)))
+            {
+                if (node.Pool.Pool.pooledObject.GetComponentInChildren<ZombieWeaponPivotsHelper>(true) == null)
+                {
+                    node.Pool.Pool.pooledObject = Object.Instantiate(node.Pool.Pool.pooledObject);
+                    EngineLoop.MakeAsset(node.Pool.Pool.pooledObject);
+                    AttackTriggerLogic model = node.Pool.Pool.pooledObject.GetComponentInChildren<AttackTriggerLogic>(true);
+                    SceneBuilder.Set(model, "_useLegacyLogic", true);
+                    model.gameObject.AddComponent<ZombieWeaponPivotsHelper>().HandPivotsList = new System.Collections.Generic.List<GameObject> {NewChild(model.transform, "hand", Vector3.up).gameObject};
+                }
+            }
+            SceneBuilder.Prefab(typeof(Zaltanix.Zombies.Views.Projectiles.ProjectileView)).GetComponent<Zaltanix.Zombies.Views.Projectiles.ProjectileView>().Speed = 20f;
+        }
 
         // The season claim popup's look per reward tier (rank 0 to 3): its colour, box image and the box the gacha opens.
         private static void SeasonTiers(Zaltanix.Zombies.UI.Menus.Seasons.ClaimSeasonRewardsPopup popup)

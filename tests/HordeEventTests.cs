@@ -81,6 +81,29 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
+        // A squad of the Sheriff alone (the squad system's update on the server, loaded by a restart) is outlasted by the first level's zombies: he dies, the level ends lost,
+        // its score goes to the server and the end menu shows.
+        [Fact]
+        public void ALevelWhoseSquadDiesEndsLostWithItsScoreSent()
+        {
+            using (TestGame game = new TestGame())
+            {
+                game.Project<Zaltanix.Zombies.Systems.SquadSystem>().UpdateSquad("1", new[] {"Sheriff-1"});
+                Assert.True(game.RunUntil(() => Player.DynamicData["squads"]["1"]["characterIds"].Count() == 1));
+                game.Find<zaltanix.kernel.RestartManager>().Restart();
+                Assert.True(GameHost.RunUntilIdle(1200));
+                Play(game);
+
+                Assert.True(game.RunUntil(() => game.Log.Any(l => l.StartsWith("Horde event HORDE_1 level submitted")), 3000));
+                Assert.Contains("UI_HordeEventEndMenu", GameHost.VisibleMenus());
+                Assert.Contains("Horde event: Sheriff-1 died", game.Log);
+                Assert.Contains("Level HORDE_1_LEVEL_1 finished. Victory: False", game.Log);
+                Assert.Contains(game.Log, line => line.StartsWith("Server /ZombiesEvent/End") && line.Contains("completed=False"));
+                Assert.Equal(0, (int) Player.DynamicData["hordeEvents"]["HORDE_1"]["currentLevel"]);
+                Assert.Equal((int) Player.DynamicData["hordeEvents"]["HORDE_1"]["score"], game.Project<HordeEventSystem>().AvailableEvents.First().Score);
+            }
+        }
+
         // Surrender from the gameplay menu: the level ends, the end menu shows and its continue button goes back to the city.
         private static void Surrender(TestGame game)
         {

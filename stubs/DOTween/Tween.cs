@@ -43,7 +43,7 @@ namespace DG.Tweening
             return active && playing && !isComplete;
         }
 
-        public void Kill(bool complete = false)
+        internal void KillTween(bool complete)
         {
             if (!active || parent != null)
             {

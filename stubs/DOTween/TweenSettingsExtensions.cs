@@ -98,5 +98,13 @@ namespace DG.Tweening
             }
             return t;
         }
+
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t != null)
+            {
+                t.KillTween(complete);
+            }
+        }
     }
 }
