@@ -126,6 +126,8 @@ namespace Zaltanix.Zombies.Host
             OnClick(prefab, "smallInAppItem/priceButton/button", "OnPriceButtonClick", "buyGemsButton");
             OnClick(prefab, "freeGemsItem/videoButton", "OnVideoButtonClick", "freeGemsVideoButton");
             OnClick(prefab, "freeGachaItem/videoButton", "OnVideoButtonClick", "freeGachaVideoButton");
+            OnClick(prefab, "offerWallGemsWidget", "OnOfferwallButtonClicked");
+            SceneBuilder.Set(menu, "_normalFreeGemsWidget", prefab.transform.Find("freeGemsItem").gameObject);
             OnClick(SceneBuilder.Prefab(typeof(ShopInAppItemWidget)), "priceButton/button", "OnPriceButtonClick", "buyGemsButton");
             OnClick(SceneBuilder.Prefab(typeof(ShopInGameItemWidget)), "priceButton/button", "OnPriceButtonClick", "buyItemButton");
             OnClick(SceneBuilder.Prefab(typeof(ShopCharacterItem)), "priceButton/button", "OnPriceButtonClick", "buyFragmentsButton");

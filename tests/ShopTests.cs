@@ -218,6 +218,31 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
+        // With the configuration's offerwall on (off as shipped; the game restarted to read it), the shop shows its offerwall widget instead of the free gems video: the widget
+        // opens the offerwall (the ad network's stand-in closes it at once), the inbox is refreshed and the offerwall's reward the server holds there is offered and claimed.
+        [Fact]
+        public void AnOfferwallRewardInTheInboxIsClaimedFromTheShop()
+        {
+            using (TestGame game = new TestGame())
+            {
+                ((Zaltanix.Zombies.Model.Config.ConfigurationStaticModel) game.Project<zaltanix.corebase.IGameStaticModel>().GetConfiguration()).enable_offerwall = true;
+                game.Find<zaltanix.kernel.RestartManager>().Restart();
+                Assert.True(GameHost.RunUntilIdle(1200));
+                Player.DynamicData["inbox"]["messages"]["OFFERWALL-1"] = Newtonsoft.Json.Linq.JObject.Parse("{'id': 'OFFERWALL-1', 'type': 'EVENT_REWARD_OFFERWALL', 'from': 'Offerwall', 'body': {'loot': [{'type': 'NORMAL', 'json': 'gems', 'value': 40}], 'extra': {}}, 'expiration': 2051222400}");
+                int gems = Player.GetResource("gems");
+                OpenShop(game);
+                Assert.False(GameHost.Click("freeGemsVideoButton"));
+                Assert.True(GameHost.Click("offerWallGemsWidget"));
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_ConfirmationPopup")));
+                Assert.True(GameHost.Click("AcceptButton"));
+
+                Assert.True(game.RunUntil(() => game.Project<UserController>().GetResourceAmount("gems") == gems + 40));
+                Assert.Equal(gems + 40, Player.GetResource("gems"));
+                Assert.Null(Player.DynamicData["inbox"]["messages"]["OFFERWALL-1"]);
+                Assert.Contains("[GameAnalytics] resource Source:gems:Offerwall:OFFERWALL-1 40", game.Log);
+            }
+        }
+
         [Fact]
         public void FreeGemsVideosStopAfterTheDailyThree()
         {
