@@ -75,6 +75,7 @@ namespace Zaltanix.Zombies.Host
         {
             ConfigureSquad(scene);
             ConfigureFighters(scene);
+            ConfigurePvE(scene);
             PrintFight();
             BaseCampView baseCamp = scene.Get<BaseCampController>().ViewPrefab;
             baseCamp.leftSpawnPoints = SpawnPoints(baseCamp.leftDeployArea, 1f);

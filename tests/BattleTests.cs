@@ -19,6 +19,7 @@ using Zaltanix.Zombies.Host;
 using Zaltanix.Zombies.Model.Combat;
 using Zaltanix.Zombies.Model.Rooms;
 using Zaltanix.Zombies.Model.User;
+using Zaltanix.Game;
 using Zaltanix.Zombies.UI.Menus;
 using UnityEngine;
 using Xunit;
@@ -33,6 +34,16 @@ namespace Zaltanix.Zombies.Tests
             Assert.True(GameHost.Click("battleButton"));
             Assert.True(GameHost.Type("inputField", "Rider"));
             Assert.True(GameHost.Click("acceptButton"));
+            Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 2 && GameHost.Kernel.IsIdle, 1200));
+            return game.Project<Battle>();
+        }
+
+        // The city's world map → a chapter → its attack widget: scene 2 with the base of the chapter's next level, in the deploy state.
+        private static Battle EnterPvELevel(TestGame game)
+        {
+            Assert.True(GameHost.Click("worldMapButton"));
+            Assert.True(GameHost.Click("chapter_1Widget"));
+            Assert.True(GameHost.Click("pveAttackWidget/AttackButton"));
             Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 2 && GameHost.Kernel.IsIdle, 1200));
             return game.Project<Battle>();
         }
@@ -270,6 +281,68 @@ namespace Zaltanix.Zombies.Tests
                 GameHost.Drag("skillsParent/draggableWidget", float.Parse(taps[room + 2]), float.Parse(taps[room + 3]));
                 Assert.False(sheriff.IsSkillOnProgress);
                 Assert.True(game.RunUntil(() => skill.draggableWidget.enabled, 900));
+            }
+        }
+
+        // The chapter's first level (Level.BaseCamp handed on as the rival's data): the squad breaks into the headquarters, the warehouse beside it is discovered,
+        // its zombie killed and its crate plundered: a PvE victory; the result popup ends the level on the server (BattleSystem.EndLevel → /User/EndLevel),
+        // which keeps the chapter's progress and gives the warehouse's materials; continue (the prize's gacha) goes back to the city.
+        [Fact]
+        public void AChapterLevelEnteredFromTheWorldMapIsWonAndItsEndReachesTheServer()
+        {
+            using (TestGame game = new TestGame())
+            {
+                GameServer.Player player = GameHost.Server.FindPlayer(game.Project<UserModel>("localplayer").id_user);
+                int materials = player.GetResource("materials"), supplies = player.GetResource("supplies");
+                Battle battle = EnterPvELevel(game);
+                Assert.Equal(Battle.GAME_MODE.PVE, battle.gameMode);
+                Assert.Equal(new object[] {"chapter_1", 0}, new object[] {battle.chapter, battle.nextLevel});
+                Assert.Equal(new[] {"chapter_1_level_1_warehouse5_3"}, battle.warehouses.Select(room => room.Id).ToArray());
+                Deploy(game);
+                Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
+                SendSquadTo(game, "headquarters-chapter_1_level_1");
+                Time.timeScale = 3f;
+                Assert.True(game.RunUntil(() => battle.finished.Value, 3600));
+                Time.timeScale = 1f;
+                Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);
+                Assert.Contains("Plunder amount: 200", game.Log);
+                Assert.True(game.RunUntil(() => game.Find<PveBattleResultPopup>()?.widgetContainer.activeInHierarchy == true));
+                Assert.True(GameHost.Click("ContinueButton"));
+                Assert.Equal(0, (int) player.DynamicData["progress"]["chapter_1"]["currentLevel"]);
+                Assert.Equal(new[] {materials + 200, supplies - 1}, new[] {player.GetResource("materials"), player.GetResource("supplies")});
+                Assert.Equal(0, game.Project<GameDynamicModel>("localplayer").GetProgressByTemplateId("chapter_1").currentLevel);
+                GameObject exit = game.Find<Zaltanix.Zombies.UI.Menus.Gacha.GachaOpeningMenu>().transform.Find("exitButton").gameObject;
+                Assert.True(game.RunUntil(() => exit.activeSelf || !GameHost.Click("backgroundButton")));
+                Assert.True(GameHost.Click("exitButton"));
+                Assert.True(game.RunUntil(() => game.Log.Count(line => line == "Kernel: TaskShowOfferMenu") == 2, 1200));
+            }
+        }
+
+        // A chapter plays the level after the progress the server keeps; a level given up (a defeat) is sent to the server, costs its supplies and does not advance it.
+        [Fact]
+        public void AChapterPlaysTheLevelAfterItsProgressAndALostLevelDoesNotAdvanceIt()
+        {
+            using (TestGame game = new TestGame())
+            {
+                GameServer.Player player = GameHost.Server.FindPlayer(game.Project<UserModel>("localplayer").id_user);
+                player.DynamicData["progress"]["chapter_1"] = new Newtonsoft.Json.Linq.JObject {["id"] = "chapter_1", ["currentLevel"] = 0};
+                game.Find<zaltanix.kernel.RestartManager>().Restart();
+                Assert.True(GameHost.RunUntilIdle(1200));
+                int supplies = player.GetResource("supplies"), materials = player.GetResource("materials");
+                Battle battle = EnterPvELevel(game);
+                Assert.Equal(1, battle.nextLevel);
+                Assert.Contains(game.Scene<BaseCampController>().View.Model, room => room.Id == "headquarters-chapter_1_level_2");
+                Assert.Equal(300, battle.plunderables.Single().Value);
+                Assert.True(GameHost.Click("closeButton"));
+                Assert.True(GameHost.Click("AcceptButton"));
+                Assert.Equal(Battle.BATTLE_RESULT.DEFEAT, battle.result.Value);
+                Assert.True(game.RunUntil(() => player.GetResource("supplies") == supplies - 1));
+                Assert.Equal(0, (int) player.DynamicData["progress"]["chapter_1"]["currentLevel"]);
+                Assert.Equal(materials, player.GetResource("materials"));
+                Assert.True(game.RunUntil(() => game.Find<PveBattleResultPopup>()?.widgetContainer.activeInHierarchy == true));
+                Assert.True(GameHost.Click("ContinueButton"));
+                Assert.True(game.RunUntil(() => game.Log.Count(line => line == "Kernel: TaskShowOfferMenu") == 3, 1200));
+                Assert.Equal(1, EnterPvELevel(game).nextLevel);
             }
         }
     }

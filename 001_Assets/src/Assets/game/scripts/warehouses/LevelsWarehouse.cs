@@ -368,7 +368,9 @@ namespace Zaltanix.Zombies.Warehouses
                         var character = CreateCharacter(characterId, characterName, baseCamp);
                         ((CharacterDynamicModel)character.Data).assigned_room_id = room.Id;
                         var template = _gameTemplates.GetCharacter(characterName);
-                        room.AssignFighter(character, room.FightersCount);
+                        var slot = room.FightersCount;
+                        if (room.AssignFighter(character, slot))
+                            room.Data.fighters[slot] = character.Id;
                     }
                 }
             }
@@ -438,6 +440,7 @@ namespace Zaltanix.Zombies.Warehouses
             else
             {
                 r.PlaceImprovement(improvement, x, y);
+                r.Data.improvements[result] = improvementModel.id;
             }
             improvement.Index = result;
 

@@ -159,6 +159,12 @@ namespace Zaltanix.Zombies.UI.Widgets
                 nextLevel = levelNumber
             };
 
+            foreach (var building in level_template_instance.buildings)
+            {
+                if (building.Value.templateId == "warehouse")
+                    battle.plunderables.Add(building.Key, building.Value.storedResources);
+            }
+
             ProjectContext.Instance.Container.Rebind<Battle>().FromInstance(battle);
 
             SceneModel scene = _kernel.settings.GetSceneById(2);
