@@ -36,7 +36,7 @@ namespace Zaltanix.Zombies.Host
             }
         }
 
-        // A character's attack loop: alive → its skill tree if it performs (else attack the nearest enemy on sight, if any) → go on only with a target to attack (that one,
+        // A character's attack loop, given up when it dies: alive → its skill tree if it performs (else attack the nearest enemy on sight, if any) → go on only with a target to attack (that one,
         // or the door in its path its sight gave it) → come in range → strike → wait the time per attack → finish and start over.
         public static ExternalBehaviorTree CharacterTree
         {
@@ -45,12 +45,12 @@ namespace Zaltanix.Zombies.Host
                 if (_characterTree == null)
                 {
                     _characterTree = NewTree();
-                    _characterTree.Tasks.AddRange(new Task[]
+                    _characterTree.Tasks.Add(new Sequence {abortType = AbortType.Self, Children = {new IsEntityAliveConditional(), new Sequence {Children =
                     {
-                        new IsEntityAliveConditional(), new Selector {Children = {new Sequence {Children = SkillTree.Tasks}, new AttackNearestEnemyAction()}}, new CompareSharedBool {variable = new SharedBool {Name = "MustAttack"}, compareTo = true},
+                        new Selector {Children = {new Sequence {Children = SkillTree.Tasks}, new AttackNearestEnemyAction()}}, new CompareSharedBool {variable = new SharedBool {Name = "MustAttack"}, compareTo = true},
                         new PreAttackCheckAction(), new AttackEntityAction(),
                         new Wait {waitTime = new SharedFloat {Name = "TimePerAttack"}}, new FinishAttackAction()
-                    });
+                    }}}});
                 }
                 return _characterTree;
             }

@@ -1,6 +1,7 @@
-// Stand-in for Behavior Designer's BehaviorTree (the Behavior Designer asset is not available outside Unity): the tree runs its tasks as one sequence, a step each frame (a Sequence/Selector task runs its children within its step).
+// Stand-in for Behavior Designer's BehaviorTree (the Behavior Designer asset is not available outside Unity): the tree runs its tasks as one sequence, a step each frame (a Sequence/Selector task runs its children within its step; one that aborts on its conditionals checks them again while a later child runs).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
@@ -158,7 +159,7 @@ namespace BehaviorDesigner.Runtime
 
         public List<Task> FindTasksWithName(string taskName)
         {
-            return _source.Tasks.FindAll(t => t.FriendlyName == taskName);
+            return AllTasks(_source.Tasks).Where(t => t.FriendlyName == taskName).ToList();
         }
 
         public void EnableBehavior()

@@ -119,9 +119,16 @@ namespace BehaviorDesigner.Runtime.Tasks
         public Type ComponentType { get; private set; }
     }
 
+    public enum AbortType
+    {
+        None,
+        Self
+    }
+
     public abstract class ParentTask : Task
     {
         public List<Task> Children = new List<Task>();
+        public AbortType abortType;
         private int _current;
         private bool _started;
 
@@ -142,6 +149,14 @@ namespace BehaviorDesigner.Runtime.Tasks
 
         public override TaskStatus OnUpdate()
         {
+            for (int i = 0; _started && abortType == AbortType.Self && i < _current; i++)
+            {
+                if (Children[i] is Conditional && Children[i].OnUpdate() == StopsOn)
+                {
+                    OnEnd();
+                    return StopsOn;
+                }
+            }
             for (; _current < Children.Count; _current++)
             {
                 if (!_started)
