@@ -284,6 +284,10 @@ namespace Zenject
                 return;
             }
             _initialized = true;
+            foreach (Binding binding in _bindings.Where(b => b.Kind != BindKind.Factory && b.Contracts.Contains(typeof(IDisposable))).ToList())
+            {
+                Provide(binding, null);
+            }
             List<IInitializable> initializables = new List<IInitializable>();
             foreach (Binding binding in _bindings.Where(b => b.Implements(typeof(IInitializable))).ToList())
             {
