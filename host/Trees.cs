@@ -22,7 +22,8 @@ namespace Zaltanix.Zombies.Host
             get { return _entityTree ?? (_entityTree = NewTree()); }
         }
 
-        // A character's skill: started → in range of the target room (else the attack loop fights on the way there) → perform it (its performer, then executed: the cooldown).
+        // A character's skill: started → it has reached the target room (in range of it, or a rival on sight with no door between, as HasReachedTargetRoom holds; else the attack loop
+        // fights on the way there) → perform it (its performer, then executed: the cooldown).
         public static ExternalBehaviorTree SkillTree
         {
             get
@@ -30,14 +31,15 @@ namespace Zaltanix.Zombies.Host
                 if (_skillTree == null)
                 {
                     _skillTree = NewTree();
-                    _skillTree.Tasks.AddRange(new Task[] {new CompareSharedBool {variable = new SharedBool {Name = "IsSkillActive"}, compareTo = true}, new IsInRangeForSkillConditional(), new PerformSkillAction()});
+                    _skillTree.Tasks.AddRange(new Task[] {new CompareSharedBool {variable = new SharedBool {Name = "IsSkillActive"}, compareTo = true},
+                        new Selector {Children = {new IsInRangeForSkillConditional(), new HasEnemyOnSightConditional()}}, new PerformSkillAction()});
                 }
                 return _skillTree;
             }
         }
 
         // A character's attack loop, given up when it dies: alive → its skill tree if it performs (else attack the nearest enemy on sight, if any) → go on only with a target to attack (that one,
-        // or the door in its path its sight gave it) → come in range → strike → wait the time per attack → finish and start over.
+        // or the door in its path its sight gave it) and while its skill's performer lets it → come in range → strike → wait the time per attack → finish and start over.
         public static ExternalBehaviorTree CharacterTree
         {
             get
@@ -48,7 +50,7 @@ namespace Zaltanix.Zombies.Host
                     _characterTree.Tasks.Add(new Sequence {abortType = AbortType.Self, Children = {new IsEntityAliveConditional(), new Sequence {Children =
                     {
                         new Selector {Children = {new Sequence {Children = SkillTree.Tasks}, new AttackNearestEnemyAction()}}, new CompareSharedBool {variable = new SharedBool {Name = "MustAttack"}, compareTo = true},
-                        new PreAttackCheckAction(), new AttackEntityAction(),
+                        new CanAttackConditional {_aiEntityController = new SharedAIEntityController {Name = "OwnerEntity"}}, new PreAttackCheckAction(), new AttackEntityAction(),
                         new Wait {waitTime = new SharedFloat {Name = "TimePerAttack"}}, new FinishAttackAction()
                     }}}});
                 }

@@ -10,6 +10,8 @@ using Zaltanix.Zombies.Model.Characters;
 using Zaltanix.Zombies.Views.Characters;
 using Zaltanix.Zombies.Views.Squads;
 using Zaltanix.Zombies.Views.Skills;
+using Zaltanix.Zombies.Views.Projectiles;
+using Zaltanix.Zombies.Model.Skills.Actions;
 using Zaltanix.Zombies.Controllers.Rooms;
 using Zaltanix.Zombies.Controllers.Rooms.Improvements;
 using Zaltanix.Zombies.Controllers.States;
@@ -258,8 +260,9 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
-        // The Sheriff's skill widget dragged onto the headquarters the squad is sent to: the skill is valid there, he goes in, his skill tree performs it
-        // (SheriffSkillPerformer) once he is in the room and its cooldown starts: the widget can't be dragged again (a drag starts nothing) until the cooldown is over.
+        // The Sheriff's skill widget dragged onto the headquarters the squad is sent to: the skill is valid there, he goes there, his skill tree performs it (SheriffSkillPerformer)
+        // once the rival leader inside is on sight with no door between, its shots (projectiles; his weapon fires bullets) hit the living leader and its cooldown starts: the widget
+        // can't be dragged again (a drag starts nothing) until the cooldown is over.
         [Fact]
         public void TheSheriffsSkillDraggedOntoTheHeadquartersIsPerformedThereAndThenCoolsDown()
         {
@@ -274,8 +277,12 @@ namespace Zaltanix.Zombies.Tests
                 Assert.True(GameHost.Drag("skillsParent/draggableWidget", float.Parse(taps[room + 2]), float.Parse(taps[room + 3])));
                 CharacterView sheriff = game.Scene<CharactersController>().FindView(battle.localPlayerSquad.Characters.First(c => c != null && c.TemplateId == "Sheriff"));
                 Assert.True(sheriff.IsSkillOnProgress);
+                CharacterView leader = game.Scene<CharactersController>().FindView(battle.opponentLeader);
+                int shotsOnLiveLeader = 0;
+                leader.Health.MessageBus.Subscribe<Health.DamagedEvent>(e => shotsOnLiveLeader += UnityEngine.Object.FindObjectsOfType<ProjectileView>().Count(shot => shot.Model.target == (ITargeteable) leader && shot.Model.sourceLogic == (ITargeteable) sheriff));
                 Assert.True(game.RunUntil(() => game.Log.Any(line => line.StartsWith("Battle: " + sheriff.Model.Id + " performed SKILL_QUICK_DRAW, cooldown 10 s")), 3000));
                 Assert.False(sheriff.IsSkillOnProgress);
+                Assert.True(game.RunUntil(() => shotsOnLiveLeader > 0, 300));
                 SkillView skill = UnityEngine.Object.FindObjectsOfType<SkillView>().Single(view => view.Model == sheriff.Model);
                 Assert.False(skill.draggableWidget.enabled);
                 GameHost.Drag("skillsParent/draggableWidget", float.Parse(taps[room + 2]), float.Parse(taps[room + 3]));
