@@ -259,8 +259,7 @@ namespace Zaltanix.Zombies.Tests
             Player(game).DynamicData["buildings"]["MAIN_BUILDING-" + Player(game).IdUser]["level"] = 1;
             Player(game).SetResource("materials", 200);
             Player(game).SetResource("gems", gems);
-            game.Find<zaltanix.kernel.RestartManager>().Restart();
-            Assert.True(GameHost.RunUntilIdle(1200));
+            game.Restart();
             RoomModel junkyard = TapRoom(game, "junkyard-1");
             Assert.True(GameHost.Click("ResourcesOfferButton"));
             Assert.True(GameHost.Click("AcceptButton"));

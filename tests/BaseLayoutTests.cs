@@ -104,8 +104,7 @@ namespace Zaltanix.Zombies.Tests
             GameServer.Player player = GameHost.Server.FindPlayer(game.Project<GameStaticModel>().LocalUserId);
             player.DynamicData["buildings"]["MAIN_BUILDING-" + player.IdUser]["level"] = 1;
             player.SetResource("materials", 2000);
-            game.Find<zaltanix.kernel.RestartManager>().Restart();
-            Assert.True(GameHost.RunUntilIdle(1200));
+            game.Restart();
         }
 
         private static void BuyImprovement()

@@ -333,8 +333,7 @@ namespace Zaltanix.Zombies.Tests
             {
                 GameServer.Player player = GameHost.Server.FindPlayer(game.Project<UserModel>("localplayer").id_user);
                 player.DynamicData["progress"]["chapter_1"] = new Newtonsoft.Json.Linq.JObject {["id"] = "chapter_1", ["currentLevel"] = 0};
-                game.Find<zaltanix.kernel.RestartManager>().Restart();
-                Assert.True(GameHost.RunUntilIdle(1200));
+                game.Restart();
                 int supplies = player.GetResource("supplies"), materials = player.GetResource("materials");
                 Battle battle = EnterPvELevel(game);
                 Assert.Equal(1, battle.nextLevel);

@@ -90,8 +90,7 @@ namespace Zaltanix.Zombies.Tests
             {
                 game.Project<Zaltanix.Zombies.Systems.SquadSystem>().UpdateSquad("1", new[] {"Sheriff-1"});
                 Assert.True(game.RunUntil(() => Player.DynamicData["squads"]["1"]["characterIds"].Count() == 1));
-                game.Find<zaltanix.kernel.RestartManager>().Restart();
-                Assert.True(GameHost.RunUntilIdle(1200));
+                game.Restart();
                 Play(game);
 
                 Assert.True(game.RunUntil(() => game.Log.Any(l => l.StartsWith("Horde event HORDE_1 level submitted")), 3000));

@@ -226,8 +226,7 @@ namespace Zaltanix.Zombies.Tests
             using (TestGame game = new TestGame())
             {
                 ((Zaltanix.Zombies.Model.Config.ConfigurationStaticModel) game.Project<zaltanix.corebase.IGameStaticModel>().GetConfiguration()).enable_offerwall = true;
-                game.Find<zaltanix.kernel.RestartManager>().Restart();
-                Assert.True(GameHost.RunUntilIdle(1200));
+                game.Restart();
                 Player.DynamicData["inbox"]["messages"]["OFFERWALL-1"] = Newtonsoft.Json.Linq.JObject.Parse("{'id': 'OFFERWALL-1', 'type': 'EVENT_REWARD_OFFERWALL', 'from': 'Offerwall', 'body': {'loot': [{'type': 'NORMAL', 'json': 'gems', 'value': 40}], 'extra': {}}, 'expiration': 2051222400}");
                 int gems = Player.GetResource("gems");
                 OpenShop(game);

@@ -50,6 +50,13 @@ namespace Zaltanix.Zombies.Tests
             return condition();
         }
 
+        // The game's own restart (RestartManager): it boots again, logs in and runs the city to idle.
+        public void Restart()
+        {
+            Find<zaltanix.kernel.RestartManager>().Restart();
+            Assert.True(GameHost.RunUntilIdle(1200));
+        }
+
         public void Dispose()
         {
             Application.logMessageReceived -= Record;

@@ -20,8 +20,7 @@ namespace Zaltanix.Zombies.Tests
         {
             TestGame game = new TestGame();
             GameHost.Server.Players.First().User["tutorialFinishTime"] = -1;
-            game.Find<zaltanix.kernel.RestartManager>().Restart();
-            Assert.True(GameHost.RunUntilIdle(1200));
+            game.Restart();
             return game;
         }
 
@@ -118,8 +117,7 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Same(opened, UnityEngine.Application.lastOpenedUrl);
 
                 PlayerPrefsX.SetBool("MUSIC_ENABLED", false);
-                game.Find<zaltanix.kernel.RestartManager>().Restart();
-                Assert.True(GameHost.RunUntilIdle(1200));
+                game.Restart();
                 Assert.Equal(0f, game.Project<Zaltanix.Core.Game.Audio.AudioSystem>().GetVolume(Zaltanix.Core.Game.Audio.AudioSystem.ECategory.BGM));
                 Assert.Equal(1f, game.Project<Zaltanix.Core.Game.Audio.AudioSystem>().GetVolume(Zaltanix.Core.Game.Audio.AudioSystem.ECategory.EFFECTS));
             }
