@@ -111,6 +111,16 @@ namespace Zaltanix.Zombies.Tests
             Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_HordeEventEndMenu")));
         }
 
+        // A level played to its first kill and surrendered, then back in the city with its score.
+        private static void ScoreAndComeBack(TestGame game)
+        {
+            Play(game);
+            FirstKill(game);
+            Surrender(game);
+            Assert.True(GameHost.Click("continueButton"));
+            Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 1 && GameHost.RunUntilIdle(600), 900));
+        }
+
         [Fact]
         public void SurrenderingSubmitsTheScoreAndContinueGoesBackToTheCity()
         {
@@ -171,11 +181,7 @@ namespace Zaltanix.Zombies.Tests
         {
             using (TestGame game = new TestGame())
             {
-                Play(game);
-                FirstKill(game);
-                Surrender(game);
-                Assert.True(GameHost.Click("continueButton"));
-                Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 1 && GameHost.RunUntilIdle(600), 900));
+                ScoreAndComeBack(game);
                 OpenEvent();
                 Assert.True(GameHost.Click("rankingButton"));
                 Assert.True(game.RunUntil(() => game.Find<Zaltanix.Zombies.Views.Ranking.PlayerRankingView>() != null));
@@ -200,11 +206,7 @@ namespace Zaltanix.Zombies.Tests
         {
             using (TestGame game = new TestGame())
             {
-                Play(game);
-                FirstKill(game);
-                Surrender(game);
-                Assert.True(GameHost.Click("continueButton"));
-                Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 1 && GameHost.RunUntilIdle(600), 900));
+                ScoreAndComeBack(game);
                 int gems = Player.GetResource("gems");
                 SleepPastTheEnd(game, "UI_HordeEventClaimRewardsMenu");
                 Assert.True(GameHost.Click("claimButton"));
