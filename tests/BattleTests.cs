@@ -141,26 +141,30 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
-        // The squad sent to the headquarters meets its door (its health from the room's walls) on the way: the sight finds it in the path, the attack trees strike it
-        // through the weapons until it breaks; its fall discovers the rooms on both sides, and the rival's leader inside fights the squad until his health runs out;
-        // his death reaches the battle, which counts its primary goal done.
+        // The squad deployed on the right and sent to the headquarters meets its door (its health from the room's walls) on the way: the sight finds it in the path,
+        // the attack trees strike it through the weapons until it breaks; its fall discovers the rooms on both sides, the squad destroys the junkyard's scrap press
+        // (an improvement that is no defence) and the rival's leader fights the squad until his health runs out; his death reaches the battle, which counts its
+        // primary goal done.
         [Fact]
         public void TheSquadBreaksTheHeadquartersDoorAndFightsTheRivalsLeaderUntilHeDies()
         {
             using (TestGame game = new TestGame())
             {
                 Battle battle = EnterPvpBattle(game);
-                Deploy(game);
+                Deploy(game, 1);
                 Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
                 RoomModel headquarters = game.Project<IWarehouse<RoomModel>>().Find("headquarters-" + battle.opponentId);
-                DoorObstacleView door = game.Scene<DoorObstaclesController>().Select(model => game.Scene<DoorObstaclesController>().Find(m => m == model)).Single(view => view.NeighborRooms.Count == 2 && view.NeighborRooms.Contains(headquarters) && view.transform.position.x < 8 * 4f);
+                RoomModel junkyard = game.Project<IWarehouse<RoomModel>>().Find("junkyard-" + battle.opponentId);
+                DoorObstacleView door = game.Scene<DoorObstaclesController>().Select(model => game.Scene<DoorObstaclesController>().Find(m => m == model)).Single(view => view.NeighborRooms.Count == 2 && view.NeighborRooms.Contains(headquarters) && view.NeighborRooms.Contains(junkyard));
+                GameObject press = game.Scene<RoomImprovementsController>().FindView(junkyard.MainImprovement).gameObject;
                 Assert.Equal(300, door.Model.HealthPoints);
                 SendSquadTo(game, headquarters.Id);
                 Time.timeScale = 3f;
                 Assert.True(game.RunUntil(() => battle.discoveredRooms.Contains(headquarters), 1800));
                 Assert.Contains(game.Log, line => line.StartsWith("Battle: " + door.name + " broken"));
-                Assert.True(game.RunUntil(() => battle.opponentLeader.IsDead, 1800));
+                Assert.True(game.RunUntil(() => battle.opponentLeader.IsDead && !press.activeSelf, 1800));
                 Time.timeScale = 1f;
+                Assert.Equal(0f, junkyard.MainImprovement.HealthPoints);
                 Assert.Equal(0f, game.Scene<CharactersController>().FindView(battle.opponentLeader).Health.HealthPoints);
                 Assert.Contains(battle.localPlayerSquad.Characters, character => character != null && character.HealthPoints < character.HealthPointsCapacity);
                 Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);

@@ -586,6 +586,7 @@ namespace Zaltanix.Zombies.Behaviours
 
         public void ToggleAttack(bool toggle)
         {
+            if (_attackEnabled == null) { return; }
             _attackEnabled.Value = toggle;
             _mustAttack.Value = toggle;
 

@@ -633,7 +633,8 @@ namespace Zaltanix.Zombies.Views.Rooms.Improvements
         public virtual void Kill()
         {
             Model.HealthPoints = 0;
-            SightLogic.ToggleLooking(false);
+            if (SightLogic != null)
+                SightLogic.ToggleLooking(false);
             gameObject.SetActive(false);
             _coreCollider.enabled = false;
             StatusEffect.CancelAllStatus();
