@@ -280,9 +280,10 @@ namespace Zaltanix.Zombies.Host
             return depth;
         }
 
-        private void Wire(Component owner)
+        // A [Serializable] class a field holds is wired as part of its owner, as Unity serializes it inside the component.
+        private void Wire(Component owner, object target = null)
         {
-            for (Type type = owner.GetType(); type != null && type.Assembly == Game; type = type.BaseType)
+            for (Type type = (target ?? owner).GetType(); type != null && type.Assembly == Game; type = type.BaseType)
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -290,15 +291,15 @@ namespace Zaltanix.Zombies.Host
                     {
                         continue;
                     }
-                    Fill(owner, field);
+                    Fill(owner, field, target ?? owner);
                 }
             }
         }
 
-        private void Fill(Component owner, FieldInfo field)
+        private void Fill(Component owner, FieldInfo field, object target)
         {
             Type fieldType = field.FieldType;
-            object current = field.GetValue(owner);
+            object current = field.GetValue(target);
             bool isArray = fieldType.IsArray;
             Type element = isArray ? fieldType.GetElementType() : fieldType;
             if (!isArray && current as UnityEngine.Object != null)
@@ -307,31 +308,37 @@ namespace Zaltanix.Zombies.Host
             }
             if (field.Name == "ViewPrefab" && typeof(Component).IsAssignableFrom(fieldType))
             {
-                field.SetValue(owner, Prefab(fieldType).GetComponent(fieldType));
+                field.SetValue(target, Prefab(fieldType).GetComponent(fieldType));
                 return;
             }
             if (field.Name == "Pool" && fieldType == typeof(Zaltanix.Core.Game.Utils.Pools.ObjectPool))
             {
-                field.SetValue(owner, Pool(owner.gameObject, ViewType(owner.GetType())));
+                field.SetValue(target, Pool(owner.gameObject, ViewType(owner.GetType())));
                 return;
             }
             if (IsArt(fieldType) || (typeof(ScriptableObject).IsAssignableFrom(fieldType) && !fieldType.IsAbstract))
             {
                 UnityEngine.Object asset = typeof(ScriptableObject).IsAssignableFrom(fieldType) ? ScriptableObject.CreateInstance(fieldType) : (UnityEngine.Object) Activator.CreateInstance(fieldType, true);
                 asset.name = field.Name;
-                field.SetValue(owner, asset);
+                field.SetValue(target, asset);
                 return;
             }
             if (fieldType == typeof(TextAsset))
             {
-                field.SetValue(owner, Resources.Load<TextAsset>("Data/" + field.Name) ?? new TextAsset("{}") {name = field.Name});
+                field.SetValue(target, Resources.Load<TextAsset>("Data/" + field.Name) ?? new TextAsset("{}") {name = field.Name});
                 return;
             }
             if (fieldType == typeof(GameObject))
             {
                 GameObject placeholder = new GameObject(field.Name.TrimStart('_'));
                 EngineLoop.MakeAsset(placeholder);
-                field.SetValue(owner, placeholder);
+                field.SetValue(target, placeholder);
+                return;
+            }
+            if (!isArray && fieldType.Assembly == Game && fieldType.IsClass && !fieldType.IsAbstract && fieldType.IsDefined(typeof(SerializableAttribute), false))
+            {
+                field.SetValue(target, current ?? Activator.CreateInstance(fieldType, true));
+                Wire(owner, field.GetValue(target));
                 return;
             }
             if (!typeof(Component).IsAssignableFrom(element))
@@ -341,7 +348,7 @@ namespace Zaltanix.Zombies.Host
             if ((element == typeof(Transform) || element == typeof(RectTransform)) && !isArray)
             {
                 GameObject transformChild = Child(owner.gameObject, field.Name.TrimStart('_'));
-                field.SetValue(owner, element == typeof(RectTransform) ? transformChild.AddComponent<RectTransform>() : transformChild.transform);
+                field.SetValue(target, element == typeof(RectTransform) ? transformChild.AddComponent<RectTransform>() : transformChild.transform);
                 return;
             }
             if (isArray)
@@ -353,7 +360,7 @@ namespace Zaltanix.Zombies.Host
                 Component[] found = Find(owner, element, true);
                 Array array = Array.CreateInstance(element, found.Length);
                 Array.Copy(found, array, found.Length);
-                field.SetValue(owner, array);
+                field.SetValue(target, array);
                 return;
             }
             Component[] candidates = Find(owner, element, element.Assembly == Game, true);
@@ -363,7 +370,7 @@ namespace Zaltanix.Zombies.Host
             }
             if (candidates.Length > 0)
             {
-                field.SetValue(owner, candidates[0]);
+                field.SetValue(target, candidates[0]);
             }
             else if (!element.IsAbstract && Depth(owner) < MaxDepth)
             {
@@ -372,16 +379,16 @@ namespace Zaltanix.Zombies.Host
                 {
                     child.AddComponent<RectTransform>();
                 }
-                field.SetValue(owner, Add(child, element));
+                field.SetValue(target, Add(child, element));
             }
         }
 
         // Whether another field of the owner already holds that component of its own (each field has its own button, image, label...).
-        private static bool Held(Component owner, Component candidate)
+        private static bool Held(object owner, Component candidate)
         {
             for (Type type = owner.GetType(); type != null && type.Assembly == Game; type = type.BaseType)
             {
-                if (type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Any(f => ReferenceEquals(f.GetValue(owner), candidate)))
+                if (type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Any(f => ReferenceEquals(f.GetValue(owner), candidate) || (f.FieldType.IsDefined(typeof(SerializableAttribute), false) && f.FieldType.IsClass && f.GetValue(owner) != null && Held(f.GetValue(owner), candidate))))
                 {
                     return true;
                 }

@@ -87,7 +87,10 @@ namespace Zaltanix.Zombies.Host
             }
             Zaltanix.Zombies.Installers.DIUIControllerInstaller installer = scene.Get<Zaltanix.Zombies.Installers.DIUIControllerInstaller>();
             installer.tireRewardPool = scene.Pool(installer.gameObject, typeof(HordeEventTierRewardWidget));
-            ((Zaltanix.Core.Game.Utils.Pools.ObjectPool) Field(installer.tireRewardPool.pooledObject.GetComponent<HordeEventTierRewardWidget>(), "_rewardItemPool")).pooledObject = SceneBuilder.Prefab(typeof(HordeEventRewardItemWidget));
+            foreach (HordeEventTierRewardWidget tier in new[] {installer.tireRewardPool.pooledObject.GetComponent<HordeEventTierRewardWidget>(), Menu("UI_HordeEventClaimRewardsMenu").GetComponentInChildren<HordeEventTierRewardWidget>(true)})
+            {
+                ((Zaltanix.Core.Game.Utils.Pools.ObjectPool) Field(tier, "_rewardItemPool")).pooledObject = SceneBuilder.Prefab(typeof(HordeEventRewardItemWidget));
+            }
             Zaltanix.Zombies.Controllers.Ranking.RankingViewController ranking = scene.Get<Zaltanix.Zombies.Controllers.Ranking.RankingViewController>();
             if ((ranking.Pools ?? new Zaltanix.Frameworks.MVC.PoolByTypeNode[0]).All(node => node.Type != "event"))
             {

@@ -68,6 +68,7 @@ namespace Zaltanix.Zombies.Host
         {
             SceneBuilder.Set(Menu("UI_QuestMenu").GetComponent<QuestGroupMenu>(), "id", "24H-QUESTS");
             OnClick(Menu("UI_MainMenu"), "questButton", "OnQuestMenuButtonClicked");
+            OnClick(Menu("UI_MainMenu"), "rankingButton", "OnRankingMenuClicked");
             OnClick(Menu("UI_QuestMenu"), "closeButton", "OnCloseButtonClick");
             GameObject view = SceneBuilder.Prefab(typeof(QuestView));
             foreach (System.Type part in new[] {typeof(LayoutElement), typeof(CanvasGroup)})

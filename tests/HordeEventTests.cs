@@ -201,8 +201,9 @@ namespace Zaltanix.Zombies.Tests
             Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains(popup), 1200));
         }
 
+        // Both rewards wait in the inbox: the event's claim menu comes first, its prizes open; once they are left, the season's popup claims its own.
         [Fact]
-        public void TheEventsRewardIsClaimedFromTheInboxWhenTheEventHasEnded()
+        public void TheEventsAndThenTheSeasonsRewardsAreClaimedFromTheInboxWhenTheyHaveEnded()
         {
             using (TestGame game = new TestGame())
             {
@@ -216,23 +217,18 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Null(Player.DynamicData["inbox"]["messages"]["EVENT-HORDE_1"]);
                 Assert.True(Player.GetResource("gems") >= gems + 500);
                 Assert.Equal(Player.GetResource("gems"), game.Project<zaltanix.corebase.user.UserController>().GetResourceAmount("gems"));
-            }
-        }
-
-        [Fact]
-        public void TheSeasonsRewardIsClaimedFromTheInboxWhenTheSeasonHasEnded()
-        {
-            using (TestGame game = new TestGame())
-            {
                 int gold = Player.GetResource("gold");
-                SleepPastTheEnd(game, "UI_ClaimSeasonRewardsPopup");
-                Assert.True(GameHost.Click("claimButton"));
+                UnityEngine.GameObject exit = game.Find<Zaltanix.Zombies.UI.Menus.Gacha.GachaOpeningMenu>().transform.Find("exitButton").gameObject;
+                Assert.True(game.RunUntil(() => exit.activeSelf || !GameHost.Click("backgroundButton")));
+                Assert.True(GameHost.Click("exitButton"));
 
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_ClaimSeasonRewardsPopup")));
+                Assert.True(GameHost.Click("claimButton"));
                 Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
                 Assert.Null(Player.DynamicData["inbox"]["messages"]["SEASON-SEASON_1"]);
                 Assert.Equal(gold + 1000, Player.GetResource("gold"));
                 Assert.Equal(gold + 1000, game.Project<zaltanix.corebase.user.UserController>().GetResourceAmount("gold"));
-                Assert.Contains("[GameAnalytics] resource Source:gold:Seasons:Rewards 1000", game.Log);
+                Assert.Contains("[GameAnalytics] resource Source:gold:Seasons:Rewards " + (gold + 1000), game.Log);
             }
         }
 

@@ -252,6 +252,27 @@ namespace Zaltanix.Zombies.Tests
         }
 
         // The seeded world's raid (Hunter's) and raids recorded by the server as its battles record them, then the game restarted to load them and the combat log opened.
+        // The main menu's ranking button: the global ranking from /Ranking/Get (the seeded players ordered by their score, the player at his position) and the running season.
+        [Fact]
+        public void TheGlobalRankingShowsThePlayersByScoreAndTheRunningSeason()
+        {
+            using (TestGame game = new TestGame())
+            {
+                GameServer.SocialCommands.SeedWorld(GameHost.Server);
+                GameHost.Click("closeButton");
+                Assert.True(GameHost.Click("rankingButton"));
+                Assert.True(game.RunUntil(() => Object.FindObjectsOfType<Zaltanix.Zombies.Views.Ranking.PlayerRankingView>().Length > 1));
+                var ranking = game.Scene<Zaltanix.Zombies.Controllers.Ranking.RankingController>().GetRanking("GLOBAL");
+                int[] scores = GameHost.Server.Players.Select(p => p.GetResource("elo")).OrderByDescending(elo => elo).ToArray();
+                Assert.Equal(scores, ranking.ranking.Select(item => item.ranking_score));
+                Assert.Equal(scores.Count(elo => elo > Me(game).GetResource("elo")) + 1, ranking.position);
+                Assert.True(Menu<RankingMenu>("UI_RankingMenu").IsVisible);
+                SeasonWidget season = Menu<SeasonWidget>("seasonWidget");
+                Assert.True(game.Project<Zaltanix.Core.Game.Base.System.SeasonSystem>().HasStarted(season.Model.Id));
+                Assert.Contains(season.GetComponentsInChildren<TMPro.TextMeshProUGUI>(), label => label.name == "timeLeftLabel" && label.gameObject.activeInHierarchy && label.text.Length > 0);
+            }
+        }
+
         private static CombatLogMenu OpenCombatLog(TestGame game, System.Action<GameServer.Player> before, params string[] raiders)
         {
             GameServer.SocialCommands.SeedWorld(GameHost.Server);

@@ -112,7 +112,7 @@ namespace DG.Tweening
                 {
                     continue;
                 }
-                if (tween.target is UnityEngine.Object unityObject && unityObject == null)
+                if (tween.HasDestroyedTarget)
                 {
                     tween.active = false;
                     Remove(tween);

@@ -90,6 +90,11 @@ namespace DG.Tweening
             }
         }
 
+        internal override bool HasDestroyedTarget
+        {
+            get { return base.HasDestroyedTarget || _items.Exists(item => item.tween != null && item.tween.HasDestroyedTarget); }
+        }
+
         internal override void ApplyAt(float position, int loop, bool callbacks)
         {
             _locked = true;

@@ -133,6 +133,7 @@ namespace DG.Tweening
         {
             TweenerCore<T> tween = TweenManager.Add(new TweenerCore<T>(getter, setter, endValue, duration, interpolate));
             tween.target = target;
+            tween.hasTarget = true;
             return tween;
         }
 
@@ -173,6 +174,7 @@ namespace DG.Tweening
             });
             move.ease = Ease.Linear;
             move.target = target;
+            move.hasTarget = true;
             sequence.Append(move);
             return sequence;
         }

@@ -13,6 +13,7 @@ namespace DG.Tweening
         internal AnimationCurve easeCurve;
         internal bool isIndependentUpdate;
         internal object target;
+        internal bool hasTarget;
         internal TweenCallback onComplete;
         internal TweenCallback onUpdate;
         internal Sequence parent;
@@ -36,6 +37,12 @@ namespace DG.Tweening
         internal float NestedDuration
         {
             get { return loops < 0 ? duration : FullDuration; }
+        }
+
+        // Whether the tween, or one nested in it, moves an object that was destroyed (DOTween's safe mode drops such a tween).
+        internal virtual bool HasDestroyedTarget
+        {
+            get { return hasTarget && (target == null || target is UnityEngine.Object unityObject && unityObject == null); }
         }
 
         public bool IsPlaying()

@@ -1,5 +1,7 @@
 using Newtonsoft.Json;
+using zaltanix.coreserver;
 using zaltanix.coreserver.calls;
+using Zenject;
 
 namespace zaltanix.ranking
 {
@@ -8,9 +10,17 @@ namespace zaltanix.ranking
         [JsonProperty("rankingData")]
         public IRankingController rankingController;
 
+        [Inject] public CoreServerSettings serverSettings;
+
         public CallGetRanking()
         {
             command = "/Ranking/Get";
+        }
+
+        [Inject]
+        public void OnInject()
+        {
+            AddParameter("session", serverSettings.session);
         }
 
         public string RankingId
