@@ -61,6 +61,15 @@ namespace Zaltanix.Zombies.Tests
                 Character farmer = (Character) game.Project<IWarehouse<zaltanix.core.model.character.Character>>().Find((string) ServerRoom(game, junkyard.Id)["workers"][0]);
                 Assert.Equal(junkyard, farmer.AssignedRoom);
 
+                RoomModel warehouse = OpenRoomMenu(game, "warehouse");
+                Click("CharacterSlot0");
+                Click("AssignCharacter1");
+                Click("closeButton");
+                Click("closeButton");
+                Assert.True(game.RunUntil(() => ServerRoom(game, warehouse.Id)["fighters"].Any()));
+                Assert.Equal((string) ServerRoom(game, warehouse.Id)["fighters"][0], warehouse.GetFighter(0).Id);
+                Assert.Equal(junkyard, farmer.AssignedRoom);
+
                 RoomModel headquarters = OpenRoomMenu(game, "headquarters");
                 Click("CharacterSlot0");
                 Click("AssignCharacter2");
@@ -183,6 +192,7 @@ namespace Zaltanix.Zombies.Tests
                 Assert.True(game.RunUntil(() => (int) ServerRoom(game, warehouse.Id)["x"] == 12));
                 Assert.Equal(3, (int) ServerRoom(game, warehouse.Id)["y"]);
                 Assert.Same(warehouse, game.Scene<BaseCampController>().View.Model.GetRoom(13, 3));
+                Assert.Equal(game.Scene<BaseCampController>().View.Model.Distinct(), game.Scene<BaseCampController>().View.Model);
                 Assert.Equal(Zaltanix.Zombies.Controllers.States.StatesController.STATE_MANAGEMENT, game.Scene<Zaltanix.Zombies.Controllers.States.StatesController>().CurrentStateId);
             }
         }

@@ -139,6 +139,7 @@ namespace Zaltanix.Zombies.UI.Widgets
                 characterWidgetView.SetClickCallback(OnCharacterWidgetViewClick);
                 characterWidgetView.DisableLevelProgressWidget();
                 characterWidgetView.DisableNewWidget();
+                characterWidgetView.Unlock();
                 characterWidgetView.DeselectNow();
                 characterWidgetView.Enable();
                 

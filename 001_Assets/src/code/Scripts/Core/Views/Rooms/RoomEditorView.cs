@@ -145,6 +145,7 @@ namespace Zaltanix.Zombies.Views.Rooms
 
 			if (isChangeValid)
 			{
+				baseCampController.RemoveRoom(baseCampController.View.Model, EditedRoomView.Model, false);
 				baseCampController.PlaceRoom(baseCampController.View.Model, EditedRoomView.Model, GridPosition, false);
 				roomEditorController.FreeView(this);
         
