@@ -199,11 +199,12 @@ namespace Zaltanix.Zombies.Host
             EngineLoop.Step(FrameTime);
         }
 
-        // The player presses at (x1, y1), moves the finger to (x2, y2) over a few frames and lifts it there.
+        // The player presses at (x1, y1), moves the finger to (x2, y2) over a few frames and lifts it there; a scroller under the press point scrolls with it.
         public static void Drag(float x1, float y1, float x2, float y2)
         {
             PointerInput.Exit();
             InputModuleTakes(null);
+            ScrollRect scroller = UnityEngine.Object.FindObjectsOfType<ScrollRect>().FirstOrDefault(s => RectTransformUtility.RectangleContainsScreenPoint((RectTransform) s.transform, new Vector2(x1, y1)));
             for (int i = 0; i <= DragFrames + 1; i++)
             {
                 float t = Mathf.Clamp01((i - 1f) / DragFrames);
@@ -216,6 +217,7 @@ namespace Zaltanix.Zombies.Host
                 }
                 else if (i > DragFrames)
                 {
+                    PointerInput.Drag(scroller == null ? null : scroller.gameObject, new Vector2(x1, y1), new Vector2(x2, y2));
                     Input.ReleaseMouse(0, position);
                 }
                 else

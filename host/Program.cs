@@ -21,8 +21,11 @@ namespace Zaltanix.Zombies.Host
                 foreach (GameServer.Player player in GameHost.Server.Players)
                 {
                     player.User["tutorialFinishTime"] = -1;
+                    player.DynamicData["progress"]["TUTORIAL"]["currentLevel"] = 0;
                 }
                 UnityEngine.Object.FindObjectOfType<zaltanix.kernel.RestartManager>().Restart();
+                GameHost.RunUntilIdle(MaxFrames);
+                GameHost.Click("AcceptButton");
                 GameHost.RunUntilIdle(MaxFrames);
             }
             GameServer.SocialCommands.SeedWorld(GameHost.Server);

@@ -63,8 +63,8 @@ namespace Zaltanix.Zombies.Host
             StackedMenu("UI_CreateFactionMenu", UIController.EState.CreateFaction);
             CreateFactionMenu create = Resources.Load<GameObject>("UI_CreateFactionMenu").GetComponent<CreateFactionMenu>();
             SceneBuilder.Set(create, "_colors", new[] {new Color(0.55f, 0.11f, 0.07f), new Color(0.11f, 0.25f, 0.55f), new Color(0.2f, 0.5f, 0.2f), Color.black});
-            ShieldScroller(create, "_baseScroller", "_showBase");
-            SceneBuilder.Set(ShieldScroller(create, "_insigniaScroller", "_showInsignia"), "_poolName", "insigniaCell");
+            ShieldScroller(create, "_baseScroller", "_showBase", 440f);
+            SceneBuilder.Set(ShieldScroller(create, "_insigniaScroller", "_showInsignia", 840f), "_poolName", "insigniaCell");
             MenuButton("UI_CreateFactionMenu", "createButton", "OnCreateFactionButtonClicked");
             StackedMenu("UI_OwnFactionMenu", UIController.EState.OwnFaction);
             MenuButton("UI_OwnFactionMenu", "abandonButton", "OnAbandonButtonClicked");
@@ -124,8 +124,8 @@ namespace Zaltanix.Zombies.Host
             PrefabButton(scene.Get<Zaltanix.Zombies.Controllers.CombatLog.CombatLogEntryController>().Pool.pooledObject, "revengeButton", "OnRevengeButtonClick");
         }
 
-        // A scroller of the clan creation's shields: four of them, its cells from the factions controller's pool.
-        private static FactionShieldEnhancedScroller ShieldScroller(CreateFactionMenu menu, string field, string shows)
+        // A scroller of the clan creation's shields: four of them, its cells from the factions controller's pool; on screen a cell high, centred at x, 360.
+        private static FactionShieldEnhancedScroller ShieldScroller(CreateFactionMenu menu, string field, string shows, float x)
         {
             FactionShieldEnhancedScroller scroller = (FactionShieldEnhancedScroller) typeof(CreateFactionMenu).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
             SceneBuilder.Set(scroller, "_numberOfShields", 4);
@@ -134,6 +134,9 @@ namespace Zaltanix.Zombies.Host
             {
                 scroller.scroller.gameObject.AddComponent<ScrollRect>();
             }
+            RectTransform rect = (RectTransform) scroller.scroller.transform;
+            rect.position = new Vector3(x, 360f, 0f);
+            rect.sizeDelta = new Vector2(200f, 100f);
             return scroller;
         }
 

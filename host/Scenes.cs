@@ -19,7 +19,7 @@ namespace Zaltanix.Zombies.Host
     // Each area of the game adds its menus, its scene wiring and its scenes in its own part (Scenes.<Area>.cs).
     public static partial class Scenes
     {
-        public static readonly string[] SceneNames = {"Boot", "City", "Battle", "HordeEvent"};
+        public static readonly string[] SceneNames = {"Boot", "City", "Battle", "HordeEvent", "Restart", "Inactivity"};
 
         public static readonly string[] BootTasks =
         {
@@ -86,6 +86,8 @@ namespace Zaltanix.Zombies.Host
             SceneManager.RegisterScene(1, SceneNames[1], BuildCity);
             SceneManager.RegisterScene(2, SceneNames[2], BuildBattle);
             SceneManager.RegisterScene(3, SceneNames[3], BuildHordeEvent);
+            SceneManager.RegisterScene(4, SceneNames[4], () => BuildPopupScene("TaskShowRestartPopup"));
+            SceneManager.RegisterScene(5, SceneNames[5], () => BuildPopupScene("TaskShowInactivityPopup", "TaskShowRestartPopup"));
         }
 
         private static void RegisterMenus()
@@ -130,6 +132,10 @@ namespace Zaltanix.Zombies.Host
             UISettings uiSettings = ScriptableObject.CreateInstance<UISettings>();
             uiSettings.menus.AddRange(AllMenus().Select(menu => new MenuModel {menuName = menu.Split(':')[0]}));
             project.GetComponentInChildren<GameSystemsInstaller>().uiSettings = uiSettings;
+            RestartManager restart = scene.Add<RestartManager>(scene.Child(project.GetComponentInChildren<GameSystemsInstaller>().gameObject, "restartManager"));
+            restart.restartSceneId = Array.IndexOf(SceneNames, "Restart");
+            restart.inactivitySceneId = Array.IndexOf(SceneNames, "Inactivity");
+            project.GetComponentInChildren<GameSystemsInstaller>().restartManager = restart;
             ConfigurePlatform(project);
         }
 
@@ -157,6 +163,23 @@ namespace Zaltanix.Zombies.Host
             scene.Bind(scene.Object<PooledByTypeController>("Controllers"));
 
             scene.Finish(scene.Object<SceneContext>("SceneContext"));
+        }
+
+        // The scenes a restart passes through: their tasks and the UI that shows the confirmation popup.
+        private static void BuildPopupScene(params string[] tasks)
+        {
+            SceneBuilder scene = new SceneBuilder();
+            scene.AddChildren(scene.Root("Tasks"), tasks);
+            SceneContext context = scene.Object<SceneContext>("SceneContext");
+            scene.Object<Zaltanix.Zombies.Utils.Injection.InjectionSystem>("InjectionSystem").sceneContext = context;
+            scene.AddCameraRig();
+            AddTutorial(scene, "TutorialPVP", "PVP");
+            GameObject canvas = scene.Root("Canvas");
+            scene.Add<Canvas>(canvas);
+            scene.Add<Zaltanix.Zombies.UI.UIController>(canvas);
+            scene.Bind(scene.Add<MenuProvider>(canvas));
+            scene.AddInstallers(context, SceneInstallers.Where(installer => installer != "DiHordeEventGameplayInstaller"));
+            scene.Finish(context);
         }
 
         private static void BuildCity()

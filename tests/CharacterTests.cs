@@ -31,7 +31,8 @@ namespace Zaltanix.Zombies.Tests
             Assert.Contains("UI_SquadMenu", GameHost.VisibleMenus());
         }
 
-        // The sync errors the game raises when the server refuses what it predicted (with the restart on sync error the configuration can ask for).
+        // The sync errors the game raises when the server refuses what it predicted (with the restart on sync error the configuration can ask for: the
+        // restart scene's popup, then boot and the city).
         private static List<IMessageBusEvent> SyncErrors(TestGame game)
         {
             ((ConfigurationStaticModel) game.Project<IGameStaticModel>().GetConfiguration()).restart_on_sync_error = true;
@@ -120,6 +121,10 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Single(syncErrors);
                 Assert.Equal(0, (int) GameHost.Server.Players.Single().DynamicData["characters"]["Biker-1"]["level"]);
                 Assert.Contains(game.Log, line => line.Contains("with error NoFragments"));
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_ConfirmationPopup")));
+                Assert.Contains(game.Find<UI.Menus.ConfirmationPopup>().GetComponentsInChildren<TMPro.TextMeshProUGUI>(), label => label.text == Language.Get("UI_SERVER_SYNC", "UI"));
+                game.AcceptRestart();
+                Assert.Equal(1, GameHost.Kernel.CurrentScene.id);
             }
         }
 

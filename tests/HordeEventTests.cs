@@ -198,6 +198,7 @@ namespace Zaltanix.Zombies.Tests
         private static void SleepPastTheEnd(TestGame game, string popup)
         {
             GameHost.Pause((int) GameHost.Server.StaticData["seasons"]["SEASON_1"]["end_date"] - GameHost.Server.Clock() + 60);
+            game.AcceptRestart();
             Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains(popup), 1200));
         }
 

@@ -76,7 +76,7 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(wolves, (string) Me(game).User["clanId"]);
                 Assert.Equal(wolves, game.Project<UserModel>("localplayer").clanId);
 
-                game.Project<zaltanix.kernel.RestartManager>().Restart();
+                game.Restart();
                 Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_NewOfferMenu"), 1200));
                 Assert.NotNull(game.Project<Zaltanix.Core.Game.Base.Warehouses.IWarehouse<Zaltanix.Frameworks.Clans.Model.IClan>>().Find(wolves));
                 GameHost.Click("closeButton");
@@ -96,14 +96,15 @@ namespace Zaltanix.Zombies.Tests
                 SetNick(game, "Rider");
                 GameHost.Click("createFactionButton");
                 CreateFactionMenu create = Menu<CreateFactionMenu>("UI_CreateFactionMenu");
-                create.GetComponentsInChildren<ScrollRect>().First(s => s.transform.parent.name == "insigniaScroller").verticalNormalizedPosition = 0.375f;
-                GameHost.Frames(1);
+                GameHost.Drag(440f, 360f, 440f, 560f);
+                GameHost.Drag(840f, 360f, 840f, 460f);
                 UnityEngine.EventSystems.PointerInput.Click(create.GetComponentsInChildren<Toggle>()[1].gameObject);
                 GameHost.Type("nameInputText", "Rangers");
                 Assert.True(Click(game, "createButton", () => Menu<OwnFactionMenu>("UI_OwnFactionMenu").GetComponentsInChildren<MemberFactionView>().Length == 1));
 
                 Newtonsoft.Json.Linq.JObject visuals = (Newtonsoft.Json.Linq.JObject) Me(game).User["clanVisuals"];
-                Assert.Equal("ShieldInsignia2", (string) visuals["ShieldInsignia"]);
+                Assert.Equal("ShieldBase2", (string) visuals["ShieldBase"]);
+                Assert.Equal("ShieldInsignia1", (string) visuals["ShieldInsignia"]);
                 Assert.Equal("#" + ColorUtility.ToHtmlStringRGBA(new Color(0.11f, 0.25f, 0.55f)), (string) visuals["ColorShield"]);
                 string clanId = (string) Me(game).User["clanId"];
                 string session = (string) Newtonsoft.Json.Linq.JObject.Parse(GameHost.Server.Handle("/User/Register", new System.Collections.Generic.Dictionary<string, string> {["version"] = "1.0.0", ["device"] = "friend"}))["session"];
@@ -284,7 +285,7 @@ namespace Zaltanix.Zombies.Tests
                     new System.Collections.Generic.Dictionary<string, int> {{"money", 40}}, new System.Collections.Generic.Dictionary<string, int>());
             }
             before(Me(game));
-            game.Project<zaltanix.kernel.RestartManager>().Restart();
+            game.Restart();
             Assert.True(game.RunUntil(() => game.Log.Count(l => l == "Kernel: TaskShowOfferMenu") == 2, 1200));
             GameHost.Frames(60);
             GameHost.Click("closeButton");

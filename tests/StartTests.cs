@@ -72,7 +72,8 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
-        // Back after more than the inactivity limit, the game restarts (boot, login, the city) on the project context it has: one chat client each, no error logged.
+        // Back after more than the inactivity limit, the inactivity scene's popup says so and its accept restarts the game (boot, login, the city) on the project
+        // context it has: one chat client each, no error logged.
         [Fact]
         public void ComingBackAfterLongInactivityRestartsTheGameWithNoErrorLogged()
         {
@@ -85,7 +86,10 @@ namespace Zaltanix.Zombies.Tests
                 {
                     int logged = game.Log.Count;
                     GameHost.Pause(game.Project<zaltanix.kernel.RestartManager>().maxInactivitySeconds + 60f);
-                    Assert.True(GameHost.RunUntilIdle(1200));
+                    Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_ConfirmationPopup"), 1200));
+                    Assert.Contains(game.Find<UI.Menus.ConfirmationPopup>().GetComponentsInChildren<TMPro.TextMeshProUGUI>(), label => label.text == Language.Get("UI_INACTIVITY_ERROR", "UI"));
+                    Assert.Equal(5, GameHost.Kernel.CurrentScene.id);
+                    game.AcceptRestart();
                     GameHost.Frames(60);
 
                     Assert.Contains("Kernel: entering scene 0 Boot", game.Log.Skip(logged));

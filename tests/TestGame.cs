@@ -50,10 +50,17 @@ namespace Zaltanix.Zombies.Tests
             return condition();
         }
 
-        // The game's own restart (RestartManager): it boots again, logs in and runs the city to idle.
+        // The game's own restart (RestartManager): its confirmation popup accepted, it boots again, logs in and runs the city to idle.
         public void Restart()
         {
             Find<zaltanix.kernel.RestartManager>().Restart();
+            AcceptRestart();
+        }
+
+        public void AcceptRestart()
+        {
+            Assert.True(RunUntil(() => GameHost.VisibleMenus().Contains("UI_ConfirmationPopup"), 1200));
+            Assert.True(GameHost.Click("AcceptButton"));
             Assert.True(GameHost.RunUntilIdle(1200));
         }
 

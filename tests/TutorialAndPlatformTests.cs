@@ -15,11 +15,13 @@ namespace Zaltanix.Zombies.Tests
             return (int?) GameHost.Server.Players.First().DynamicData["progress"]?[id]?["currentLevel"] ?? -1;
         }
 
-        // A player whose guided tutorial the server holds as not done: the game restarts (boot, login, the city) and plays it.
+        // A player whose guided tutorial the server holds as not done and whose tutorial arena is at its start: the game restarts (boot, login, the city)
+        // and plays it.
         private static TestGame NewPlayer()
         {
             TestGame game = new TestGame();
             GameHost.Server.Players.First().User["tutorialFinishTime"] = -1;
+            GameHost.Server.Players.First().DynamicData["progress"]["TUTORIAL"]["currentLevel"] = 0;
             game.Restart();
             return game;
         }
@@ -49,6 +51,11 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(TutorialController.COMPLETED_PROGRESS_LEVEL, ServerProgress("tutorial_MAIN"));
                 Assert.False(tutorial.IsRunning);
                 Assert.Contains("[GameAnalytics] design Tutorial:Completed:MAIN 0", game.Log);
+                Assert.Equal(1, ServerProgress("TUTORIAL"));
+                Assert.DoesNotContain("UI_NewOfferMenu", GameHost.VisibleMenus());
+
+                game.Restart();
+                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_NewOfferMenu")));
             }
         }
 

@@ -87,7 +87,9 @@ namespace GameServer
             {
                 player.User["tutorialFinishTime"] = server.Clock();
             }
-            return new JObject {["player"] = new JObject {["tutorialFinishTime"] = player.User["tutorialFinishTime"]}};
+            JObject progress = Player.Section(player.DynamicData, "progress");
+            progress["TUTORIAL"] = new JObject {["id"] = "TUTORIAL", ["currentLevel"] = server.StaticData["arenas"]["TUTORIAL"]["max_progress"]};
+            return new JObject {["player"] = new JObject {["tutorialFinishTime"] = player.User["tutorialFinishTime"]}, ["dynamicData"] = new JObject {["progress"] = new JObject {["TUTORIAL"] = progress["TUTORIAL"].DeepClone()}}};
         }
 
         public static int Capacity(Server server, Player player, string resource)

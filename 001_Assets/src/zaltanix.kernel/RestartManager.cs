@@ -1,3 +1,6 @@
+using zaltanix.corebase;
+using Zaltanix.Kernel;
+using Zaltanix.Messaging;
 using UnityEngine;
 using Zenject;
 
@@ -7,6 +10,7 @@ namespace zaltanix.kernel
     {
         #region Inspector
 
+        public int bootSceneId;
         public int restartSceneId;
         public int inactivitySceneId;
         public float maxInactivitySeconds = 600f;
@@ -14,6 +18,7 @@ namespace zaltanix.kernel
         #endregion
 
         [Inject] private Kernel _kernel;
+        [Inject] private IMessageBusGlobalSubscriber _messageBus;
 
         public bool isInactivityCheckDisabled;
 
@@ -26,7 +31,17 @@ namespace zaltanix.kernel
 
         private void EnterAndContinue(int sceneId)
         {
-            _kernel.EnterScene(sceneId, () => _kernel.EnterScene(_kernel.settings.firstSceneId));
+            _kernel.EnterScene(sceneId, () => _kernel.EnterScene(bootSceneId, () => _kernel.EnterScene(_kernel.settings.firstSceneId)));
+        }
+
+        private void Start()
+        {
+            _messageBus.SubscribeToGlobalBus<SyncErrorEvent>(OnSyncError);
+        }
+
+        private void OnSyncError(IMessageBusEvent eventData)
+        {
+            Restart();
         }
 
         private void OnApplicationPause(bool paused)

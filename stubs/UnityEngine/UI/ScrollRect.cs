@@ -1,9 +1,9 @@
-// Stand-in for Unity's UI ScrollRect (the Unity engine is not available outside Unity).
+// Stand-in for Unity's UI ScrollRect (the Unity engine is not available outside Unity): a drag moves its content by the pointer's movement.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class ScrollRect : UIBehaviour
+    public class ScrollRect : UIBehaviour, IDragHandler
     {
         [SerializeField] private RectTransform _content;
         [SerializeField] private float _horizontalNormalizedPosition;
@@ -25,6 +25,19 @@ namespace UnityEngine.UI
         {
             get { return _verticalNormalizedPosition; }
             set { _verticalNormalizedPosition = value; }
+        }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            Rect view = ((RectTransform) transform).rect;
+            if (_content != null && _content.rect.width > view.width)
+            {
+                _horizontalNormalizedPosition = Mathf.Clamp01(_horizontalNormalizedPosition - eventData.delta.x / (_content.rect.width - view.width));
+            }
+            if (_content != null && _content.rect.height > view.height)
+            {
+                _verticalNormalizedPosition = Mathf.Clamp01(_verticalNormalizedPosition - eventData.delta.y / (_content.rect.height - view.height));
+            }
         }
     }
 }
