@@ -15,6 +15,7 @@ namespace Zaltanix.Zombies.Installers
             
             Container.Bind<zaltanix.corebase.Item>().To<Zaltanix.Zombies.Model.Items.Item>();
             Container.BindAllInterfacesAndSelf<ItemSystem>().To<ItemSystem>().AsSingle();
+            Container.Bind<zaltanix.corebase.ItemSystem>().To<ItemSystem>().FromResolve();
             Container.Bind<Inventory>();
             
             Container.BindFactory<Zaltanix.Zombies.Model.Items.Item, Zaltanix.Zombies.Model.Items.Item.Factory>();
