@@ -1,5 +1,9 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using zaltanix.buildings;
+using zaltanix.buildings.test;
+using zaltanix.resources;
 using zaltanix.ui;
 using Zaltanix.Core.Game.Utils.Pools;
 using Zaltanix.Frameworks.MVC;
@@ -129,6 +133,41 @@ namespace Zaltanix.Zombies.Tests
                 IntegrationTest.Reset();
                 test();
                 Assert.True(IntegrationTest.Passed, IntegrationTest.FailReason);
+            }
+        }
+
+        private const string Older = "older than the first commit's rooms (README)";
+
+        // As Unity Test Tools runs a dynamic test: its component in the scene of the program (the city), injected, until it passes or fails.
+        [Theory]
+        [InlineData(typeof(Zaltanix.Zombies.Test.TestBuild), Skip = Older)]
+        [InlineData(typeof(Zaltanix.Zombies.Test.TestRooms), Skip = Older)]
+        [InlineData(typeof(TestInBox))]
+        [InlineData(typeof(TestItem))]
+        [InlineData(typeof(zaltanix.test.gamedata.TestGameData))]
+        public void ShippedIntegrationTestsPass(Type test)
+        {
+            using (TestGame game = new TestGame())
+            {
+                IntegrationTest.Reset();
+                SceneBuilder scene = new SceneBuilder();
+                GameObject root = scene.Add(scene.Root(test.Name), test).gameObject;
+                scene.Finish(null, () => game.Scene<DiContainer>().InjectGameObject(root));
+                Assert.True(game.RunUntil(() => IntegrationTest.Finished), test.Name + " never ended");
+                Assert.True(IntegrationTest.Passed, IntegrationTest.FailReason);
+            }
+        }
+
+        // As haxe.unit.TestRunner runs a TestCase: each test* method called, its assertions throwing, on the buildings rules with a TAVERN of three levels.
+        [Fact]
+        public void ShippedHaxeBuildingTestsPass()
+        {
+            foreach (MethodInfo test in typeof(UnitTests).GetMethods().Where(m => m.Name.StartsWith("test")))
+            {
+                ResourcesWarehouse resources = new ResourcesWarehouse();
+                BuildingsController controller = new BuildingsController {resources = resources};
+                controller.AddTemplate(new BuildingStaticModel {id = "TAVERN", max_per_main_building_level = new int[3], build_cost_1 = new int[3], build_cost_2 = new int[3], build_duration = new int[3], resource_produced = new string[3], resource_production = new int[3], resource_storage = new int[3]});
+                test.Invoke(new UnitTests {controller = controller, resources = resources}, null);
             }
         }
 
