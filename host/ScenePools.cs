@@ -39,10 +39,12 @@ namespace Zaltanix.Zombies.Host
             return (Data[table] as JObject)?.Properties().Select(p => (string) p.Value[field]).Where(v => !string.IsNullOrEmpty(v)).Distinct() ?? Enumerable.Empty<string>();
         }
 
+        // A key's view, or its family's (supermarket_a and _b show as SupermarketView), or the fallback.
         private static Type View(string key, string suffix, string fallback)
         {
-            string pascal = string.Concat(key.Split('_').Select(part => part.Length == 0 ? part : char.ToUpperInvariant(part[0]) + part.Substring(1)));
-            return SceneBuilder.FindType(pascal + suffix) ?? SceneBuilder.FindType(pascal + "Room" + suffix) ?? SceneBuilder.FindType(fallback);
+            string[] parts = key.Split('_').Select(part => part.Length == 0 ? part : char.ToUpperInvariant(part[0]) + part.Substring(1)).ToArray();
+            string pascal = string.Concat(parts);
+            return SceneBuilder.FindType(pascal + suffix) ?? SceneBuilder.FindType(pascal + "Room" + suffix) ?? SceneBuilder.FindType(parts[0] + suffix) ?? SceneBuilder.FindType(fallback);
         }
 
         public static void Fill(SceneBuilder scene)
