@@ -141,41 +141,14 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
-        // The squad deployed on the right and sent to the headquarters meets its door (its health from the room's walls) on the way: the sight finds it in the path,
-        // the attack trees strike it through the weapons until it breaks; its fall discovers the rooms on both sides, the squad destroys the junkyard's scrap press
-        // (an improvement that is no defence) and the rival's leader fights the squad until his health runs out; his death reaches the battle, which counts its
-        // primary goal done.
+        // The squad deployed on the right and sent to the warehouse beyond the headquarters meets the headquarters' door (its health from the room's walls) on
+        // the way: the sight finds it in the path, the attack trees strike it through the weapons until it breaks; its fall discovers the rooms on both sides, the
+        // squad destroys the junkyard's scrap press (an improvement that is no defence) and the rival's leader fights the squad until his health runs out; his
+        // death reaches the battle, which counts its primary goal done. In the warehouse the squad destroys the crate: the plunder ends the battle in victory; the
+        // result popup sends the plundered warehouse to the server (BattleSystem.Plunder → /Matchmaking/BattleEnd), which moves its materials from the rival to
+        // the player; continue goes back to the city.
         [Fact]
-        public void TheSquadBreaksTheHeadquartersDoorAndFightsTheRivalsLeaderUntilHeDies()
-        {
-            using (TestGame game = new TestGame())
-            {
-                Battle battle = EnterPvpBattle(game);
-                Deploy(game, 1);
-                Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
-                RoomModel headquarters = game.Project<IWarehouse<RoomModel>>().Find("headquarters-" + battle.opponentId);
-                RoomModel junkyard = game.Project<IWarehouse<RoomModel>>().Find("junkyard-" + battle.opponentId);
-                DoorObstacleView door = game.Scene<DoorObstaclesController>().Select(model => game.Scene<DoorObstaclesController>().Find(m => m == model)).Single(view => view.NeighborRooms.Count == 2 && view.NeighborRooms.Contains(headquarters) && view.NeighborRooms.Contains(junkyard));
-                GameObject press = game.Scene<RoomImprovementsController>().FindView(junkyard.MainImprovement).gameObject;
-                Assert.Equal(300, door.Model.HealthPoints);
-                SendSquadTo(game, headquarters.Id);
-                Time.timeScale = 3f;
-                Assert.True(game.RunUntil(() => battle.discoveredRooms.Contains(headquarters), 1800));
-                Assert.Contains(game.Log, line => line.StartsWith("Battle: " + door.name + " broken"));
-                Assert.True(game.RunUntil(() => battle.opponentLeader.IsDead && !press.activeSelf, 1800));
-                Time.timeScale = 1f;
-                Assert.Equal(0f, junkyard.MainImprovement.HealthPoints);
-                Assert.Equal(0f, game.Scene<CharactersController>().FindView(battle.opponentLeader).Health.HealthPoints);
-                Assert.Contains(battle.localPlayerSquad.Characters, character => character != null && character.HealthPoints < character.HealthPointsCapacity);
-                Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);
-            }
-        }
-
-        // The warehouse's crate stands in its room; the squad sent to the headquarters breaks in (the door's fall discovers the warehouse too), beats the leader and
-        // destroys the crate: the plunder and the leader's death end the battle in victory; the result popup sends the plundered warehouse to the server
-        // (BattleSystem.Plunder → /Matchmaking/BattleEnd), which moves its materials from the rival to the player; continue goes back to the city.
-        [Fact]
-        public void PlunderingTheWarehouseAndBeatingTheLeaderWinsAndTheServerMovesThePlunder()
+        public void TheSquadBreaksInBeatsTheLeaderAndPlundersTheWarehouseAndTheServerMovesThePlunder()
         {
             using (TestGame game = new TestGame())
             {
@@ -187,16 +160,27 @@ namespace Zaltanix.Zombies.Tests
                 Vector3 crate = game.Scene<RoomImprovementsController>().FindView(warehouse.MainImprovement).transform.position;
                 Assert.InRange(crate.x, warehouse.X * 4f, (warehouse.X + warehouse.Width + 1) * 4f);
                 Assert.InRange(crate.y, warehouse.Y * 3f, (warehouse.Y + 1) * 3f);
-                Deploy(game);
+                Deploy(game, 1);
                 Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
-                SendSquadTo(game, "headquarters-" + battle.opponentId);
+                RoomModel headquarters = game.Project<IWarehouse<RoomModel>>().Find("headquarters-" + battle.opponentId);
+                RoomModel junkyard = game.Project<IWarehouse<RoomModel>>().Find("junkyard-" + battle.opponentId);
+                DoorObstacleView door = game.Scene<DoorObstaclesController>().Select(model => game.Scene<DoorObstaclesController>().Find(m => m == model)).Single(view => view.NeighborRooms.Count == 2 && view.NeighborRooms.Contains(headquarters) && view.NeighborRooms.Contains(junkyard));
+                GameObject press = game.Scene<RoomImprovementsController>().FindView(junkyard.MainImprovement).gameObject;
+                Assert.Equal(300, door.Model.HealthPoints);
+                SendSquadTo(game, warehouse.Id);
                 Time.timeScale = 3f;
+                Assert.True(game.RunUntil(() => battle.discoveredRooms.Contains(headquarters), 1800));
+                Assert.Contains(game.Log, line => line.StartsWith("Battle: " + door.name + " broken"));
+                Assert.True(game.RunUntil(() => battle.opponentLeader.IsDead && !press.activeSelf, 1800));
+                Assert.Equal(0f, junkyard.MainImprovement.HealthPoints);
+                Assert.Equal(0f, game.Scene<CharactersController>().FindView(battle.opponentLeader).Health.HealthPoints);
+                Assert.Contains(battle.localPlayerSquad.Characters, character => character != null && character.HealthPoints < character.HealthPointsCapacity);
+                Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);
                 Assert.True(game.RunUntil(() => battle.finished.Value, 3600));
                 Time.timeScale = 1f;
                 int plunder = battle.plunderables[warehouse.Id];
                 Assert.True(warehouse.hasBeenPlundered);
                 Assert.Contains("Plunder amount: " + plunder, game.Log);
-                Assert.Equal(Battle.BATTLE_RESULT.VICTORY, battle.result.Value);
                 Assert.True(game.RunUntil(() => game.Find<PvpBattleResultPopup>()?.ContinueButton.gameObject.activeInHierarchy == true));
                 Assert.True(game.RunUntil(() => player.GetResource("materials") == materials + plunder));
                 Assert.Equal(rivalMaterials - plunder, rival.GetResource("materials"));
@@ -295,7 +279,8 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
-        // The chapter's first level (Level.BaseCamp handed on as the rival's data): the squad breaks into the headquarters, the warehouse beside it is discovered,
+        // The chapter's first level (Level.BaseCamp handed on as the rival's data, its supermarket shown by SupermarketView): the squad breaks into the
+        // headquarters, the warehouse beside it is discovered,
         // its zombie killed and its crate plundered: a PvE victory; the result popup ends the level on the server (BattleSystem.EndLevel → /User/EndLevel),
         // which keeps the chapter's progress and gives the warehouse's materials; continue (the prize's gacha) goes back to the city.
         [Fact]
@@ -309,6 +294,7 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(Battle.GAME_MODE.PVE, battle.gameMode);
                 Assert.Equal(new object[] {"chapter_1", 0}, new object[] {battle.chapter, battle.nextLevel});
                 Assert.Equal(new[] {"chapter_1_level_1_warehouse5_3"}, battle.warehouses.Select(room => room.Id).ToArray());
+                Assert.IsType<Zaltanix.Zombies.Views.Rooms.SupermarketView>(game.Scene<RoomController>().FindView(game.Project<IWarehouse<RoomModel>>().Find("chapter_1_level_1_supermarket_a12_3")));
                 Deploy(game);
                 Assert.True(game.RunUntil(() => game.Scene<StatesController>().CurrentStateId == "Battle", 600));
                 SendSquadTo(game, "headquarters-chapter_1_level_1");

@@ -137,6 +137,9 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(10, (int) Player.DynamicData["hordeEvents"]["HORDE_1"]["score"]);
                 Assert.Equal(10, game.Project<HordeEventSystem>().AvailableEvents.First().Score);
                 Assert.Contains("[GameAnalytics] design HordeEvent:Combat:Defeat:0 0", game.Log);
+                Assert.True(GameHost.Click("closeButton"));
+                Assert.Equal(UIController.EState.Management, game.Scene<UIController>().CurrentState);
+                Assert.Contains("UI_MainMenu", GameHost.VisibleMenus());
             }
         }
 

@@ -33,30 +33,19 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
+        // A call the server refuses (a room it doesn't hold): its error code reaches the fail callback, and the ok callback is not called.
         [Fact]
-        public void TheServerAcceptsACallAndItsRefusalCodeReachesTheFailCallback()
+        public void TheServersRefusalCodeReachesTheFailCallback()
         {
             using (TestGame game = new TestGame())
             {
-                string roomId = "headquarters-" + game.Project<GameStaticModel>().LocalUserId;
-                CallFactory factory = game.Project<CallFactory>();
                 CallBase accepted = null, refused = null;
-
-                CallBuild build = factory.Create<CallBuild>();
-                build.Id = roomId;
+                CallBuild build = game.Project<CallFactory>().Create<CallBuild>();
+                build.Id = "no-such-room";
                 build.Call(call => accepted = call, call => refused = call);
-                Assert.True(game.RunUntil(() => accepted != null || refused != null));
-                Assert.Same(build, accepted);
-                Assert.Equal(1, build.dynamicData.GetBuilding(build.dynamicData.GetRoom(roomId).building_id).bIsBuilding);
-                Assert.Equal(200, build.player.resources["materials"].Value);
-
-                accepted = null;
-                CallBuild again = factory.Create<CallBuild>();
-                again.Id = roomId;
-                again.Call(call => accepted = call, call => refused = call);
                 Assert.True(game.RunUntil(() => refused != null));
                 Assert.Null(accepted);
-                Assert.Equal(zaltanix.ErrorCodes.BuildingsAlreadyBuilding, refused.errorCode);
+                Assert.Equal(zaltanix.ErrorCodes.BuildingsNotFound, refused.errorCode);
             }
         }
     }

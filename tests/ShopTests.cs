@@ -126,12 +126,15 @@ namespace Zaltanix.Zombies.Tests
             {
                 OpenShop(game);
                 UserController user = game.Project<UserController>();
+                GameHost.Server.Random = new System.Random(5);
                 Assert.True(GameHost.Click("buyBoxButton"));
                 Assert.True(GameHost.Click("AcceptButton"));
                 Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
                 Assert.Equal(0, Player.GetResource("gems"));
                 Assert.Equal(0, user.GetResourceAmount("gems"));
                 Assert.NotEmpty(game.Find<GachaOpeningMenu>().Prizes);
+                Assert.Equal(new[] {17, 9}, new[] {"FRAGMENT_SHERIFF-1", "FRAGMENT_BIKER-1"}.Select(id => (int) Player.DynamicData["items"][id]["quantity"]));
+                Assert.Equal(new[] {17, 9}, new[] {"FRAGMENT_SHERIFF-1", "FRAGMENT_BIKER-1"}.Select(id => game.Scene<Zaltanix.Zombies.Systems.ItemSystem>().FindItem(id).Quantity));
 
                 UnityEngine.GameObject exit = game.Find<GachaOpeningMenu>().transform.Find("exitButton").gameObject;
                 Assert.True(game.RunUntil(() => GameHost.Click("backgroundButton") && exit.activeSelf));

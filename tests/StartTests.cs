@@ -41,9 +41,9 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
-        // The city's tasks in their order to the offer, closed to the main screen; the same screen again after the horde event scene, with no error logged.
+        // The city's tasks in their order to the offer, closed to the main screen, with no error logged.
         [Fact]
-        public void TheCityRunsItsTasksToTheMainScreenAndComesBackToItAfterTheHordeEvent()
+        public void TheCityRunsItsTasksToTheMainScreen()
         {
             List<string> errors = new List<string>();
             Application.LogCallback record = (message, stack, type) => { if (type != LogType.Log && type != LogType.Warning) errors.Add(message); };
@@ -55,14 +55,6 @@ namespace Zaltanix.Zombies.Tests
                     AssertMainScreen(game);
                     List<string> ran = game.Log.SkipWhile(line => line != "Kernel: entering scene 1 City").Where(line => line.StartsWith("Kernel: Task") && !line.EndsWith("UI_NewOfferMenu")).Select(line => line.Substring("Kernel: ".Length)).ToList();
                     Assert.Equal(Scenes.CityTasks.Select(task => task.Split('.').Last()), ran);
-
-                    Assert.True(GameHost.Click("hordeEventWidget") && GameHost.Click("playButton") && GameHost.Type("inputField", "Rider") && GameHost.Click("acceptButton"));
-                    Assert.True(game.RunUntil(() => game.Log.Contains("Wave 1 started"), 900));
-                    Assert.True(GameHost.Click("UI_HordeEventGameplayMenu/closeButton") && GameHost.Click("AcceptButton"));
-                    Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_HordeEventEndMenu")));
-                    Assert.True(GameHost.Click("continueButton"));
-                    Assert.True(game.RunUntil(() => GameHost.Kernel.CurrentScene.id == 1 && GameHost.VisibleMenus().Contains("UI_NewOfferMenu"), 1200));
-                    AssertMainScreen(game);
                     Assert.Empty(errors);
                 }
             }
@@ -102,24 +94,6 @@ namespace Zaltanix.Zombies.Tests
             finally
             {
                 Application.logMessageReceived -= record;
-            }
-        }
-
-        // A gacha box bought in the shop: the fragments the server draws (its dice seeded to draw the Sheriff's and the Biker's) reach the items the warehouse holds.
-        [Fact]
-        public void TheFragmentsAServerReplyGivesReachTheItemsWarehouse()
-        {
-            using (TestGame game = new TestGame())
-            {
-                GameHost.Server.Random = new System.Random(5);
-                Assert.True(GameHost.Click("closeButton") && GameHost.Click("shopButton"));
-                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_ShopMenu")));
-                Assert.True(GameHost.Click("buyBoxButton") && GameHost.Click("AcceptButton"));
-                Assert.True(game.RunUntil(() => GameHost.VisibleMenus().Contains("UI_GachaOpeningMenu")));
-
-                Newtonsoft.Json.Linq.JToken server = GameHost.Server.Players.Single().DynamicData["items"];
-                Assert.Equal(new[] {17, 9}, new[] {"FRAGMENT_SHERIFF-1", "FRAGMENT_BIKER-1"}.Select(id => (int) server[id]["quantity"]));
-                Assert.Equal(new[] {17, 9}, new[] {"FRAGMENT_SHERIFF-1", "FRAGMENT_BIKER-1"}.Select(id => game.Scene<Zaltanix.Zombies.Systems.ItemSystem>().FindItem(id).Quantity));
             }
         }
 
