@@ -32,6 +32,5 @@ namespace GameServer
         public const int ItemsNotCraftable = 308;
         public const int ItemsMaxLevel = 309;
         public const int ItemsNotEnoughResources = 310;
-        public const int ItemsInventoryFull = 311;
     }
 }

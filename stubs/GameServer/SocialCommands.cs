@@ -50,7 +50,6 @@ namespace GameServer
             server.Register("/Clan/Join", commands.Join);
             server.Register("/Clan/Leave", commands.Leave);
             server.Register("/Clan/Kick", commands.Kick);
-            server.Register("/CombatLog/Refresh", RefreshCombatLog);
         }
 
         // The other players of the world, their clans and their raids on the players already there (Data/World), registered and played as any player is (the typed run and the tests that meet them seed them).
@@ -366,11 +365,6 @@ namespace GameServer
             {
                 old.Remove();
             }
-        }
-
-        private static JObject RefreshCombatLog(Player player, IDictionary<string, string> form)
-        {
-            return new JObject {["dynamicData"] = new JObject {["_combatLogEntries"] = Player.Section(player.DynamicData, "combatLogEntries").DeepClone()}};
         }
 
         #endregion
