@@ -5,16 +5,13 @@ namespace GameAnalyticsSDK
 {
     public enum GAResourceFlowType
     {
-        Undefined = 0,
         Source = 1,
         Sink = 2
     }
 
     public enum GAErrorSeverity
     {
-        Undefined = 0,
         Debug = 1,
-        Info = 2,
         Warning = 3,
         Error = 4,
         Critical = 5

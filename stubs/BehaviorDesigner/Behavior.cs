@@ -37,11 +37,6 @@ namespace BehaviorDesigner.Runtime
         public bool StartWhenEnabled = true;
         public bool RestartWhenComplete;
 
-        public bool IsRunning
-        {
-            get { return _running; }
-        }
-
         public ExternalBehavior ExternalBehavior
         {
             get { return _externalBehavior; }
@@ -50,15 +45,6 @@ namespace BehaviorDesigner.Runtime
                 _externalBehavior = value;
                 _loaded = false;
                 Load();
-            }
-        }
-
-        public List<Task> Tasks
-        {
-            get
-            {
-                Load();
-                return _source.Tasks;
             }
         }
 
@@ -145,15 +131,6 @@ namespace BehaviorDesigner.Runtime
                         field.SetValue(task, item);
                     }
                 }
-            }
-        }
-
-        public void SetVariableValue(string name, object value)
-        {
-            SharedVariable variable = GetVariable(name);
-            if (variable != null)
-            {
-                variable.SetValue(value);
             }
         }
 

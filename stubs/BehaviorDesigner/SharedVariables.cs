@@ -6,10 +6,6 @@ namespace BehaviorDesigner.Runtime
     public abstract class SharedVariable
     {
         public string Name { get; set; }
-
-        public abstract object GetValue();
-
-        public abstract void SetValue(object value);
     }
 
     public abstract class SharedVariable<T> : SharedVariable
@@ -20,16 +16,6 @@ namespace BehaviorDesigner.Runtime
         {
             get { return mValue; }
             set { mValue = value; }
-        }
-
-        public override object GetValue()
-        {
-            return mValue;
-        }
-
-        public override void SetValue(object value)
-        {
-            mValue = value == null ? default(T) : (T) value;
         }
 
         public override string ToString()
@@ -56,17 +42,9 @@ namespace BehaviorDesigner.Runtime
 
     public class SharedString : SharedVariable<string>
     {
-        public static implicit operator SharedString(string value)
-        {
-            return new SharedString { Value = value };
-        }
     }
 
     public class SharedGameObject : SharedVariable<GameObject>
     {
-        public static implicit operator SharedGameObject(GameObject value)
-        {
-            return new SharedGameObject { Value = value };
-        }
     }
 }

@@ -20,16 +20,6 @@ namespace BehaviorDesigner.Runtime.Tasks
 
         public Behavior Owner { get; internal set; }
 
-        public GameObject gameObject
-        {
-            get { return Owner == null ? null : Owner.gameObject; }
-        }
-
-        public Transform transform
-        {
-            get { return Owner == null ? null : Owner.transform; }
-        }
-
         public string FriendlyName
         {
             get { return _friendlyName ?? (_friendlyName = SplitCamelCase(GetType().Name)); }

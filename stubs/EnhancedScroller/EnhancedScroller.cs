@@ -11,8 +11,7 @@ namespace EnhancedUI.EnhancedScroller
     {
         public enum ScrollDirectionEnum
         {
-            Vertical,
-            Horizontal
+            Vertical
         }
 
         #region Inspector

@@ -6,15 +6,12 @@ namespace Unity.Notifications.Android
 {
     public enum Importance
     {
-        None = 0,
         Low = 2,
-        Default = 3,
-        High = 4
+        Default = 3
     }
 
     public enum NotificationStatus
     {
-        Unavailable = -1,
         Unknown = 0,
         Scheduled = 1,
         Delivered = 2

@@ -94,8 +94,6 @@ namespace HutongGames.PlayMaker
         private FsmState _pending;
         private bool _switching;
 
-        public string Name { get; set; }
-
         public string StartState { get; set; }
 
         public MonoBehaviour Owner { get; internal set; }

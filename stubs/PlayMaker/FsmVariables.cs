@@ -7,13 +7,6 @@ namespace HutongGames.PlayMaker
     [Serializable]
     public abstract class NamedVariable
     {
-        [SerializeField] private string name = string.Empty;
-
-        public string Name
-        {
-            get { return name; }
-            set { name = value; }
-        }
     }
 
     [Serializable]
@@ -131,11 +124,6 @@ namespace HutongGames.PlayMaker
             get { return value; }
             set { this.value = value; }
         }
-
-        public static implicit operator FsmVector3(Vector3 value)
-        {
-            return new FsmVector3 {Value = value};
-        }
     }
 
     [Serializable]
@@ -147,11 +135,6 @@ namespace HutongGames.PlayMaker
         {
             get { return value; }
             set { this.value = value; }
-        }
-
-        public static implicit operator FsmGameObject(GameObject value)
-        {
-            return new FsmGameObject {Value = value};
         }
     }
 }
