@@ -89,12 +89,6 @@ namespace Zenject
             return new BindingBuilder<TConcrete>(_binding);
         }
 
-        public BindingBuilder<object> To(Type concreteType)
-        {
-            _binding.SetConcrete(concreteType);
-            return new BindingBuilder<object>(_binding);
-        }
-
         public BindingBuilder<TContract> ToSelf()
         {
             _binding.SetConcrete(_binding.Contracts[0]);

@@ -25,12 +25,6 @@ namespace Zenject
             set { _installers = value ?? new List<MonoInstaller>(); }
         }
 
-        public List<ScriptableObjectInstaller> ScriptableObjectInstallers
-        {
-            get { return _scriptableObjectInstallers; }
-            set { _scriptableObjectInstallers = value ?? new List<ScriptableObjectInstaller>(); }
-        }
-
         public virtual DiContainer Container
         {
             get { return _container ?? (_container = CreateContainer()); }
@@ -80,11 +74,6 @@ namespace Zenject
 
         private bool _hasRun;
 
-        public bool HasRun
-        {
-            get { return _hasRun; }
-        }
-
         protected override DiContainer CreateContainer()
         {
             DiContainer parent = nextParentContainer ?? ProjectContext.Instance.Container;
@@ -122,11 +111,6 @@ namespace Zenject
         private static ProjectContext _instance;
 
         private bool _installed;
-
-        public static bool HasInstance
-        {
-            get { return _instance != null; }
-        }
 
         public static ProjectContext Instance
         {
@@ -176,12 +160,6 @@ namespace Zenject
         {
             Prepare(extraBindings, containerMode);
             SceneManager.LoadScene(sceneName, loadMode);
-        }
-
-        public void LoadScene(int sceneIndex, LoadSceneMode loadMode = LoadSceneMode.Single, Action<DiContainer> extraBindings = null, LoadSceneContainerMode containerMode = LoadSceneContainerMode.None)
-        {
-            Prepare(extraBindings, containerMode);
-            SceneManager.LoadScene(sceneIndex, loadMode);
         }
 
         public void LoadSceneAdditive(string sceneName, LoadSceneContainerMode containerMode = LoadSceneContainerMode.None, Action<DiContainer> extraBindings = null)

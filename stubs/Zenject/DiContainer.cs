@@ -42,11 +42,6 @@ namespace Zenject
             get { return _parent; }
         }
 
-        public DiContainer CreateSubContainer()
-        {
-            return new DiContainer(this);
-        }
-
         public BindingBuilder<TContract> Bind<TContract>()
         {
             return new BindingBuilder<TContract>(AddBinding(new[] {typeof(TContract)}));
@@ -99,11 +94,6 @@ namespace Zenject
         public FactoryBinder<TValue> BindFactory<TParam1, TParam2, TValue, TFactory>() where TFactory : Factory<TParam1, TParam2, TValue>
         {
             return BindFactory<TValue>(typeof(TFactory), new[] {typeof(TParam1), typeof(TParam2)});
-        }
-
-        public FactoryBinder<TValue> BindFactory<TParam1, TParam2, TParam3, TValue, TFactory>() where TFactory : Factory<TParam1, TParam2, TParam3, TValue>
-        {
-            return BindFactory<TValue>(typeof(TFactory), new[] {typeof(TParam1), typeof(TParam2), typeof(TParam3)});
         }
 
         private FactoryBinder<TValue> BindFactory<TValue>(Type factoryType, Type[] paramTypes)
@@ -159,27 +149,6 @@ namespace Zenject
             return value;
         }
 
-        public TContract TryResolve<TContract>() where TContract : class
-        {
-            return (TContract) TryResolve(typeof(TContract));
-        }
-
-        public object TryResolve(Type contractType)
-        {
-            object value;
-            return TryResolveCore(contractType, null, null, out value) ? value : null;
-        }
-
-        public List<TContract> ResolveAll<TContract>()
-        {
-            List<TContract> all = _bindings.Where(b => b.Matches(typeof(TContract), null, null)).Select(b => (TContract) Provide(b, null)).ToList();
-            if (_parent != null)
-            {
-                all.AddRange(_parent.ResolveAll<TContract>());
-            }
-            return all;
-        }
-
         public T Instantiate<T>()
         {
             return (T) Instantiate(typeof(T), null);
@@ -207,11 +176,6 @@ namespace Zenject
             return component;
         }
 
-        public GameObject InstantiatePrefab(Object prefab)
-        {
-            return InstantiatePrefab(prefab, null);
-        }
-
         public GameObject InstantiatePrefab(Object prefab, Transform parent)
         {
             Assert.That(prefab != null, "Null prefab given to InstantiatePrefab.");
@@ -233,11 +197,6 @@ namespace Zenject
                 clone.SetActive(true);
             }
             return clone;
-        }
-
-        public T InstantiatePrefabForComponent<T>(Object prefab)
-        {
-            return InstantiatePrefabForComponent<T>(prefab, null);
         }
 
         public T InstantiatePrefabForComponent<T>(Object prefab, Transform parent)
@@ -439,7 +398,7 @@ namespace Zenject
 
         internal static Type FactoryInterface(Type[] paramTypes, Type valueType)
         {
-            Type[] definitions = {typeof(IFactory<>), typeof(IFactory<,>), typeof(IFactory<,,>), typeof(IFactory<,,,>)};
+            Type[] definitions = {typeof(IFactory<>), typeof(IFactory<,>), typeof(IFactory<,,>)};
             return definitions[paramTypes.Length].MakeGenericType(paramTypes.Concat(new[] {valueType}).ToArray());
         }
 

@@ -18,11 +18,6 @@ namespace Zenject
         TValue Create(TParam1 param1, TParam2 param2);
     }
 
-    public interface IFactory<TParam1, TParam2, TParam3, TValue>
-    {
-        TValue Create(TParam1 param1, TParam2 param2, TParam3 param3);
-    }
-
     internal interface IBoundFactory
     {
         void Attach(Func<object[], object> create);
@@ -70,21 +65,6 @@ namespace Zenject
         public virtual TValue Create(TParam1 param1, TParam2 param2)
         {
             return (TValue) FactoryRunner.Run(_create, this, param1, param2);
-        }
-    }
-
-    public class Factory<TParam1, TParam2, TParam3, TValue> : IFactory<TParam1, TParam2, TParam3, TValue>, IBoundFactory
-    {
-        private Func<object[], object> _create;
-
-        void IBoundFactory.Attach(Func<object[], object> create)
-        {
-            _create = create;
-        }
-
-        public virtual TValue Create(TParam1 param1, TParam2 param2, TParam3 param3)
-        {
-            return (TValue) FactoryRunner.Run(_create, this, param1, param2, param3);
         }
     }
 
