@@ -5,23 +5,13 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13
+        Android = 11
     }
 
     public enum SystemLanguage
     {
-        English = 10,
-        French = 14,
-        German = 15,
-        Italian = 21,
-        Portuguese = 28,
-        Russian = 30,
-        Spanish = 34,
-        Unknown = 42
+        English = 10
     }
 
     public static class Application
@@ -43,16 +33,6 @@ namespace UnityEngine
             get { return true; }
         }
 
-        public static bool isEditor
-        {
-            get { return false; }
-        }
-
-        public static bool isMobilePlatform
-        {
-            get { return true; }
-        }
-
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
@@ -61,18 +41,6 @@ namespace UnityEngine
         {
             get { return AppContext.BaseDirectory; }
         }
-
-        public static string persistentDataPath
-        {
-            get { return System.IO.Path.Combine(System.IO.Path.GetTempPath(), "zombies"); }
-        }
-
-        public static string streamingAssetsPath
-        {
-            get { return System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
-        }
-
-        public static bool runInBackground { get; set; }
 
         public static string lastOpenedUrl { get; private set; }
 
@@ -101,30 +69,11 @@ namespace UnityEngine
 
         public static int height { get; set; } = 720;
 
-        public static float dpi { get; set; } = 320f;
-
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-
-        public static Rect safeArea
-        {
-            get { return new Rect(0f, 0f, width, height); }
-        }
-    }
-
-    public enum ScreenOrientation
-    {
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5
     }
 
     public static class SleepTimeout
     {
-        public const int NeverSleep = -1;
         public const int SystemSetting = -2;
     }
 

@@ -3,14 +3,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
-    }
-
     public sealed class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
@@ -21,19 +13,7 @@ namespace UnityEngine
 
         public float nearClipPlane { get; set; } = 0.3f;
 
-        public float farClipPlane { get; set; } = 1000f;
-
-        public float depth { get; set; }
-
-        public int cullingMask { get; set; } = -1;
-
-        public Color backgroundColor { get; set; }
-
-        public CameraClearFlags clearFlags { get; set; }
-
         public RenderTexture targetTexture { get; set; }
-
-        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
         public int pixelWidth
         {
@@ -58,10 +38,6 @@ namespace UnityEngine
         public static Camera[] allCameras
         {
             get { return FindObjectsOfType<Camera>(); }
-        }
-
-        public void Render()
-        {
         }
 
         private float HalfHeightAt(float distance)
@@ -124,36 +100,10 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
-    }
-
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-
         public Camera worldCamera { get; set; }
-
-        public float scaleFactor { get; set; } = 1f;
-
-        public int sortingOrder { get; set; }
-
-        public bool overrideSorting { get; set; }
-
-        public float planeDistance { get; set; } = 100f;
-
-        public Canvas rootCanvas
-        {
-            get { return GetComponentsInParent<Canvas>().LastOrDefault() ?? this; }
-        }
-
-        public static void ForceUpdateCanvases()
-        {
-        }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -168,21 +118,7 @@ namespace UnityEngine
 
         public bool interactable { get; set; } = true;
 
-        public bool blocksRaycasts { get; set; } = true;
-
         public bool ignoreParentGroups { get; set; }
-    }
-
-    public sealed class CanvasRenderer : Component
-    {
-        public void SetAlpha(float alpha)
-        {
-        }
-
-        public float GetAlpha()
-        {
-            return 1f;
-        }
     }
 
     public sealed class ParticleSystem : Component
@@ -203,11 +139,6 @@ namespace UnityEngine
             {
                 color = gradient.Evaluate(0f);
                 this.gradient = gradient;
-            }
-
-            public static implicit operator MinMaxGradient(Color color)
-            {
-                return new MinMaxGradient(color);
             }
 
             public static implicit operator MinMaxGradient(Gradient gradient)
@@ -232,21 +163,6 @@ namespace UnityEngine
             }
         }
 
-        public struct MinMaxCurve
-        {
-            public float constant { get; set; }
-
-            public MinMaxCurve(float constant)
-            {
-                this.constant = constant;
-            }
-
-            public static implicit operator MinMaxCurve(float constant)
-            {
-                return new MinMaxCurve(constant);
-            }
-        }
-
         public struct MainModule
         {
             private readonly ParticleSystem _system;
@@ -262,72 +178,14 @@ namespace UnityEngine
                 set { _system._startColor = value; }
             }
 
-            public MinMaxCurve startSize
-            {
-                get { return _system._startSize; }
-                set { _system._startSize = value; }
-            }
-
-            public MinMaxCurve startLifetime
-            {
-                get { return _system._startLifetime; }
-                set { _system._startLifetime = value; }
-            }
-
-            public MinMaxCurve startSpeed
-            {
-                get { return _system._startSpeed; }
-                set { _system._startSpeed = value; }
-            }
-
             public float duration
             {
                 get { return _system.duration; }
                 set { _system.duration = value; }
             }
-
-            public bool loop
-            {
-                get { return _system.loop; }
-                set { _system.loop = value; }
-            }
-
-            public float simulationSpeed
-            {
-                get { return _system._simulationSpeed; }
-                set { _system._simulationSpeed = value; }
-            }
-        }
-
-        public struct EmissionModule
-        {
-            private readonly ParticleSystem _system;
-
-            internal EmissionModule(ParticleSystem system)
-            {
-                _system = system;
-            }
-
-            public bool enabled
-            {
-                get { return _system._emissionEnabled; }
-                set { _system._emissionEnabled = value; }
-            }
-
-            public MinMaxCurve rateOverTime
-            {
-                get { return _system._rateOverTime; }
-                set { _system._rateOverTime = value; }
-            }
         }
 
         [SerializeField] private MinMaxGradient _startColor = new MinMaxGradient(Color.white);
-        [SerializeField] private MinMaxCurve _startSize = new MinMaxCurve(1f);
-        [SerializeField] private MinMaxCurve _startLifetime = new MinMaxCurve(1f);
-        [SerializeField] private MinMaxCurve _startSpeed = new MinMaxCurve(1f);
-        [SerializeField] private bool _emissionEnabled = true;
-        [SerializeField] private MinMaxCurve _rateOverTime = new MinMaxCurve(10f);
-        [SerializeField] private float _simulationSpeed = 1f;
         [SerializeField] private MinMaxGradient _colorOverLifetime = new MinMaxGradient(new Gradient());
         private float _playStarted = -1f;
 
@@ -341,12 +199,6 @@ namespace UnityEngine
             set { _startColor = new MinMaxGradient(value); }
         }
 
-        public float startSize
-        {
-            get { return _startSize.constant; }
-            set { _startSize = new MinMaxCurve(value); }
-        }
-
         public MainModule main
         {
             get { return new MainModule(this); }
@@ -357,24 +209,9 @@ namespace UnityEngine
             get { return new ColorOverLifetimeModule(this); }
         }
 
-        public EmissionModule emission
-        {
-            get { return new EmissionModule(this); }
-        }
-
         public bool isPlaying
         {
             get { return _playStarted >= 0f && (loop || Time.time - _playStarted < duration); }
-        }
-
-        public bool isStopped
-        {
-            get { return !isPlaying; }
-        }
-
-        public int particleCount
-        {
-            get { return 0; }
         }
 
         public void Play()
@@ -404,33 +241,7 @@ namespace UnityEngine
             _playStarted = -1f;
         }
 
-        public void Clear()
-        {
-        }
-
         public void Clear(bool withChildren)
-        {
-        }
-
-        public void Pause()
-        {
-        }
-
-        public void Emit(int count)
-        {
-        }
-
-        public bool IsAlive()
-        {
-            return isPlaying;
-        }
-
-        public bool IsAlive(bool withChildren)
-        {
-            return isPlaying;
-        }
-
-        public void Simulate(float t)
         {
         }
     }

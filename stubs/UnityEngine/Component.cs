@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Component and Behaviour (the Unity engine is not available outside Unity).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -39,20 +38,9 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return gameObject.tag; }
-            set { gameObject.tag = value; }
-        }
-
         public bool CompareTag(string tag)
         {
             return gameObject.CompareTag(tag);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return gameObject.GetComponent(type);
         }
 
         public T GetComponent<T>()
@@ -60,29 +48,9 @@ namespace UnityEngine
             return gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(string type)
-        {
-            return gameObject.GetComponent(type);
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            return gameObject.TryGetComponent(out component);
-        }
-
         public T[] GetComponents<T>()
         {
             return gameObject.GetComponents<T>();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return gameObject.GetComponents(type);
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            gameObject.GetComponents(results);
         }
 
         public T GetComponentInChildren<T>()
@@ -93,16 +61,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return gameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return gameObject.GetComponentInChildren(type);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            return gameObject.GetComponentInChildren(type, includeInactive);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -120,54 +78,14 @@ namespace UnityEngine
             return gameObject.GetComponentsInChildren(type, includeInactive);
         }
 
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return gameObject.GetComponentsInChildren(type);
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            gameObject.GetComponentsInChildren(includeInactive, results);
-        }
-
         public T GetComponentInParent<T>()
         {
             return gameObject.GetComponentInParent<T>();
         }
 
-        public Component GetComponentInParent(Type type)
-        {
-            return gameObject.GetComponentInParent(type);
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return gameObject.GetComponentsInParent<T>();
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            return gameObject.GetComponentsInParent<T>(includeInactive);
-        }
-
         public void SendMessage(string methodName)
         {
             gameObject.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            gameObject.SendMessage(methodName, value);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            gameObject.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            gameObject.BroadcastMessage(methodName);
         }
     }
 

@@ -16,11 +16,6 @@ namespace UnityEngine
             set { _enabled = value; }
         }
 
-        public bool isVisible
-        {
-            get { return _enabled && gameObject.activeInHierarchy; }
-        }
-
         public Material material
         {
             get { return _materials.Length > 0 ? _materials[0] : null; }
@@ -45,43 +40,9 @@ namespace UnityEngine
             set { _materials = value; }
         }
 
-        public Bounds bounds
-        {
-            get { return new Bounds(transform.position, transform.lossyScale); }
-        }
-
-        public int sortingOrder { get; set; }
-
-        public string sortingLayerName { get; set; }
-
         public int lightmapIndex { get; set; } = -1;
 
         public Vector4 lightmapScaleOffset { get; set; }
-
-        public bool receiveShadows { get; set; }
-
-        public void SetPropertyBlock(MaterialPropertyBlock properties)
-        {
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock properties)
-        {
-        }
-    }
-
-    public sealed class MaterialPropertyBlock
-    {
-        public void SetColor(string name, Color value)
-        {
-        }
-
-        public void SetFloat(string name, float value)
-        {
-        }
-    }
-
-    public class MeshRenderer : Renderer
-    {
     }
 
     public class SkinnedMeshRenderer : Renderer
@@ -95,69 +56,6 @@ namespace UnityEngine
 
     public sealed class SpriteRenderer : Renderer
     {
-        [SerializeField] private Sprite _sprite;
-        [SerializeField] private Color _color = Color.white;
-
-        public Sprite sprite
-        {
-            get { return _sprite; }
-            set { _sprite = value; }
-        }
-
-        public Color color
-        {
-            get { return _color; }
-            set { _color = value; }
-        }
-
-        public bool flipX { get; set; }
-
-        public bool flipY { get; set; }
-    }
-
-    public sealed class LineRenderer : Renderer
-    {
-        private Vector3[] _positions = new Vector3[0];
-
-        public int positionCount
-        {
-            get { return _positions.Length; }
-            set { Array.Resize(ref _positions, value); }
-        }
-
-        public Color startColor { get; set; }
-
-        public Color endColor { get; set; }
-
-        public float startWidth { get; set; }
-
-        public float endWidth { get; set; }
-
-        public bool useWorldSpace { get; set; }
-
-        public void SetPosition(int index, Vector3 position)
-        {
-            _positions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return _positions[index];
-        }
-
-        public void SetPositions(Vector3[] positions)
-        {
-            _positions = positions.ToArray();
-        }
-    }
-
-    public sealed class TrailRenderer : Renderer
-    {
-        public float time { get; set; }
-
-        public void Clear()
-        {
-        }
     }
 
     public sealed class MeshFilter : Component
@@ -186,10 +84,6 @@ namespace UnityEngine
             get { return _text; }
             set { _text = value; }
         }
-
-        public Color color { get; set; } = Color.white;
-
-        public int fontSize { get; set; }
     }
 
     public class Collider : Component
@@ -208,11 +102,6 @@ namespace UnityEngine
         {
             get { return _isTrigger; }
             set { _isTrigger = value; }
-        }
-
-        public Rigidbody attachedRigidbody
-        {
-            get { return GetComponentInParent<Rigidbody>(); }
         }
 
         public virtual Bounds bounds
@@ -273,37 +162,13 @@ namespace UnityEngine
         }
     }
 
-    public sealed class CapsuleCollider : Collider
-    {
-        public Vector3 center { get; set; }
-
-        public float radius { get; set; } = 0.5f;
-
-        public float height { get; set; } = 2f;
-    }
-
-    public sealed class MeshCollider : Collider
-    {
-        public Mesh sharedMesh { get; set; }
-
-        public bool convex { get; set; }
-    }
-
     public sealed class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
 
-        public Vector3 angularVelocity { get; set; }
-
         public bool isKinematic { get; set; }
 
         public bool useGravity { get; set; } = true;
-
-        public float mass { get; set; } = 1f;
-
-        public float drag { get; set; }
-
-        public RigidbodyConstraints constraints { get; set; }
 
         public Vector3 position
         {
@@ -317,62 +182,15 @@ namespace UnityEngine
             set { transform.rotation = value; }
         }
 
-        public void AddForce(Vector3 force)
-        {
-            velocity += force / mass;
-        }
-
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            velocity += mode == ForceMode.VelocityChange || mode == ForceMode.Acceleration ? force : force / mass;
-        }
-
-        public void MovePosition(Vector3 position)
-        {
-            transform.position = position;
-        }
-
         public void MoveRotation(Quaternion rotation)
         {
             transform.rotation = rotation;
         }
     }
 
-    public enum ForceMode
-    {
-        Force = 0,
-        Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
-    }
-
-    [Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0,
-        FreezePositionX = 2,
-        FreezePositionY = 4,
-        FreezePositionZ = 8,
-        FreezeRotationX = 16,
-        FreezeRotationY = 32,
-        FreezeRotationZ = 64,
-        FreezePosition = 14,
-        FreezeRotation = 112,
-        FreezeAll = 126
-    }
-
     public sealed class CharacterController : Collider
     {
-        public bool isGrounded
-        {
-            get { return true; }
-        }
-
         public Vector3 velocity { get; private set; }
-
-        public float radius { get; set; } = 0.5f;
-
-        public float height { get; set; } = 2f;
 
         public Vector3 center { get; set; }
 
@@ -384,28 +202,17 @@ namespace UnityEngine
             velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
             return CollisionFlags.None;
         }
-
-        public bool SimpleMove(Vector3 speed)
-        {
-            Move(speed * Time.deltaTime);
-            return true;
-        }
     }
 
     [Flags]
     public enum CollisionFlags
     {
-        None = 0,
-        Sides = 1,
-        Above = 2,
-        Below = 4
+        None = 0
     }
 
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-
-        public Vector3 normal { get; set; }
 
         public float distance { get; set; }
 
@@ -415,33 +222,13 @@ namespace UnityEngine
         {
             get { return collider == null ? null : collider.transform; }
         }
-
-        public Rigidbody rigidbody
-        {
-            get { return collider == null ? null : collider.attachedRigidbody; }
-        }
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
-
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-
         private static IEnumerable<Collider> Colliders(int layerMask)
         {
             return Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-        {
-            return Raycast(ray, out hitInfo, float.PositiveInfinity, AllLayers);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(ray, out hitInfo, maxDistance, AllLayers);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
@@ -460,44 +247,9 @@ namespace UnityEngine
             return found;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
-        {
-            RaycastHit hit;
-            return Raycast(new Ray(origin, direction), out hit, maxDistance, AllLayers);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, AllLayers);
-        }
-
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
-        {
-            List<RaycastHit> hits = new List<RaycastHit>();
-            foreach (Collider collider in Colliders(layerMask))
-            {
-                RaycastHit hit;
-                if (collider.Raycast(ray, out hit, maxDistance))
-                {
-                    hits.Add(hit);
-                }
-            }
-            return hits.OrderBy(h => h.distance).ToArray();
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray)
-        {
-            return RaycastAll(ray, float.PositiveInfinity, AllLayers);
-        }
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius)
-        {
-            return OverlapSphere(position, radius, AllLayers);
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
@@ -510,21 +262,7 @@ namespace UnityEngine
     {
         public int fullPathHash { get; set; }
 
-        public int shortNameHash { get; set; }
-
         public float normalizedTime { get; set; }
-
-        public float length { get; set; }
-
-        public bool IsName(string name)
-        {
-            return Animator.StringToHash(name) == shortNameHash || Animator.StringToHash(name) == fullPathHash;
-        }
-
-        public bool IsTag(string tag)
-        {
-            return false;
-        }
     }
 
     public class Animator : Behaviour
@@ -535,12 +273,6 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
 
         public float speed { get; set; } = 1f;
-
-        public bool applyRootMotion { get; set; }
-
-        public Avatar avatar { get; set; }
-
-        public AnimatorCullingMode cullingMode { get; set; }
 
         public static int StringToHash(string name)
         {
@@ -560,24 +292,9 @@ namespace UnityEngine
             _parameters[StringToHash(name)] = true;
         }
 
-        public void SetTrigger(int id)
-        {
-            _parameters[id] = true;
-        }
-
-        public void ResetTrigger(string name)
-        {
-            _parameters[StringToHash(name)] = false;
-        }
-
         public void SetBool(string name, bool value)
         {
             _parameters[StringToHash(name)] = value;
-        }
-
-        public void SetBool(int id, bool value)
-        {
-            _parameters[id] = value;
         }
 
         public bool GetBool(string name)
@@ -591,51 +308,10 @@ namespace UnityEngine
             _parameters[StringToHash(name)] = value;
         }
 
-        public void SetFloat(int id, float value)
-        {
-            _parameters[id] = value;
-        }
-
-        public void SetFloat(string name, float value, float dampTime, float deltaTime)
-        {
-            _parameters[StringToHash(name)] = value;
-        }
-
         public float GetFloat(string name)
         {
             object value;
             return _parameters.TryGetValue(StringToHash(name), out value) && value is float ? (float) value : 0f;
-        }
-
-        public void SetInteger(string name, int value)
-        {
-            _parameters[StringToHash(name)] = value;
-        }
-
-        public void SetInteger(int id, int value)
-        {
-            _parameters[id] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            object value;
-            return _parameters.TryGetValue(StringToHash(name), out value) && value is int ? (int) value : 0;
-        }
-
-        public void Play(string stateName)
-        {
-            _state = StringToHash(stateName);
-        }
-
-        public void Play(string stateName, int layer)
-        {
-            Play(stateName);
-        }
-
-        public void Play(string stateName, int layer, float normalizedTime)
-        {
-            Play(stateName);
         }
 
         public void Play(int stateNameHash, int layer, float normalizedTime)
@@ -643,97 +319,21 @@ namespace UnityEngine
             _state = stateNameHash;
         }
 
-        public void CrossFade(string stateName, float normalizedTransitionDuration)
-        {
-            Play(stateName);
-        }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer)
-        {
-            Play(stateName);
-        }
-
-        public void Rebind()
-        {
-            _parameters.Clear();
-        }
-
-        public void Update(float deltaTime)
-        {
-        }
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo {fullPathHash = _state, shortNameHash = _state, normalizedTime = 1f};
+            return new AnimatorStateInfo {fullPathHash = _state, normalizedTime = 1f};
         }
-
-        public void SetLayerWeight(int layerIndex, float weight)
-        {
-        }
-    }
-
-    public enum AnimatorCullingMode
-    {
-        AlwaysAnimate,
-        CullUpdateTransforms,
-        CullCompletely
-    }
-
-    public class Avatar : Object
-    {
     }
 
     public sealed class AnimationState
     {
-        public string name { get; set; }
-
-        public float speed { get; set; } = 1f;
-
-        public float time { get; set; }
-
-        public float normalizedTime { get; set; }
-
-        public float length { get; set; }
-
-        public WrapMode wrapMode { get; set; }
-
-        public AnimationClip clip { get; set; }
-    }
-
-    public enum WrapMode
-    {
-        Once = 1,
-        Loop = 2,
-        PingPong = 4,
-        Default = 0,
-        ClampForever = 8
     }
 
     public sealed class Animation : Behaviour, System.Collections.IEnumerable
     {
         private readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
 
-        public AnimationClip clip { get; set; }
-
-        public bool playAutomatically { get; set; } = true;
-
-        public WrapMode wrapMode { get; set; }
-
         public bool isPlaying { get; private set; }
-
-        public AnimationState this[string name]
-        {
-            get
-            {
-                AnimationState state;
-                if (!_states.TryGetValue(name, out state))
-                {
-                    state = new AnimationState {name = name};
-                    _states[name] = state;
-                }
-                return state;
-            }
-        }
 
         public bool Play()
         {
@@ -747,41 +347,12 @@ namespace UnityEngine
             return true;
         }
 
-        public bool Play(PlayMode mode)
-        {
-            return Play();
-        }
-
-        public void CrossFade(string animation)
-        {
-            Play(animation);
-        }
-
         public void Stop()
         {
             isPlaying = false;
         }
 
-        public void Stop(string name)
-        {
-            isPlaying = false;
-        }
-
-        public bool IsPlaying(string name)
-        {
-            return false;
-        }
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            this[newName].clip = clip;
-        }
-
         public void Rewind()
-        {
-        }
-
-        public void Sample()
         {
         }
 
@@ -789,12 +360,6 @@ namespace UnityEngine
         {
             return _states.Values.GetEnumerator();
         }
-    }
-
-    public enum PlayMode
-    {
-        StopSameLayer = 0,
-        StopAll = 4
     }
 
     public sealed class AudioSource : Behaviour
@@ -811,8 +376,6 @@ namespace UnityEngine
 
         public bool playOnAwake { get; set; } = true;
 
-        public float time { get; set; }
-
         public float spatialBlend { get; set; }
 
         public bool isPlaying { get; private set; }
@@ -820,20 +383,6 @@ namespace UnityEngine
         public void Play()
         {
             isPlaying = clip != null && loop;
-        }
-
-        public void Play(ulong delay)
-        {
-            Play();
-        }
-
-        public void PlayDelayed(float delay)
-        {
-            Play();
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
@@ -844,61 +393,11 @@ namespace UnityEngine
         {
             isPlaying = false;
         }
-
-        public void Pause()
-        {
-            isPlaying = false;
-        }
-
-        public void UnPause()
-        {
-            Play();
-        }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
-        {
-        }
-    }
-
-    public sealed class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-
-        public static bool pause { get; set; }
-    }
-
-    public sealed class Light : Behaviour
-    {
-        public Color color { get; set; } = Color.white;
-
-        public float intensity { get; set; } = 1f;
-
-        public float range { get; set; } = 10f;
-
-        public LightType type { get; set; }
-
-        public LightShadows shadows { get; set; }
-    }
-
-    public enum LightType
-    {
-        Spot,
-        Directional,
-        Point
-    }
-
-    public enum LightShadows
-    {
-        None,
-        Hard,
-        Soft
     }
 
     public static class Gizmos
     {
         public static Color color { get; set; }
-
-        public static Matrix4x4 matrix { get; set; }
 
         public static void DrawLine(Vector3 from, Vector3 to)
         {
@@ -917,14 +416,6 @@ namespace UnityEngine
         }
 
         public static void DrawWireCube(Vector3 center, Vector3 size)
-        {
-        }
-
-        public static void DrawRay(Vector3 from, Vector3 direction)
-        {
-        }
-
-        public static void DrawIcon(Vector3 center, string name)
         {
         }
     }

@@ -9,17 +9,8 @@ namespace UnityEngine
 {
     public static class EngineLoop
     {
-        private class InvokeEntry
-        {
-            public MonoBehaviour owner;
-            public string methodName;
-            public float time;
-            public float repeatRate;
-        }
-
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
-        private static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
         private static readonly List<KeyValuePair<Object, float>> _destroyQueue = new List<KeyValuePair<Object, float>>();
 
         public static event Action endOfFrame;
@@ -40,11 +31,10 @@ namespace UnityEngine
                     object result = behaviour.CallMessage("Start");
                     if (result is IEnumerator routine && behaviour.isActiveAndEnabled)
                     {
-                        StartCoroutine(behaviour, routine, null);
+                        StartCoroutine(behaviour, routine);
                     }
                 }
             }
-            RunInvokes();
             CallOnStarted("FixedUpdate");
             PhysicsStep.Run(deltaTime);
             CallOnStarted("Update");
@@ -90,9 +80,9 @@ namespace UnityEngine
             }
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine coroutine = new Coroutine {owner = owner, root = routine, methodName = methodName};
+            Coroutine coroutine = new Coroutine {owner = owner, root = routine};
             coroutine.stack.Push(routine);
             _coroutines.Add(coroutine);
             Advance(coroutine);
@@ -175,57 +165,11 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, string methodName)
-        {
-            foreach (Coroutine coroutine in _coroutines.Where(c => c.owner == owner && c.methodName == methodName))
-            {
-                coroutine.done = true;
-            }
-        }
-
         internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine coroutine in _coroutines.Where(c => ReferenceEquals(c.owner, owner)))
             {
                 coroutine.done = true;
-            }
-        }
-
-        internal static void Invoke(MonoBehaviour owner, string methodName, float time, float repeatRate)
-        {
-            _invokes.Add(new InvokeEntry {owner = owner, methodName = methodName, time = Time.time + time, repeatRate = repeatRate});
-        }
-
-        internal static void CancelInvokes(MonoBehaviour owner, string methodName)
-        {
-            _invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (methodName == null || i.methodName == methodName));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            return _invokes.Any(i => ReferenceEquals(i.owner, owner) && (methodName == null || i.methodName == methodName));
-        }
-
-        private static void RunInvokes()
-        {
-            foreach (InvokeEntry entry in _invokes.ToList())
-            {
-                if (entry.time > Time.time || !_invokes.Contains(entry))
-                {
-                    continue;
-                }
-                if (entry.repeatRate > 0f)
-                {
-                    entry.time += entry.repeatRate;
-                }
-                else
-                {
-                    _invokes.Remove(entry);
-                }
-                if (entry.owner.isActiveAndEnabled || entry.repeatRate <= 0f)
-                {
-                    entry.owner.InvokeMessage(entry.methodName, null);
-                }
             }
         }
 
@@ -337,7 +281,6 @@ namespace UnityEngine
             DestroyAll(go => true);
             _behaviours.Clear();
             _coroutines.Clear();
-            _invokes.Clear();
             _destroyQueue.Clear();
             Time.Reset();
             SceneManagement.SceneManager.Reset();

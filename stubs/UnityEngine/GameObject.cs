@@ -66,8 +66,6 @@ namespace UnityEngine
 
         public Scene scene { get; internal set; }
 
-        public bool isStatic { get; set; }
-
         public bool activeSelf
         {
             get { return _activeSelf; }
@@ -79,13 +77,6 @@ namespace UnityEngine
             {
                 return _activeSelf && !isDestroyed && !isAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
             }
-        }
-
-        [Obsolete]
-        public bool active
-        {
-            get { return activeInHierarchy; }
-            set { SetActive(value); }
         }
 
         internal static IEnumerable<GameObject> AllObjects()
@@ -231,17 +222,6 @@ namespace UnityEngine
             return (T) (object) GetComponent(typeof(T));
         }
 
-        public Component GetComponent(string type)
-        {
-            return _components.FirstOrDefault(c => c.GetType().Name == type && !c.isDestroyed);
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public Component[] GetComponents(Type type)
         {
             return _components.Where(c => type.IsInstanceOfType(c) && !c.isDestroyed).ToArray();
@@ -250,12 +230,6 @@ namespace UnityEngine
         public T[] GetComponents<T>()
         {
             return GetComponents(typeof(T)).Cast<T>().ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
         }
 
         public Component GetComponentInChildren(Type type)
@@ -286,11 +260,6 @@ namespace UnityEngine
                 .ToArray();
         }
 
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return GetComponentsInChildren<T>(false);
@@ -299,12 +268,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
         }
 
         public Component GetComponentInParent(Type type)
@@ -328,11 +291,6 @@ namespace UnityEngine
                 }
             }
             return found.ToArray();
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
         }
 
         public T[] GetComponentsInParent<T>(bool includeInactive)
@@ -371,24 +329,6 @@ namespace UnityEngine
             }
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            foreach (Transform t in transform.SelfAndDescendants())
-            {
-                t.gameObject.SendMessage(methodName, parameter, options);
-            }
-        }
-
         public static GameObject Find(string name)
         {
             if (name.Contains("/"))
@@ -400,44 +340,10 @@ namespace UnityEngine
             }
             return AllObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
         }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindGameObjectsWithTag(tag).FirstOrDefault();
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return AllObjects().Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            GameObject go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>();
-            return go;
-        }
     }
 
     public enum SendMessageOptions
     {
-        RequireReceiver,
-        DontRequireReceiver
-    }
-
-    public enum PrimitiveType
-    {
-        Sphere,
-        Capsule,
-        Cylinder,
-        Cube,
-        Plane,
-        Quad
+        RequireReceiver
     }
 }

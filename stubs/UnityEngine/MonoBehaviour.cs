@@ -13,13 +13,6 @@ namespace UnityEngine
         internal bool awakened;
         internal bool started;
 
-        public bool useGUILayout { get; set; }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
-
         internal static MethodInfo FindMessage(Type type, string name)
         {
             KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, name);
@@ -122,7 +115,6 @@ namespace UnityEngine
         internal override void OnDestroyed()
         {
             EngineLoop.StopCoroutines(this);
-            EngineLoop.CancelInvokes(this, null);
             if (awakened)
             {
                 CallMessage("OnDestroy");
@@ -140,23 +132,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!", this);
                 return null;
             }
-            return EngineLoop.StartCoroutine(this, routine, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo method = FindMessage(GetType(), methodName);
-            IEnumerator routine = (IEnumerator) method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] {value});
-            if (!gameObject.activeInHierarchy)
-            {
-                return null;
-            }
-            return EngineLoop.StartCoroutine(this, routine, methodName);
+            return EngineLoop.StartCoroutine(this, routine);
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -169,44 +145,9 @@ namespace UnityEngine
             EngineLoop.StopCoroutine(this, routine);
         }
 
-        public void StopCoroutine(string methodName)
-        {
-            EngineLoop.StopCoroutine(this, methodName);
-        }
-
         public void StopAllCoroutines()
         {
             EngineLoop.StopCoroutines(this);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            EngineLoop.Invoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            EngineLoop.Invoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            EngineLoop.CancelInvokes(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            EngineLoop.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return EngineLoop.IsInvoking(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return EngineLoop.IsInvoking(this, null);
         }
     }
 
@@ -219,7 +160,6 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal MonoBehaviour owner;
         internal IEnumerator root;
-        internal string methodName;
         internal bool done;
         internal int readyFrame;
         internal Func<bool> ready;
@@ -237,10 +177,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 
@@ -263,36 +199,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float _until;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            _until = Time.realtimeSinceStartup + time;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return Time.realtimeSinceStartup < _until; }
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !_predicate(); }
-        }
-    }
-
     public sealed class WaitWhile : CustomYieldInstruction
     {
         private readonly Func<bool> _predicate;
@@ -311,15 +217,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
-
-        public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed;
 

@@ -3,8 +3,7 @@ namespace UnityEngine
 {
     public enum ParticleSystemStopBehavior
     {
-        StopEmittingAndClear,
-        StopEmitting
+        StopEmittingAndClear
     }
 
     public static class ParticleSystemStopExtensions

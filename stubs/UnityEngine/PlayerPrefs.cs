@@ -23,30 +23,9 @@ namespace UnityEngine
             return _values.TryGetValue(key, out value) && value is int ? (int) value : defaultValue;
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            _values[key] = value;
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object value;
-            return _values.TryGetValue(key, out value) && value is float ? (float) value : defaultValue;
-        }
-
         public static void SetString(string key, string value)
         {
             _values[key] = value;
-        }
-
-        public static string GetString(string key)
-        {
-            return GetString(key, string.Empty);
         }
 
         public static string GetString(string key, string defaultValue)

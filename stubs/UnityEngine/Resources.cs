@@ -22,11 +22,6 @@ namespace UnityEngine
             return (T) Load(path, typeof(T));
         }
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             Object asset;
@@ -67,17 +62,6 @@ namespace UnityEngine
             ResourceRequest request = new ResourceRequest {asset = Load<T>(path)};
             request.Finish();
             return request;
-        }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation operation = new AsyncOperation();
-            operation.Finish();
-            return operation;
-        }
-
-        public static void UnloadAsset(Object assetToUnload)
-        {
         }
 
         private static string FindFile(string path)

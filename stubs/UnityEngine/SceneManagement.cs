@@ -42,11 +42,6 @@ namespace UnityEngine.SceneManagement
 
         public static event Action<Scene> sceneUnloaded;
 
-        public static int sceneCountInBuildSettings
-        {
-            get { return _builders.Count; }
-        }
-
         public static void RegisterScene(int buildIndex, string name, Action build)
         {
             _builders[buildIndex] = new KeyValuePair<string, Action>(name, build);
@@ -75,28 +70,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             LoadScene(IndexOf(sceneName), mode);
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            LoadScene(sceneBuildIndex);
-            _pendingOperation = new AsyncOperation();
-            return _pendingOperation;
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            return LoadSceneAsync(sceneBuildIndex);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(IndexOf(sceneName));
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-        {
-            return LoadSceneAsync(IndexOf(sceneName));
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)
@@ -136,7 +109,6 @@ namespace UnityEngine.SceneManagement
             }
             KeyValuePair<string, Action> builder = _builders[index];
             _activeScene = new Scene {name = builder.Key, buildIndex = index, isLoaded = true};
-            Time.levelLoadTime = Time.time;
             builder.Value();
             sceneLoaded?.Invoke(_activeScene, LoadSceneMode.Single);
             operation?.Finish();

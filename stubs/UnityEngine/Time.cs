@@ -13,30 +13,11 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup { get; private set; }
 
-        public static float timeSinceLevelLoad
-        {
-            get { return time - levelLoadTime; }
-        }
-
         public static float fixedDeltaTime { get; set; } = 0.02f;
-
-        public static float fixedTime
-        {
-            get { return time; }
-        }
-
-        public static float smoothDeltaTime
-        {
-            get { return deltaTime; }
-        }
 
         public static float timeScale { get; set; } = 1f;
 
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-
         public static int frameCount { get; private set; }
-
-        internal static float levelLoadTime;
 
         internal static void Advance(float unscaled)
         {
@@ -62,7 +43,6 @@ namespace UnityEngine
             realtimeSinceStartup = 0f;
             frameCount = 0;
             timeScale = 1f;
-            levelLoadTime = 0f;
         }
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine.EventSystems
     {
         private static readonly List<EventSystem> _systems = new List<EventSystem>();
 
-        private GameObject _currentSelected;
         private bool _selectionGuard;
 
         public static EventSystem current
@@ -34,11 +33,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public GameObject currentSelectedGameObject
-        {
-            get { return _currentSelected; }
-        }
-
         public bool alreadySelecting
         {
             get { return _selectionGuard; }
@@ -52,18 +46,7 @@ namespace UnityEngine.EventSystems
                 return;
             }
             _selectionGuard = true;
-            _currentSelected = selected;
             _selectionGuard = false;
-        }
-
-        public bool IsPointerOverGameObject()
-        {
-            return PointerInput.HitUiObject() != null;
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return IsPointerOverGameObject();
         }
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)

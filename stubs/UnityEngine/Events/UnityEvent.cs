@@ -9,10 +9,6 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
     [Serializable]
     public abstract class UnityEventBase
     {
@@ -75,11 +71,6 @@ namespace UnityEngine.Events
         {
             return m_PersistentCalls.Count;
         }
-
-        public int listenerCount
-        {
-            get { return _listeners.Count; }
-        }
     }
 
     [Serializable]
@@ -113,39 +104,12 @@ namespace UnityEngine.Events
             AddDelegate(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveDelegate(call);
-        }
-
         public void Invoke(T0 arg0)
         {
             InvokePersistent(arg0);
             foreach (Delegate listener in Listeners())
             {
                 ((UnityAction<T0>) listener)(arg0);
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call)
-        {
-            AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            RemoveDelegate(call);
-        }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (Delegate listener in Listeners())
-            {
-                ((UnityAction<T0, T1>) listener)(arg0, arg1);
             }
         }
     }

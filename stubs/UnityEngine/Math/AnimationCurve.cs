@@ -31,10 +31,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => _keys.Count;
-
-        public Keyframe this[int index] => _keys[index];
-
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             if (timeStart == timeEnd)
@@ -43,59 +39,6 @@ namespace UnityEngine
             }
             var tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
-        }
-
-        public int AddKey(float time, float value)
-        {
-            var index = AddKey(new Keyframe(time, value));
-            if (index < 0 || _keys.Count < 2)
-            {
-                return index;
-            }
-            float slope;
-            if (index == 0)
-            {
-                slope = Slope(_keys[0], _keys[1]);
-            }
-            else if (index == _keys.Count - 1)
-            {
-                slope = Slope(_keys[index - 1], _keys[index]);
-            }
-            else
-            {
-                slope = (Slope(_keys[index - 1], _keys[index]) + Slope(_keys[index], _keys[index + 1])) * 0.5f;
-            }
-            _keys[index] = new Keyframe(time, value, slope, slope);
-            return index;
-        }
-
-        public int AddKey(Keyframe key)
-        {
-            var index = 0;
-            while (index < _keys.Count && _keys[index].time < key.time)
-            {
-                index++;
-            }
-            if (index < _keys.Count && _keys[index].time == key.time)
-            {
-                return -1;
-            }
-            _keys.Insert(index, key);
-            return index;
         }
 
         public float Evaluate(float time)
@@ -131,11 +74,6 @@ namespace UnityEngine
             var t2 = t * t;
             var t3 = t2 * t;
             return (2f * t3 - 3f * t2 + 1f) * from.value + (t3 - 2f * t2 + t) * outSlope + (-2f * t3 + 3f * t2) * to.value + (t3 - t2) * inSlope;
-        }
-
-        private static float Slope(Keyframe a, Keyframe b)
-        {
-            return (b.value - a.value) / (b.time - a.time);
         }
     }
 }

@@ -14,24 +14,6 @@ namespace UnityEngine
             _extents = size * 0.5f;
         }
 
-        public Vector3 center
-        {
-            get => _center;
-            set => _center = value;
-        }
-
-        public Vector3 size
-        {
-            get => _extents * 2f;
-            set => _extents = value * 0.5f;
-        }
-
-        public Vector3 extents
-        {
-            get => _extents;
-            set => _extents = value;
-        }
-
         public Vector3 min
         {
             get => _center - _extents;
@@ -50,32 +32,14 @@ namespace UnityEngine
             _center = min + _extents;
         }
 
-        public bool Contains(Vector3 point)
-        {
-            var lower = min;
-            var upper = max;
-            return lower.x <= point.x && point.x <= upper.x && lower.y <= point.y && point.y <= upper.y && lower.z <= point.z && point.z <= upper.z;
-        }
-
         public void Encapsulate(Vector3 point)
         {
             SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
         }
 
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds._center - bounds._extents);
-            Encapsulate(bounds._center + bounds._extents);
-        }
-
         public bool Intersects(Bounds bounds)
         {
             return min.x <= bounds.max.x && max.x >= bounds.min.x && min.y <= bounds.max.y && max.y >= bounds.min.y && min.z <= bounds.max.z && max.z >= bounds.min.z;
-        }
-
-        public bool IntersectRay(Ray ray)
-        {
-            return IntersectRay(ray, out _);
         }
 
         public bool IntersectRay(Ray ray, out float distance)
@@ -114,32 +78,11 @@ namespace UnityEngine
             return true;
         }
 
-        public void Expand(float amount)
-        {
-            amount *= 0.5f;
-            _extents += new Vector3(amount, amount, amount);
-        }
-
-        public void Expand(Vector3 amount)
-        {
-            _extents += amount * 0.5f;
-        }
-
         public Vector3 ClosestPoint(Vector3 point)
         {
             var lower = min;
             var upper = max;
             return new Vector3(Mathf.Clamp(point.x, lower.x, upper.x), Mathf.Clamp(point.y, lower.y, upper.y), Mathf.Clamp(point.z, lower.z, upper.z));
-        }
-
-        public static bool operator ==(Bounds lhs, Bounds rhs)
-        {
-            return lhs._center == rhs._center && lhs._extents == rhs._extents;
-        }
-
-        public static bool operator !=(Bounds lhs, Bounds rhs)
-        {
-            return !(lhs == rhs);
         }
 
         public bool Equals(Bounds other)

@@ -8,26 +8,6 @@ namespace UnityEngine
         private static readonly object _lock = new object();
         private static readonly string[] _layerNames = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
 
-        private int _mask;
-
-        public int value
-        {
-            get => _mask;
-            set => _mask = value;
-        }
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask._mask;
-        }
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask mask;
-            mask._mask = intVal;
-            return mask;
-        }
-
         public static string LayerToName(int layer)
         {
             if (layer < 0 || layer >= _layerNames.Length)

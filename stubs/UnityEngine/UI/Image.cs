@@ -3,16 +3,7 @@ namespace UnityEngine.UI
 {
     public class Image : Graphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         [SerializeField] private Sprite _sprite;
-        [SerializeField] private Type _type = Type.Simple;
         [SerializeField] private bool _preserveAspect;
         [SerializeField] private float _fillAmount = 1f;
 
@@ -20,12 +11,6 @@ namespace UnityEngine.UI
         {
             get { return _sprite; }
             set { _sprite = value; }
-        }
-
-        public Type type
-        {
-            get { return _type; }
-            set { _type = value; }
         }
 
         public bool preserveAspect
@@ -51,12 +36,5 @@ namespace UnityEngine.UI
 
     public class RawImage : Graphic
     {
-        [SerializeField] private Texture _texture;
-
-        public Texture texture
-        {
-            get { return _texture; }
-            set { _texture = value; }
-        }
     }
 }

@@ -37,12 +37,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public OnChangeEvent onValueChanged
-        {
-            get { return _onValueChanged; }
-            set { _onValueChanged = value; }
-        }
-
         public SubmitEvent onEndEdit
         {
             get { return _onEndEdit; }

@@ -15,14 +15,6 @@ namespace UnityEngine
         {
         }
 
-        public RectOffset(int left, int right, int top, int bottom)
-        {
-            _left = left;
-            _right = right;
-            _top = top;
-            _bottom = bottom;
-        }
-
         public int left
         {
             get { return _left; }

@@ -17,46 +17,10 @@ namespace UnityEngine.UI
         [SerializeField] private float _value;
         [SerializeField] private SliderEvent _onValueChanged = new SliderEvent();
 
-        public float minValue
-        {
-            get { return _minValue; }
-            set
-            {
-                _minValue = value;
-                Set(_value);
-            }
-        }
-
-        public float maxValue
-        {
-            get { return _maxValue; }
-            set
-            {
-                _maxValue = value;
-                Set(_value);
-            }
-        }
-
-        public bool wholeNumbers
-        {
-            get { return _wholeNumbers; }
-            set
-            {
-                _wholeNumbers = value;
-                Set(_value);
-            }
-        }
-
         public virtual float value
         {
             get { return _wholeNumbers ? Mathf.Round(_value) : _value; }
             set { Set(value); }
-        }
-
-        public SliderEvent onValueChanged
-        {
-            get { return _onValueChanged; }
-            set { _onValueChanged = value; }
         }
 
         private void Set(float input)

@@ -114,17 +114,6 @@ namespace UnityEngine.UI
             return _toggles.Any(t => t.isOn);
         }
 
-        public void SetAllTogglesOff()
-        {
-            bool oldAllowSwitchOff = _allowSwitchOff;
-            _allowSwitchOff = true;
-            foreach (Toggle toggle in _toggles.ToList())
-            {
-                toggle.isOn = false;
-            }
-            _allowSwitchOff = oldAllowSwitchOff;
-        }
-
         internal void RegisterToggle(Toggle toggle)
         {
             if (!_toggles.Contains(toggle))
