@@ -1,3 +1,4 @@
+// Stand-in for PlayerPrefsX (a third-party utility script from the Unify Community wiki, not the game's own code): bools kept in PlayerPrefs as 1 or 0.
 using UnityEngine;
 
 public static class PlayerPrefsX
