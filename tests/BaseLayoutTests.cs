@@ -46,35 +46,34 @@ namespace Zaltanix.Zombies.Tests
             return (JObject) GameHost.Server.FindPlayer(game.Project<GameStaticModel>().LocalUserId).DynamicData["rooms"][id];
         }
 
+        // The room's menu, its first slot, the character clicked in the assign widget; both closed.
+        private static RoomModel Staff(TestGame game, string templateId, string character)
+        {
+            RoomModel room = OpenRoomMenu(game, templateId);
+            Click("CharacterSlot0");
+            Click(character);
+            Click("closeButton");
+            Click("closeButton");
+            return room;
+        }
+
         [Fact]
         public void AWorkerAndTheLeaderAssignedInTheRoomMenuStaffTheRoomsOnClientAndServer()
         {
             using (TestGame game = new TestGame())
             {
                 Click("closeButton");
-                RoomModel junkyard = OpenRoomMenu(game, "junkyard");
-                Click("CharacterSlot0");
-                Click("AssignCharacter0");
-                Click("closeButton");
-                Click("closeButton");
+                RoomModel junkyard = Staff(game, "junkyard", "AssignCharacter0");
                 Assert.True(game.RunUntil(() => ServerRoom(game, junkyard.Id)["workers"].Any()));
                 Character farmer = (Character) game.Project<IWarehouse<zaltanix.core.model.character.Character>>().Find((string) ServerRoom(game, junkyard.Id)["workers"][0]);
                 Assert.Equal(junkyard, farmer.AssignedRoom);
 
-                RoomModel warehouse = OpenRoomMenu(game, "warehouse");
-                Click("CharacterSlot0");
-                Click("AssignCharacter1");
-                Click("closeButton");
-                Click("closeButton");
+                RoomModel warehouse = Staff(game, "warehouse", "AssignCharacter1");
                 Assert.True(game.RunUntil(() => ServerRoom(game, warehouse.Id)["fighters"].Any()));
                 Assert.Equal((string) ServerRoom(game, warehouse.Id)["fighters"][0], warehouse.GetFighter(0).Id);
                 Assert.Equal(junkyard, farmer.AssignedRoom);
 
-                RoomModel headquarters = OpenRoomMenu(game, "headquarters");
-                Click("CharacterSlot0");
-                Click("AssignCharacter2");
-                Click("closeButton");
-                Click("closeButton");
+                RoomModel headquarters = Staff(game, "headquarters", "AssignCharacter2");
                 Assert.True(game.RunUntil(() => game.Log.Any(line => line.StartsWith("[GameAnalytics] design Room:Fighters:headquarters:"))));
                 Assert.True(headquarters.GetFighter(0).IsLeader);
                 Assert.Equal((string) ServerRoom(game, headquarters.Id)["fighters"][0], headquarters.GetFighter(0).Id);
