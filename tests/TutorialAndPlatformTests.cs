@@ -73,17 +73,21 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal("Build", tutorial.fsm.ActiveStateName);
                 Assert.True(game.RunUntil(() => ServerProgress("tutorial_MAIN") == 1));
 
-                tutorial.Disable();
-                Assert.True(tutorial.CanBeEnabled());
-                tutorial.Enable();
-                Assert.Equal("Build", tutorial.fsm.ActiveStateName);
-                Assert.Single(game.Log, line => line == "[GameAnalytics] design Tutorial:MAIN:1 0");
-
                 TutorialController pvp = game.Scene<TutorialController>("tutorial_PVP");
                 game.Scene<UIController>().TransitionTo(UIController.EState.Management);
                 GameHost.Frames(5);
                 Assert.False(pvp.IsRunning);
                 Assert.Equal(-1, ServerProgress("tutorial_PVP"));
+
+                // Resumed after a restart at its build step, over the city's first menus (the running horde event's waits for the tutorial's end).
+                game.Restart();
+                Assert.Equal("Build", game.Scene<TutorialController>("tutorial_MAIN").fsm.ActiveStateName);
+                Assert.Single(game.Log, line => line == "[GameAnalytics] design Tutorial:MAIN:1 0");
+                Assert.DoesNotContain("UI_HordeEventMainMenu", GameHost.VisibleMenus());
+                Assert.True(GameHost.Click("buildButton"));
+                GameHost.Tap(0f, 0f);
+                GameHost.Tap(0f, 0f);
+                Assert.True(game.RunUntil(() => game.Log.Contains("[GameAnalytics] design Tutorial:Completed:MAIN 0")));
             }
         }
 

@@ -84,7 +84,7 @@ namespace Zaltanix.Zombies.Tasks
                 var menu = _menuProvider.GetMenuNow<NewOfferMenu>("UI_NewOfferMenu");
                 menu.OnHideMenu = OnMenuClosed;
             }
-            else if (_hordeEventSystem.IsEventRunning() && _hordeEventSystem.HasEnoughtLevelToSeeTheEvent())
+            else if (_tutorialSystem.IsTutorialGuidedFinished && _hordeEventSystem.IsEventRunning() && _hordeEventSystem.HasEnoughtLevelToSeeTheEvent())
             {
                 foreach (HordeEventModel hordeEventModel in _hordeEventSystem.AvailableEvents)
                 {
