@@ -339,6 +339,10 @@ namespace Zaltanix.Zombies.UI.Menus.Offer
             _limitedStockArea.SetActive(false);
 
             _sale = (Sale)FindValidSale();
+            if (_sale == null)
+            {
+                return;
+            }
             SendShowAnalytic(_sale);
 
             for(int j = 0; j < _offerRewardWidgets.Length; j++)
