@@ -201,7 +201,10 @@ namespace Zaltanix.Zombies.Utils.Behaviours
                 _duration[state] = duration;
                 _values[state] = value;
                 coroutine = StartCoroutine(StatusEffectRoutine(state, onStartAction, onEndAction));
-                _coroutines.Add(state, coroutine);
+                if (duration > 0f)
+                {
+                    _coroutines.Add(state, coroutine);
+                }
             }
             else
             {
@@ -240,6 +243,7 @@ namespace Zaltanix.Zombies.Utils.Behaviours
             {
                 case EState.Stunned: return OnStunStart;
                 case EState.Weakness: return OnWeaknessStart;
+                case EState.TotalImmunity: return OnTotalImmunityStart;
                 case EState.MeleeImmunity: return OnMeleeInmunityStart;
                 case EState.RangedImmunity: return OnRangedImmunityStart;
                 case EState.BoostedMovement: return OnBoostedMovementStart;
@@ -255,6 +259,7 @@ namespace Zaltanix.Zombies.Utils.Behaviours
             {
                 case EState.Stunned: return OnStunEnd;
                 case EState.Weakness: return OnWeaknessEnd;
+                case EState.TotalImmunity: return OnTotalImmunityEnd;
                 case EState.MeleeImmunity: return OnMeleeInmunityEnd;
                 case EState.RangedImmunity: return OnRangedImmunityEnd;
                 case EState.BoostedMovement: return OnBoostedMovementEnd;
@@ -465,6 +470,16 @@ namespace Zaltanix.Zombies.Utils.Behaviours
             {
                 _onStatusRemoved(EState.MeleeImmunity);
             }
+        }
+
+        private void OnTotalImmunityStart()
+        {
+            CurrentStatusList.Add(EState.TotalImmunity);
+        }
+
+        private void OnTotalImmunityEnd()
+        {
+            CurrentStatusList.Remove(EState.TotalImmunity);
         }
 
         private void OnRangedImmunityStart()
