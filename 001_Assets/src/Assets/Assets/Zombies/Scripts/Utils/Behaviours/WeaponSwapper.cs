@@ -29,6 +29,9 @@ namespace Zaltanix.Zombies.Utils.Behaviours
             
             
             
+            if (_equippedWeapon == null || _sheathedWeapon == null)
+                return;
+            
             WeaponView temp = _sheathedWeapon;
             WeaponView current = _equippedWeapon;
             
