@@ -374,7 +374,7 @@ namespace Zaltanix.Zombies.Controllers.Pathfinder
 					(currentNodeType2 != INodeType.Rooftop && sideNodeType == INodeType.Rooftop);
 				if (sideNodeType != INodeType.Locked)
 				{
-					if (currentNodeType2 != INodeType.Rooftop || sideNodeType == currentNodeType2)
+					if (!isBlockedByRoof)
 					{
 						pathfinder.PointNodeGrid[sectionX, sectionY].PointNodes[nodeOffset].PointNode.AddConnection(
 							pathfinder.PointNodeGrid[sectionX + 1, sectionY].PointNodes[0].PointNode,
