@@ -38,6 +38,8 @@ namespace Zaltanix.Zombies.Model.Rooms
             this.fighters = rdm.fighters;
             this.workers = rdm.workers;
             this.b_improvements_built = rdm.b_improvements_built;
+            this.improvements = rdm.improvements;
+            this.main_improvement = rdm.main_improvement;
             this.b_is_placed = rdm.b_is_placed;
 
         }
