@@ -65,6 +65,7 @@ namespace Zaltanix.Zombies.Gameplay.Skills
             List<ITargeteable> targets = FindTargets();
             targets = SortByDistance(targets);
             Sequence sequence = DOTween.Sequence();
+            sequence.SetTarget(this);
 
             sequence.AppendCallback(() =>
             {
