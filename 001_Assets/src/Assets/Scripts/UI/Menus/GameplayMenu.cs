@@ -467,7 +467,7 @@ namespace Zaltanix.Zombies.UI.Menus
 				}
 			}
 
-			if (_squadController.View == null)
+			if (_squadController.View != null)
 			{
 				_squadController.FreeView();
 			}
