@@ -460,7 +460,7 @@ namespace Zaltanix.Zombies.UI.Menus
                 roomView.UpdateRoomFrames();
             }
             
-            if (_baseCampController.BaseDoorsSystem != null)
+            if (_baseCampController.BaseDoorsSystem != null && roomView != null)
             {
                 for (int x = 0; x < roomView.Model.Width; x++)
                 {
