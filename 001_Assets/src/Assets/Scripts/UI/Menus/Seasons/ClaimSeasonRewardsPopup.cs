@@ -214,7 +214,7 @@ namespace Zaltanix.Zombies.UI.Menus.Seasons
                 menu.Context = "Seasons";
                 menu.GachaId = "Rewards";
                 menu.OnFinishAction = OnGachaEnd; 
-                menu.Box = _setup.boxModel;
+                menu.Box = _setup != null ? _setup.boxModel : null;
                 menu.Prizes = _gachaSystem.ConvertFromLegacy(casted.prizes.ToArray());
                 menu.Initialize();
                 menu.Show(false);
