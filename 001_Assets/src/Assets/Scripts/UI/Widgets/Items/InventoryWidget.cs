@@ -134,7 +134,7 @@ namespace Zaltanix.Zombies.UI.Widgets.Items
                         () =>
                         {
                             _upgradeButton.gameObject.SetActive(false);
-                            _itemSlot.LevelUp(() => { ShowItem(_itemSlot.EquippedItem); _upgradeButton.gameObject.SetActive(true); });
+                            _itemSlot.LevelUp(() => { _upgradeButton.gameObject.SetActive(true); ShowItem(_itemSlot.EquippedItem); });
                             _onUpgradeConfirmedAction?.Invoke();
                         },
                         () =>
