@@ -119,6 +119,18 @@ namespace Zaltanix.Zombies.Utils.Input
                     clickedPosition.y < _bottom ||
                     clickedPosition.y > _top)
                 {
+                    if (DragStarted)
+                    {
+                        _someoneIsDragging = false;
+                        if (_camera != null)
+                        {
+                            if (_cameraWasMovable)
+                            {
+                                _camera.EnableMovement();
+                            }
+                            _camera.DisableBorderScroll();
+                        }
+                    }
                     DragStarted = false;
                 }
                 else if (!_someoneIsDragging)
