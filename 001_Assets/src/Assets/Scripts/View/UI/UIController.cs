@@ -134,6 +134,12 @@ namespace Zaltanix.Zombies.UI
                 HandleAndroidBackButton();
         }
 
+        void OnDestroy()
+        {
+            if (_messageBus != null)
+                _messageBus.UnSubscribeFromGlobalBus<zaltanix.coreserver.calls.OnCallAnotherDeviceError>(OnAnotherDeviceCallback);
+        }
+
         void HandleAndroidBackButton()
         {
             if (LoadingPopup.Active)
