@@ -434,6 +434,8 @@ namespace Zaltanix.Zombies.Views.BaseCamps
         public void HighlightSector(int x, int y, bool highlight)
         {
             Sector sector = Model.GetSector(x, y);
+            if (sector == null)
+                return;
             HighlightSector(sector.Id, highlight);
         }
 
