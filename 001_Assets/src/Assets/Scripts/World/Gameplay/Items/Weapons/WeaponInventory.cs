@@ -48,9 +48,10 @@ namespace Zaltanix.Zombies.Gameplay.Items.Weapons
             if (weapon == null)
                 return false;
 
-            if (_weaponsPool.Free(EquippedWeapon.gameObject))
+            if (_weaponsPool.Free(weapon.gameObject))
             {
-                EquippedWeapon = null;
+                if (EquippedWeapon == weapon)
+                    EquippedWeapon = null;
                 return true;
             }
 
