@@ -142,6 +142,7 @@ namespace Zaltanix.Zombies.Utils.Behaviours
 
             if (_entity.HealthPoints < 1.0f)
             {
+                _entity.HealthPoints = 0;
                 OnDie(attackType);
                 DeathEvent deathEvent = new DeathEvent(source, Owner);
                 MessageBus.Notify(deathEvent);
