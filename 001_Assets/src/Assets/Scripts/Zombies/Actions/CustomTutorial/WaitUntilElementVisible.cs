@@ -13,7 +13,8 @@ namespace Zaltanix.Zombies.Actions {
         }
 
         public override void OnEnter() {
-            _element = UIManager.GetUiElements(elementName.Value)[0];
+            var elements = UIManager.GetUiElements(elementName.Value);
+            _element = elements != null && elements.Count > 0 ? elements[0] : null;
         }
 
         public override void OnUpdate() {
