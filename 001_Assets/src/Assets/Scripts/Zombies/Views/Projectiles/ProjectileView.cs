@@ -190,10 +190,10 @@ namespace Zaltanix.Zombies.Views.Projectiles
             }
 
             if (Trajectory == EProjectileTrajectory.LINEAR &&
-                Model.target.Position.x == transform.position.x)
+                Model.target.Position.x == transform.position.x &&
+                Model.target.Position.z == transform.position.z)
             {
-                ApplyPointDamage();
-                Clean();
+                OnTweenComplete();
             }
         }
         
