@@ -604,6 +604,7 @@ namespace Zaltanix.Zombies.Views.Rooms.Improvements
             }
             else
             {
+                roomView.Model.PlaceImprovement(Model);
                 SetPivotPosition(_originalGridPosition);
             }
 
