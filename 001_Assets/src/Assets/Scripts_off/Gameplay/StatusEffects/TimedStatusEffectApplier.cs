@@ -61,7 +61,7 @@ namespace Zaltanix.Zombies.Gameplay.StatusEffects
             RemainingTime -= Time.deltaTime;
             if (RemainingTime <= 0f)
             {
-                Remove(Target);
+                Remove(Target, Value);
             }
         }
 
