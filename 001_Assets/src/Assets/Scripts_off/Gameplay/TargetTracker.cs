@@ -90,7 +90,7 @@ namespace Zaltanix.Zombies.Gameplay
                 if (_boxCollider != null)
                 {
                     Vector3 normalized = _boxCollider.size.normalized;
-                    _boxCollider.size = normalized * value;
+                    _boxCollider.size = normalized * (value * 2f);
                 }
                 
                 if (_sphereCollider != null)
