@@ -126,7 +126,7 @@ namespace Zaltanix.Zombies.UI.Widgets.Characters
                     {
                         UpdateView(Model);
 
-                        _upgradeButton.gameObject.SetActive(true);
+                        _upgradeButton.gameObject.SetActive(Model.Level < Model.MaxLevel);
                     });
 
                     if (_onUpgradeConfirmedAction != null) _onUpgradeConfirmedAction();
