@@ -25,7 +25,10 @@ namespace Zaltanix.Zombies.Views.Rooms.Connections
                 _openView.UpdateView(model as OpenConnection);
             }
             else if (_openView)
+            {
                 OpenConnectionController.FreeView(_openView);
+                _openView = null;
+            }
 
             if (model is DoorConnection)
             {
@@ -33,7 +36,10 @@ namespace Zaltanix.Zombies.Views.Rooms.Connections
                 _doorView.UpdateView(model as DoorConnection);
             }
             else if (_doorView)
+            {
                 DoorConnectionController.FreeView(_doorView);
+                _doorView = null;
+            }
 
             if (model is WallConnection)
             {
@@ -41,7 +47,10 @@ namespace Zaltanix.Zombies.Views.Rooms.Connections
                 _wallView.UpdateView(model as WallConnection);
             }
             else if (_wallView)
+            {
                 WallConnectionController.FreeView(_wallView);
+                _wallView = null;
+            }
 
             if (model is StairsConnection)
             {
@@ -49,7 +58,10 @@ namespace Zaltanix.Zombies.Views.Rooms.Connections
                 _stairsView.UpdateView(model as StairsConnection);
             }
             else if (_stairsView)
+            {
                 StairsConnectionController.FreeView(_stairsView);
+                _stairsView = null;
+            }
         }
     }
 }
