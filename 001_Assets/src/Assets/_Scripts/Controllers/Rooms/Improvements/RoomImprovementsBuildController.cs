@@ -187,9 +187,9 @@ public class RoomImprovementsBuildController : MonoBehaviour {
 		var roomImprovementIndex = roomView.Model.GetImprovementIndexByTemplateId(_buildingImprovement.Model.TemplateId);
 		roomView.RoomImprovementViews.Remove(_buildingImprovement);
 		roomView.Model.Improvements[roomImprovementIndex] = null;
-		var improvement = _targetImprovement;
+		var improvement = _buildingImprovement;
 		_roomImprovementsController.FreeView(improvement);
-		_roomImprovementsController.FreeView(_buildingImprovement);
+		_targetImprovement = null;
 		DeselectAll();
 	}
 
