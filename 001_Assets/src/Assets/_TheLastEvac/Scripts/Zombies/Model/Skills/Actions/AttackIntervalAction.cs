@@ -46,6 +46,7 @@ namespace Zaltanix.Zombies.Model.Skills.Actions
                 if (enemies.Count < 1)
                 {
                     currentTime += Time.deltaTime;
+                    yield return null;
                 }
                 else
                 {
@@ -54,6 +55,7 @@ namespace Zaltanix.Zombies.Model.Skills.Actions
                     if(obstacleView != null)
                     {
                         currentTime += Time.deltaTime;
+                        yield return null;
                         continue;
                     }
                     
