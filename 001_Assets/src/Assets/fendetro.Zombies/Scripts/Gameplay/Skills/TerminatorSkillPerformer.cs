@@ -73,6 +73,7 @@ namespace Zaltanix.Zombies.Gameplay.Skills
 			sequence.AppendCallback(() =>
 			{
 				_animator.SetBool("SkillLoop", false);
+				_animator.speed = 1f;
 				_audioSystem.Stop("MiniGun_Attack2_loop");
                 _audioSystem.Play("MiniGun_Attack3", AudioSystem.ECategory.SFX, 1f, AudioSystem.EPlayMode.Once, AudioSystem.EPriority.High);
             });
