@@ -92,7 +92,7 @@ namespace Zaltanix.Zombies.Utils
                 result = Equip(target);
             }
 
-            if (material != null)
+            if (material != null && result != null)
             {
                 result.sharedMaterial = material;
             }
