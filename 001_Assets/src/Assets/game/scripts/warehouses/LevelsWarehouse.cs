@@ -444,7 +444,7 @@ namespace Zaltanix.Zombies.Warehouses
             }
             improvement.Index = result;
 
-            _roomImprovementsWarehouse.Register(id, improvement);
+            _roomImprovementsWarehouse.Register(improvementModel.id, improvement);
         }
     }
 }
