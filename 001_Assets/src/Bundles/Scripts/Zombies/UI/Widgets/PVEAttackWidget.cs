@@ -134,6 +134,8 @@ namespace Zaltanix.Zombies.UI.Widgets
         
         public void OnAttackButtonClicked()
         {
+            if (!enable)
+                return;
             var chapter = chapterView.Chapter;
             ProgressDynamicModel chapterProgress = _gameDynamicModel.GetProgressByTemplateId(chapter.Id);
             int levelNumber = 0;
