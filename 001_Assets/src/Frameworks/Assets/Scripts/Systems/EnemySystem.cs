@@ -157,8 +157,22 @@ namespace Zaltanix.Zombies.Systems
 				() =>
                 {
                     RefreshEnemiesList(
-						() => ProvideLocal( successAction, failureAction ),
-						failureAction
+						() => ProvideLocal(
+							enemy =>
+							{
+								HideLoadingPopup();
+								successAction( enemy );
+							},
+							() =>
+							{
+								HideLoadingPopup();
+								failureAction();
+							} ),
+						() =>
+						{
+							HideLoadingPopup();
+							failureAction();
+						}
                     );
 				} );
 		}
