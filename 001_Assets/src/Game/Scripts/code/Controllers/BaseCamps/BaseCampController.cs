@@ -722,6 +722,11 @@ namespace Zaltanix.Zombies.Controllers.BaseCamps
         public Character GetBaseCampLeader(BaseCamp baseCamp)
         {
             var mainRoom = GetMainRoom(baseCamp);
+            if (mainRoom == null)
+            {
+                return null;
+            }
+
             return mainRoom.GetFighter(0);
         }
 
