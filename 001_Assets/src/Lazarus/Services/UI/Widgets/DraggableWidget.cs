@@ -50,9 +50,9 @@ namespace Zaltanix.Zombies.UI.Widgets
 
             RectTransformUtility.ScreenPointToLocalPointInRectangle(_canvasRectTransform, data.position, _camera,
                 out localPoint);
-            localPoint = _canvas.transform.TransformPoint(localPoint);
+            Vector3 worldPoint = _canvas.transform.TransformPoint(localPoint);
 
-            transform.position = localPoint;
+            transform.position = worldPoint;
 
             if (OnDragged != null)
             {
