@@ -511,6 +511,7 @@ namespace Zaltanix.Zombies.Views.Rooms.Improvements
         {
             // Show arrows
             _arrowsContainer.SetActive(true);
+            IsSelected = true;
 
             // Enable drag
             _snappedDragOverGrid.enabled = true;
@@ -534,6 +535,7 @@ namespace Zaltanix.Zombies.Views.Rooms.Improvements
         {
             // Hide arrows
             _arrowsContainer.SetActive(false);
+            IsSelected = false;
 
             // Disable drag
             _snappedDragOverGrid.enabled = false;
