@@ -317,7 +317,7 @@ namespace Zaltanix.Zombies.UI.Menus.HordeEvent {
 
         void SendEndGameEvent(HordeEventLevelFinishedEvent levelFinishedEvent) {
             HordeEventModel model = _eventModel;
-            HordeEventLevelModel level = _eventModel.Levels[_eventModel.CurrentLevel];
+            HordeEventLevelModel level = _eventModel.Levels[(_eventModel.CurrentLevel < _eventModel.Levels.Count) ? _eventModel.CurrentLevel : (_eventModel.Levels.Count - 1)];
 
             HordeEventGameplayResultModel resultModel = new HordeEventGameplayResultModel(model, level, levelFinishedEvent.Score, levelFinishedEvent.IsVictory);
             _hordeEventSystem.FinishGameplay(_eventModel, resultModel, () => {}, (reply, serverScore) => {
