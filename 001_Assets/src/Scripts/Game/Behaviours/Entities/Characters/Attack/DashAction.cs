@@ -24,6 +24,7 @@ namespace Zaltanix.Zombies.Behaviours.Entities.Characters.Attack
             _ownerView = OwnerEntity.Value.CharView;
             _ownerSkill = OwnerEntity.Value.Skill;
             _arrivedToDestination = false;
+            _moveTweener = null;
 
             var characters = new System.Collections.Generic.List<Model.Skills.Actions.ITargeteable>();
 
@@ -88,6 +89,11 @@ namespace Zaltanix.Zombies.Behaviours.Entities.Characters.Attack
 
         public override TaskStatus OnUpdate()
         {
+            if (_moveTweener == null)
+            {
+                return TaskStatus.Failure;
+            }
+
             while (!_arrivedToDestination)
             {
                 return TaskStatus.Running;
