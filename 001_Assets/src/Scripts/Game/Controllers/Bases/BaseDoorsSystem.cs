@@ -69,6 +69,8 @@ public class BaseDoorsSystem
                 if (_doorsPerSector[x, y].RightDoorElement != null)
                 {
                     _doorObstaclesController.FreeView(_doorsPerSector[x, y].RightDoorElement.View);
+                    if (x + 1 < baseCamp.Width && _doorsPerSector[x + 1, y].LeftDoorElement == _doorsPerSector[x, y].RightDoorElement)
+                        _doorsPerSector[x + 1, y].LeftDoorElement = null;
                     _doorsPerSector[x, y].RightDoorElement = null;
                 }
             }
@@ -98,10 +100,8 @@ public class BaseDoorsSystem
                             continue;
 
                         var leftConnection = sector.GetConnection(Connection.EPosition.Left);
-                        if (leftConnection == null)
-                            continue;
 
-                        if (leftConnection.Type == Connection.EType.Door)
+                        if (leftConnection != null && leftConnection.Type == Connection.EType.Door)
                         {
                             bool canCreateDoor = true;
                             if (targetX > 0)
