@@ -61,7 +61,7 @@ namespace Zaltanix.Zombies.Gameplay.Skills
         public void Perform()
         {
             var targets = SortByDistance(FindTargets());
-            var finalSequence = DOTween.Sequence();
+            var finalSequence = DOTween.Sequence().SetTarget(this);
             finalSequence.AppendCallback(() =>
             {
                 _casterView.AiController.CanAttack = false;
@@ -82,7 +82,8 @@ namespace Zaltanix.Zombies.Gameplay.Skills
                 _fxSplash.Play();
 
                 _casterView.MovementController.ToggleMovementLogic(true);
-                _casterView.AiController.ForceFollowTarget(targets[targets.Count -1].AiController);
+                if (targets.Count > 0)
+                    _casterView.AiController.ForceFollowTarget(targets[targets.Count -1].AiController);
             });
 
             finalSequence.AppendInterval(_duration);
@@ -94,7 +95,8 @@ namespace Zaltanix.Zombies.Gameplay.Skills
                 _damageArea.Stop();
                 _stunArea.Stop();
                 _fxSplash.Stop();
-                _casterView.AiController.ForceFollowTarget(targets[targets.Count - 1].AiController);
+                if (targets.Count > 0)
+                    _casterView.AiController.ForceFollowTarget(targets[targets.Count - 1].AiController);
             });
 
             finalSequence.AppendInterval(_finishDuration);
