@@ -99,6 +99,7 @@ namespace Zaltanix.Zombies.Host
             MenuButton("UI_ChatMenu", "tabGeneral", "OnGeneralTabSelected");
             MenuButton("UI_ChatMenu", "tabFaction", "OnFactionTabSelected");
             ChatMenu chat = Resources.Load<GameObject>("UI_ChatMenu").GetComponent<ChatMenu>();
+            chat.chatMessagesLimit = ProjectContext.Instance.GetComponentInChildren<DIChatInstaller>().chatSettings.HistoryLength;
             if (chat.ChatInput.onEndEdit.GetPersistentEventCount() == 0)
             {
                 chat.ChatInput.onEndEdit.AddPersistentListener(chat, "OnInputEditionFinished");

@@ -238,6 +238,7 @@ namespace Zaltanix.Zombies.UI.Menus
         {
             _hasLoadedMessages = false;
             _chatMessagesController.FreeAll();
+            _chatMessageViews.Clear();
         }
 
         private void LoadChatMessages(bool forceLoadOwnMessages = false)
@@ -290,6 +291,7 @@ namespace Zaltanix.Zombies.UI.Menus
             }
             messageView = _chatMessagesController.Show(isMine ? "own" : "other", message) as ChatMessageView;
             messageView.transform.SetParent(this.messagesParent.transform);
+            _chatMessageViews.Add(messageView);
 
             if (refreshChat)
                 LayoutRebuilder.ForceRebuildLayoutImmediate(messagesParent.rectTransform());
