@@ -45,6 +45,11 @@ namespace DG.Tweening
             get { return hasTarget && (target == null || target is UnityEngine.Object unityObject && unityObject == null); }
         }
 
+        public bool IsActive()
+        {
+            return active;
+        }
+
         public bool IsPlaying()
         {
             return active && playing && !isComplete;

@@ -437,13 +437,14 @@ namespace Zaltanix.Zombies.UI.Menus
 
 			sequence.Play();
 
-			if (sequence.IsPlaying())
+			while (sequence.IsActive() && sequence.IsPlaying())
 				yield return null;
 
-			if (_waitingForPlunderResponse)
+			while (_waitingForPlunderResponse)
 				yield return null;
 
 			if (isWaiting) {
+				sequence = DOTween.Sequence();
 				sequence.Append(LoadingIcon.DOFade(0f, TweenAnimDuration));
 				FadeAndScaleAnimation(sequence, AcceptButtonGroup, 1f);
 				sequence.Play();
