@@ -23,6 +23,11 @@ namespace Zaltanix.Zombies.Gameplay.AreaOfEffect
         
         protected override void OnTargetEnter(ITargeteable target)
         {
+            if (target == Owner && !affectsOwner)
+            {
+                return;
+            }
+
             ApplyEffect(target);
         }
 
@@ -53,6 +58,11 @@ namespace Zaltanix.Zombies.Gameplay.AreaOfEffect
 
             foreach (var target in targetsInRange)
             {
+                if (target == Owner && !affectsOwner)
+                {
+                    continue;
+                }
+
                 ApplyEffect(target);
             }
         }
