@@ -119,6 +119,7 @@ namespace Zaltanix.Zombies.Gameplay
 
         private void OnTriggerEnter(Collider other)
         {
+            if (!_isFired) return;
             var target = other.GetComponentInParent<ITargeteable>();
             if (target == null) return;
             if (_factionsSystem.IsEnemy(_source.Faction, target.Faction) == false) return;
