@@ -23,6 +23,7 @@ namespace Zaltanix.Zombies.Behaviours.Entities.Characters.Skills.Actions
 
         public override void OnStart()
         {
+            _roomView = null;
             _ownerSkill = OwnerEntity.Value.Skill;
             _ownerView = OwnerEntity.Value.CharView;
 
@@ -75,6 +76,11 @@ namespace Zaltanix.Zombies.Behaviours.Entities.Characters.Skills.Actions
 
         public override BehaviorDesigner.Runtime.Tasks.TaskStatus OnUpdate()
         {
+            if (_roomView == null)
+            {
+                return BehaviorDesigner.Runtime.Tasks.TaskStatus.Failure;
+            }
+
             if (_roomView.IsFogOfWarEnabled)
             {
                 _roomView.DisableFogOfWar();
