@@ -219,6 +219,7 @@ namespace Zaltanix.Zombies.States.BattleScene
             {
                 if (scubaDiverSquad.Characters[i] is null) continue;
                 CharacterView characterView = _charactersController.Show(scubaDiverSquad.Characters[i].TemplateId, scubaDiverSquad.Characters[i]) as CharacterView;
+                scubaDiverSquad.Characters[i].Faction = _playerFaction;
                 _baseCampController.View.MoveToRightSpawnPoint(characterView);
             }
         }
