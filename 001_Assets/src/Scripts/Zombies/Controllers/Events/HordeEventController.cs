@@ -78,6 +78,8 @@ namespace Zaltanix.Zombies.Controllers.Events
         private List<CharacterView> _enemiesViews;
 
         private List<SkillView> _skillViews;
+
+        private int _pendingScore;
         
         public Squad Squad { get; private set; }
 
@@ -172,6 +174,7 @@ namespace Zaltanix.Zombies.Controllers.Events
             _levelStartTime = _timeController.Time;
             _currentWaveIndex = 0;
             LevelScore.Value = 0;
+            _pendingScore = 0;
 
             _enemiesViews = new List<CharacterView>();
             _enemiesSpawner.SetRegularZombieType(currentEvent.RegularEnemiesTemplateId, currentEvent.RegularEnemiesView);
@@ -204,7 +207,7 @@ namespace Zaltanix.Zombies.Controllers.Events
 
             _battleController.PauseGame();
 
-            int finalScore = _hordeEventSystem.CalculateFinalScore(_event, LevelScore.Value);
+            int finalScore = _hordeEventSystem.CalculateFinalScore(_event, LevelScore.Value + _pendingScore);
 
             _messageBus.Notify(new HordeEventLevelFinishedEvent(_event, _currentLevelIndex, finalScore, isVictory));
         }
@@ -388,6 +391,11 @@ namespace Zaltanix.Zombies.Controllers.Events
 
         public void HideSquad()
         {
+            if (_event != null)
+            {
+                UnStackBonusDamageToSquad();
+            }
+
             foreach (var character in Squad.Characters)
             {
                 if (character == null)
@@ -403,11 +411,6 @@ namespace Zaltanix.Zombies.Controllers.Events
                 
                 characterView.SightLogic.IgnoreTargetsOutsideRooms = false;
                 _charactersController.FreeView(characterView);
-            }
-
-            if (_event != null)
-            {
-                UnStackBonusDamageToSquad();
             }
         }
 
@@ -563,9 +566,12 @@ namespace Zaltanix.Zombies.Controllers.Events
             Vector3 scoreTarget = ScoreNumbersTarget.position;
 		
             displayer.transform.localPosition = uiPosition;
+
+            _pendingScore += score;
 		
             displayer.Show(score, scoreTarget, () =>
             {
+                _pendingScore -= score;
                 LevelScore.Value += score;
 			
                 _scoreNumberDisplayerPool.Free(numberObj);
