@@ -34,10 +34,11 @@ namespace Zaltanix.Zombies.UI.Menus.Build
 				var roomTemplate = _gameStaticModel.GetRoom(roomId);
 				if (roomTemplate.type.ToEnum(RoomModel.EType.None) != category) continue;
 
-				var o = _roomWidgetPool.Provide().GetComponent<BuildRoomWidget>();
+				var provided = _roomWidgetPool.Provide();
+				var o = provided.GetComponent<BuildRoomWidget>();
 				if (o == null)
 				{
-					Debug.LogWarning("Object " + o.name + " has no BuildRoomWidget component, so room " + roomTemplate.id + " will be shown in the category " + this.name);
+					Debug.LogWarning("Object " + provided.name + " has no BuildRoomWidget component, so room " + roomTemplate.id + " will be shown in the category " + this.name);
 					continue;
 				}
 
