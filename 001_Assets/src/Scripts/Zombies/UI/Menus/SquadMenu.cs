@@ -588,7 +588,7 @@ namespace Zaltanix.Zombies.UI.Menus
 		{
 			if (_characterInfoWidget.isActiveAndEnabled)
 			{
-				_characterInfoWidget.Hide();
+				OnCharacterInfoCloseButtonClick();
 			}
 			else if (_usedCharacterWidgetView != null)
 			{
