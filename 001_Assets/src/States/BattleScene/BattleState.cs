@@ -116,6 +116,7 @@ namespace Zaltanix.Zombies.States.BattleScene
             foreach (var roomModel in _baseCampController.View.Model)
             {
                 RoomView roomView = _roomsController.FindView(roomModel);
+                if (roomView == null) continue;
                 ResourcesProduction resourceProduction = roomView.GetComponent<ResourcesProduction>();
                 if (resourceProduction != null) resourceProduction.ShowVisuals();
             }
