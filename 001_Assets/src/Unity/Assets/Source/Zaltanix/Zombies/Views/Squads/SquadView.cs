@@ -218,6 +218,11 @@ namespace Zaltanix.Zombies.Views.Squads
         {
             RoomView targetRoomView = _roomController.FindView(targetRoom);
 
+            if (targetRoomView == null)
+            {
+                return;
+            }
+
             if (targetRoom != null)
             {
                 targetRoomView.HighlightAsValid();
