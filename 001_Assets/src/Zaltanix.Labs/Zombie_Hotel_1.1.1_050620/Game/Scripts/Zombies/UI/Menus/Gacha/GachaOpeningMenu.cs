@@ -161,6 +161,11 @@ namespace Zaltanix.Zombies.UI.Menus.Gacha
 
                 // Create prize widget
                 IGachaPrizeWidget prizeView = ShowPrize(prize, container);
+                if (prizeView == null)
+                {
+                    container.gameObject.SetActive(false);
+                    continue;
+                }
                 prizeView.GameObject.SetActive(false);
 
                 _prizeWidgets[prizeIndex] = prizeView;
