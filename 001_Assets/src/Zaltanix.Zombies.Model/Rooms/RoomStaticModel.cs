@@ -33,11 +33,13 @@ namespace Zaltanix.Zombies.Model.Rooms
         public RoomStaticModel(RoomStaticModel rsm){
             id = rsm.id;
             building_static_id = rsm.building_static_id;
+            type = rsm.type;
+            main_improvement = rsm.main_improvement;
             improvements = rsm.improvements;
             improvements_level_requirement = rsm.improvements_level_requirement;
             worker_slots = rsm.worker_slots;
             fighter_slots = rsm.fighter_slots;
-            improvements = rsm.improvements;
+            initial_improvements = rsm.initial_improvements;
             doors_health = rsm.doors_health;
         }
 
