@@ -207,7 +207,7 @@ namespace Zaltanix.Zombies.Tasks {
 				if (inventoryStaticModel == null) continue;
 				
 				Inventory inventory = _zenject.Resolve<Inventory>();
-				inventory.Init(inventoryStaticModel, inventoryDynamicModel, _itemWarehouse, _gameDynamicModel);
+				inventory.Init(inventoryStaticModel, inventoryDynamicModel, _itemWarehouse, gameDynamicModel);
 				_inventoryWarehouse.RegisterAndResolve(inventoryId, inventory);
 			}
 
