@@ -199,7 +199,8 @@ public class RoomImprovementsEditorController : MonoBehaviour
                         improvFinded.UpdateView(improvFinded.Model);
                         improvFinded.SetPivotPosition(new Vector2(i, j));
 
-                        roomView.Model.ImprovementsGrid[x, y] = null;
+                        if (roomView.Model.ImprovementsGrid[x, y] == _roomBackup[i, j])
+                            roomView.Model.ImprovementsGrid[x, y] = null;
                         roomView.Model.ImprovementsGrid[i, j] = _roomBackup[i, j];
                 }
             }
