@@ -106,6 +106,8 @@ namespace Zaltanix.Zombies.UI.Widgets
 
 		protected override void InitializeWidget()
 		{
+			this._messageBus.Subscribe<ServerTimeController.SecondElapsedEvent>(this.OnSecondElapsed);
+
 			if(_type == EType.FREE_GACHA || _type == EType.DAILY_QUEST || _type == EType.FREE_VIDEO_GACHA){
 				RefreshQuest();
 			}
@@ -113,8 +115,6 @@ namespace Zaltanix.Zombies.UI.Widgets
 			_timeLeftLabel.text = "...";
 			_progressBar.value = 0;
 			_layoutElement = GetComponent<LayoutElement>();
-
-			this._messageBus.Subscribe<ServerTimeController.SecondElapsedEvent>(this.OnSecondElapsed);
 
 			_visibilitySequence = DOTween.Sequence();
 
@@ -456,6 +456,7 @@ namespace Zaltanix.Zombies.UI.Widgets
 					}
 					QuestGroupDynamicModel questGroupDynamicModel = call.dynamicData.GetQuestGroup(_questGroupId);
 					if(questGroupDynamicModel == null){
+						loadingPopup.Hide(false);
 						UnsubscribeToEvents();
 						this.Hide();
 						return;
