@@ -178,6 +178,8 @@ namespace Zaltanix.Zombies.States.MainScene
 			}
 
 			_currentView.Focus ();
+			_currentView.OnSaved -= OnRoomSaved;
+			_currentView.OnMoved -= OnRoomMoved;
 			_currentView.OnSaved += OnRoomSaved;
 			_currentView.OnMoved += OnRoomMoved;
 		}
