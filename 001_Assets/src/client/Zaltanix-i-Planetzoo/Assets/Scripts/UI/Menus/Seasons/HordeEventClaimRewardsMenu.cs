@@ -57,7 +57,7 @@ namespace Zaltanix.Zombies.UI.Menus.Seasons
             int positionn = _reward.position;
             int.TryParse(_message.body.extra["position"], out positionn);
 
-            int scoremain = _hordeEvent.Score;
+            int scoremain = _hordeEvent != null ? _hordeEvent.Score : 0;
             int.TryParse(_message.body.extra["totalScore"], out scoremain);
             // Tier Widget
             _rewardWidget.SetDataScore(_reward, scoremain, positionn);
@@ -86,10 +86,6 @@ namespace Zaltanix.Zombies.UI.Menus.Seasons
             }
 
             _hordeEvent = _eventsWarehouse.Find(_message.body.extra["eventId"]);
-            if (_hordeEvent == null)
-            {
-                return;
-            }
 
             _reward = _gameStaticModel.GetHordeEventReward(_message.body.extra["rewardId"]);
             if (_hordeEvent == null)
