@@ -203,6 +203,10 @@ namespace Zaltanix.Zombies.Controllers.Squads {
             }
 
             CharacterView charView = _seekerForIndividualMap[resultSeeker];
+            if (charView == null) {
+                Debug.LogError("Invalid character for seeker! Path id: " + path.pathID);
+                return;
+            }
             if (!path.error && charView.MovementController.WaitingForSeeker) {
                 Vector3 direction = path.vectorPath[path.path.Count - 1] - charView.transform.position;
                 int nodeIndex = path.path[path.path.Count - 1].NodeIndex - 1;
