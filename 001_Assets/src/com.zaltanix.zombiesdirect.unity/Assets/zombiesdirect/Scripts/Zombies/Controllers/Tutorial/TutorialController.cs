@@ -331,7 +331,7 @@ namespace Zaltanix.Zombies.Controllers.Tutorial
                 foreach (var action in state.Actions) {
                     ResumableTutorialStep tutorialStep = action as ResumableTutorialStep;
 
-                    if (tutorialStep != null && tutorialStep.tutorialStep.Value >= earliestResumableTutorialStep.tutorialStep.Value) {
+                    if (tutorialStep != null && earliestResumableTutorialStep != null && tutorialStep.tutorialStep.Value >= earliestResumableTutorialStep.tutorialStep.Value) {
                         tutorialStep.SkipTutorialStep();
                     }
                 }
