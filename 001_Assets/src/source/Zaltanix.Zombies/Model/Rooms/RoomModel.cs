@@ -1024,7 +1024,7 @@ namespace Zaltanix.Zombies.Model.Rooms
 
             Fighters[slotIndex] = fighter;
 
-            if (Array.IndexOf(Fighters, fighter) != 0)
+            if (fighter.AssignedRoom != this)
             {
                 if (fighter.AssignedRoom != null)
                 {
@@ -1206,7 +1206,7 @@ namespace Zaltanix.Zombies.Model.Rooms
         {
             for (int i = 0; i < Template.improvements.Length; i++)
             {
-                if (Template.improvements[i] == improvement.Id)
+                if (Template.improvements[i] == improvement.Template.id)
                 {
                     return i;
                 }
