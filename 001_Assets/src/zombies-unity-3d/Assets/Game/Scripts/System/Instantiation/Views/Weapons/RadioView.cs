@@ -58,6 +58,8 @@ namespace Zaltanix.Zombies.Views.Weapons
 
         private float _timeElapsed;
         private float _generalMusicVolume;
+        private static int _radiosPlaying;
+        private static float _sharedGeneralMusicVolume;
 
         #region Initialization
         public void Initialize()
@@ -145,13 +147,21 @@ namespace Zaltanix.Zombies.Views.Weapons
 
         void LowerGeneralMusicVolume()
         {
-            this._generalMusicVolume = this._audioSystem.GetVolume(Zaltanix.Core.Game.Audio.AudioSystem.ECategory.MUSIC);
+            if (_radiosPlaying++ == 0)
+            {
+                _sharedGeneralMusicVolume = this._audioSystem.GetVolume(Zaltanix.Core.Game.Audio.AudioSystem.ECategory.MUSIC);
+            }
+            this._generalMusicVolume = _sharedGeneralMusicVolume;
             this._audioSystem.SetVolume(Zaltanix.Core.Game.Audio.AudioSystem.ECategory.MUSIC, 0, 1.0f);
         }
 
         void ResetGeneralMusicVolume()
         {
-            this._audioSystem.SetVolume(Zaltanix.Core.Game.Audio.AudioSystem.ECategory.MUSIC, this._generalMusicVolume, 1.0f);
+            if (--_radiosPlaying > 0)
+            {
+                return;
+            }
+            this._audioSystem.SetVolume(Zaltanix.Core.Game.Audio.AudioSystem.ECategory.MUSIC, _sharedGeneralMusicVolume, 1.0f);
         }
 
         #region MonoBehaviour
