@@ -78,6 +78,15 @@ namespace Zaltanix.Zombies.Tests
                 Assert.True(headquarters.GetFighter(0).IsLeader);
                 Assert.Equal((string) ServerRoom(game, headquarters.Id)["fighters"][0], headquarters.GetFighter(0).Id);
                 Assert.Contains("[GameAnalytics] design Room:Fighters:headquarters:" + headquarters.GetFighter(0).Template.id + " 0", game.Log);
+
+                // The warehouse's fighter made the leader, once the player accepts taking him from his room, leaves the warehouse.
+                Character guard = warehouse.GetFighter(0);
+                OpenRoomMenu(game, "headquarters");
+                Click("CharacterSlot0");
+                Click(Object.FindObjectsOfType<Zaltanix.Zombies.Views.Characters.CharacterWidgetView>().First(widget => widget.Model == guard && widget.name.StartsWith("AssignCharacter")).name);
+                Click("AcceptButton");
+                Assert.Same(guard, headquarters.GetFighter(0));
+                Assert.DoesNotContain(guard, warehouse.Fighters);
             }
         }
 
@@ -208,9 +217,13 @@ namespace Zaltanix.Zombies.Tests
                 Click("saveButton");
                 Assert.Contains("UI_EditMenu", GameHost.VisibleMenus());
                 Assert.False(controller.IsValidLayout(controller.View.Model));
+                string[] improvements = warehouse.Data.improvements;
+                string mainImprovement = warehouse.Data.main_improvement;
                 Click("cancelButton");
                 warehouse = controller.View.Model.GetRoomById(warehouse.Id);
                 Assert.Equal(5, warehouse.X);
+                Assert.Equal(improvements, warehouse.Data.improvements);
+                Assert.Equal(mainImprovement, warehouse.Data.main_improvement);
                 Assert.True(controller.IsValidLayout(controller.View.Model));
 
                 warehouse.Y = 5;

@@ -101,6 +101,10 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(1, (int) player.DynamicData["characters"]["Sheriff-1"]["level"]);
                 Assert.Equal(2, (int) player.DynamicData["items"]["FRAGMENT_SHERIFF-1"]["quantity"]);
                 Assert.Equal(80, player.GetResource("characters_currency"));
+
+                // The menu's close button, pressed on the character's details, brings the squad back.
+                Assert.True(GameHost.Click("closeButton"));
+                Assert.True(UnityEngine.Object.FindObjectOfType<Zaltanix.Zombies.UI.Menus.SquadMenu>().transform.Find("squadWidgetElement").GetComponent<DoozyUI.UIElement>().isVisible);
             }
         }
 
