@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Zaltanix.Zombies.Tests
 {
-    // Issue 5, jobs 6 to 9: staffing rooms, their improvements, rearranging them and moving rooms.
+    // Staffing rooms, their improvements, rearranging them and moving rooms.
     public class BaseLayoutTests
     {
         private static void Click(string name)

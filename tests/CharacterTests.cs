@@ -16,7 +16,7 @@ using Player = GameServer.Player;
 
 namespace Zaltanix.Zombies.Tests
 {
-    // Issue 6, jobs 8 to 10: the squad, character level-up and item upgrade, from the squad menu to the server stand-in.
+    // The squad, character level-up and item upgrade, from the squad menu to the server stand-in.
     public class CharacterTests
     {
         private static IEnumerable<string> ServerSquadIds()
