@@ -100,7 +100,7 @@ namespace Zaltanix.Zombies.Host
 
         // The combat parts of the prefabs: the weapons pool (a prefab per character weapon type: melee strikes, ranged fires a bullet from the bullets pool), the damage numbers,
         // the character's attack tree, its sight trigger, the core colliders sight and bullets find characters, doors and improvements by, the character's locomotion
-        // (controller and body on its root, the speed curves and distances) and its model's attack clip.
+        // (controller and body on its root, the speed curves and distances), its model's attack clip and its skill's performer (the nurse's with its explosion).
         private static void ConfigureFighters(SceneBuilder scene)
         {
             DiWeaponsInstaller installer = scene.Get<DiWeaponsInstaller>();
@@ -172,7 +172,11 @@ namespace Zaltanix.Zombies.Host
                 {
                     node.Pool.Pool.pooledObject = Object.Instantiate(character);
                     EngineLoop.MakeAsset(node.Pool.Pool.pooledObject);
-                    node.Pool.Pool.pooledObject.AddComponent(performer);
+                    Component added = node.Pool.Pool.pooledObject.AddComponent(performer);
+                    if (added is Zaltanix.Zombies.Gameplay.Skills.NurseSkillPerformer nurse)
+                    {
+                        nurse.explosion = Object.Instantiate(SceneBuilder.Prefab(typeof(Zaltanix.Zombies.Gameplay.Explosions.Explosion)), nurse.transform).GetComponent<Zaltanix.Zombies.Gameplay.Explosions.Explosion>();
+                    }
                 }
             }
         }

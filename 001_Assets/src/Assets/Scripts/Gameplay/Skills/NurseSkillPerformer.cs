@@ -5,6 +5,7 @@ using Zaltanix.Zombies.Views.Characters;
 using DG.Tweening;
 using UnityEngine;
 using Zenject;
+using IInitializable = Zaltanix.Zombies.Utils.Behaviours.IInitializable;
 
 namespace Zaltanix.Zombies.Gameplay.Skills
 {
