@@ -79,11 +79,12 @@ namespace Zaltanix.Zombies.Tests
                 Assert.False(pvp.IsRunning);
                 Assert.Equal(-1, ServerProgress("tutorial_PVP"));
 
-                // Resumed after a restart at its build step, over the city's first menus (the running horde event's waits for the tutorial's end).
+                // Resumed after a restart at its build step, over the city's first menus (the running horde event's menu and shop button wait for the tutorial's end).
                 game.Restart();
                 Assert.Equal("Build", game.Scene<TutorialController>("tutorial_MAIN").fsm.ActiveStateName);
                 Assert.Single(game.Log, line => line == "[GameAnalytics] design Tutorial:MAIN:1 0");
                 Assert.DoesNotContain("UI_HordeEventMainMenu", GameHost.VisibleMenus());
+                Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Zaltanix.Zombies.UI.Menus.HordeEvent.HordeEventShopButton>(), button => button.gameObject.activeInHierarchy);
                 Assert.True(GameHost.Click("buildButton"));
                 GameHost.Tap(0f, 0f);
                 GameHost.Tap(0f, 0f);

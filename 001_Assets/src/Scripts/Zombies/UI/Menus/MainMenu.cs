@@ -355,9 +355,10 @@ namespace Zaltanix.Zombies.UI.Menus
 
             if (hasRunningEvents)
             {
+                _hordeEventShopButton.Clean();
                 _hordeEventShopButton.SetEvent(hordeEvent);
-                _hordeEventShopButton.Initialize();
                 EnableHordeEventShopButton();
+                _hordeEventShopButton.Initialize();
             }
             else
             {
