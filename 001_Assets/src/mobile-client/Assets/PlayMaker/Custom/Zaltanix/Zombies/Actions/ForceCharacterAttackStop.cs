@@ -9,7 +9,10 @@ namespace Zaltanix.Zombies.Actions
         public override void OnEnter()
         {
             var controller = Owner.GetComponent<TutorialController>();
-            controller.baseCampController.View.UnlockNavigation();          
+            foreach (var character in controller.baseCampController.View.Model.Characters)
+            {
+                controller.charactersController.FindView(character).AiController.ToggleAttack(false);
+            }
             
             Finish();
         }
