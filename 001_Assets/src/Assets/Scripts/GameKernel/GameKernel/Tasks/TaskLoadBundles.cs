@@ -52,8 +52,6 @@ namespace zaltanix.kernel
 				bool isSameVersion = PlayerPrefs.GetString(model.name, String.Empty).Equals(model.hash);
 				if (!isSameVersion)
 				{
-					PlayerPrefs.SetString(model.name, model.hash);
-
 					UnityWebRequest request = UnityWebRequest.GetAssetBundle(model.URL, model.HASH, model.CRC);
 					yield return request.Send();
 					if (request.isError)
@@ -74,6 +72,7 @@ namespace zaltanix.kernel
 						PlayerPrefs.SetString(name, model.name);
 					}
 					bundle.Unload(false);
+					PlayerPrefs.SetString(model.name, model.hash);
 				}
 			}
 
