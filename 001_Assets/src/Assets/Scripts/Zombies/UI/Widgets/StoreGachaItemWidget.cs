@@ -94,14 +94,16 @@ namespace Zaltanix.Zombies.UI.Widgets
                 _guaranteedResourceLabels[i].Amount = GachaModel.guaranteed_resource_amount[i];
             }
 
+            for (var i = 0; i < _guaranteedCharacterLabels.Length; i++) {
+                _guaranteedCharacterLabels[i].gameObject.SetActive(false);
+            }
+
+            _featuredImage.sprite = _assetProvider.ProvideResourceByName<Sprite>(GachaModel.texture);
+
             if (GachaModel.guaranteed_characters_amount == null)
                 return;
             if (GachaModel.guaranteed_characters_rarity == null)
                 return;
-
-            for (var i = 0; i < _guaranteedCharacterLabels.Length; i++) {
-                _guaranteedCharacterLabels[i].gameObject.SetActive(false);
-            }
 
             for (var i = 0; i < GachaModel.guaranteed_characters_rarity.Length && i < _guaranteedCharacterLabels.Length; i++)
             {
@@ -114,8 +116,6 @@ namespace Zaltanix.Zombies.UI.Widgets
 
 				guaranteedCharacterLabel.gameObject.SetActive (true);
             }
-
-            _featuredImage.sprite = _assetProvider.ProvideResourceByName<Sprite>(GachaModel.texture);
         }
 
         protected override void CleanWidget()
