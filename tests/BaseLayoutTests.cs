@@ -170,6 +170,12 @@ namespace Zaltanix.Zombies.Tests
                 Assert.Equal(zaltanix.ErrorCodes.BuildingsInvalidLevel, failed[0].ErrorCode);
                 Assert.Equal(0, (int) GameHost.Server.FindPlayer(game.Project<GameStaticModel>().LocalUserId).DynamicData["improvements"][main]["level"]);
 
+                // An improvement that can't be placed where it's asked for costs nothing.
+                int materials = game.Project<UserController>().GetResourceAmount("materials");
+                string cannon = rooms.CreateImprovementPlaceholder(headquarters.Id, "cannon").Id;
+                Assert.False(rooms.CreateImprovement(headquarters.Id, cannon, 1, 99, 99, Zaltanix.Zombies.Model.Rooms.Improvements.RoomImprovement.EOrientation.None));
+                Assert.Equal(materials, game.Project<UserController>().GetResourceAmount("materials"));
+
                 game.Project<UserController>().SpendResource("materials", game.Project<UserController>().GetResourceAmount("materials"));
                 Assert.Null(rooms.CreateImprovementPlaceholder(headquarters.Id, "cannon"));
             }

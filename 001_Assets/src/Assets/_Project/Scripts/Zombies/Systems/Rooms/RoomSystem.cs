@@ -944,12 +944,12 @@ namespace Zaltanix.Zombies.Systems.Rooms
                 return false;
             }
             
-            _userController.SpendResource(buildResourceId, buildCost);
-            
             if (!room.PlaceImprovement(improvement, x, y))
             {
                 return false;
             }
+            
+            _userController.SpendResource(buildResourceId, buildCost);
             
             _roomImprovementsWarehouse.RegisterAndResolve(improvement.Id, improvement);
             
@@ -1014,12 +1014,12 @@ namespace Zaltanix.Zombies.Systems.Rooms
             }
 
             var initialCost = _buildingsController.resources.CalculateConversionToPremium(resourceId, cost);
-            _userController.SpendResource(resourceId, cost);
-
             if (!room.PlaceImprovement(improvement, x, y))
             {
                 return false;
             }
+
+            _userController.SpendResource(resourceId, cost);
 
             _roomImprovementsWarehouse.RegisterAndResolve(improvement.Id, improvement);
 
