@@ -172,9 +172,9 @@ namespace Zaltanix.Zombies.Tests
                 return Received.Any(m => m.Contains(text));
             }
 
-            public void Say(string channel, string text)
+            public void Say(string channel, string text, string sender = null)
             {
-                Client.PublishMessage(channel, Newtonsoft.Json.JsonConvert.SerializeObject(new Zaltanix.Zombies.Model.Chat.ChatMessage {SenderId = Client.UserId, MessageText = text, ClanId = string.Empty}));
+                Client.PublishMessage(channel, Newtonsoft.Json.JsonConvert.SerializeObject(new Zaltanix.Zombies.Model.Chat.ChatMessage {SenderId = sender ?? Client.UserId, MessageText = text, ClanId = string.Empty}));
             }
 
             public void OnGetMessages(string channelName, string[] senders, object[] messages)
@@ -210,6 +210,11 @@ namespace Zaltanix.Zombies.Tests
 
                 hunter.Say(region, "On my way");
                 Assert.True(game.RunUntil(() => Shows("On my way")));
+
+                // A message whose text names another sender shows who sent it.
+                hunter.Say(region, "Crow here", "Crow");
+                Assert.True(game.RunUntil(() => Shows("Crow here")));
+                Assert.Equal("Hunter", Menu<ChatMenu>("UI_ChatMenu").GetComponentsInChildren<ChatMessageView>().First(v => v.messageLabel.text == "Crow here").userNameLabel.text);
                 hunter.Client.Disconnect();
             }
         }
@@ -241,14 +246,13 @@ namespace Zaltanix.Zombies.Tests
                 maggie.Client.Disconnect();
                 crow.Client.Disconnect();
 
-                string alive = null;
+                // Two checks at once: the answer to one leaves the other's timeout running.
+                string alive = null, hunter = null;
+                game.Project<ChatIsConnected.Factory>().Create().IsUserConnected(GameHost.Server.Players.First(p => p.Nick == "Hunter").IdUser, 1f, () => hunter = "alive", () => hunter = "timeout");
                 game.Project<ChatIsConnected.Factory>().Create().IsUserConnected(Me(game).IdUser, 1f, () => alive = "alive", () => alive = "timeout");
-                Assert.True(game.RunUntil(() => alive != null));
+                Assert.True(game.RunUntil(() => alive != null && hunter != null, 120));
                 Assert.Equal("alive", alive);
-                alive = null;
-                game.Project<ChatIsConnected.Factory>().Create().IsUserConnected(GameHost.Server.Players.First(p => p.Nick == "Hunter").IdUser, 1f, () => alive = "alive", () => alive = "timeout");
-                Assert.True(game.RunUntil(() => alive != null, 120));
-                Assert.Equal("timeout", alive);
+                Assert.Equal("timeout", hunter);
             }
         }
 

@@ -154,6 +154,7 @@ namespace zaltanix.core.game.chat
                     Debug.LogWarning("#CHAT# Unreadable message from " + senders[i] + ": " + e.Message);
                     continue;
                 }
+                message.SenderId = senders[i];
                 history.Add(new ChatMessagePair(message.SenderId, message));
                 received.Add(message.SenderId);
                 receivedMessages.Add(message);
