@@ -21,6 +21,7 @@ namespace zaltanix.buildings
 
         private readonly Dictionary<string, BuildingStaticModel> _templates = new Dictionary<string, BuildingStaticModel>();
         private readonly Dictionary<string, BuildingDynamicModel> _data = new Dictionary<string, BuildingDynamicModel>();
+        private readonly HashSet<string> _freeBuilds = new HashSet<string>();
 
         #region Data
 
@@ -324,9 +325,12 @@ namespace zaltanix.buildings
                 return Fail(ErrorCodes.BuildingsNotBuilding);
             }
             int level = data.level + 1;
-            for (int index = 0; index < 2; index++)
+            if (!_freeBuilds.Remove(id))
             {
-                AddResource(template.GetBuildResource(level, index), template.GetBuildCost(level, index));
+                for (int index = 0; index < 2; index++)
+                {
+                    AddResource(template.GetBuildResource(level, index), template.GetBuildCost(level, index));
+                }
             }
             if (template.RequiresWorker())
             {
@@ -527,6 +531,10 @@ namespace zaltanix.buildings
                     AddResource(template.GetBuildResource(level, index), -template.GetBuildCost(level, index));
                 }
             }
+            else
+            {
+                _freeBuilds.Add(data.id);
+            }
             if (template.RequiresWorker())
             {
                 AddResource(template.worker_required, -1);
@@ -538,6 +546,7 @@ namespace zaltanix.buildings
 
         private void EndBuild(BuildingDynamicModel data, BuildingStaticModel template)
         {
+            _freeBuilds.Remove(data.id);
             if (template.RequiresWorker())
             {
                 AddResource(template.worker_required, 1);
