@@ -7,6 +7,7 @@ namespace Zaltanix.Zombies.Host
     public static class Program
     {
         private const int MaxFrames = 60 * 60 * 2;
+        private const string Usage = "Commands: frames N, wait SECONDS, tree, click NAME, tap X Y, drag X1 Y1 X2 Y2, drag NAME X Y, type FIELD TEXT, pause SECONDS, quit";
 
         public static int Main(string[] args)
         {
@@ -37,53 +38,60 @@ namespace Zaltanix.Zombies.Host
                 {
                     continue;
                 }
-                switch (words[0])
+                try
                 {
-                    case "frames":
-                        GameHost.Frames(words.Length > 1 ? int.Parse(words[1]) : 1);
-                        break;
-                    case "wait":
-                        EngineLoop.Step(float.Parse(words[1], CultureInfo.InvariantCulture));
-                        GameHost.Frames(1);
-                        break;
-                    case "tree":
-                        Console.Write(GameHost.Tree());
-                        break;
-                    case "click":
-                        if (words.Length < 2 || !GameHost.Click(line.Trim().Substring(6)))
-                        {
-                            Console.WriteLine("Nothing to click named '" + (words.Length > 1 ? line.Trim().Substring(6) : string.Empty) + "'");
-                        }
-                        break;
-                    case "tap":
-                        GameHost.Tap(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
-                        break;
-                    case "drag":
-                        float x1;
-                        if (!float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x1))
-                        {
-                            if (!GameHost.Drag(words[1], float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)))
+                    switch (words[0])
+                    {
+                        case "frames":
+                            GameHost.Frames(words.Length > 1 ? int.Parse(words[1]) : 1);
+                            break;
+                        case "wait":
+                            EngineLoop.Step(float.Parse(words[1], CultureInfo.InvariantCulture));
+                            GameHost.Frames(1);
+                            break;
+                        case "tree":
+                            Console.Write(GameHost.Tree());
+                            break;
+                        case "click":
+                            if (words.Length < 2 || !GameHost.Click(line.Trim().Substring(6)))
                             {
-                                Console.WriteLine("Nothing to drag named '" + words[1] + "'");
+                                Console.WriteLine("Nothing to click named '" + (words.Length > 1 ? line.Trim().Substring(6) : string.Empty) + "'");
                             }
                             break;
-                        }
-                        GameHost.Drag(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture));
-                        break;
-                    case "type":
-                        if (words.Length < 2 || !GameHost.Type(words[1], string.Join(" ", words, 2, words.Length - 2)))
-                        {
-                            Console.WriteLine("No input field named '" + (words.Length > 1 ? words[1] : string.Empty) + "'");
-                        }
-                        break;
-                    case "pause":
-                        GameHost.Pause(float.Parse(words[1], CultureInfo.InvariantCulture));
-                        break;
-                    case "quit":
-                        return 0;
-                    default:
-                        Console.WriteLine("Commands: frames N, wait SECONDS, tree, click NAME, tap X Y, drag X1 Y1 X2 Y2, drag NAME X Y, type FIELD TEXT, pause SECONDS, quit");
-                        break;
+                        case "tap":
+                            GameHost.Tap(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+                            break;
+                        case "drag":
+                            float x1;
+                            if (!float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x1))
+                            {
+                                if (!GameHost.Drag(words[1], float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)))
+                                {
+                                    Console.WriteLine("Nothing to drag named '" + words[1] + "'");
+                                }
+                                break;
+                            }
+                            GameHost.Drag(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture));
+                            break;
+                        case "type":
+                            if (words.Length < 2 || !GameHost.Type(words[1], string.Join(" ", words, 2, words.Length - 2)))
+                            {
+                                Console.WriteLine("No input field named '" + (words.Length > 1 ? words[1] : string.Empty) + "'");
+                            }
+                            break;
+                        case "pause":
+                            GameHost.Pause(float.Parse(words[1], CultureInfo.InvariantCulture));
+                            break;
+                        case "quit":
+                            return 0;
+                        default:
+                            Console.WriteLine(Usage);
+                            break;
+                    }
+                }
+                catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
+                {
+                    Console.WriteLine(Usage);
                 }
             }
             return 0;

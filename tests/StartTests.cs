@@ -97,6 +97,27 @@ namespace Zaltanix.Zombies.Tests
             }
         }
 
+        // Typed at the start: a command without its numbers is answered with the commands, and the session goes on to quit.
+        [Fact]
+        public void ACommandTypedWithoutItsNumbersIsAnsweredAndTheSessionGoesOn()
+        {
+            System.IO.TextReader input = System.Console.In;
+            System.IO.TextWriter output = System.Console.Out;
+            System.IO.StringWriter printed = new System.IO.StringWriter();
+            try
+            {
+                System.Console.SetIn(new System.IO.StringReader("wait\ntap 1 x\nquit\n"));
+                System.Console.SetOut(printed);
+                Assert.Equal(0, Program.Main(new string[0]));
+            }
+            finally
+            {
+                System.Console.SetIn(input);
+                System.Console.SetOut(output);
+            }
+            Assert.Contains("Commands: frames N", printed.ToString());
+        }
+
         private static void AssertMainScreen(TestGame game)
         {
             Assert.True(GameHost.Click("closeButton"));
