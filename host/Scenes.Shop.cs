@@ -223,7 +223,7 @@ namespace Zaltanix.Zombies.Host
                 button.transform.SetParent(path.Contains("/") ? prefab.transform.Find(path.Substring(0, path.LastIndexOf('/'))) ?? prefab.transform : prefab.transform, false);
             }
             Component target = button.GetComponentsInParent<MonoBehaviour>(true).Concat(prefab.GetComponentsInChildren<MonoBehaviour>(true)).First(c => c.GetType().GetMethod(method, new System.Type[0]) != null);
-            FieldInfo field = target.GetType().GetField("_" + path, BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo field = target.GetType().GetField("_" + path.Substring(path.LastIndexOf('/') + 1), BindingFlags.Instance | BindingFlags.NonPublic);
             if (field != null && typeof(Component).IsAssignableFrom(field.FieldType))
             {
                 field.SetValue(target, button.GetComponent(field.FieldType) ?? button.AddComponent(field.FieldType));
